@@ -1,0 +1,9 @@
+using UnityEngine.UI;
+
+namespace UnityEngine.UI.Extensions
+{
+    /// <summary>
+    /// Resolution for segments.
+    /// </summary>
+    public enum ResolutionMode { None, PerSegment , PerLine}
+}

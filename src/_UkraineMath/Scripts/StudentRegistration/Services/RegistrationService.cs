@@ -1,0 +1,9 @@
+namespace _UkraineMath.Scripts.StudentRegistration.Services
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class RegistrationService
+    {
+    }
+}
