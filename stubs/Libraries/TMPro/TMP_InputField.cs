@@ -1,0 +1,347 @@
+// Stand-in for TextMeshPro's TMP_InputField and TMP_Dropdown: text kept with the content type's character
+// validation and the character limit, events raised as TextMeshPro raises them; SimulateTyping and
+// SimulateSelect do what a user's typing (then Enter) and picking a dropdown item do.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public abstract class TMP_InputValidator : ScriptableObject
+    {
+        public abstract char Validate(ref string text, ref int pos, char ch);
+    }
+
+    public class TMP_InputField : Selectable, IUpdateSelectedHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerClickHandler, ISubmitHandler, ICancelHandler, ICanvasElement, ILayoutElement, IScrollHandler
+    {
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum InputType { Standard, AutoCorrect, Password }
+        public enum CharacterValidation { None, Digit, Integer, Decimal, Alphanumeric, Name, Regex, EmailAddress, CustomValidator }
+        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] public class SelectionEvent : UnityEvent<string> { }
+        [Serializable] public class TextSelectionEvent : UnityEvent<string, int, int> { }
+        [Serializable] public class TouchScreenKeyboardEvent : UnityEvent<int> { }
+
+        private string content = "";
+        private ContentType kind;
+        private CharacterValidation validation;
+        private int limit;
+        private TMP_Text label;
+        private Graphic placeholderGraphic;
+        private RectTransform viewport;
+        private TMP_InputValidator validator;
+        private SubmitEvent submitted = new SubmitEvent(), ended = new SubmitEvent();
+        private OnChangeEvent changed = new OnChangeEvent();
+        private SelectionEvent selected = new SelectionEvent(), deselected = new SelectionEvent();
+        private TextSelectionEvent textSelection = new TextSelectionEvent(), endTextSelection = new TextSelectionEvent();
+        private TouchScreenKeyboardEvent keyboardStatus = new TouchScreenKeyboardEvent();
+        private bool focused;
+        private string originalText = "";
+
+        public TMP_Text textComponent { get => label; set { label = value; UpdateLabel(); } }
+        public Graphic placeholder { get => placeholderGraphic; set { placeholderGraphic = value; UpdateLabel(); } }
+        public RectTransform textViewport { get => viewport; set => viewport = value; }
+        public Scrollbar verticalScrollbar { get; set; }
+        public float scrollSensitivity { get; set; } = 1f;
+        public SubmitEvent onSubmit { get => submitted; set => submitted = value; }
+        public SubmitEvent onEndEdit { get => ended; set => ended = value; }
+        public OnChangeEvent onValueChanged { get => changed; set => changed = value; }
+        public SelectionEvent onSelect { get => selected; set => selected = value; }
+        public SelectionEvent onDeselect { get => deselected; set => deselected = value; }
+        public TextSelectionEvent onTextSelection { get => textSelection; set => textSelection = value; }
+        public TextSelectionEvent onEndTextSelection { get => endTextSelection; set => endTextSelection = value; }
+        public TouchScreenKeyboardEvent onTouchScreenKeyboardStatusChanged { get => keyboardStatus; set => keyboardStatus = value; }
+        public OnValidateInput onValidateInput { get; set; }
+        public TMP_InputValidator inputValidator { get => validator; set { validator = value; SetText(content, true); } }
+        public int characterLimit { get => limit; set { limit = Math.Max(0, value); SetText(content, true); } }
+        public LineType lineType { get; set; }
+        public int lineLimit { get; set; }
+        public InputType inputType { get; set; }
+        public bool readOnly { get; set; }
+        public bool richText { get; set; } = true;
+        public bool isRichTextEditingAllowed { get; set; }
+        public bool shouldHideMobileInput { get; set; }
+        public bool shouldHideSoftKeyboard { get; set; }
+        public bool shouldActivateOnSelect { get; set; } = true;
+        public bool onFocusSelectAll { get; set; } = true;
+        public bool resetOnDeActivation { get; set; } = true;
+        public bool restoreOriginalTextOnEscape { get; set; } = true;
+        public bool keepTextSelectionVisible { get; set; }
+        public string regexValue { get; set; } = "";
+        public char asteriskChar { get; set; } = '*';
+        public float caretBlinkRate { get; set; } = 0.85f;
+        public int caretWidth { get; set; } = 1;
+        public bool customCaretColor { get; set; }
+        public Color caretColor { get; set; } = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f);
+        public Color selectionColor { get; set; } = new Color(168f / 255f, 206f / 255f, 1f, 192f / 255f);
+        public TMP_FontAsset fontAsset { get => label?.font; set { if (label != null) label.font = value; } }
+        public float pointSize { get => label != null ? label.fontSize : 0; set { if (label != null) label.fontSize = value; } }
+        public int caretPosition { get; set; }
+        public int stringPosition { get => caretPosition; set => caretPosition = value; }
+        public int selectionAnchorPosition { get; set; }
+        public int selectionFocusPosition { get; set; }
+        public int selectionStringAnchorPosition { get; set; }
+        public int selectionStringFocusPosition { get; set; }
+        public bool isFocused => focused;
+        public bool wasCanceled { get; private set; }
+        public bool multiLine => lineType != LineType.SingleLine;
+
+        public ContentType contentType
+        {
+            get => kind;
+            set
+            {
+                kind = value;
+                validation = value switch
+                {
+                    ContentType.IntegerNumber => CharacterValidation.Integer,
+                    ContentType.Pin => CharacterValidation.Digit,
+                    ContentType.DecimalNumber => CharacterValidation.Decimal,
+                    ContentType.Alphanumeric => CharacterValidation.Alphanumeric,
+                    ContentType.Name => CharacterValidation.Name,
+                    ContentType.EmailAddress => CharacterValidation.EmailAddress,
+                    ContentType.Custom => validation,
+                    _ => CharacterValidation.None,
+                };
+                if (value != ContentType.Custom && value != ContentType.Standard && value != ContentType.Autocorrected) lineType = LineType.SingleLine;
+                inputType = value == ContentType.Password || value == ContentType.Pin ? InputType.Password : value == ContentType.Autocorrected ? InputType.AutoCorrect : InputType.Standard;
+                SetText(content, true);
+            }
+        }
+
+        public CharacterValidation characterValidation { get => validation; set { validation = value; SetText(content, true); } }
+
+        public string text { get => content; set => SetText(value, true); }
+        public void SetTextWithoutNotify(string input) => SetText(input, false);
+
+        private Func<string, int, char, char> CustomValidator()
+        {
+            if (onValidateInput != null) return (t, i, c) => onValidateInput(t, i, c);
+            if (validation == CharacterValidation.CustomValidator && validator != null)
+                return (t, i, c) => { var s = t; var p = i; var r = validator.Validate(ref s, ref p, c); return r; };
+            if (validation == CharacterValidation.Regex && !string.IsNullOrEmpty(regexValue))
+                return (t, i, c) => System.Text.RegularExpressions.Regex.IsMatch(c.ToString(), regexValue) ? c : '\0';
+            return null;
+        }
+
+        private InputValidationKind Kind => validation switch
+        {
+            CharacterValidation.Digit => InputValidationKind.Digit,
+            CharacterValidation.Integer => InputValidationKind.Integer,
+            CharacterValidation.Decimal => InputValidationKind.Decimal,
+            CharacterValidation.Alphanumeric => InputValidationKind.Alphanumeric,
+            CharacterValidation.Name => InputValidationKind.Name,
+            CharacterValidation.EmailAddress => InputValidationKind.EmailAddress,
+            _ => InputValidationKind.None,
+        };
+
+        protected virtual void SetText(string value, bool sendCallback)
+        {
+            var v = InputValidation.Filter(value, Kind, limit, lineType == LineType.SingleLine, CustomValidator());
+            if (v == content) return;
+            content = v;
+            caretPosition = selectionAnchorPosition = selectionFocusPosition = Math.Min(caretPosition, content.Length);
+            UpdateLabel();
+            if (sendCallback) changed.Invoke(content);
+        }
+
+        public void ForceLabelUpdate() => UpdateLabel();
+
+        private void UpdateLabel()
+        {
+            if (label != null) label.text = inputType == InputType.Password ? new string(asteriskChar, content.Length) : content;
+            if (placeholderGraphic != null) placeholderGraphic.enabled = content.Length == 0;
+        }
+
+        protected override void OnEnable() { base.OnEnable(); UpdateLabel(); }
+        protected override void OnDisable() { focused = false; base.OnDisable(); }
+
+        public void ActivateInputField()
+        {
+            if (!IsActive() || !IsInteractable() || focused) return;
+            focused = true;
+            originalText = content;
+            wasCanceled = false;
+        }
+
+        public void DeactivateInputField(bool clearSelection = false)
+        {
+            if (!focused) return;
+            focused = false;
+            ended.Invoke(content);
+        }
+
+        public void MoveTextEnd(bool shift) => caretPosition = content.Length;
+        public void MoveTextStart(bool shift) => caretPosition = 0;
+        public void MoveToEndOfLine(bool shift, bool ctrl) => caretPosition = content.Length;
+        public void MoveToStartOfLine(bool shift, bool ctrl) => caretPosition = 0;
+        public void ReleaseSelection() { }
+        public void SetGlobalPointSize(float pointSize) => this.pointSize = pointSize;
+        public void SetGlobalFontAsset(TMP_FontAsset fontAsset) => this.fontAsset = fontAsset;
+
+        // A user's typing: select the field (onSelect), replace the text key by key (each raises
+        // onValueChanged), press Enter (onSubmit), and leave (onEndEdit, onDeselect). Returns false when the
+        // field can't take input.
+        public bool SimulateTyping(string input, bool submit = true)
+        {
+            if (!IsActive() || !IsInteractable() || !InputValidation.Reachable(gameObject)) return false;
+            var es = EventSystem.current;
+            if (es != null && es.currentSelectedGameObject != gameObject) es.SetSelectedGameObject(gameObject);
+            else ActivateInputField();
+            if (!focused) ActivateInputField();
+            if (!readOnly)
+            {
+                if ((input ?? "").Length == 0) SetText("", true);
+                var typed = "";
+                foreach (var ch in input ?? "")
+                {
+                    typed += ch;
+                    SetText(typed, true);
+                    typed = content;
+                }
+                caretPosition = content.Length;
+            }
+            if (submit) submitted.Invoke(content);
+            if (es != null && es.currentSelectedGameObject == gameObject) es.SetSelectedGameObject(null);
+            DeactivateInputField();
+            return true;
+        }
+
+        public override void OnSelect(BaseEventData eventData)
+        {
+            base.OnSelect(eventData);
+            selected.Invoke(content);
+            if (shouldActivateOnSelect) ActivateInputField();
+        }
+
+        public override void OnDeselect(BaseEventData eventData)
+        {
+            DeactivateInputField();
+            base.OnDeselect(eventData);
+            deselected.Invoke(content);
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData) => ActivateInputField();
+        public virtual void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable() && !focused) ActivateInputField(); }
+        public virtual void OnCancel(BaseEventData eventData)
+        {
+            if (!focused) return;
+            wasCanceled = true;
+            if (restoreOriginalTextOnEscape) SetText(originalText, true);
+            DeactivateInputField();
+        }
+        public virtual void OnUpdateSelected(BaseEventData eventData) { }
+        public virtual void OnBeginDrag(PointerEventData eventData) { }
+        public virtual void OnDrag(PointerEventData eventData) { }
+        public virtual void OnEndDrag(PointerEventData eventData) { }
+        public virtual void OnScroll(PointerEventData eventData) { }
+        public virtual void Rebuild(CanvasUpdate update) { }
+        public virtual void LayoutComplete() { }
+        public virtual void GraphicUpdateComplete() { }
+        public virtual void CalculateLayoutInputHorizontal() { }
+        public virtual void CalculateLayoutInputVertical() { }
+        public virtual float minWidth => 0;
+        public virtual float preferredWidth => label != null ? label.preferredWidth : 0;
+        public virtual float flexibleWidth => -1;
+        public virtual float minHeight => 0;
+        public virtual float preferredHeight => label != null ? label.preferredHeight : 0;
+        public virtual float flexibleHeight => -1;
+        public virtual int layoutPriority => 1;
+    }
+
+    public class TMP_Dropdown : Selectable, IPointerClickHandler, ISubmitHandler, ICancelHandler
+    {
+        [Serializable]
+        public class OptionData
+        {
+            public OptionData() { }
+            public OptionData(string text) { this.text = text; }
+            public OptionData(Sprite image) { this.image = image; }
+            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
+            public OptionData(string text, Sprite image, Color color) { this.text = text; this.image = image; this.color = color; }
+            public string text { get; set; }
+            public Sprite image { get; set; }
+            public Color color { get; set; } = Color.white;
+        }
+
+        [Serializable]
+        public class OptionDataList : ICloneableStandIn
+        {
+            public OptionDataList() { options = new List<OptionData>(); }
+            public List<OptionData> options { get; set; }
+            object ICloneableStandIn.CloneForCopy() => new OptionDataList { options = options.Select(o => new OptionData(o.text, o.image, o.color)).ToList() };
+        }
+
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+
+        private OptionDataList list = new OptionDataList();
+        private DropdownEvent changed = new DropdownEvent();
+        private int current;
+        private bool expanded;
+        private TMP_Text caption, item;
+        private Image captionImg, itemImg;
+        private Graphic placeholderGraphic;
+
+        public RectTransform template { get; set; }
+        public TMP_Text captionText { get => caption; set { caption = value; RefreshShownValue(); } }
+        public Image captionImage { get => captionImg; set { captionImg = value; RefreshShownValue(); } }
+        public Graphic placeholder { get => placeholderGraphic; set { placeholderGraphic = value; RefreshShownValue(); } }
+        public TMP_Text itemText { get => item; set => item = value; }
+        public Image itemImage { get => itemImg; set => itemImg = value; }
+        public List<OptionData> options { get => list.options; set { list.options = value ?? new List<OptionData>(); RefreshShownValue(); } }
+        public DropdownEvent onValueChanged { get => changed; set => changed = value; }
+        public float alphaFadeSpeed { get; set; } = 0.15f;
+        public bool MultiSelect { get; set; }
+        public bool IsExpanded => expanded;
+
+        public int value { get => current; set => Set(value, true); }
+        public void SetValueWithoutNotify(int input) => Set(input, false);
+
+        private void Set(int input, bool sendCallback)
+        {
+            if (input == current || options.Count == 0) return;
+            current = Mathf.Clamp(input, placeholderGraphic != null ? -1 : 0, options.Count - 1);
+            RefreshShownValue();
+            if (sendCallback) changed.Invoke(current);
+        }
+
+        public void RefreshShownValue()
+        {
+            var data = current >= 0 && current < options.Count ? options[current] : null;
+            if (caption != null) caption.text = data?.text ?? "";
+            if (captionImg != null) { captionImg.sprite = data?.image; captionImg.enabled = data?.image != null; }
+            if (placeholderGraphic != null) placeholderGraphic.enabled = options.Count == 0 || current == -1;
+        }
+
+        public void AddOptions(List<OptionData> options) { this.options.AddRange(options); RefreshShownValue(); }
+        public void AddOptions(List<string> options) { this.options.AddRange(options.Select(s => new OptionData(s))); RefreshShownValue(); }
+        public void AddOptions(List<Sprite> options) { this.options.AddRange(options.Select(s => new OptionData(s))); RefreshShownValue(); }
+        public void ClearOptions() { options.Clear(); current = placeholderGraphic != null ? -1 : 0; RefreshShownValue(); }
+
+        public void Show() { if (IsActive() && IsInteractable()) expanded = true; }
+        public void Hide() => expanded = false;
+
+        // A user's opening the list and picking the item at index. Returns false when it can't be picked.
+        public bool SimulateSelect(int index)
+        {
+            if (!IsActive() || !IsInteractable() || !InputValidation.Reachable(gameObject) || index < 0 || index >= options.Count) return false;
+            Show();
+            value = index;
+            Hide();
+            return true;
+        }
+
+        protected override void Start() { base.Start(); RefreshShownValue(); }
+        protected override void OnDisable() { expanded = false; base.OnDisable(); }
+        public virtual void OnPointerClick(PointerEventData eventData) => Show();
+        public virtual void OnSubmit(BaseEventData eventData) => Show();
+        public virtual void OnCancel(BaseEventData eventData) => Hide();
+    }
+}

@@ -1,0 +1,504 @@
+// Stand-in for TextMeshPro's text components (TMP_Text, TextMeshProUGUI, TextMeshPro), font assets and
+// enums: the text and its settings are kept and reported back; sizes and character info come from plain
+// metrics (half an em a character, 1.2 em a line); nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public enum TextAlignmentOptions
+    {
+        TopLeft = 257, Top = 258, TopRight = 260, TopJustified = 264, TopFlush = 272, TopGeoAligned = 288,
+        Left = 513, Center = 514, Right = 516, Justified = 520, Flush = 528, CenterGeoAligned = 544,
+        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, BottomJustified = 1032, BottomFlush = 1040, BottomGeoAligned = 1056,
+        BaselineLeft = 2049, Baseline = 2050, BaselineRight = 2052, BaselineJustified = 2056, BaselineFlush = 2064, BaselineGeoAligned = 2080,
+        MidlineLeft = 4097, Midline = 4098, MidlineRight = 4100, MidlineJustified = 4104, MidlineFlush = 4112, MidlineGeoAligned = 4128,
+        CaplineLeft = 8193, Capline = 8194, CaplineRight = 8196, CaplineJustified = 8200, CaplineFlush = 8208, CaplineGeoAligned = 8224,
+        Converted = 65535
+    }
+
+    public enum HorizontalAlignmentOptions { Left = 1, Center = 2, Right = 4, Justified = 8, Flush = 16, Geometry = 32 }
+    public enum VerticalAlignmentOptions { Top = 256, Middle = 512, Bottom = 1024, Baseline = 2048, Geometry = 4096, Capline = 8192 }
+
+    [Flags]
+    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
+    public enum FontWeight { Thin = 100, ExtraLight = 200, Light = 300, Regular = 400, Medium = 500, SemiBold = 600, Bold = 700, Heavy = 800, Black = 900 }
+    public enum TextOverflowModes { Overflow = 0, Ellipsis = 1, Masking = 2, Truncate = 3, ScrollRect = 4, Page = 5, Linked = 6 }
+    public enum TextWrappingModes { NoWrap = 0, Normal = 1, PreserveWhitespace = 2, PreserveWhitespaceNoWrap = 3 }
+    public enum TextureMappingOptions { Character = 0, Line = 1, Paragraph = 2, MatchAspect = 3 }
+    public enum TextRenderFlags { DontRender = 0, Render = 255 }
+    public enum TMP_TextElementType { Character, Sprite }
+    public enum ColorMode { Single, HorizontalGradient, VerticalGradient, FourCornersGradient }
+    public enum VertexSortingOrder { Normal, Reverse }
+
+    [Serializable]
+    public struct VertexGradient
+    {
+        public Color topLeft, topRight, bottomLeft, bottomRight;
+        public VertexGradient(Color color) { topLeft = topRight = bottomLeft = bottomRight = color; }
+        public VertexGradient(Color color0, Color color1, Color color2, Color color3) { topLeft = color0; topRight = color1; bottomLeft = color2; bottomRight = color3; }
+    }
+
+    [Serializable]
+    public struct FaceInfo
+    {
+        public string familyName { get; set; }
+        public string styleName { get; set; }
+        public float pointSize { get; set; }
+        public float scale { get; set; }
+        public float lineHeight { get; set; }
+        public float ascentLine { get; set; }
+        public float descentLine { get; set; }
+        public float baseline { get; set; }
+    }
+
+    public class TMP_Asset : ScriptableObject
+    {
+        public int instanceID => GetInstanceID();
+        public int hashCode { get; set; }
+        public Material material { get; set; }
+        public int materialHashCode { get; set; }
+    }
+
+    public class TMP_FontAsset : TMP_Asset
+    {
+        public FaceInfo faceInfo { get; set; } = new FaceInfo { pointSize = 90, scale = 1, lineHeight = 108 };
+        public List<TMP_FontAsset> fallbackFontAssetTable { get; set; } = new List<TMP_FontAsset>();
+        public Texture2D atlasTexture { get; set; } = new Texture2D(1, 1);
+        public Texture2D[] atlasTextures => new[] { atlasTexture };
+        public Font sourceFontFile { get; set; }
+        public bool isMultiAtlasTexturesEnabled { get; set; }
+        // Every character is available: the stand-in draws none.
+        public bool HasCharacter(char character, bool searchFallbacks = false, bool tryAddCharacter = false) => true;
+        public bool HasCharacter(int character) => true;
+        public bool HasCharacters(string text) => true;
+        public bool HasCharacters(string text, out List<char> missingCharacters) { missingCharacters = new List<char>(); return true; }
+        public bool TryAddCharacters(string characters) => true;
+        public bool TryAddCharacters(string characters, out string missingCharacters) { missingCharacters = ""; return true; }
+        public void ClearFontAssetData(bool setAtlasSizeToZero = false) { }
+        public static TMP_FontAsset CreateFontAsset(Font font) { var a = CreateInstance<TMP_FontAsset>(); a.sourceFontFile = font; a.name = font != null ? font.name : "Font"; return a; }
+    }
+
+    public class TMP_SpriteAsset : TMP_Asset
+    {
+        public List<TMP_SpriteAsset> fallbackSpriteAssets { get; set; } = new List<TMP_SpriteAsset>();
+        public Texture spriteSheet { get; set; }
+        public int GetSpriteIndexFromName(string name) => -1;
+    }
+
+    public class TMP_ColorGradient : ScriptableObject
+    {
+        public ColorMode colorMode = ColorMode.FourCornersGradient;
+        public Color topLeft = Color.white, topRight = Color.white, bottomLeft = Color.white, bottomRight = Color.white;
+    }
+
+    public class TMP_StyleSheet : ScriptableObject { }
+
+    public static class TMP_Settings
+    {
+        public static TMP_FontAsset defaultFontAsset { get; set; }
+        public static bool enableWordWrapping { get; set; } = true;
+        public static bool enableKerning { get; set; } = true;
+        public static float defaultFontSize { get; set; } = 36f;
+        public static List<TMP_FontAsset> fallbackFontAssets { get; set; } = new List<TMP_FontAsset>();
+        public static TMP_SpriteAsset defaultSpriteAsset { get; set; }
+    }
+
+    public struct TMP_CharacterInfo
+    {
+        public char character;
+        public int index, stringLength, lineNumber, pageNumber, vertexIndex, materialReferenceIndex;
+        public TMP_TextElementType elementType;
+        public bool isVisible;
+        public float pointSize, scale, origin, xAdvance, ascender, baseLine, descender;
+        public Vector3 bottomLeft, topLeft, topRight, bottomRight;
+        public Color32 color;
+        public FontStyles style;
+    }
+
+    public struct TMP_LineInfo
+    {
+        public int characterCount, visibleCharacterCount, spaceCount, wordCount, firstCharacterIndex, firstVisibleCharacterIndex, lastCharacterIndex, lastVisibleCharacterIndex;
+        public float length, lineHeight, ascender, baseline, descender, maxAdvance, width;
+    }
+
+    public struct TMP_WordInfo
+    {
+        public TMP_Text textComponent;
+        public int firstCharacterIndex, lastCharacterIndex, characterCount;
+        public string GetWord()
+        {
+            if (textComponent == null) return "";
+            var chars = textComponent.textInfo.characterInfo;
+            var sb = new StringBuilder();
+            for (int i = firstCharacterIndex; i <= lastCharacterIndex && i < chars.Length; i++) sb.Append(chars[i].character);
+            return sb.ToString();
+        }
+    }
+
+    public struct TMP_LinkInfo
+    {
+        public TMP_Text textComponent;
+        public int hashCode, linkIdFirstCharacterIndex, linkIdLength, linkTextfirstCharacterIndex, linkTextLength;
+        internal string id, linkText;
+        public string GetLinkID() => id ?? "";
+        public string GetLinkText() => linkText ?? "";
+    }
+
+    public struct TMP_MeshInfo
+    {
+        public Mesh mesh;
+        public int vertexCount;
+        public Vector3[] vertices;
+        public Color32[] colors32;
+    }
+
+    public class TMP_TextInfo
+    {
+        public TMP_Text textComponent;
+        public int characterCount, spriteCount, spaceCount, wordCount, linkCount, lineCount, pageCount, materialCount;
+        public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
+        public TMP_WordInfo[] wordInfo = new TMP_WordInfo[0];
+        public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
+        public TMP_LineInfo[] lineInfo = new TMP_LineInfo[0];
+        public TMP_MeshInfo[] meshInfo = new TMP_MeshInfo[] { new TMP_MeshInfo { vertices = new Vector3[0], colors32 = new Color32[0] } };
+
+        public TMP_TextInfo() { }
+        public TMP_TextInfo(TMP_Text textComponent) { this.textComponent = textComponent; }
+        public void Clear() { characterCount = spriteCount = spaceCount = wordCount = linkCount = lineCount = pageCount = 0; }
+        public void ClearMeshInfo(bool updateMesh) { }
+        public void ClearAllMeshInfo() { }
+        public TMP_MeshInfo[] CopyMeshInfoVertexData() => meshInfo.ToArray();
+    }
+
+    public interface ITextPreprocessor { string PreprocessText(string text); }
+
+    public abstract class TMP_Text : MaskableGraphic
+    {
+        private static readonly Regex Tag = new Regex("<[^<>]*>");
+        private static readonly Regex Link = new Regex("<link=\"?([^\">]*)\"?>(.*?)</link>", RegexOptions.Singleline);
+
+        private string content = "";
+        private float size = 36f;
+        private TMP_FontAsset fontAsset;
+        private TMP_TextInfo info;
+        private bool infoDirty = true;
+        private Material sharedMaterial;
+
+        public event Action<TMP_TextInfo> OnPreRenderText;
+        public static event Func<int, string, TMP_FontAsset> OnFontAssetRequest;
+        public static event Func<int, string, TMP_SpriteAsset> OnSpriteAssetRequest;
+
+        public virtual string text
+        {
+            get => content;
+            set { var v = value ?? ""; if (v == content) return; content = v; Changed(); }
+        }
+
+        private void Changed()
+        {
+            infoDirty = true;
+            havePropertiesChanged = true;
+            SetVerticesDirty();
+            SetLayoutDirty();
+        }
+
+        public ITextPreprocessor textPreprocessor { get; set; }
+        public bool isRightToLeftText { get; set; }
+        public TMP_FontAsset font { get => fontAsset; set { fontAsset = value; Changed(); } }
+        public virtual Material fontSharedMaterial { get => sharedMaterial ?? fontAsset?.material; set => sharedMaterial = value; }
+        public virtual Material[] fontSharedMaterials { get => new[] { fontSharedMaterial }; set { } }
+        public Material fontMaterial { get => fontSharedMaterial; set => fontSharedMaterial = value; }
+        public virtual Material[] fontMaterials { get => fontSharedMaterials; set { } }
+        public float fontSize { get => size; set { if (size == value) return; size = value; Changed(); } }
+        public float fontScale => 1f;
+        public FontWeight fontWeight { get; set; } = FontWeight.Regular;
+        public float pixelsPerUnit => 1f;
+        public bool enableAutoSizing { get; set; }
+        public float fontSizeMin { get; set; } = 18f;
+        public float fontSizeMax { get; set; } = 72f;
+        public FontStyles fontStyle { get; set; }
+        public bool isUsingBold => (fontStyle & FontStyles.Bold) != 0;
+        public HorizontalAlignmentOptions horizontalAlignment { get => (HorizontalAlignmentOptions)((int)alignment & 0xFF); set => alignment = (TextAlignmentOptions)((int)value | ((int)alignment & 0xFF00)); }
+        public VerticalAlignmentOptions verticalAlignment { get => (VerticalAlignmentOptions)((int)alignment & 0xFF00); set => alignment = (TextAlignmentOptions)((int)value | ((int)alignment & 0xFF)); }
+        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
+        public float characterSpacing { get; set; }
+        public float wordSpacing { get; set; }
+        public float lineSpacing { get; set; }
+        public float lineSpacingAdjustment { get; set; }
+        public float paragraphSpacing { get; set; }
+        public float characterWidthAdjustment { get; set; }
+        public TextWrappingModes textWrappingMode { get; set; } = TextWrappingModes.Normal;
+        public bool enableWordWrapping { get => textWrappingMode == TextWrappingModes.Normal || textWrappingMode == TextWrappingModes.PreserveWhitespace; set => textWrappingMode = value ? TextWrappingModes.Normal : TextWrappingModes.NoWrap; }
+        public float wordWrappingRatios { get; set; } = 0.4f;
+        public TextOverflowModes overflowMode { get; set; }
+        // Whether the text, at its size, needs more room than its rectangle gives (wrapped to its width).
+        public bool isTextOverflowing
+        {
+            get
+            {
+                if (rectTransform == null || string.IsNullOrEmpty(content)) return false;
+                var r = rectTransform.rect;
+                float w = r.width - margin.x - margin.z, h = r.height - margin.y - margin.w;
+                if (!enableWordWrapping && preferredWidth > w + 0.01f) return true;
+                return preferredHeight > h + 0.01f;
+            }
+        }
+        public int firstOverflowCharacterIndex => isTextOverflowing ? 0 : -1;
+        public TMP_Text linkedTextComponent { get; set; }
+        public bool isTextTruncated => false;
+        public bool enableKerning { get; set; } = true;
+        public bool extraPadding { get; set; }
+        public bool richText { get; set; } = true;
+        public bool parseCtrlCharacters { get; set; } = true;
+        public bool isOverlay { get; set; }
+        public bool isOrthographic { get; set; } = true;
+        public bool enableCulling { get; set; }
+        public bool ignoreVisibility { get; set; }
+        public TextureMappingOptions horizontalMapping { get; set; }
+        public TextureMappingOptions verticalMapping { get; set; }
+        public float mappingUvLineOffset { get; set; }
+        public TextRenderFlags renderMode { get; set; } = TextRenderFlags.Render;
+        public VertexSortingOrder geometrySortingOrder { get; set; }
+        public bool isTextObjectScaleStatic { get; set; }
+        public bool vertexBufferAutoSizeReduction { get; set; }
+        public int firstVisibleCharacter { get; set; }
+        public int maxVisibleCharacters { get; set; } = 99999;
+        public int maxVisibleWords { get; set; } = 99999;
+        public int maxVisibleLines { get; set; } = 99999;
+        public bool useMaxVisibleDescender { get; set; } = true;
+        public int pageToDisplay { get; set; } = 1;
+        public Vector4 margin { get; set; }
+        public bool havePropertiesChanged { get; set; }
+        public bool isVolumetricText { get; set; }
+        public TMP_SpriteAsset spriteAsset { get; set; }
+        public bool tintAllSprites { get; set; }
+        public TMP_StyleSheet styleSheet { get; set; }
+        public bool overrideColorTags { get; set; }
+        public Color32 faceColor { get; set; } = new Color32(255, 255, 255, 255);
+        public Color32 outlineColor { get; set; } = new Color32(0, 0, 0, 255);
+        public float outlineWidth { get; set; }
+        public bool enableVertexGradient { get; set; }
+        public VertexGradient colorGradient { get; set; } = new VertexGradient(Color.white);
+        public TMP_ColorGradient colorGradientPreset { get; set; }
+        public bool autoSizeTextContainer { get; set; }
+        public Mesh mesh { get; } = new Mesh();
+        public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
+
+        public TMP_TextInfo textInfo { get { if (infoDirty || info == null) BuildTextInfo(); return info; } }
+
+        // Text as shown: without rich-text tags (when rich text is on).
+        public string GetParsedText() => richText ? Tag.Replace(content, "") : content;
+        public TMP_TextInfo GetTextInfo(string text) { this.text = text; ForceMeshUpdate(); return textInfo; }
+
+        public float preferredWidth => TextSize.Width(GetParsedText(), fontSize);
+        public float preferredHeight => TextSize.Height(GetParsedText(), fontSize, 1f + lineSpacing / 100f, enableWordWrapping && rectTransform != null ? rectTransform.rect.width - margin.x - margin.z : 0);
+        public float flexibleWidth => -1;
+        public float flexibleHeight => -1;
+        public float minWidth => 0;
+        public float minHeight => 0;
+        public float maxWidth => float.MaxValue;
+        public float maxHeight => float.MaxValue;
+        public int layoutPriority => 0;
+        public float renderedWidth => Mathf.Min(preferredWidth, rectTransform != null ? rectTransform.rect.width : preferredWidth);
+        public float renderedHeight => preferredHeight;
+        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(renderedWidth, renderedHeight, 0));
+        public Bounds textBounds => bounds;
+
+        public Vector2 GetPreferredValues() => new Vector2(preferredWidth, preferredHeight);
+        public Vector2 GetPreferredValues(float width, float height) =>
+            new Vector2(TextSize.Width(GetParsedText(), fontSize), TextSize.Height(GetParsedText(), fontSize, 1f + lineSpacing / 100f, enableWordWrapping ? width : 0));
+        public Vector2 GetPreferredValues(string text) => new Vector2(TextSize.Width(Tag.Replace(text ?? "", ""), fontSize), TextSize.Height(Tag.Replace(text ?? "", ""), fontSize, 1f, 0));
+        public Vector2 GetPreferredValues(string text, float width, float height) =>
+            new Vector2(TextSize.Width(Tag.Replace(text ?? "", ""), fontSize), TextSize.Height(Tag.Replace(text ?? "", ""), fontSize, 1f, enableWordWrapping ? width : 0));
+        public Vector2 GetRenderedValues() => new Vector2(renderedWidth, renderedHeight);
+        public Vector2 GetRenderedValues(bool onlyVisibleCharacters) => GetRenderedValues();
+
+        public void SetText(string sourceText) => text = sourceText;
+        public void SetText(string sourceText, bool syncTextInputBox) => text = sourceText;
+        public void SetText(StringBuilder sourceText) => text = sourceText?.ToString();
+        public void SetText(char[] sourceText) => text = sourceText == null ? "" : new string(sourceText);
+        public void SetText(char[] sourceText, int start, int length) => text = sourceText == null ? "" : new string(sourceText, start, length);
+        public void SetCharArray(char[] sourceText) => SetText(sourceText);
+        public void SetCharArray(char[] sourceText, int start, int length) => SetText(sourceText, start, length);
+        public void SetText(string sourceText, float arg0) => text = Format(sourceText, arg0);
+        public void SetText(string sourceText, float arg0, float arg1) => text = Format(sourceText, arg0, arg1);
+        public void SetText(string sourceText, float arg0, float arg1, float arg2) => text = Format(sourceText, arg0, arg1, arg2);
+        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3) => text = Format(sourceText, arg0, arg1, arg2, arg3);
+        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3, float arg4) => text = Format(sourceText, arg0, arg1, arg2, arg3, arg4);
+        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3, float arg4, float arg5) => text = Format(sourceText, arg0, arg1, arg2, arg3, arg4, arg5);
+        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3, float arg4, float arg5, float arg6) => text = Format(sourceText, arg0, arg1, arg2, arg3, arg4, arg5, arg6);
+        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3, float arg4, float arg5, float arg6, float arg7) => text = Format(sourceText, arg0, arg1, arg2, arg3, arg4, arg5, arg6, arg7);
+
+        // TextMeshPro's {n} and {n:d} placeholders: the n-th value, with d decimals (none when not given).
+        private static string Format(string format, params float[] args) =>
+            Regex.Replace(format ?? "", @"\{(\d)(?::(\d+))?\}", m =>
+            {
+                int i = m.Groups[1].Value[0] - '0';
+                if (i >= args.Length) return m.Value;
+                int decimals = m.Groups[2].Success ? int.Parse(m.Groups[2].Value) : 0;
+                return args[i].ToString("F" + decimals, CultureInfo.InvariantCulture);
+            });
+
+        public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)
+        {
+            BuildTextInfo();
+            havePropertiesChanged = false;
+            OnPreRenderText?.Invoke(info);
+        }
+
+        public void UpdateMeshPadding() { }
+        public void UpdateVertexData() { }
+        public void UpdateVertexData(TMP_VertexDataUpdateFlags flags) { }
+        public void UpdateGeometry(Mesh mesh, int index) { }
+        public void ClearMesh() { }
+        public void ClearMesh(bool uploadGeometry) { }
+        public void ComputeMarginSize() { }
+        public virtual void SetAllDirtyAndRebuild() => SetAllDirty();
+
+        // Characters, words, lines and links of the parsed text, placed with the plain metrics.
+        private void BuildTextInfo()
+        {
+            infoDirty = false;
+            info ??= new TMP_TextInfo(this);
+            info.Clear();
+            var links = new List<TMP_LinkInfo>();
+            string raw = content;
+            if (richText)
+                foreach (Match m in Link.Matches(raw))
+                {
+                    string before = Tag.Replace(raw.Substring(0, m.Index), "");
+                    string inner = Tag.Replace(m.Groups[2].Value, "");
+                    links.Add(new TMP_LinkInfo { textComponent = this, id = m.Groups[1].Value, linkText = inner, linkTextfirstCharacterIndex = before.Length, linkTextLength = inner.Length, hashCode = m.Groups[1].Value.GetHashCode() });
+                }
+            string parsed = GetParsedText();
+            float adv = fontSize * 0.5f, lineH = fontSize * 1.2f;
+            var chars = new TMP_CharacterInfo[parsed.Length];
+            var words = new List<TMP_WordInfo>();
+            var lines = new List<TMP_LineInfo>();
+            int line = 0, col = 0, wordStart = -1, lineStart = 0;
+            float width = rectTransform != null ? rectTransform.rect.width : 0;
+            int perLine = enableWordWrapping && width > adv ? (int)(width / adv) : int.MaxValue;
+            var origin = rectTransform != null ? new Vector2(rectTransform.rect.xMin, rectTransform.rect.yMax) : Vector2.zero;
+            void EndLine(int lastIndex)
+            {
+                lines.Add(new TMP_LineInfo { firstCharacterIndex = lineStart, lastCharacterIndex = lastIndex, characterCount = lastIndex - lineStart + 1, lineHeight = lineH, width = width, length = (lastIndex - lineStart + 1) * adv });
+                lineStart = lastIndex + 1;
+            }
+            for (int i = 0; i < parsed.Length; i++)
+            {
+                char ch = parsed[i];
+                if (col >= perLine && ch != '\n') { EndLine(i - 1); line++; col = 0; }
+                float x = origin.x + col * adv, top = origin.y - line * lineH;
+                chars[i] = new TMP_CharacterInfo
+                {
+                    character = ch, index = i, stringLength = 1, lineNumber = line, isVisible = !char.IsWhiteSpace(ch), pointSize = fontSize, scale = 1,
+                    origin = x, xAdvance = x + adv, ascender = top, descender = top - lineH, baseLine = top - fontSize,
+                    bottomLeft = new Vector3(x, top - lineH), topLeft = new Vector3(x, top), topRight = new Vector3(x + adv, top), bottomRight = new Vector3(x + adv, top - lineH),
+                    color = color, style = fontStyle, vertexIndex = i * 4,
+                };
+                bool wordChar = char.IsLetterOrDigit(ch) || ch == '\'' || ch == '-';
+                if (wordChar && wordStart < 0) wordStart = i;
+                if (!wordChar && wordStart >= 0) { words.Add(new TMP_WordInfo { textComponent = this, firstCharacterIndex = wordStart, lastCharacterIndex = i - 1, characterCount = i - wordStart }); wordStart = -1; }
+                if (ch == ' ') info.spaceCount++;
+                if (ch == '\n') { EndLine(i); line++; col = 0; } else col++;
+            }
+            if (wordStart >= 0) words.Add(new TMP_WordInfo { textComponent = this, firstCharacterIndex = wordStart, lastCharacterIndex = parsed.Length - 1, characterCount = parsed.Length - wordStart });
+            if (parsed.Length > 0 && lineStart <= parsed.Length - 1) EndLine(parsed.Length - 1);
+            info.characterInfo = chars;
+            info.characterCount = chars.Length;
+            info.wordInfo = words.ToArray();
+            info.wordCount = words.Count;
+            info.lineInfo = lines.ToArray();
+            info.lineCount = lines.Count;
+            info.linkInfo = links.ToArray();
+            info.linkCount = links.Count;
+            info.pageCount = 1;
+            info.materialCount = 1;
+            int verts = chars.Length * 4;
+            info.meshInfo = new[] { new TMP_MeshInfo { mesh = mesh, vertexCount = verts, vertices = new Vector3[verts], colors32 = Enumerable.Repeat((Color32)color, verts).ToArray() } };
+        }
+
+        protected override void OnPopulateMesh(VertexHelper vh)
+        {
+            vh.Clear();
+            foreach (var c in textInfo.characterInfo)
+            {
+                if (!c.isVisible) continue;
+                int i = vh.currentVertCount;
+                vh.AddVert(c.bottomLeft, c.color, Vector2.zero); vh.AddVert(c.topLeft, c.color, Vector2.up);
+                vh.AddVert(c.topRight, c.color, Vector2.one); vh.AddVert(c.bottomRight, c.color, Vector2.right);
+                vh.AddTriangle(i, i + 1, i + 2); vh.AddTriangle(i + 2, i + 3, i);
+            }
+        }
+
+        public override void SetVerticesDirty() { infoDirty = true; base.SetVerticesDirty(); }
+        public override string ToString() => $"{name} ({GetType().Name}): \"{content}\"";
+    }
+
+    [Flags]
+    public enum TMP_VertexDataUpdateFlags { None = 0, Vertices = 1, Uv0 = 2, Uv2 = 4, Uv4 = 8, Colors32 = 16, All = 255 }
+
+    public class TextMeshProUGUI : TMP_Text, ILayoutElement
+    {
+        public virtual void CalculateLayoutInputHorizontal() { }
+        public virtual void CalculateLayoutInputVertical() { }
+    }
+
+    public class TextMeshPro : TMP_Text
+    {
+        public int sortingOrder { get; set; }
+        public int sortingLayerID { get; set; }
+    }
+
+    public static class TMP_TextUtilities
+    {
+        private static Vector3 Local(TMP_Text text, Vector3 screen, Camera camera)
+        {
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(text.rectTransform, screen, camera, out var local);
+            return local;
+        }
+
+        public static int FindIntersectingCharacter(TMP_Text text, Vector3 position, Camera camera, bool visibleOnly)
+        {
+            var p = Local(text, position, camera);
+            var chars = text.textInfo.characterInfo;
+            for (int i = 0; i < text.textInfo.characterCount; i++)
+            {
+                var c = chars[i];
+                if (visibleOnly && !c.isVisible) continue;
+                if (p.x >= c.bottomLeft.x && p.x <= c.topRight.x && p.y >= c.bottomLeft.y && p.y <= c.topRight.y) return i;
+            }
+            return -1;
+        }
+
+        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
+        {
+            int ch = FindIntersectingCharacter(text, position, camera, false);
+            if (ch < 0) return -1;
+            var links = text.textInfo.linkInfo;
+            for (int i = 0; i < text.textInfo.linkCount; i++)
+                if (ch >= links[i].linkTextfirstCharacterIndex && ch < links[i].linkTextfirstCharacterIndex + links[i].linkTextLength) return i;
+            return -1;
+        }
+
+        public static int FindIntersectingWord(TMP_Text text, Vector3 position, Camera camera)
+        {
+            int ch = FindIntersectingCharacter(text, position, camera, false);
+            if (ch < 0) return -1;
+            var words = text.textInfo.wordInfo;
+            for (int i = 0; i < text.textInfo.wordCount; i++)
+                if (ch >= words[i].firstCharacterIndex && ch <= words[i].lastCharacterIndex) return i;
+            return -1;
+        }
+
+        public static bool IsIntersectingRectTransform(RectTransform rectTransform, Vector3 position, Camera camera) =>
+            RectTransformUtility.RectangleContainsScreenPoint(rectTransform, position, camera);
+    }
+}

@@ -1,0 +1,141 @@
+// Stand-in for the Unity engine's assets (Sprite, Texture2D, AudioClip, Material, TextAsset, ...): blank
+// objects that keep the values set on them; no pixels are drawn and no sound is played.
+using System;
+using System.Text;
+
+namespace UnityEngine
+{
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
+    public enum SpriteMeshType { FullRect, Tight }
+
+    public partial class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+        public FilterMode filterMode { get; set; }
+        public TextureWrapMode wrapMode { get; set; }
+    }
+
+    public partial class Texture2D : Texture
+    {
+        private Color[] pixels = Array.Empty<Color>();
+        public Texture2D() : this(1, 1) { }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[Math.Max(0, width * height)]; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { this.format = format; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear) : this(width, height) { this.format = format; }
+        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
+        public bool isReadable => true;
+        public static Texture2D whiteTexture => new Texture2D(4, 4);
+        public static Texture2D blackTexture => new Texture2D(4, 4);
+        public Color GetPixel(int x, int y) => x >= 0 && y >= 0 && x < width && y < height ? pixels[y * width + x] : Color.clear;
+        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
+        public Color[] GetPixels() => (Color[])pixels.Clone();
+        public void SetPixels(Color[] colors) { if (colors.Length == pixels.Length) pixels = (Color[])colors.Clone(); }
+        public Color32[] GetPixels32() => Array.ConvertAll(pixels, c => (Color32)c);
+        public void SetPixels32(Color32[] colors) { if (colors.Length == pixels.Length) pixels = Array.ConvertAll(colors, c => (Color)c); }
+        public void Apply() { }
+        public void Apply(bool updateMipmaps) { }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+        public bool Reinitialize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; return true; }
+        public bool Resize(int w, int h) => Reinitialize(w, h);
+        // Image files are not decoded: the bytes are kept and the texture stays blank.
+        public byte[] RawData { get; private set; } = Array.Empty<byte>();
+        public bool LoadImage(byte[] data) { RawData = data ?? Array.Empty<byte>(); return data != null && data.Length > 0; }
+        public bool LoadImage(byte[] data, bool markNonReadable) => LoadImage(data);
+        public void LoadRawTextureData(byte[] data) { RawData = data; }
+        public byte[] EncodeToPNG() => RawData;
+    }
+
+    public partial class RenderTexture : Texture { public RenderTexture(int w, int h, int d) { width = w; height = h; } }
+
+    public partial class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Rect textureRect => rect;
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; } = 100f;
+        public Vector4 border { get; private set; }
+        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
+        public Sprite() { texture = new Texture2D(1, 1); rect = new Rect(0, 0, 1, 1); }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
+            new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) => Create(texture, rect, pivot, pixelsPerUnit);
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border) =>
+            new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, border = border };
+    }
+
+    public partial struct Bounds
+    {
+        public Vector3 center, size;
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+        public Vector3 extents => size * 0.5f;
+        public Vector3 min => center - extents;
+        public Vector3 max => center + extents;
+        public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
+        public void Encapsulate(Vector3 p) { var mn = Vector3.Min(min, p); var mx = Vector3.Max(max, p); center = (mn + mx) * 0.5f; size = mx - mn; }
+    }
+
+    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
+    public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
+
+    // An AudioClip keeps its length; AudioSource plays it for that long in virtual time.
+    public partial class AudioClip : Object
+    {
+        public float length { get; private set; } = 1f;
+        public int samples => (int)(length * frequency);
+        public int frequency { get; private set; } = 44100;
+        public int channels { get; private set; } = 1;
+        public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
+        public bool LoadAudioData() => true;
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+            new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f, channels = channels, frequency = frequency };
+        public bool SetData(float[] data, int offsetSamples) => true;
+        public bool GetData(float[] data, int offsetSamples) => true;
+    }
+
+    public partial class Shader : Object
+    {
+        public static Shader Find(string name) => new Shader { name = name };
+        public static int PropertyToID(string name) => name.GetHashCode();
+    }
+
+    public partial class Material : Object
+    {
+        private readonly System.Collections.Generic.Dictionary<string, object> props = new System.Collections.Generic.Dictionary<string, object>();
+        public Material() { }
+        public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source) { shader = source?.shader; if (source != null) foreach (var p in source.props) props[p.Key] = p.Value; }
+        public Shader shader { get; set; }
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Texture mainTexture { get; set; }
+        public int renderQueue { get; set; }
+        public void SetColor(string name, Color c) => props[name] = c;
+        public Color GetColor(string name) => props.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
+        public void SetFloat(string name, float v) => props[name] = v;
+        public void SetFloat(int id, float v) => props[id.ToString()] = v;
+        public float GetFloat(string name) => props.TryGetValue(name, out var v) && v is float f ? f : 0f;
+        public void SetInt(string name, int v) => props[name] = v;
+        public int GetInt(string name) => props.TryGetValue(name, out var v) && v is int i ? i : 0;
+        public void SetVector(string name, Vector4 v) => props[name] = v;
+        public void SetTexture(string name, Texture t) => props[name] = t;
+        public bool HasProperty(string name) => true;
+        public void EnableKeyword(string k) { }
+        public void DisableKeyword(string k) { }
+    }
+
+    public partial class Font : Object { }
+    public partial class Mesh : Object { }
+
+    public partial class TextAsset : Object
+    {
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { this.text = text; }
+        public string text { get; }
+        public byte[] bytes => Encoding.UTF8.GetBytes(text);
+    }
+}

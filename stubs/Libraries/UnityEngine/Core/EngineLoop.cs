@@ -1,0 +1,270 @@
+// Stand-in for the Unity engine's player loop: one main thread with its SynchronizationContext, virtual
+// time (a fixed step each frame), the MonoBehaviour messages, coroutines, timers and end-of-frame destroys.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static partial class Time
+    {
+        public static float time { get; internal set; }
+        public static double timeAsDouble => time;
+        public static float deltaTime { get; internal set; }
+        public static float unscaledTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
+        public static float smoothDeltaTime => deltaTime;
+        public static float realtimeSinceStartup => unscaledTime;
+        public static double realtimeSinceStartupAsDouble => unscaledTime;
+        public static float timeSinceLevelLoad => time - SceneManager.LastLoadTime;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedTime => time;
+        public static float fixedUnscaledTime => unscaledTime;
+        public static float maximumDeltaTime { get; set; } = 0.3333333f;
+        public static int frameCount { get; internal set; }
+        public static float timeScale { get; set; } = 1f;
+        public static bool inFixedTimeStep => false;
+    }
+
+    // The main thread's SynchronizationContext: posts run on the player's thread when it pumps.
+    public sealed class MainThreadContext : SynchronizationContext
+    {
+        private readonly ConcurrentQueue<(SendOrPostCallback, object)> queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
+        private readonly SemaphoreSlim signal = new SemaphoreSlim(0);
+        internal int ThreadId = Thread.CurrentThread.ManagedThreadId;
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            queue.Enqueue((d, state));
+            EngineLoop.MarkActivity();
+            signal.Release();
+        }
+
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            if (Thread.CurrentThread.ManagedThreadId == ThreadId) { d(state); return; }
+            using (var done = new ManualResetEventSlim())
+            {
+                Post(s => { try { d(s); } finally { done.Set(); } }, state);
+                done.Wait();
+            }
+        }
+
+        public override SynchronizationContext CreateCopy() => this;
+        public bool HasWork => !queue.IsEmpty;
+        internal bool WaitForWork(int milliseconds) => signal.Wait(milliseconds);
+
+        // Runs what is queued, and what those posts queue in turn, up to a bound.
+        public int Pump(int max = 100000)
+        {
+            int n = 0;
+            while (n < max && queue.TryDequeue(out var item))
+            {
+                n++;
+                try { item.Item1(item.Item2); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+            return n;
+        }
+    }
+
+    public static class EngineLoop
+    {
+        // Virtual seconds added to Time.time each frame.
+        public static float FrameStep = 1f / 30f;
+        // A timed wait due within this many virtual seconds keeps the program busy.
+        public static float IdleHorizon = 5f;
+
+        public static MainThreadContext MainContext { get; private set; } = new MainThreadContext();
+
+        // Hooks for the library stand-ins that run on frames (UniTask, DOTween, ...).
+        public static event Action EarlyUpdate;
+        public static event Action PreUpdate;
+        public static event Action PostUpdate;
+        public static event Action PostLateUpdate;
+
+        // Each returns true while it has work that will finish by itself (pending delays, finite tweens...).
+        public static readonly List<Func<bool>> BusySources = new List<Func<bool>>();
+
+        private static readonly List<(float due, Action action)> timers = new List<(float, Action)>();
+        private static readonly List<Object> pendingDestroys = new List<Object>();
+        private static int pendingIO;
+        private static long lastActivityTicks;
+        private static readonly Stopwatch clock = Stopwatch.StartNew();
+
+        static EngineLoop()
+        {
+            HttpActivityObserver.Install();
+        }
+
+        // Makes the calling thread the main thread (the player and each test call this once).
+        public static void AttachToCurrentThread()
+        {
+            MainContext.ThreadId = Thread.CurrentThread.ManagedThreadId;
+            SynchronizationContext.SetSynchronizationContext(MainContext);
+        }
+
+        public static void BeginIO() { Interlocked.Increment(ref pendingIO); MarkActivity(); }
+        public static void EndIO() { Interlocked.Decrement(ref pendingIO); MarkActivity(); }
+        public static int PendingIO => Volatile.Read(ref pendingIO);
+        internal static void MarkActivity() => Interlocked.Exchange(ref lastActivityTicks, clock.ElapsedTicks);
+        private static double MsSinceActivity => (clock.ElapsedTicks - Interlocked.Read(ref lastActivityTicks)) * 1000.0 / Stopwatch.Frequency;
+
+        public static void Schedule(float delay, Action action) => timers.Add((Time.time + delay, action));
+
+        internal static void QueueDestroy(Object obj)
+        {
+            if (!pendingDestroys.Contains(obj)) pendingDestroys.Add(obj);
+        }
+
+        public static void RunFrame()
+        {
+            if (SynchronizationContext.Current != MainContext) AttachToCurrentThread();
+            Time.frameCount++;
+            Time.unscaledDeltaTime = FrameStep;
+            Time.unscaledTime += FrameStep;
+            Time.deltaTime = FrameStep * Time.timeScale;
+            Time.time += Time.deltaTime;
+
+            MainContext.Pump();
+            SceneManager.ProcessPendingLoads();
+            Invoke(EarlyUpdate);
+            RunTimers();
+            Invoke(PreUpdate);
+            Lifecycle.RunStartsAndUpdates();
+            MainContext.Pump();
+            Coroutines.StepAll();
+            Invoke(PostUpdate);
+            Lifecycle.RunLateUpdates();
+            Invoke(PostLateUpdate);
+            MainContext.Pump();
+            FlushDestroys();
+        }
+
+        private static void Invoke(Action hook)
+        {
+            if (hook == null) return;
+            foreach (Action a in hook.GetInvocationList())
+            {
+                try { a(); } catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+
+        private static void RunTimers()
+        {
+            var due = timers.Where(t => t.due <= Time.time).ToList();
+            foreach (var t in due) timers.Remove(t);
+            foreach (var t in due)
+            {
+                try { t.action(); } catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+
+        internal static void FlushDestroys()
+        {
+            while (pendingDestroys.Count > 0)
+            {
+                var list = pendingDestroys.ToArray();
+                pendingDestroys.Clear();
+                foreach (var o in list) o.DestroyNow();
+            }
+        }
+
+        public static bool IsBusy
+        {
+            get
+            {
+                if (MainContext.HasWork || PendingIO > 0 || SceneManager.HasPendingLoads) return true;
+                if (timers.Any(t => t.due <= Time.time + IdleHorizon)) return true;
+                if (Coroutines.HasTimedWaitWithin(IdleHorizon)) return true;
+                if (Lifecycle.HasPendingStarts) return true;
+                foreach (var s in BusySources.ToArray())
+                    if (s()) return true;
+                return false;
+            }
+        }
+
+        // Runs frames until the program is idle, or until maxSeconds of virtual time (or maxRealSeconds) pass.
+        // Returns true when it ended idle.
+        public static bool RunUntilIdle(float maxSeconds = 30f, float maxRealSeconds = 60f)
+        {
+            if (SynchronizationContext.Current != MainContext) AttachToCurrentThread();
+            float end = Time.time + maxSeconds;
+            var real = Stopwatch.StartNew();
+            int quietFrames = 0;
+            while (Time.time < end && real.Elapsed.TotalSeconds < maxRealSeconds)
+            {
+                // While real I/O is in flight and nothing is queued, wait for it rather than spend virtual time.
+                if (!MainContext.HasWork && (PendingIO > 0 || MsSinceActivity < 15))
+                {
+                    MainContext.WaitForWork(5);
+                    if (!MainContext.HasWork && PendingIO > 0) continue;
+                }
+                RunFrame();
+                if (IsBusy || MsSinceActivity < 15) quietFrames = 0;
+                else if (++quietFrames >= 3) return true;
+            }
+            return false;
+        }
+
+        // Runs frames for the given virtual seconds (the player's `wait`), waiting for real I/O as it goes.
+        public static void RunFor(float seconds)
+        {
+            if (SynchronizationContext.Current != MainContext) AttachToCurrentThread();
+            float end = Time.time + seconds;
+            var real = Stopwatch.StartNew();
+            while (Time.time < end && real.Elapsed.TotalSeconds < 120)
+            {
+                if (!MainContext.HasWork && PendingIO > 0) { MainContext.WaitForWork(5); if (!MainContext.HasWork) continue; }
+                RunFrame();
+            }
+        }
+
+        // Tears down every scene and object, and starts time again (for tests that start the program anew).
+        public static void Reset()
+        {
+            SceneManager.UnloadEverything();
+            FlushDestroys();
+            timers.Clear();
+            Coroutines.Clear();
+            Lifecycle.Clear();
+            MainContext.Pump();
+            Time.time = 0; Time.unscaledTime = 0; Time.frameCount = 0; Time.timeScale = 1f;
+            Invoke(ResetHooks);
+        }
+
+        // Library stand-ins clear their own static state here.
+        public static event Action ResetHooks;
+    }
+
+    // Counts the HttpClient requests in flight (RestSharp and the web stand-ins go through HttpClient).
+    internal sealed class HttpActivityObserver : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    {
+        private static bool installed;
+
+        public static void Install()
+        {
+            if (installed) return;
+            installed = true;
+            DiagnosticListener.AllListeners.Subscribe(new HttpActivityObserver());
+        }
+
+        public void OnNext(DiagnosticListener listener)
+        {
+            if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this, (name, a, b) => true);
+        }
+
+        public void OnNext(KeyValuePair<string, object> e)
+        {
+            if (e.Key == "System.Net.Http.HttpRequestOut.Start") EngineLoop.BeginIO();
+            else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") EngineLoop.EndIO();
+        }
+
+        public void OnCompleted() { }
+        public void OnError(Exception error) { }
+    }
+}

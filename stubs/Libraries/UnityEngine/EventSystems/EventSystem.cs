@@ -1,0 +1,359 @@
+// Stand-in for UnityEngine.EventSystems: UIBehaviour, EventSystem (selection), event data, the handler
+// interfaces, ExecuteEvents (sends an event to an object's handlers, or to the first parent that has one),
+// EventTrigger, raycasters and input modules (no pointer device: the player's commands send the events).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+        public virtual bool IsActive() => isActiveAndEnabled;
+        public bool IsDestroyed() => this == null;
+        protected virtual void OnValidate() { }
+        protected virtual void Reset() { }
+        protected virtual void OnRectTransformDimensionsChange() { }
+        protected virtual void OnBeforeTransformParentChanged() { }
+        protected virtual void OnTransformParentChanged() { }
+        protected virtual void OnDidApplyAnimationProperties() { }
+        protected virtual void OnCanvasGroupChanged() { }
+        protected virtual void OnCanvasHierarchyChanged() { }
+    }
+
+    public enum MoveDirection { Left, Up, Right, Down, None }
+    public enum EventHandle { Used, Unused }
+
+    public class BaseEventData
+    {
+        private readonly EventSystem system;
+        public BaseEventData(EventSystem eventSystem) { system = eventSystem; }
+        public bool used { get; private set; }
+        public void Use() => used = true;
+        public void Reset() => used = false;
+        public EventSystem eventSystem => system;
+        public BaseInputModule currentInputModule => system?.currentInputModule;
+        public GameObject selectedObject { get => system?.currentSelectedGameObject; set => system?.SetSelectedGameObject(value, this); }
+    }
+
+    public class AxisEventData : BaseEventData
+    {
+        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public Vector2 moveVector { get; set; }
+        public MoveDirection moveDir { get; set; }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
+        public BaseRaycaster module;
+        public float distance, index;
+        public int depth, sortingLayer, sortingOrder, displayIndex;
+        public Vector3 worldPosition, worldNormal;
+        public Vector2 screenPosition;
+        public bool isValid => module != null && gameObject != null;
+        public void Clear() { this = default; }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+        public GameObject pointerEnter { get; set; }
+        public GameObject lastPress { get; private set; }
+        public GameObject rawPointerPress { get; set; }
+        public GameObject pointerDrag { get; set; }
+        public GameObject pointerClick { get; set; }
+        public GameObject pointerPress { get => pressed; set { if (pressed != value) { lastPress = pressed; pressed = value; } } }
+        private GameObject pressed;
+        public RaycastResult pointerCurrentRaycast { get; set; }
+        public RaycastResult pointerPressRaycast { get; set; }
+        public List<GameObject> hovered = new List<GameObject>();
+        public bool eligibleForClick { get; set; }
+        public int pointerId { get; set; } = -1;
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public float clickTime { get; set; }
+        public int clickCount { get; set; }
+        public Vector2 scrollDelta { get; set; }
+        public bool useDragThreshold { get; set; } = true;
+        public bool dragging { get; set; }
+        public InputButton button { get; set; }
+        public float pressure { get; set; } = 1f;
+        public Camera enterEventCamera => pointerCurrentRaycast.module?.eventCamera;
+        public Camera pressEventCamera => pointerPressRaycast.module?.eventCamera;
+        public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
+        public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
+        public override string ToString() => $"pointer {pointerId} at {position} press={pointerPress?.name}";
+    }
+
+    public interface IEventSystemHandler { }
+    public interface IPointerMoveHandler : IEventSystemHandler { void OnPointerMove(PointerEventData eventData); }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
+    public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
+    public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
+    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+    public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
+    public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
+    public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
+
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+        public static T ValidateEventData<T>(BaseEventData data) where T : class
+        {
+            if (!(data is T t)) throw new ArgumentException($"Invalid type: {data?.GetType()} passed to event expecting {typeof(T)}");
+            return t;
+        }
+
+        public static EventFunction<IPointerMoveHandler> pointerMoveHandler { get; } = (h, d) => h.OnPointerMove(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag { get; } = (h, d) => h.OnInitializePotentialDrag(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IDropHandler> dropHandler { get; } = (h, d) => h.OnDrop(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IScrollHandler> scrollHandler { get; } = (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler { get; } = (h, d) => h.OnUpdateSelected(d);
+        public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
+        public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
+        public static EventFunction<IMoveHandler> moveHandler { get; } = (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));
+        public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
+        public static EventFunction<ICancelHandler> cancelHandler { get; } = (h, d) => h.OnCancel(d);
+
+        // The components of the object that handle T and are active and enabled.
+        private static List<T> Handlers<T>(GameObject go) where T : IEventSystemHandler
+        {
+            var list = new List<T>();
+            if (go == null || !go.activeInHierarchy) return list;
+            foreach (var c in go.GetComponents<Component>())
+                if (c is T h && (!(c is Behaviour b) || b.isActiveAndEnabled)) list.Add(h);
+            return list;
+        }
+
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            var handlers = Handlers<T>(target);
+            foreach (var h in handlers)
+            {
+                try { functor(h, eventData); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+            return handlers.Count > 0;
+        }
+
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            for (var t = root != null ? root.transform : null; t != null; t = t.parent)
+            {
+                if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
+                if (eventData != null && eventData.used) break;
+            }
+            return null;
+        }
+
+        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler => Handlers<T>(go).Count > 0;
+
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (var t = root != null ? root.transform : null; t != null; t = t.parent)
+                if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
+            return null;
+        }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        private static readonly List<EventSystem> systems = new List<EventSystem>();
+        private static EventSystem fallback;
+        private GameObject selected;
+        private bool selecting;
+
+        static EventSystem()
+        {
+            EngineLoop.ResetHooks += () => { systems.Clear(); fallback = null; };
+        }
+
+        // Unity's current is the enabled EventSystem of the scenes; when no scene has one, the stand-in gives
+        // one kept outside every scene (so it shows in no tree), so that selection still works.
+        public static EventSystem current
+        {
+            get
+            {
+                var live = systems.LastOrDefault(s => s != null && s.isActiveAndEnabled);
+                if (live != null) return live;
+                if (fallback == null) fallback = GameObject.CreatePrefabTemplate("EventSystem").AddComponent<EventSystem>();
+                return fallback;
+            }
+            set { if (value != null) { systems.Remove(value); systems.Add(value); } }
+        }
+
+        public bool sendNavigationEvents { get; set; } = true;
+        public int pixelDragThreshold { get; set; } = 10;
+        public BaseInputModule currentInputModule => GetComponent<BaseInputModule>();
+        public GameObject firstSelectedGameObject { get; set; }
+        public GameObject currentSelectedGameObject => selected != null ? selected : null;
+        public GameObject lastSelectedGameObject { get; private set; }
+        public bool alreadySelecting => selecting;
+        public bool isFocused => true;
+
+        protected override void OnEnable() { systems.Remove(this); systems.Add(this); }
+        protected override void OnDisable() { systems.Remove(this); }
+
+        protected override void Start()
+        {
+            if (firstSelectedGameObject != null && selected == null) SetSelectedGameObject(firstSelectedGameObject);
+        }
+
+        public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
+
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        {
+            if (selecting) { Debug.LogError("Attempting to select " + selected?.name + " while already selecting an object."); return; }
+            selecting = true;
+            try
+            {
+                if (selected == this.selected) return;
+                var previous = this.selected;
+                if (previous != null) ExecuteEvents.Execute(previous, pointer, ExecuteEvents.deselectHandler);
+                this.selected = selected;
+                if (previous != null) lastSelectedGameObject = previous;
+                if (selected != null) ExecuteEvents.Execute(selected, pointer, ExecuteEvents.selectHandler);
+            }
+            finally { selecting = false; }
+        }
+
+        // No pointer device: nothing is under a pointer.
+        public bool IsPointerOverGameObject() => false;
+        public bool IsPointerOverGameObject(int pointerId) => false;
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
+        public void UpdateModules() { }
+        public override string ToString() => "EventSystem selected=" + currentSelectedGameObject?.name;
+    }
+
+    public abstract class BaseInputModule : UIBehaviour
+    {
+        public BaseInput input { get; } = new BaseInput();
+        public virtual void Process() { }
+        public virtual bool IsPointerOverGameObject(int pointerId) => false;
+        public virtual void ActivateModule() { }
+        public virtual void DeactivateModule() { }
+        public virtual bool ShouldActivateModule() => enabled;
+        public virtual bool IsModuleSupported() => true;
+    }
+
+    public class BaseInput : UIBehaviour
+    {
+        public virtual Vector2 mousePosition => Vector2.zero;
+        public virtual bool touchSupported => false;
+        public virtual int touchCount => 0;
+    }
+
+    public abstract class PointerInputModule : BaseInputModule
+    {
+        public const int kMouseLeftId = -1, kMouseRightId = -2, kMouseMiddleId = -3, kFakeTouchesId = -4;
+    }
+
+    public class StandaloneInputModule : PointerInputModule
+    {
+        public string horizontalAxis { get; set; } = "Horizontal";
+        public string verticalAxis { get; set; } = "Vertical";
+        public string submitButton { get; set; } = "Submit";
+        public string cancelButton { get; set; } = "Cancel";
+        public float inputActionsPerSecond { get; set; } = 10f;
+        public float repeatDelay { get; set; } = 0.5f;
+        public bool forceModuleActive { get; set; }
+    }
+
+    public abstract class BaseRaycaster : UIBehaviour
+    {
+        public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
+        public abstract Camera eventCamera { get; }
+        public virtual int sortOrderPriority => int.MinValue;
+        public virtual int renderOrderPriority => int.MinValue;
+        public BaseRaycaster rootRaycaster => this;
+    }
+
+    public class PhysicsRaycaster : BaseRaycaster
+    {
+        public override Camera eventCamera => GetComponent<Camera>();
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
+        public LayerMask eventMask { get; set; }
+    }
+
+    public class Physics2DRaycaster : PhysicsRaycaster { }
+
+    // EventTrigger: entries of (event id, callback) run for the events this object receives.
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IDragHandler, IDropHandler, IPointerDownHandler,
+        IPointerUpHandler, IPointerClickHandler, ISelectHandler, IDeselectHandler, IScrollHandler, IMoveHandler, IUpdateSelectedHandler,
+        IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, ISubmitHandler, ICancelHandler
+    {
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        private List<Entry> entries = new List<Entry>();
+        public List<Entry> triggers { get => entries; set => entries = value ?? new List<Entry>(); }
+
+        private void Run(EventTriggerType id, BaseEventData data)
+        {
+            foreach (var e in entries.ToArray())
+                if (e.eventID == id) e.callback?.Invoke(data);
+        }
+
+        public virtual void OnPointerEnter(PointerEventData eventData) => Run(EventTriggerType.PointerEnter, eventData);
+        public virtual void OnPointerExit(PointerEventData eventData) => Run(EventTriggerType.PointerExit, eventData);
+        public virtual void OnDrag(PointerEventData eventData) => Run(EventTriggerType.Drag, eventData);
+        public virtual void OnDrop(PointerEventData eventData) => Run(EventTriggerType.Drop, eventData);
+        public virtual void OnPointerDown(PointerEventData eventData) => Run(EventTriggerType.PointerDown, eventData);
+        public virtual void OnPointerUp(PointerEventData eventData) => Run(EventTriggerType.PointerUp, eventData);
+        public virtual void OnPointerClick(PointerEventData eventData) => Run(EventTriggerType.PointerClick, eventData);
+        public virtual void OnSelect(BaseEventData eventData) => Run(EventTriggerType.Select, eventData);
+        public virtual void OnDeselect(BaseEventData eventData) => Run(EventTriggerType.Deselect, eventData);
+        public virtual void OnScroll(PointerEventData eventData) => Run(EventTriggerType.Scroll, eventData);
+        public virtual void OnMove(AxisEventData eventData) => Run(EventTriggerType.Move, eventData);
+        public virtual void OnUpdateSelected(BaseEventData eventData) => Run(EventTriggerType.UpdateSelected, eventData);
+        public virtual void OnInitializePotentialDrag(PointerEventData eventData) => Run(EventTriggerType.InitializePotentialDrag, eventData);
+        public virtual void OnBeginDrag(PointerEventData eventData) => Run(EventTriggerType.BeginDrag, eventData);
+        public virtual void OnEndDrag(PointerEventData eventData) => Run(EventTriggerType.EndDrag, eventData);
+        public virtual void OnSubmit(BaseEventData eventData) => Run(EventTriggerType.Submit, eventData);
+        public virtual void OnCancel(BaseEventData eventData) => Run(EventTriggerType.Cancel, eventData);
+    }
+
+    public enum EventTriggerType
+    {
+        PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6, Scroll = 7,
+        UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12, BeginDrag = 13, EndDrag = 14,
+        Submit = 15, Cancel = 16
+    }
+}

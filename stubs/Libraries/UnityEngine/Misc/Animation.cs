@@ -1,0 +1,493 @@
+// Stand-in for the Unity engine's animation: Animator (parameters, states and transitions kept in virtual
+// time; nothing is posed), RuntimeAnimatorController (states and transitions set by code, since no
+// controller assets exist here), AnimatorStateInfo, legacy Animation/AnimationClip, and AnimationCurve with
+// Keyframe (real Hermite evaluation).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
+    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+
+    public class Motion : Object { }
+
+    public partial class AnimationClip : Motion
+    {
+        private float curvesLength = -1f;
+        // A clip whose curves are not set (a blank one, as scene data makes) lasts one second.
+        public float length => curvesLength >= 0f ? curvesLength : 1f;
+        public float frameRate { get; set; } = 60f;
+        public WrapMode wrapMode { get; set; }
+        public bool legacy { get; set; }
+        public bool isLooping => wrapMode == WrapMode.Loop;
+        public bool empty => curvesLength < 0f;
+        public Bounds localBounds { get; set; }
+
+        // The clip's length follows the last key of its curves (the curves themselves are not applied).
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            if (curve != null && curve.length > 0) curvesLength = Math.Max(curvesLength, curve[curve.length - 1].time);
+        }
+
+        public void ClearCurves() => curvesLength = -1f;
+        public void EnsureQuaternionContinuity() { }
+    }
+
+    // A controller's states and transitions. Without controller assets, code (a scene builder or a test)
+    // describes them: AddState, AddTransition. A controller with no states accepts any state name.
+    public partial class RuntimeAnimatorController : Object
+    {
+        internal sealed class State { public string Name; public float Length; public bool Loop; public string Next; }
+        internal sealed class Transition { public string From, To; public Func<Animator, bool> When; public int Trigger; }
+
+        internal readonly List<State> States = new List<State>();
+        internal readonly List<Transition> Transitions = new List<Transition>();
+        public string defaultState { get; set; }
+        public AnimationClip[] animationClips => Array.Empty<AnimationClip>();
+
+        // A state lasting `length` seconds at speed 1; when `next` is given and it does not loop, it goes there at its end.
+        public RuntimeAnimatorController AddState(string name, float length = 1f, bool loop = false, string next = null)
+        {
+            States.RemoveAll(s => s.Name == name);
+            States.Add(new State { Name = name, Length = length, Loop = loop, Next = next });
+            defaultState ??= name;
+            return this;
+        }
+
+        // From `from` (null: any state) to `to` when the trigger is set; the transition consumes it.
+        public RuntimeAnimatorController AddTransition(string from, string to, string trigger)
+        {
+            Transitions.Add(new Transition { From = from, To = to, Trigger = Animator.StringToHash(trigger) });
+            return this;
+        }
+
+        // From `from` (null: any state) to `to` while the condition on the parameters holds.
+        public RuntimeAnimatorController AddTransition(string from, string to, Func<Animator, bool> when)
+        {
+            Transitions.Add(new Transition { From = from, To = to, When = when });
+            return this;
+        }
+
+        internal State Find(string name) => States.FirstOrDefault(s => s.Name == name);
+        internal State Find(int hash) => States.FirstOrDefault(s => Animator.StringToHash(s.Name) == hash || Animator.StringToHash("Base Layer." + s.Name) == hash);
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal string name;
+        public int fullPathHash { get; internal set; }
+        public int shortNameHash { get; internal set; }
+        public int nameHash => fullPathHash;
+        public float normalizedTime { get; internal set; }
+        public float length { get; internal set; }
+        public float speed { get; internal set; }
+        public float speedMultiplier { get; internal set; }
+        public int tagHash { get; internal set; }
+        public bool loop { get; internal set; }
+        public bool IsName(string n) => name != null && (n == name || n == "Base Layer." + name);
+        public bool IsTag(string tag) => tagHash == Animator.StringToHash(tag);
+    }
+
+    public struct AnimatorClipInfo
+    {
+        public AnimationClip clip { get; internal set; }
+        public float weight { get; internal set; }
+    }
+
+    public partial class Animator : Behaviour
+    {
+        private RuntimeAnimatorController controller;
+        private readonly Dictionary<int, object> values = new Dictionary<int, object>();
+        private readonly HashSet<int> triggers = new HashSet<int>();
+        private static readonly Dictionary<int, string> names = new Dictionary<int, string>();
+        private string stateName;
+        private float stateLength = 1f;
+        private bool stateLoop;
+        private float enteredClock;   // clock value at which normalized time 0 was (re-anchored on speed changes)
+        private float speedValue = 1f;
+        private bool started;
+
+        // FNV-1a of the UTF-8 bytes: stable across runs. The names hashed are remembered, for reporting.
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                uint h = 2166136261;
+                foreach (var b in Encoding.UTF8.GetBytes(name ?? "")) { h ^= b; h *= 16777619; }
+                names[(int)h] = name ?? "";
+                return (int)h;
+            }
+        }
+
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get => controller;
+            set { controller = value; started = false; }
+        }
+
+        public bool applyRootMotion { get; set; }
+        public AnimatorUpdateMode updateMode { get; set; }
+        public AnimatorCullingMode cullingMode { get; set; }
+        public bool keepAnimatorStateOnDisable { get; set; }
+        public bool isInitialized => true;
+        public bool hasBoundPlayables => false;
+        public int layerCount => 1;
+        public bool isHuman => false;
+        public Avatar avatar { get; set; }
+        public float GetLayerWeight(int layer) => layer == 0 ? 1f : 0f;
+        public void SetLayerWeight(int layer, float weight) { }
+        public string GetLayerName(int layer) => layer == 0 ? "Base Layer" : "";
+        public int GetLayerIndex(string layerName) => layerName == "Base Layer" ? 0 : -1;
+
+        public float speed
+        {
+            get => speedValue;
+            set { var t = Elapsed; speedValue = value; enteredClock = Clock - (speedValue != 0 ? t / speedValue : 0f); }
+        }
+
+        private float Clock => updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
+        // Seconds of the current state played at the current speed.
+        private float Elapsed => (Clock - enteredClock) * speedValue;
+
+        // The last state entered (by Play, CrossFade or a transition), for tests.
+        public string CurrentStateName { get { Advance(); return stateName; } }
+        // The parameters by name, for tests.
+        public IReadOnlyDictionary<string, object> Parameters =>
+            values.ToDictionary(kv => names.TryGetValue(kv.Key, out var n) ? n : kv.Key.ToString(), kv => kv.Value);
+
+        private static int Key(string name) => StringToHash(name);
+
+        public void SetTrigger(string name) => SetTrigger(Key(name));
+        public void SetTrigger(int id) { triggers.Add(id); values[id] = true; }
+        public void ResetTrigger(string name) => ResetTrigger(Key(name));
+        public void ResetTrigger(int id) { triggers.Remove(id); values.Remove(id); }
+        public bool GetTrigger(int id) => triggers.Contains(id);
+        public void SetBool(string name, bool value) => values[Key(name)] = value;
+        public void SetBool(int id, bool value) => values[id] = value;
+        public bool GetBool(string name) => GetBool(StringToHash(name));
+        public bool GetBool(int id) => values.TryGetValue(id, out var v) && v is bool b && b;
+        public void SetFloat(string name, float value) => values[Key(name)] = value;
+        public void SetFloat(int id, float value) => values[id] = value;
+        public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(name, value);
+        public float GetFloat(string name) => GetFloat(StringToHash(name));
+        public float GetFloat(int id) => values.TryGetValue(id, out var v) && v is float f ? f : 0f;
+        public void SetInteger(string name, int value) => values[Key(name)] = value;
+        public void SetInteger(int id, int value) => values[id] = value;
+        public int GetInteger(string name) => GetInteger(StringToHash(name));
+        public int GetInteger(int id) => values.TryGetValue(id, out var v) && v is int i ? i : 0;
+
+        public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
+        public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
+        public void Play(string stateName, int layer, float normalizedTime) => Enter(stateName, null, normalizedTime);
+        public void Play(int stateNameHash) => Play(stateNameHash, -1, float.NegativeInfinity);
+        public void Play(int stateNameHash, int layer) => Play(stateNameHash, layer, float.NegativeInfinity);
+        public void Play(int stateNameHash, int layer, float normalizedTime) => Enter(null, stateNameHash, normalizedTime);
+        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = 0f) => Enter(stateName, null, 0f);
+        public void CrossFade(string stateName, float normalizedTransitionDuration) => Play(stateName);
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) => Play(stateName, layer);
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) => Play(stateName, layer, normalizedTimeOffset);
+        public void CrossFade(int stateHashName, float normalizedTransitionDuration) => Play(stateHashName);
+        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer) => Play(stateHashName, layer);
+        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) => Play(stateName);
+        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer) => Play(stateName, layer);
+
+        public bool HasState(int layerIndex, int stateID) => controller == null || controller.States.Count == 0 || controller.Find(stateID) != null;
+        public void Rebind() { values.Clear(); triggers.Clear(); started = false; }
+        public void Update(float deltaTime) { enteredClock -= deltaTime; Advance(); }
+        public bool IsInTransition(int layerIndex) => false;
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => Array.Empty<AnimatorClipInfo>();
+        public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) => Array.Empty<AnimatorClipInfo>();
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            Advance();
+            return new AnimatorStateInfo
+            {
+                name = stateName,
+                fullPathHash = stateName == null ? 0 : StringToHash("Base Layer." + stateName),
+                shortNameHash = stateName == null ? 0 : StringToHash(stateName),
+                normalizedTime = stateName == null || stateLength <= 0f ? 0f : Elapsed / stateLength,
+                length = stateLength,
+                speed = speedValue,
+                speedMultiplier = 1f,
+                loop = stateLoop,
+            };
+        }
+
+        private void Enter(string name, int? hash, float normalizedTime)
+        {
+            StartIfNeeded();
+            RuntimeAnimatorController.State s = null;
+            if (controller != null && controller.States.Count > 0)
+            {
+                s = name != null ? controller.Find(name) : controller.Find(hash.Value);
+                if (s == null) { Debug.LogWarning($"Animator.GotoState: State could not be found ({name ?? hash.ToString()})"); return; }
+            }
+            else if (name == null)
+            {
+                name = names.TryGetValue(hash.Value, out var known) ? known : hash.Value.ToString();
+            }
+            SetState(s?.Name ?? name, s?.Length ?? 1f, s?.Loop ?? false, Clock);
+            if (!float.IsNegativeInfinity(normalizedTime) && speedValue != 0f) enteredClock -= normalizedTime * stateLength / speedValue;
+        }
+
+        private void SetState(string name, float length, bool loop, float atClock)
+        {
+            stateName = name; stateLength = length; stateLoop = loop; enteredClock = atClock;
+        }
+
+        private void StartIfNeeded()
+        {
+            if (started) return;
+            started = true;
+            var first = controller?.defaultState != null ? controller.Find(controller.defaultState) : null;
+            if (first != null) SetState(first.Name, first.Length, first.Loop, Clock);
+        }
+
+        // Takes the controller's transitions that are due now (triggers, conditions, ends of states).
+        private void Advance()
+        {
+            StartIfNeeded();
+            if (controller == null) return;
+            for (int guard = 0; guard < 32; guard++)
+            {
+                var t = controller.Transitions.FirstOrDefault(x =>
+                    (x.From == null ? x.To != stateName : x.From == stateName) &&
+                    (x.When != null ? x.When(this) : triggers.Contains(x.Trigger)));
+                if (t != null)
+                {
+                    if (t.When == null) { triggers.Remove(t.Trigger); values.Remove(t.Trigger); }
+                    var to = controller.Find(t.To);
+                    SetState(t.To, to?.Length ?? 1f, to?.Loop ?? false, Clock);
+                    continue;
+                }
+                var cur = stateName != null ? controller.Find(stateName) : null;
+                if (cur != null && cur.Next != null && !cur.Loop && speedValue > 0f && Elapsed >= cur.Length)
+                {
+                    var next = controller.Find(cur.Next);
+                    SetState(cur.Next, next?.Length ?? 1f, next?.Loop ?? false, enteredClock + cur.Length / speedValue);
+                    continue;
+                }
+                break;
+            }
+        }
+    }
+
+    public partial class Avatar : Object { }
+
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+    // Legacy Animation: plays its clips for their length in virtual time.
+    public partial class Animation : Behaviour, System.Collections.IEnumerable
+    {
+        private readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
+        private string playingName;
+        private float startedAt;
+
+        public AnimationClip clip { get; set; }
+        public bool playAutomatically { get; set; } = true;
+        public WrapMode wrapMode { get; set; }
+        public bool animatePhysics { get; set; }
+
+        public void AddClip(AnimationClip clip, string newName) { if (clip != null) clips[newName] = clip; }
+        public void RemoveClip(string clipName) => clips.Remove(clipName);
+        public void RemoveClip(AnimationClip clip) { foreach (var k in clips.Where(kv => kv.Value == clip).Select(kv => kv.Key).ToList()) clips.Remove(k); }
+        public AnimationClip GetClip(string name) => clips.TryGetValue(name, out var c) ? c : (clip != null && clip.name == name ? clip : null);
+        public int GetClipCount() => clips.Count;
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => clips.Values.GetEnumerator();
+
+        private AnimationClip Current => playingName == null ? null : GetClip(playingName) ?? (playingName == "" ? clip : null);
+        private bool Loops(AnimationClip c) => (wrapMode != WrapMode.Default ? wrapMode : c.wrapMode) is WrapMode.Loop or WrapMode.PingPong or WrapMode.ClampForever;
+
+        public bool isPlaying
+        {
+            get
+            {
+                var c = Current;
+                if (c == null) return false;
+                if (Loops(c) || Time.time - startedAt < c.length) return true;
+                playingName = null;
+                return false;
+            }
+        }
+
+        public bool IsPlaying(string name) => isPlaying && (playingName == name || (playingName == "" && clip != null && clip.name == name));
+
+        public bool Play() => Play(PlayMode.StopSameLayer);
+        public bool Play(PlayMode mode) { if (clip == null) return false; playingName = ""; startedAt = Time.time; return true; }
+        public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
+
+        public bool Play(string animation, PlayMode mode)
+        {
+            if (GetClip(animation) == null) return false;
+            playingName = clips.ContainsKey(animation) ? animation : "";
+            startedAt = Time.time;
+            return true;
+        }
+
+        public void CrossFade(string animation) => Play(animation);
+        public void CrossFade(string animation, float fadeLength) => Play(animation);
+        public void Stop() => playingName = null;
+        public void Stop(string name) { if (IsPlaying(name)) playingName = null; }
+        public void Rewind() => startedAt = Time.time;
+        public void Sample() { }
+
+        private void OnEnable() { if (playAutomatically && clip != null) Play(); }
+        private void OnDisable() => Stop();
+    }
+
+    public enum WeightedMode { None = 0, In = 1, Out = 2, Both = 3 }
+
+    [Serializable]
+    public struct Keyframe
+    {
+        [SerializeField] private float m_Time, m_Value, m_InTangent, m_OutTangent, m_InWeight, m_OutWeight;
+        [SerializeField] private int m_WeightedMode;
+
+        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent;
+            m_InWeight = m_OutWeight = 1f / 3f; m_WeightedMode = 0;
+        }
+        public Keyframe(float time, float value, float inTangent, float outTangent, float inWeight, float outWeight) : this(time, value, inTangent, outTangent)
+        {
+            m_InWeight = inWeight; m_OutWeight = outWeight;
+        }
+
+        public float time { get => m_Time; set => m_Time = value; }
+        public float value { get => m_Value; set => m_Value = value; }
+        public float inTangent { get => m_InTangent; set => m_InTangent = value; }
+        public float outTangent { get => m_OutTangent; set => m_OutTangent = value; }
+        public float inWeight { get => m_InWeight; set => m_InWeight = value; }
+        public float outWeight { get => m_OutWeight; set => m_OutWeight = value; }
+        public WeightedMode weightedMode { get => (WeightedMode)m_WeightedMode; set => m_WeightedMode = (int)value; }
+    }
+
+    // Keys evaluated with cubic Hermite segments (each key's out tangent to the next key's in tangent; an
+    // infinite tangent holds the value: a step). Outside the keys the wrap modes apply.
+    [Serializable]
+    public class AnimationCurve : IEquatable<AnimationCurve>
+    {
+        [SerializeField] private Keyframe[] m_Curve = Array.Empty<Keyframe>();
+        [SerializeField] private WrapMode m_PreInfinity = WrapMode.ClampForever;
+        [SerializeField] private WrapMode m_PostInfinity = WrapMode.ClampForever;
+
+        public AnimationCurve() { }
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+
+        public Keyframe[] keys
+        {
+            get => (Keyframe[])(m_Curve ?? Array.Empty<Keyframe>()).Clone();
+            set => m_Curve = (value ?? Array.Empty<Keyframe>()).OrderBy(k => k.time).ToArray();
+        }
+
+        public Keyframe this[int index] => m_Curve[index];
+        public int length => m_Curve?.Length ?? 0;
+        public WrapMode preWrapMode { get => m_PreInfinity; set => m_PreInfinity = value; }
+        public WrapMode postWrapMode { get => m_PostInfinity; set => m_PostInfinity = value; }
+
+        public float Evaluate(float time)
+        {
+            var k = m_Curve ?? Array.Empty<Keyframe>();
+            if (k.Length == 0) return 0f;
+            if (k.Length == 1) return k[0].value;
+            float first = k[0].time, last = k[k.Length - 1].time, span = last - first;
+            if (time < first) time = Wrap(m_PreInfinity, time, first, span);
+            else if (time > last) time = Wrap(m_PostInfinity, time, first, span);
+            int i = 0;
+            while (i < k.Length - 2 && time > k[i + 1].time) i++;
+            var a = k[i];
+            var b = k[i + 1];
+            float dt = b.time - a.time;
+            if (dt <= 0f) return b.value;
+            if (float.IsInfinity(a.outTangent) || float.IsInfinity(b.inTangent)) return time >= b.time ? b.value : a.value;
+            float s = (time - a.time) / dt, s2 = s * s, s3 = s2 * s;
+            float h00 = 2 * s3 - 3 * s2 + 1, h10 = s3 - 2 * s2 + s, h01 = -2 * s3 + 3 * s2, h11 = s3 - s2;
+            return h00 * a.value + h10 * dt * a.outTangent + h01 * b.value + h11 * dt * b.inTangent;
+        }
+
+        private static float Wrap(WrapMode mode, float time, float first, float span)
+        {
+            if (span <= 0f) return first;
+            switch (mode)
+            {
+                case WrapMode.Loop: return first + Mathf.Repeat(time - first, span);
+                case WrapMode.PingPong: return first + Mathf.PingPong(time - first, span);
+                default: return Mathf.Clamp(time, first, first + span);
+            }
+        }
+
+        // Adds a key with smooth tangents; returns its index, or -1 when a key already sits at that time.
+        public int AddKey(float time, float value)
+        {
+            int index = AddKey(new Keyframe(time, value));
+            if (index >= 0) SmoothTangents(index, 0f);
+            return index;
+        }
+
+        public int AddKey(Keyframe key)
+        {
+            var list = (m_Curve ?? Array.Empty<Keyframe>()).ToList();
+            if (list.Any(k => k.time == key.time)) return -1;
+            list.Add(key);
+            m_Curve = list.OrderBy(k => k.time).ToArray();
+            return Array.FindIndex(m_Curve, k => k.time == key.time);
+        }
+
+        public int MoveKey(int index, Keyframe key)
+        {
+            RemoveKey(index);
+            return AddKey(key);
+        }
+
+        public void RemoveKey(int index)
+        {
+            var list = m_Curve.ToList();
+            list.RemoveAt(index);
+            m_Curve = list.ToArray();
+        }
+
+        // Sets the key's in and out tangents to the slope between its neighbours (one-sided at the ends).
+        public void SmoothTangents(int index, float weight)
+        {
+            var k = m_Curve;
+            if (k.Length < 2) { if (k.Length == 1) { k[0].inTangent = 0; k[0].outTangent = 0; } return; }
+            var prev = k[Math.Max(0, index - 1)];
+            var next = k[Math.Min(k.Length - 1, index + 1)];
+            float slope = next.time != prev.time ? (next.value - prev.value) / (next.time - prev.time) : 0f;
+            k[index].inTangent = slope;
+            k[index].outTangent = slope;
+        }
+
+        public void ClearKeys() => m_Curve = Array.Empty<Keyframe>();
+        public void CopyFrom(AnimationCurve other) { keys = other.keys; preWrapMode = other.preWrapMode; postWrapMode = other.postWrapMode; }
+
+        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) =>
+            Linear(timeStart, value, timeEnd, value);
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
+            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
+        }
+
+        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+        }
+
+        public bool Equals(AnimationCurve other) =>
+            other != null && preWrapMode == other.preWrapMode && postWrapMode == other.postWrapMode && m_Curve.SequenceEqual(other.m_Curve);
+        public override bool Equals(object o) => o is AnimationCurve c && Equals(c);
+        public override int GetHashCode() => m_Curve.Length;
+    }
+}

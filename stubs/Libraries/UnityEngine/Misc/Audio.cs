@@ -1,0 +1,208 @@
+// Stand-in for the Unity engine's AudioSource and AudioListener: no sound is made; a source "plays" its
+// clip for the clip's length in virtual (unscaled) time, divided by |pitch|, unless it loops. What was
+// played is logged in AudioSource.Played for tests.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public partial class AudioListener : Behaviour
+    {
+        private static bool paused;
+        private static float pausedSince, pausedTotal;
+
+        public static float volume { get; set; } = 1f;
+
+        // While paused, the sources' playback clock stands still (unless ignoreListenerPause).
+        public static bool pause
+        {
+            get => paused;
+            set
+            {
+                if (paused == value) return;
+                paused = value;
+                if (value) pausedSince = Time.unscaledTime;
+                else pausedTotal += Time.unscaledTime - pausedSince;
+            }
+        }
+
+        internal static float Clock(bool ignorePause) =>
+            ignorePause ? Time.unscaledTime : (paused ? pausedSince : Time.unscaledTime) - pausedTotal;
+
+        internal static void Reset() { paused = false; pausedSince = 0; pausedTotal = 0; volume = 1f; }
+    }
+
+    public partial class AudioSource : Behaviour
+    {
+        // Names of the clips played (Play, PlayOneShot, PlayDelayed, PlayClipAtPoint), in order.
+        public static readonly List<string> Played = new List<string>();
+        private static readonly HashSet<AudioSource> sounding = new HashSet<AudioSource>();
+
+        static AudioSource()
+        {
+            EngineLoop.BusySources.Add(() =>
+            {
+                sounding.RemoveWhere(s => !s || !s.isPlaying);
+                return sounding.Any(s => s.RemainingSeconds is float r && r <= EngineLoop.IdleHorizon);
+            });
+            EngineLoop.ResetHooks += () => { Played.Clear(); sounding.Clear(); AudioListener.Reset(); };
+        }
+
+        private AudioClip audioClip;
+        private float pitchValue = 1f;
+        private bool playing, paused;
+        private float anchorClock, anchorPosition, pausedPosition, startOffset;
+        private readonly List<float> oneShotEnds = new List<float>();
+
+        public AudioClip clip { get => audioClip; set { if (!ReferenceEquals(audioClip, value)) { Stop(); audioClip = value; } } }
+        public float volume { get; set; } = 1f;
+        public bool mute { get; set; }
+        public bool loop { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float spatialBlend { get; set; }
+        public float panStereo { get; set; }
+        public int priority { get; set; } = 128;
+        public float minDistance { get; set; } = 1f;
+        public float maxDistance { get; set; } = 500f;
+        public bool ignoreListenerPause { get; set; }
+        public bool ignoreListenerVolume { get; set; }
+        public bool bypassEffects { get; set; }
+        public bool bypassListenerEffects { get; set; }
+        public bool bypassReverbZones { get; set; }
+        public bool isVirtual => false;
+
+        public float pitch
+        {
+            get => pitchValue;
+            set { var pos = Position(out _); pitchValue = value; if (playing && !paused) Anchor(pos); }
+        }
+
+        private float Now => AudioListener.Clock(ignoreListenerPause);
+        private float Length => audioClip != null ? audioClip.length : 0f;
+        private void Anchor(float position) { anchorClock = Now; anchorPosition = position; }
+
+        // Playback position in seconds; ended is true once a non-looping clip has played to its end.
+        private float Position(out bool ended)
+        {
+            ended = false;
+            if (!playing) return 0f;
+            if (paused) return pausedPosition;
+            float pos = anchorPosition + Math.Max(0f, Now - anchorClock) * Math.Abs(pitchValue);
+            if (Now < anchorClock) pos = anchorPosition; // PlayDelayed: not started yet
+            if (loop) return Length > 0 ? pos % Length : 0f;
+            if (pos >= Length) { ended = true; return 0f; }
+            return pos;
+        }
+
+        private bool OneShotsSounding { get { var now = Now; oneShotEnds.RemoveAll(e => e <= now); return oneShotEnds.Count > 0; } }
+
+        public bool isPlaying
+        {
+            get
+            {
+                if (playing && !paused) { Position(out var ended); if (ended) playing = false; }
+                return (playing && !paused) || (!paused && OneShotsSounding);
+            }
+        }
+
+        // Virtual seconds until everything playing now has ended; null when looping.
+        internal float? RemainingSeconds
+        {
+            get
+            {
+                float rest = 0f;
+                if (playing && !paused)
+                {
+                    if (loop) return null;
+                    float pos = anchorPosition + Math.Max(0f, Now - anchorClock) * Math.Abs(pitchValue);
+                    rest = Math.Max(0f, anchorClock - Now) + (Length - pos) / Math.Max(1e-3f, Math.Abs(pitchValue));
+                }
+                foreach (var e in oneShotEnds) rest = Math.Max(rest, e - Now);
+                return rest;
+            }
+        }
+
+        public float time
+        {
+            get => Position(out _);
+            set { if (paused) pausedPosition = value; else if (playing) Anchor(Mathf.Clamp(value, 0f, Length)); else startOffset = value; }
+        }
+
+        public int timeSamples
+        {
+            get => audioClip != null ? (int)(time * audioClip.frequency) : 0;
+            set { if (audioClip != null && audioClip.frequency > 0) time = (float)value / audioClip.frequency; }
+        }
+
+        public void Play() => PlayDelayed(0f);
+        public void Play(ulong delaySamples) => PlayDelayed(audioClip != null && audioClip.frequency > 0 ? (float)delaySamples / audioClip.frequency : 0f);
+
+        public void PlayDelayed(float delay)
+        {
+            if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
+            if (audioClip == null) return;
+            float start = playing ? 0f : startOffset;
+            startOffset = 0f;
+            playing = true; paused = false;
+            anchorClock = Now + Math.Max(0f, delay);
+            anchorPosition = start > 0f && start < Length ? start : 0f;
+            sounding.Add(this);
+            Played.Add(audioClip.name);
+        }
+
+        public void PlayScheduled(double time) => PlayDelayed(Math.Max(0f, (float)time - Now));
+
+        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
+
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+            if (clip == null) return;
+            if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
+            oneShotEnds.Add(Now + clip.length / Math.Max(1e-3f, Math.Abs(pitchValue)));
+            sounding.Add(this);
+            Played.Add(clip.name);
+        }
+
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
+
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
+        {
+            if (clip == null) return;
+            var go = new GameObject("One shot audio");
+            go.transform.position = position;
+            var source = go.AddComponent<AudioSource>();
+            source.clip = clip;
+            source.volume = volume;
+            source.Play();
+            Destroy(go, clip.length);
+        }
+
+        public void Stop()
+        {
+            playing = false; paused = false; startOffset = 0f;
+            oneShotEnds.Clear();
+            sounding.Remove(this);
+        }
+
+        public void Stop(bool stopOneShots) => Stop();
+
+        public void Pause()
+        {
+            if (!playing || paused) return;
+            pausedPosition = Position(out var ended);
+            if (ended) { playing = false; return; }
+            paused = true;
+        }
+
+        public void UnPause()
+        {
+            if (!paused) return;
+            paused = false;
+            Anchor(pausedPosition);
+        }
+
+        private void OnEnable() { if (playOnAwake && audioClip != null && !playing) Play(); }
+        private void OnDisable() => Stop();
+    }
+}

@@ -1,0 +1,153 @@
+// Stand-in for the Unity engine's Camera, Ray and Screen: plain values (nothing is rendered); the camera's
+// screen/viewport/world conversions are computed from its transform, projection and the stored screen size.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    public struct Ray
+    {
+        public Vector3 origin;
+        private Vector3 dir;
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
+        public Vector3 direction { get => dir; set => dir = value.normalized; }
+        public Vector3 GetPoint(float distance) => origin + dir * distance;
+        public override string ToString() => $"Origin: {origin}, Dir: {dir}";
+    }
+
+    public partial class Camera : Behaviour
+    {
+        private static readonly List<Camera> all = new List<Camera>();
+
+        public Camera() { all.Add(this); }
+
+        // The first enabled, active camera tagged "MainCamera"; null when the loaded scenes have none.
+        public static Camera main => Live.FirstOrDefault(c => c.CompareTag("MainCamera"));
+        public static Camera current => main;
+        public static Camera[] allCameras => Live.ToArray();
+        public static int allCamerasCount => Live.Count();
+
+        private static IEnumerable<Camera> Live
+        {
+            get
+            {
+                all.RemoveAll(c => !c);
+                return all.Where(c => c.isActiveAndEnabled);
+            }
+        }
+
+        public bool orthographic { get; set; }
+        public float orthographicSize { get; set; } = 5f;
+        public float fieldOfView { get; set; } = 60f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public float depth { get; set; }
+        public int cullingMask { get; set; } = -1;
+        public Color backgroundColor { get; set; } = new Color(0.19f, 0.30f, 0.47f, 0f);
+        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+        public RenderTexture targetTexture { get; set; }
+        public int targetDisplay { get; set; }
+        public bool allowHDR { get; set; }
+        public bool allowMSAA { get; set; }
+
+        public int pixelWidth => (int)(PixelSize.x);
+        public int pixelHeight => (int)(PixelSize.y);
+        public Rect pixelRect => new Rect(rect.x * ScreenW, rect.y * ScreenH, PixelSize.x, PixelSize.y);
+        public float aspect { get => aspectOverride ?? (PixelSize.y > 0 ? PixelSize.x / PixelSize.y : 1f); set => aspectOverride = value; }
+        private float? aspectOverride;
+        public void ResetAspect() => aspectOverride = null;
+
+        private float ScreenW => targetTexture != null ? targetTexture.width : Screen.width;
+        private float ScreenH => targetTexture != null ? targetTexture.height : Screen.height;
+        private Vector2 PixelSize => new Vector2(rect.width * ScreenW, rect.height * ScreenH);
+
+        // Half the height of the view at the given distance in front of the camera.
+        private float HalfHeight(float distance) => orthographic ? orthographicSize : Math.Abs(distance) * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+
+        public Vector3 ViewportToWorldPoint(Vector3 v)
+        {
+            float hh = HalfHeight(v.z), hw = hh * aspect;
+            var local = new Vector3((v.x - 0.5f) * 2f * hw, (v.y - 0.5f) * 2f * hh, v.z);
+            return transform.position + transform.rotation * local;
+        }
+
+        public Vector3 WorldToViewportPoint(Vector3 p)
+        {
+            var local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+            float hh = HalfHeight(local.z), hw = hh * aspect;
+            if (hh == 0f) return new Vector3(0.5f, 0.5f, local.z);
+            return new Vector3(local.x / (2f * hw) + 0.5f, local.y / (2f * hh) + 0.5f, local.z);
+        }
+
+        public Vector3 ScreenToViewportPoint(Vector3 s) => new Vector3((s.x - pixelRect.x) / PixelSize.x, (s.y - pixelRect.y) / PixelSize.y, s.z);
+        public Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(v.x * PixelSize.x + pixelRect.x, v.y * PixelSize.y + pixelRect.y, v.z);
+        public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(ScreenToViewportPoint(s));
+        public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
+
+        public Ray ViewportPointToRay(Vector3 v)
+        {
+            if (orthographic)
+                return new Ray(ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane)), transform.rotation * Vector3.forward);
+            var far = ViewportToWorldPoint(new Vector3(v.x, v.y, 1f));
+            return new Ray(transform.position, far - transform.position);
+        }
+
+        public Ray ScreenPointToRay(Vector3 s) => ViewportPointToRay(ScreenToViewportPoint(s));
+        public void Render() { }
+    }
+
+    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
+    public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+
+    public struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+        public int refreshRate { get; set; }
+        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
+    }
+
+    // The screen the player pretends to have: 1920x1080 unless set (SetResolution, or the setters for tests).
+    public static class Screen
+    {
+        static Screen() { EngineLoop.ResetHooks += Reset; }
+
+        private static int w = 1920, h = 1080;
+        public static int width { get => w; set => w = value; }
+        public static int height { get => h; set => h = value; }
+        public static float dpi { get; set; } = 96f;
+        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+        public static bool autorotateToPortrait { get; set; }
+        public static bool autorotateToPortraitUpsideDown { get; set; }
+        public static bool autorotateToLandscapeLeft { get; set; } = true;
+        public static bool autorotateToLandscapeRight { get; set; } = true;
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static bool fullScreen { get; set; } = true;
+        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+        public static float brightness { get; set; } = 1f;
+        public static Rect safeArea => new Rect(0, 0, w, h);
+        public static Rect[] cutouts => Array.Empty<Rect>();
+        public static Resolution currentResolution => new Resolution { width = w, height = h, refreshRate = 60 };
+        public static Resolution[] resolutions => new[] { currentResolution };
+
+        public static void SetResolution(int width, int height, bool fullscreen) { w = width; h = height; fullScreen = fullscreen; }
+        public static void SetResolution(int width, int height, FullScreenMode mode) { w = width; h = height; fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }
+        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) => SetResolution(width, height, fullscreen);
+
+        private static void Reset()
+        {
+            w = 1920; h = 1080; dpi = 96f; orientation = ScreenOrientation.LandscapeLeft; sleepTimeout = SleepTimeout.SystemSetting;
+            fullScreen = true; fullScreenMode = FullScreenMode.FullScreenWindow;
+        }
+    }
+}

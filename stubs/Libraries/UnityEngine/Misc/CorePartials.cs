@@ -1,0 +1,27 @@
+// Stand-in for members of the Unity engine's core types that the Misc stand-ins and the CFX vendor scripts
+// need: Bounds.Intersects, Vector3.Scale (instance), Transform.RotateAround.
+namespace UnityEngine
+{
+    public partial struct Bounds
+    {
+        public bool Intersects(Bounds other) =>
+            min.x <= other.max.x && max.x >= other.min.x &&
+            min.y <= other.max.y && max.y >= other.min.y &&
+            min.z <= other.max.z && max.z >= other.min.z;
+    }
+
+    public partial struct Vector3
+    {
+        public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
+    }
+
+    public partial class Transform
+    {
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            var q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+    }
+}

@@ -1,0 +1,337 @@
+// Stand-in for the Unity engine's renderers (Renderer, SpriteRenderer, LineRenderer, TrailRenderer) and
+// ParticleSystem: nothing is drawn; values set are kept. A particle system plays for its duration in
+// virtual time and its particles live startLifetime seconds more; a blank system is a one-shot effect.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public partial class Renderer : Component
+    {
+        private Material[] shared;
+        private Material[] instances;
+
+        public bool enabled { get; set; } = true;
+        public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public int sortingLayerID { get; set; }
+        public int rendererPriority { get; set; }
+        public bool receiveShadows { get; set; }
+        public bool forceRenderingOff { get; set; }
+
+        public Material sharedMaterial { get => sharedMaterials.FirstOrDefault(); set => sharedMaterials = new[] { value }; }
+
+        public Material[] sharedMaterials
+        {
+            get => shared ??= new[] { new Material { name = "Default-Material" } };
+            set { shared = value ?? Array.Empty<Material>(); instances = null; }
+        }
+
+        // As in Unity, reading material(s) gives this renderer its own copies of the shared materials.
+        public Material material { get => materials.FirstOrDefault(); set => sharedMaterial = value; }
+
+        public Material[] materials
+        {
+            get
+            {
+                if (instances == null)
+                {
+                    instances = sharedMaterials.Select(m => m == null ? null : new Material(m) { name = m.name + " (Instance)" }).ToArray();
+                    shared = instances;
+                }
+                return instances;
+            }
+            set => sharedMaterials = value;
+        }
+
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        public Bounds localBounds => new Bounds(Vector3.zero, bounds.size);
+    }
+
+    public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
+    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
+
+    public partial class SpriteRenderer : Renderer
+    {
+        private Vector2? sizeOverride;
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+        public bool flipY { get; set; }
+        public SpriteDrawMode drawMode { get; set; }
+        public SpriteMaskInteraction maskInteraction { get; set; }
+
+        public Vector2 size
+        {
+            get => sizeOverride ?? (sprite != null ? (Vector2)sprite.bounds.size : Vector2.zero);
+            set => sizeOverride = value;
+        }
+
+        public override Bounds bounds
+        {
+            get
+            {
+                var s = transform.lossyScale;
+                return new Bounds(transform.position, new Vector3(size.x * Math.Abs(s.x), size.y * Math.Abs(s.y), 0f));
+            }
+        }
+    }
+
+    public enum LineAlignment { View = 0, TransformZ = 1 }
+
+    public partial class LineRenderer : Renderer
+    {
+        private Vector3[] points = Array.Empty<Vector3>();
+        public int positionCount { get => points.Length; set => Array.Resize(ref points, Math.Max(0, value)); }
+        public bool useWorldSpace { get; set; } = true;
+        public bool loop { get; set; }
+        public float startWidth { get; set; } = 1f;
+        public float endWidth { get; set; } = 1f;
+        public float widthMultiplier { get; set; } = 1f;
+        public AnimationCurve widthCurve { get; set; } = AnimationCurve.Constant(0f, 1f, 1f);
+        public Color startColor { get; set; } = Color.white;
+        public Color endColor { get; set; } = Color.white;
+        public int numCornerVertices { get; set; }
+        public int numCapVertices { get; set; }
+        public LineAlignment alignment { get; set; }
+        public void SetPosition(int index, Vector3 position) => points[index] = position;
+        public Vector3 GetPosition(int index) => points[index];
+        public void SetPositions(Vector3[] positions) { positionCount = positions.Length; Array.Copy(positions, points, positions.Length); }
+        public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, points.Length); Array.Copy(points, positions, n); return n; }
+
+        public override Bounds bounds
+        {
+            get
+            {
+                if (points.Length == 0) return base.bounds;
+                var b = new Bounds(useWorldSpace ? points[0] : transform.TransformPoint(points[0]), Vector3.zero);
+                foreach (var p in points) b.Encapsulate(useWorldSpace ? p : transform.TransformPoint(p));
+                return b;
+            }
+        }
+    }
+
+    public partial class TrailRenderer : Renderer
+    {
+        public float time { get; set; } = 5f;
+        public float startWidth { get; set; } = 1f;
+        public float endWidth { get; set; } = 1f;
+        public float widthMultiplier { get; set; } = 1f;
+        public Color startColor { get; set; } = Color.white;
+        public Color endColor { get; set; } = Color.white;
+        public bool emitting { get; set; } = true;
+        public bool autodestruct { get; set; }
+        public float minVertexDistance { get; set; } = 0.1f;
+        public int positionCount => 0;
+        public void Clear() { }
+    }
+
+    public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
+    public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
+    public enum ParticleSystemSimulationSpace { Local = 0, World = 1, Custom = 2 }
+    public enum ParticleSystemScalingMode { Hierarchy = 0, Local = 1, Shape = 2 }
+    public enum ParticleSystemStopAction { None = 0, Disable = 1, Destroy = 2, Callback = 3 }
+
+    public partial class ParticleSystem : Behaviour
+    {
+        public struct MinMaxCurve
+        {
+            public ParticleSystemCurveMode mode { get; set; }
+            public float constant { get => constantMax; set { constantMin = constantMax = value; mode = ParticleSystemCurveMode.Constant; } }
+            public float constantMin { get; set; }
+            public float constantMax { get; set; }
+            public float curveMultiplier { get; set; }
+            public AnimationCurve curve { get; set; }
+            public MinMaxCurve(float constant) : this() { this.constant = constant; }
+            public MinMaxCurve(float min, float max) : this() { constantMin = min; constantMax = max; mode = ParticleSystemCurveMode.TwoConstants; }
+            public MinMaxCurve(float multiplier, AnimationCurve curve) : this() { curveMultiplier = multiplier; this.curve = curve; mode = ParticleSystemCurveMode.Curve; }
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+            public float Evaluate(float t) => mode == ParticleSystemCurveMode.Curve && curve != null ? curve.Evaluate(t) * curveMultiplier : constantMin + (constantMax - constantMin) * t;
+            internal float Max => mode == ParticleSystemCurveMode.Curve && curve != null ? curveMultiplier * (curve.length > 0 ? curve.keys.Max(k => k.value) : 0f) : Math.Max(constantMin, constantMax);
+        }
+
+        public struct MinMaxGradient
+        {
+            public Color color { get; set; }
+            public Color colorMin { get; set; }
+            public Color colorMax { get; set; }
+            public MinMaxGradient(Color color) : this() { this.color = colorMin = colorMax = color; }
+            public MinMaxGradient(Color min, Color max) : this() { color = max; colorMin = min; colorMax = max; }
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+        }
+
+        // The modules write through to their system, as in Unity.
+        public struct MainModule
+        {
+            private readonly ParticleSystem ps;
+            internal MainModule(ParticleSystem ps) { this.ps = ps; }
+            public float duration { get => ps.duration; set => ps.duration = value; }
+            public bool loop { get => ps.looping; set => ps.looping = value; }
+            public bool playOnAwake { get => ps.playOnAwakeValue; set => ps.playOnAwakeValue = value; }
+            public MinMaxCurve startLifetime { get => ps.lifetime; set => ps.lifetime = value; }
+            public MinMaxCurve startDelay { get => ps.delay; set => ps.delay = value; }
+            public MinMaxCurve startSpeed { get => ps.startSpeedValue; set => ps.startSpeedValue = value; }
+            public MinMaxCurve startSize { get => ps.startSizeValue; set => ps.startSizeValue = value; }
+            public MinMaxCurve startRotation { get => ps.startRotationValue; set => ps.startRotationValue = value; }
+            public MinMaxGradient startColor { get => ps.startColorValue; set => ps.startColorValue = value; }
+            public MinMaxCurve gravityModifier { get => ps.gravity; set => ps.gravity = value; }
+            public float simulationSpeed { get => ps.simSpeed; set => ps.simSpeed = value; }
+            public int maxParticles { get => ps.maxParticlesValue; set => ps.maxParticlesValue = value; }
+            public bool prewarm { get => ps.prewarmValue; set => ps.prewarmValue = value; }
+            public bool useUnscaledTime { get => ps.unscaled; set => ps.unscaled = value; }
+            public ParticleSystemSimulationSpace simulationSpace { get => ps.space; set => ps.space = value; }
+            public ParticleSystemScalingMode scalingMode { get => ps.scaling; set => ps.scaling = value; }
+            public ParticleSystemStopAction stopAction { get => ps.stopActionValue; set => ps.stopActionValue = value; }
+        }
+
+        public struct EmissionModule
+        {
+            private readonly ParticleSystem ps;
+            internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
+            public bool enabled { get => ps.emissionEnabled; set => ps.emissionEnabled = value; }
+            public MinMaxCurve rateOverTime { get => ps.rate; set => ps.rate = value; }
+            public float rateOverTimeMultiplier { get => ps.rate.Max; set => ps.rate = value; }
+            public MinMaxCurve rateOverDistance { get; set; }
+            public int burstCount => 0;
+        }
+
+        private float duration = 5f;
+        private bool looping;
+        private bool playOnAwakeValue = true;
+        private MinMaxCurve lifetime = 5f, delay = 0f, startSpeedValue = 5f, startSizeValue = 1f, startRotationValue = 0f, gravity = 0f, rate = 10f;
+        private MinMaxGradient startColorValue = Color.white;
+        private float simSpeed = 1f;
+        private int maxParticlesValue = 1000;
+        private bool prewarmValue, unscaled, emissionEnabled = true;
+        private ParticleSystemSimulationSpace space;
+        private ParticleSystemScalingMode scaling = ParticleSystemScalingMode.Local;
+        private ParticleSystemStopAction stopActionValue;
+
+        // Playback: times are in this system's clock (virtual time times simulationSpeed).
+        private bool playing, paused;
+        private float startClock, stoppedAtClock = float.NaN, pausedAtClock, clearedAtClock = float.NegativeInfinity;
+        private readonly List<(float at, int count)> emitted = new List<(float, int)>();
+
+        public MainModule main => new MainModule(this);
+        public EmissionModule emission => new EmissionModule(this);
+        public bool useAutoRandomSeed { get; set; } = true;
+        public uint randomSeed { get; set; }
+
+        private float Clock => paused ? pausedAtClock : (unscaled ? Time.unscaledTime : Time.time) * simSpeed + clockShift;
+        private float clockShift;
+        private float EmissionStart => startClock + delay.Max;
+        private float EmissionEnd => !float.IsNaN(stoppedAtClock) ? stoppedAtClock : looping ? float.PositiveInfinity : EmissionStart + duration;
+        private float AliveUntil => EmissionEnd + lifetime.Max;
+
+        public bool isEmitting => playing && !paused && Clock >= EmissionStart && Clock < EmissionEnd;
+        public bool isPlaying => playing && !paused && float.IsNaN(stoppedAtClock) && Clock < AliveUntil;
+        public bool isPaused => paused;
+        public bool isStopped => !paused && !IsAlive(false);
+
+        public float time
+        {
+            get { if (!playing) return 0f; float t = Math.Max(0f, Clock - EmissionStart); return looping ? (duration > 0 ? t % duration : 0f) : Math.Min(t, duration); }
+            set { if (playing) startClock = Clock - delay.Max - value; }
+        }
+
+        public float totalTime => playing ? Math.Max(0f, Clock - EmissionStart) : 0f;
+
+        public int particleCount
+        {
+            get
+            {
+                if (!playing && emitted.Count == 0) return 0;
+                float now = Clock, life = lifetime.Max;
+                float from = Math.Max(Math.Max(EmissionStart, now - life), clearedAtClock), to = Math.Min(now, EmissionEnd);
+                float fromRate = emissionEnabled && playing && to > from ? (to - from) * rate.Max : 0f;
+                int fromEmit = emitted.Where(e => e.at > now - life && e.at > clearedAtClock).Sum(e => e.count);
+                return Math.Min(maxParticlesValue, (int)fromRate + fromEmit);
+            }
+        }
+
+        private IEnumerable<ParticleSystem> Family(bool withChildren) =>
+            withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
+
+        public void Play() => Play(true);
+        public void Play(bool withChildren) { foreach (var ps in Family(withChildren)) ps.PlaySelf(); }
+
+        private void PlaySelf()
+        {
+            if (paused) { clockShift += pausedAtClock - ((unscaled ? Time.unscaledTime : Time.time) * simSpeed + clockShift); paused = false; return; }
+            if (isPlaying) return;
+            playing = true;
+            stoppedAtClock = float.NaN;
+            startClock = Clock;
+            if (prewarmValue && looping) startClock -= duration;
+        }
+
+        public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
+        public void Stop(bool withChildren) => Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
+
+        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
+        {
+            foreach (var ps in Family(withChildren))
+            {
+                if (!ps.playing) continue;
+                ps.stoppedAtClock = Math.Min(ps.Clock, ps.EmissionEnd);
+                if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) ps.ClearSelf();
+            }
+        }
+
+        public void Pause() => Pause(true);
+        public void Pause(bool withChildren)
+        {
+            foreach (var ps in Family(withChildren))
+                if (ps.playing && !ps.paused) { ps.pausedAtClock = ps.Clock; ps.paused = true; }
+        }
+
+        public void Clear() => Clear(true);
+        public void Clear(bool withChildren) { foreach (var ps in Family(withChildren)) ps.ClearSelf(); }
+
+        private void ClearSelf()
+        {
+            clearedAtClock = Clock;
+            emitted.Clear();
+            if (!float.IsNaN(stoppedAtClock)) playing = false;
+        }
+
+        public bool IsAlive() => IsAlive(true);
+        public bool IsAlive(bool withChildren) => Family(withChildren).Any(ps => ps.AliveSelf);
+
+        private bool AliveSelf
+        {
+            get
+            {
+                float now = Clock;
+                if (emitted.Any(e => e.at > now - lifetime.Max && e.at > clearedAtClock)) return true;
+                if (!playing) return false;
+                if (now < EmissionEnd) return true;
+                return now < AliveUntil && EmissionEnd > clearedAtClock;
+            }
+        }
+
+        public void Emit(int count) { if (count > 0) emitted.Add((Clock, count)); }
+
+        // Runs the system forward by t seconds and leaves it paused, as Unity's Simulate does.
+        public void Simulate(float t) => Simulate(t, true, true, true);
+        public void Simulate(float t, bool withChildren) => Simulate(t, withChildren, true, true);
+        public void Simulate(float t, bool withChildren, bool restart) => Simulate(t, withChildren, restart, true);
+
+        public void Simulate(float t, bool withChildren, bool restart, bool fixedTimeStep)
+        {
+            foreach (var ps in Family(withChildren))
+            {
+                if (restart || !ps.playing) { ps.playing = false; ps.paused = false; ps.emitted.Clear(); ps.PlaySelf(); }
+                else if (ps.paused) { ps.paused = false; }
+                ps.startClock -= t;
+                ps.pausedAtClock = ps.Clock;
+                ps.paused = true;
+            }
+        }
+
+        private void OnEnable() { if (playOnAwakeValue) PlaySelf(); }
+        private void OnDisable() { playing = false; paused = false; emitted.Clear(); }
+    }
+}

@@ -1,0 +1,176 @@
+// Stand-in for UnityEngine.Timeline (TimelineAsset, TrackAsset, TimelineClip, markers and signals): the
+// structure a timeline asset has (tracks, clips with start and duration, signal emitters), built by code
+// since no timeline assets exist here; the PlayableDirector plays it in virtual time.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.Playables;
+
+namespace UnityEngine.Timeline
+{
+    public partial class TimelineAsset : PlayableAsset
+    {
+        public enum DurationMode { BasedOnClips = 0, FixedLength = 1 }
+
+        private readonly List<TrackAsset> tracks = new List<TrackAsset>();
+        private MarkerTrack markers;
+
+        public DurationMode durationMode { get; set; }
+        public double fixedDuration { get; set; }
+        public double frameRate { get; set; } = 60d;
+
+        // FixedLength: fixedDuration; BasedOnClips: the end of the last clip or marker.
+        public override double duration => durationMode == DurationMode.FixedLength ? fixedDuration
+            : tracks.Concat(markers != null ? new TrackAsset[] { markers } : Array.Empty<TrackAsset>()).Select(t => t.end).DefaultIfEmpty(0d).Max();
+
+        public int outputTrackCount => tracks.Count;
+        public int rootTrackCount => tracks.Count;
+        public TrackAsset GetOutputTrack(int index) => tracks[index];
+        public TrackAsset GetRootTrack(int index) => tracks[index];
+        public IEnumerable<TrackAsset> GetOutputTracks() => tracks.ToArray();
+        public IEnumerable<TrackAsset> GetRootTracks() => tracks.ToArray();
+        public MarkerTrack markerTrack => markers;
+        public void CreateMarkerTrack() { if (markers == null) markers = new MarkerTrack { name = "Markers", timelineAsset = this }; }
+
+        public T CreateTrack<T>(string name) where T : TrackAsset, new() => (T)CreateTrack(typeof(T), null, name);
+        public T CreateTrack<T>(TrackAsset parent, string name) where T : TrackAsset, new() => (T)CreateTrack(typeof(T), parent, name);
+
+        public TrackAsset CreateTrack(Type type, TrackAsset parent, string name)
+        {
+            var t = (TrackAsset)CreateInstance(type);
+            t.name = name ?? type.Name;
+            t.timelineAsset = this;
+            tracks.Add(t);
+            return t;
+        }
+
+        public bool DeleteTrack(TrackAsset track) => tracks.Remove(track);
+
+        internal IEnumerable<(TrackAsset track, SignalEmitter emitter)> AllSignalEmitters()
+        {
+            foreach (var t in tracks)
+                foreach (var m in t.GetMarkers().OfType<SignalEmitter>()) yield return (t, m);
+            if (markers != null)
+                foreach (var m in markers.GetMarkers().OfType<SignalEmitter>()) yield return (null, m);
+        }
+    }
+
+    public class TimelineClip
+    {
+        public double start { get; set; }
+        public double duration { get; set; } = 1d;
+        public double end => start + duration;
+        public string displayName { get; set; } = "";
+        public Object asset { get; set; }
+        public TrackAsset parentTrack { get; internal set; }
+    }
+
+    public interface IMarker
+    {
+        double time { get; set; }
+        TrackAsset parent { get; }
+    }
+
+    public abstract class Marker : ScriptableObject, IMarker
+    {
+        public double time { get; set; }
+        public TrackAsset parent { get; internal set; }
+    }
+
+    public abstract partial class TrackAsset : PlayableAsset
+    {
+        private readonly List<TimelineClip> clips = new List<TimelineClip>();
+        private readonly List<IMarker> markerList = new List<IMarker>();
+
+        public TimelineAsset timelineAsset { get; internal set; }
+        public bool muted { get; set; }
+        public bool isEmpty => clips.Count == 0 && markerList.Count == 0;
+        public double start => clips.Select(c => c.start).Concat(markerList.Select(m => m.time)).DefaultIfEmpty(0d).Min();
+        public double end => clips.Select(c => c.end).Concat(markerList.Select(m => m.time)).DefaultIfEmpty(0d).Max();
+        public override double duration => end - start;
+        public IEnumerable<TimelineClip> GetClips() => clips.ToArray();
+        public TimelineClip CreateDefaultClip() { var c = new TimelineClip { parentTrack = this, start = end }; clips.Add(c); return c; }
+        public bool DeleteClip(TimelineClip clip) => clips.Remove(clip);
+        public IEnumerable<IMarker> GetMarkers() => markerList.ToArray();
+        public int GetMarkerCount() => markerList.Count;
+        public IMarker GetMarker(int idx) => markerList[idx];
+        public bool DeleteMarker(IMarker marker) => markerList.Remove(marker);
+
+        public T CreateMarker<T>(double time) where T : Marker, IMarker => (T)CreateMarker(typeof(T), time);
+
+        public IMarker CreateMarker(Type type, double time)
+        {
+            var m = (Marker)CreateInstance(type);
+            m.time = time;
+            m.parent = this;
+            markerList.Add(m);
+            return m;
+        }
+    }
+
+    public class MarkerTrack : TrackAsset { }
+    public class SignalTrack : MarkerTrack { }
+    public class AnimationTrack : TrackAsset { }
+    public class ActivationTrack : TrackAsset { }
+    public class AudioTrack : TrackAsset { }
+    public class ControlTrack : TrackAsset { }
+    public class PlayableTrack : TrackAsset { }
+    public class GroupTrack : TrackAsset { }
+
+    public class SignalAsset : ScriptableObject
+    {
+        public static event Action<SignalAsset> OnEnableCallback;
+    }
+
+    public class SignalEmitter : Marker
+    {
+        public SignalAsset asset { get; set; }
+        public bool retroactive { get; set; }
+        public bool emitOnce { get; set; }
+    }
+
+    // Reactions (UnityEvents) to signals. A reaction asked for by index beyond the list is added blank,
+    // as a scene's receiver would have it wired.
+    public partial class SignalReceiver : MonoBehaviour
+    {
+        private readonly List<SignalAsset> keys = new List<SignalAsset>();
+        private readonly List<UnityEvent> reactions = new List<UnityEvent>();
+
+        public void AddReaction(SignalAsset asset, UnityEvent reaction)
+        {
+            if (keys.Contains(asset) && !ReferenceEquals(asset, null)) throw new ArgumentException("SignalAsset already used.");
+            keys.Add(asset);
+            reactions.Add(reaction ?? new UnityEvent());
+        }
+
+        public int AddEmptyReaction(UnityEvent reaction) { keys.Add(null); reactions.Add(reaction ?? new UnityEvent()); return reactions.Count - 1; }
+        public void Remove(SignalAsset asset) { int i = keys.IndexOf(asset); if (i >= 0) { keys.RemoveAt(i); reactions.RemoveAt(i); } }
+        public IEnumerable<SignalAsset> GetRegisteredSignals() => keys.Where(k => !ReferenceEquals(k, null)).ToArray();
+        public UnityEvent GetReaction(SignalAsset key) { int i = keys.IndexOf(key); return i >= 0 ? reactions[i] : null; }
+        public int Count() => reactions.Count;
+        public void ChangeSignalAtIndex(int idx, SignalAsset newKey) => keys[idx] = newKey;
+        public void RemoveAtIndex(int idx) { keys.RemoveAt(idx); reactions.RemoveAt(idx); }
+        public void ChangeReactionAtIndex(int idx, UnityEvent reaction) => reactions[idx] = reaction;
+        public SignalAsset GetSignalAssetAtIndex(int idx) => keys[idx];
+
+        public UnityEvent GetReactionAtIndex(int idx)
+        {
+            if (idx < 0) return null;
+            while (reactions.Count <= idx) { keys.Add(null); reactions.Add(new UnityEvent()); }
+            return reactions[idx];
+        }
+
+        internal void Notify(SignalAsset asset)
+        {
+            if (!isActiveAndEnabled) return;
+            GetReaction(asset)?.Invoke();
+        }
+
+        internal void NotifyAll()
+        {
+            if (!isActiveAndEnabled) return;
+            foreach (var r in reactions.ToArray()) r.Invoke();
+        }
+    }
+}

@@ -1,0 +1,294 @@
+// Stand-in for the Unity engine's UI roots (Canvas, CanvasGroup, CanvasRenderer) and RectTransformUtility:
+// values are kept and reported back; Canvas.willRenderCanvases is raised once a frame (PostLateUpdate),
+// followed by the UI's own layout and graphic rebuilds. RectTransformUtility is plain math on the stored
+// transforms (screen space overlay when the camera is null).
+using System;
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+
+    [Flags]
+    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
+
+    public sealed partial class Canvas : Behaviour
+    {
+        public delegate void WillRenderCanvases();
+
+        private static WillRenderCanvases willRender;
+        public static event WillRenderCanvases willRenderCanvases { add => willRender += value; remove => willRender -= value; }
+        public static event WillRenderCanvases preWillRenderCanvases;
+
+        static Canvas()
+        {
+            EngineLoop.PostLateUpdate += RenderFrame;
+            EngineLoop.ResetHooks += () => { willRender = null; preWillRenderCanvases = null; live.Clear(); };
+        }
+
+        internal static void EnsureHooked() { }
+
+        private static readonly List<Canvas> live = new List<Canvas>();
+
+        private void OnEnable() { if (!live.Contains(this)) live.Add(this); DriveRootTransform(); }
+        private void OnDisable() => live.Remove(this);
+
+        // A root canvas in screen space covers the screen: its rectangle is the screen's size (over the
+        // CanvasScaler's factor) and its world units are pixels from the bottom-left corner (overlay), or it
+        // sits planeDistance in front of its camera, scaled to fill the view.
+        private void DriveRootTransform()
+        {
+            if (renderMode == RenderMode.WorldSpace || !isRootCanvas || !(transform is RectTransform rt)) return;
+            GetComponent<CanvasScaler>()?.UpdateScale(this);
+            float k = scaleFactor > 0 ? scaleFactor : 1f;
+            rt.anchorMin = rt.anchorMax = Vector2.zero;
+            rt.pivot = new Vector2(0.5f, 0.5f);
+            rt.sizeDelta = new Vector2(Screen.width / k, Screen.height / k);
+            var cam = renderMode == RenderMode.ScreenSpaceCamera ? worldCamera : null;
+            if (cam == null)
+            {
+                rt.rotation = Quaternion.identity;
+                rt.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
+                rt.localScale = new Vector3(k, k, k);
+                return;
+            }
+            float d = planeDistance;
+            var p0 = cam.ScreenToWorldPoint(new Vector3(0, 0, d));
+            var p1 = cam.ScreenToWorldPoint(new Vector3(1, 0, d));
+            float unit = (p1 - p0).magnitude * k;
+            rt.rotation = cam.transform.rotation;
+            rt.position = cam.ScreenToWorldPoint(new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, d));
+            rt.localScale = new Vector3(unit, unit, unit);
+        }
+
+        private static void RenderFrame()
+        {
+            foreach (var c in live.ToArray())
+                if (c != null && c.isActiveAndEnabled)
+                {
+                    try { c.DriveRootTransform(); } catch (Exception e) { Debug.LogException(e, c); }
+                }
+            preWillRenderCanvases?.Invoke();
+            CanvasUpdateRegistry.PerformUpdate();
+            Raise(willRender);
+        }
+
+        private static void Raise(WillRenderCanvases handlers)
+        {
+            if (handlers == null) return;
+            foreach (WillRenderCanvases h in handlers.GetInvocationList())
+            {
+                try { h(); } catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+
+        // Runs the layout and graphic rebuilds now (as Unity does before the canvases render).
+        public static void ForceUpdateCanvases()
+        {
+            foreach (var c in live.ToArray()) if (c != null && c.isActiveAndEnabled) c.DriveRootTransform();
+            CanvasUpdateRegistry.PerformUpdate();
+            Raise(willRender);
+        }
+
+        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
+        public Camera worldCamera { get; set; }
+        public float planeDistance { get; set; } = 100f;
+        public int sortingOrder { get; set; }
+        public bool overrideSorting { get; set; }
+        public int sortingLayerID { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public int renderOrder => 0;
+        public int targetDisplay { get; set; }
+        public bool pixelPerfect { get; set; }
+        public bool overridePixelPerfect { get; set; }
+        public float scaleFactor { get; set; } = 1f;
+        public float referencePixelsPerUnit { get; set; } = 100f;
+        public float normalizedSortingGridSize { get; set; } = 0.1f;
+        public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
+        public bool vertexColorAlwaysGammaSpace { get; set; }
+
+        public bool isRootCanvas
+        {
+            get
+            {
+                for (var t = transform.parent; t != null; t = t.parent)
+                    if (t.GetComponent<Canvas>() != null) return false;
+                return true;
+            }
+        }
+
+        public Canvas rootCanvas
+        {
+            get
+            {
+                Canvas found = this;
+                for (var t = transform.parent; t != null; t = t.parent)
+                {
+                    var c = t.GetComponent<Canvas>();
+                    if (c != null) found = c;
+                }
+                return found;
+            }
+        }
+
+        public int cachedSortingLayerValue => sortingLayerID;
+        public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
+        public Vector2 renderingDisplaySize => new Vector2(Screen.width, Screen.height);
+
+        public static Material GetDefaultCanvasMaterial() => new Material { name = "Default UI Material" };
+        public static Material GetETC1SupportedCanvasMaterial() => GetDefaultCanvasMaterial();
+    }
+
+    // CanvasGroup: alpha, interactable and blocksRaycasts apply to the group's children (see Selectable).
+    public sealed partial class CanvasGroup : Behaviour
+    {
+        private float groupAlpha = 1f;
+        public float alpha { get => groupAlpha; set => groupAlpha = Mathf.Clamp01(value); }
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
+        public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => blocksRaycasts;
+    }
+
+    public sealed partial class CanvasRenderer : Component
+    {
+        private Color rendererColor = Color.white;
+        private float rendererAlpha = 1f;
+        private readonly List<Material> materials = new List<Material>();
+
+        public bool cull { get; set; }
+        public bool cullTransparentMesh { get; set; }
+        public bool hasPopInstruction { get; set; }
+        public bool hasMoved => false;
+        public bool hasRectClipping { get; private set; }
+        public Rect clipRect { get; private set; }
+        public int absoluteDepth => 0;
+        public int relativeDepth => 0;
+        public int materialCount { get => materials.Count; set { while (materials.Count < value) materials.Add(null); if (materials.Count > value) materials.RemoveRange(value, materials.Count - value); } }
+        public int popMaterialCount { get; set; }
+        // The vertices last given by the graphic's rebuild (the stand-in does not draw them).
+        public int VertexCount { get; private set; }
+
+        public void SetColor(Color color) => rendererColor = color;
+        public Color GetColor() => rendererColor;
+        public void SetAlpha(float alpha) => rendererAlpha = alpha;
+        public float GetAlpha() => rendererAlpha;
+        public float GetInheritedAlpha()
+        {
+            float a = rendererAlpha;
+            for (var t = transform; t != null; t = t.parent)
+            {
+                var g = t.GetComponent<CanvasGroup>();
+                if (g != null && g.enabled) { a *= g.alpha; if (g.ignoreParentGroups) break; }
+            }
+            return a;
+        }
+        public void SetMaterial(Material material, int index) { materialCount = Math.Max(materialCount, index + 1); materials[index] = material; }
+        public void SetMaterial(Material material, Texture texture) => SetMaterial(material, 0);
+        public Material GetMaterial() => GetMaterial(0);
+        public Material GetMaterial(int index) => index >= 0 && index < materials.Count ? materials[index] : null;
+        public void SetTexture(Texture texture) { }
+        public void SetAlphaTexture(Texture texture) { }
+        public Mesh Mesh { get; private set; }
+        public void SetMesh(Mesh mesh) => Mesh = mesh;
+        public void Clear() { VertexCount = 0; Mesh = null; }
+        public void EnableRectClipping(Rect rect) { hasRectClipping = true; clipRect = rect; }
+        public void DisableRectClipping() { hasRectClipping = false; }
+        public void SetClippingSoftness(Vector2 softness) { }
+        internal void SetVertexCount(int n) => VertexCount = n;
+    }
+
+    // Concrete types for blank serialized fields of the UI's abstract types (see SceneData).
+    internal static class UIStandInSetup
+    {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Register()
+        {
+            var map = SceneData.ConcreteFor;
+            map.TryAdd("UnityEngine.UI.LayoutGroup", "UnityEngine.UI.VerticalLayoutGroup");
+            map.TryAdd("UnityEngine.UI.HorizontalOrVerticalLayoutGroup", "UnityEngine.UI.VerticalLayoutGroup");
+            map.TryAdd("UnityEngine.UI.BaseMeshEffect", "UnityEngine.UI.Outline");
+            map.TryAdd("UnityEngine.EventSystems.BaseRaycaster", "UnityEngine.UI.GraphicRaycaster");
+            map.TryAdd("UnityEngine.EventSystems.BaseInputModule", "UnityEngine.EventSystems.StandaloneInputModule");
+            map.TryAdd("UnityEngine.EventSystems.PointerInputModule", "UnityEngine.EventSystems.StandaloneInputModule");
+            map.TryAdd("TMPro.TMP_Asset", "TMPro.TMP_FontAsset");
+        }
+    }
+
+    public static class RectTransformUtility
+    {
+        private static Vector2 ScreenOf(Camera cam, Vector3 world) => cam == null ? new Vector2(world.x, world.y) : (Vector2)cam.WorldToScreenPoint(world);
+
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => ScreenOf(cam, worldPoint);
+
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = Vector3.zero;
+            if (rect == null) return false;
+            if (cam == null) { worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z); return true; }
+            var ct = cam.transform;
+            float depth = Vector3.Dot(rect.position - ct.position, ct.forward);
+            worldPoint = cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, depth));
+            return true;
+        }
+
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = Vector2.zero;
+            if (!ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out var world)) return false;
+            localPoint = rect.InverseTransformPoint(world);
+            return true;
+        }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) =>
+            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam, Vector4 offset) =>
+            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local)
+            && local.x >= rect.rect.xMin - offset.x && local.y >= rect.rect.yMin - offset.w && local.x <= rect.rect.xMax + offset.z && local.y <= rect.rect.yMax + offset.y;
+
+        public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas) => point;
+        public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas) => rectTransform.rect;
+
+        public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
+        {
+            var corners = new Vector3[4];
+            bool any = false;
+            var b = new Bounds();
+            foreach (var rt in child.GetComponentsInChildren<RectTransform>())
+            {
+                rt.GetWorldCorners(corners);
+                foreach (var c in corners)
+                {
+                    var p = root.InverseTransformPoint(c);
+                    if (!any) { b = new Bounds(p, Vector3.zero); any = true; } else b.Encapsulate(p);
+                }
+            }
+            return b;
+        }
+
+        public static Bounds CalculateRelativeRectTransformBounds(Transform trans) => CalculateRelativeRectTransformBounds(trans, trans);
+
+        public static void FlipLayoutOnAxis(RectTransform rect, int axis, bool keepPositioning, bool recursive)
+        {
+            if (rect == null) return;
+            if (recursive) foreach (Transform c in rect) if (c is RectTransform rc) FlipLayoutOnAxis(rc, axis, false, true);
+            var pivot = rect.pivot; pivot[axis] = 1f - pivot[axis]; rect.pivot = pivot;
+            if (keepPositioning) return;
+            var pos = rect.anchoredPosition; pos[axis] = -pos[axis]; rect.anchoredPosition = pos;
+            var min = rect.anchorMin; var max = rect.anchorMax; float t = min[axis];
+            min[axis] = 1f - max[axis]; max[axis] = 1f - t; rect.anchorMin = min; rect.anchorMax = max;
+        }
+
+        public static void FlipLayoutAxes(RectTransform rect, bool keepPositioning, bool recursive)
+        {
+            if (rect == null) return;
+            if (recursive) foreach (Transform c in rect) if (c is RectTransform rc) FlipLayoutAxes(rc, false, true);
+            static Vector2 Swap(Vector2 v) => new Vector2(v.y, v.x);
+            rect.pivot = Swap(rect.pivot); rect.sizeDelta = Swap(rect.sizeDelta);
+            if (keepPositioning) return;
+            rect.anchoredPosition = Swap(rect.anchoredPosition); rect.anchorMin = Swap(rect.anchorMin); rect.anchorMax = Swap(rect.anchorMax);
+        }
+    }
+}

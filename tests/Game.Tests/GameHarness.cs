@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using MelvoRio.CantWaitToLearn.App;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Starts the program as the player does, on a fresh data folder, and runs the player's commands.
+    /// </summary>
+    public sealed class GameHarness
+    {
+        private readonly StringWriter output = new StringWriter();
+
+        public EnginePlayer Player { get; }
+        public string DataDir { get; }
+
+        public GameHarness()
+        {
+            DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataDir);
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+            SceneCatalogue.Register();
+            Player = new EnginePlayer(output);
+        }
+
+        public GameHarness Start(string scene = SceneCatalogue.FirstScene)
+        {
+            Player.Start(scene);
+            return this;
+        }
+
+        /// <summary>Runs one player command and returns what it printed.</summary>
+        public string Do(string command)
+        {
+            var before = output.GetStringBuilder().Length;
+            Player.Execute(command);
+            return output.ToString().Substring(before);
+        }
+
+        public string Tree() => Do("tree");
+    }
+}
