@@ -6,7 +6,8 @@ using UnityEngine;
 namespace Game.Tests
 {
     /// <summary>
-    /// Starts the program as the player does, on a fresh data folder, and runs the player's commands.
+    /// Starts the program as the player does, on a fresh data folder and against the server stand-in,
+    /// and runs the player's commands.
     /// </summary>
     public sealed class GameHarness
     {
@@ -17,6 +18,7 @@ namespace Game.Tests
 
         public GameHarness()
         {
+            BackendFixture.EnsureStarted();
             DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);

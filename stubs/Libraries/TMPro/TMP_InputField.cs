@@ -11,11 +11,6 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public abstract class TMP_InputValidator : ScriptableObject
-    {
-        public abstract char Validate(ref string text, ref int pos, char ch);
-    }
-
     public class TMP_InputField : Selectable, IUpdateSelectedHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerClickHandler, ISubmitHandler, ICancelHandler, ICanvasElement, ILayoutElement, IScrollHandler
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
@@ -36,7 +31,6 @@ namespace TMPro
         private TMP_Text label;
         private Graphic placeholderGraphic;
         private RectTransform viewport;
-        private TMP_InputValidator validator;
         private SubmitEvent submitted = new SubmitEvent(), ended = new SubmitEvent();
         private OnChangeEvent changed = new OnChangeEvent();
         private SelectionEvent selected = new SelectionEvent(), deselected = new SelectionEvent();
@@ -59,8 +53,7 @@ namespace TMPro
         public TextSelectionEvent onEndTextSelection { get => endTextSelection; set => endTextSelection = value; }
         public TouchScreenKeyboardEvent onTouchScreenKeyboardStatusChanged { get => keyboardStatus; set => keyboardStatus = value; }
         public OnValidateInput onValidateInput { get; set; }
-        public TMP_InputValidator inputValidator { get => validator; set { validator = value; SetText(content, true); } }
-        public int characterLimit { get => limit; set { limit = Math.Max(0, value); SetText(content, true); } }
+        public int characterLimit { get => limit; set { limit = Math.Max(0, value); UpdateLabel(); } }
         public LineType lineType { get; set; }
         public int lineLimit { get; set; }
         public InputType inputType { get; set; }
@@ -74,7 +67,6 @@ namespace TMPro
         public bool resetOnDeActivation { get; set; } = true;
         public bool restoreOriginalTextOnEscape { get; set; } = true;
         public bool keepTextSelectionVisible { get; set; }
-        public string regexValue { get; set; } = "";
         public char asteriskChar { get; set; } = '*';
         public float caretBlinkRate { get; set; } = 0.85f;
         public int caretWidth { get; set; } = 1;
@@ -112,24 +104,16 @@ namespace TMPro
                 };
                 if (value != ContentType.Custom && value != ContentType.Standard && value != ContentType.Autocorrected) lineType = LineType.SingleLine;
                 inputType = value == ContentType.Password || value == ContentType.Pin ? InputType.Password : value == ContentType.Autocorrected ? InputType.AutoCorrect : InputType.Standard;
-                SetText(content, true);
+                UpdateLabel();
             }
         }
 
-        public CharacterValidation characterValidation { get => validation; set { validation = value; SetText(content, true); } }
+        public CharacterValidation characterValidation { get => validation; set { validation = value; UpdateLabel(); } }
 
         public string text { get => content; set => SetText(value, true); }
         public void SetTextWithoutNotify(string input) => SetText(input, false);
 
-        private Func<string, int, char, char> CustomValidator()
-        {
-            if (onValidateInput != null) return (t, i, c) => onValidateInput(t, i, c);
-            if (validation == CharacterValidation.CustomValidator && validator != null)
-                return (t, i, c) => { var s = t; var p = i; var r = validator.Validate(ref s, ref p, c); return r; };
-            if (validation == CharacterValidation.Regex && !string.IsNullOrEmpty(regexValue))
-                return (t, i, c) => System.Text.RegularExpressions.Regex.IsMatch(c.ToString(), regexValue) ? c : '\0';
-            return null;
-        }
+        private Func<string, int, char, char> CustomValidator() => onValidateInput == null ? null : (t, i, c) => onValidateInput(t, i, c);
 
         private InputValidationKind Kind => validation switch
         {

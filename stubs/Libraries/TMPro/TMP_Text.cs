@@ -37,27 +37,6 @@ namespace TMPro
     public enum ColorMode { Single, HorizontalGradient, VerticalGradient, FourCornersGradient }
     public enum VertexSortingOrder { Normal, Reverse }
 
-    [Serializable]
-    public struct VertexGradient
-    {
-        public Color topLeft, topRight, bottomLeft, bottomRight;
-        public VertexGradient(Color color) { topLeft = topRight = bottomLeft = bottomRight = color; }
-        public VertexGradient(Color color0, Color color1, Color color2, Color color3) { topLeft = color0; topRight = color1; bottomLeft = color2; bottomRight = color3; }
-    }
-
-    [Serializable]
-    public struct FaceInfo
-    {
-        public string familyName { get; set; }
-        public string styleName { get; set; }
-        public float pointSize { get; set; }
-        public float scale { get; set; }
-        public float lineHeight { get; set; }
-        public float ascentLine { get; set; }
-        public float descentLine { get; set; }
-        public float baseline { get; set; }
-    }
-
     public class TMP_Asset : ScriptableObject
     {
         public int instanceID => GetInstanceID();
@@ -68,7 +47,6 @@ namespace TMPro
 
     public class TMP_FontAsset : TMP_Asset
     {
-        public FaceInfo faceInfo { get; set; } = new FaceInfo { pointSize = 90, scale = 1, lineHeight = 108 };
         public List<TMP_FontAsset> fallbackFontAssetTable { get; set; } = new List<TMP_FontAsset>();
         public Texture2D atlasTexture { get; set; } = new Texture2D(1, 1);
         public Texture2D[] atlasTextures => new[] { atlasTexture };
@@ -83,31 +61,6 @@ namespace TMPro
         public bool TryAddCharacters(string characters, out string missingCharacters) { missingCharacters = ""; return true; }
         public void ClearFontAssetData(bool setAtlasSizeToZero = false) { }
         public static TMP_FontAsset CreateFontAsset(Font font) { var a = CreateInstance<TMP_FontAsset>(); a.sourceFontFile = font; a.name = font != null ? font.name : "Font"; return a; }
-    }
-
-    public class TMP_SpriteAsset : TMP_Asset
-    {
-        public List<TMP_SpriteAsset> fallbackSpriteAssets { get; set; } = new List<TMP_SpriteAsset>();
-        public Texture spriteSheet { get; set; }
-        public int GetSpriteIndexFromName(string name) => -1;
-    }
-
-    public class TMP_ColorGradient : ScriptableObject
-    {
-        public ColorMode colorMode = ColorMode.FourCornersGradient;
-        public Color topLeft = Color.white, topRight = Color.white, bottomLeft = Color.white, bottomRight = Color.white;
-    }
-
-    public class TMP_StyleSheet : ScriptableObject { }
-
-    public static class TMP_Settings
-    {
-        public static TMP_FontAsset defaultFontAsset { get; set; }
-        public static bool enableWordWrapping { get; set; } = true;
-        public static bool enableKerning { get; set; } = true;
-        public static float defaultFontSize { get; set; } = 36f;
-        public static List<TMP_FontAsset> fallbackFontAssets { get; set; } = new List<TMP_FontAsset>();
-        public static TMP_SpriteAsset defaultSpriteAsset { get; set; }
     }
 
     public struct TMP_CharacterInfo
@@ -128,53 +81,16 @@ namespace TMPro
         public float length, lineHeight, ascender, baseline, descender, maxAdvance, width;
     }
 
-    public struct TMP_WordInfo
-    {
-        public TMP_Text textComponent;
-        public int firstCharacterIndex, lastCharacterIndex, characterCount;
-        public string GetWord()
-        {
-            if (textComponent == null) return "";
-            var chars = textComponent.textInfo.characterInfo;
-            var sb = new StringBuilder();
-            for (int i = firstCharacterIndex; i <= lastCharacterIndex && i < chars.Length; i++) sb.Append(chars[i].character);
-            return sb.ToString();
-        }
-    }
-
-    public struct TMP_LinkInfo
-    {
-        public TMP_Text textComponent;
-        public int hashCode, linkIdFirstCharacterIndex, linkIdLength, linkTextfirstCharacterIndex, linkTextLength;
-        internal string id, linkText;
-        public string GetLinkID() => id ?? "";
-        public string GetLinkText() => linkText ?? "";
-    }
-
-    public struct TMP_MeshInfo
-    {
-        public Mesh mesh;
-        public int vertexCount;
-        public Vector3[] vertices;
-        public Color32[] colors32;
-    }
-
     public class TMP_TextInfo
     {
         public TMP_Text textComponent;
-        public int characterCount, spriteCount, spaceCount, wordCount, linkCount, lineCount, pageCount, materialCount;
+        public int characterCount, spaceCount, wordCount, lineCount, pageCount, linkCount, spriteCount, materialCount;
         public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
-        public TMP_WordInfo[] wordInfo = new TMP_WordInfo[0];
-        public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
         public TMP_LineInfo[] lineInfo = new TMP_LineInfo[0];
-        public TMP_MeshInfo[] meshInfo = new TMP_MeshInfo[] { new TMP_MeshInfo { vertices = new Vector3[0], colors32 = new Color32[0] } };
 
         public TMP_TextInfo() { }
         public TMP_TextInfo(TMP_Text textComponent) { this.textComponent = textComponent; }
-        public void Clear() { characterCount = spriteCount = spaceCount = wordCount = linkCount = lineCount = pageCount = 0; }
-        public void ClearMeshInfo(bool updateMesh) { }
-        public void ClearAllMeshInfo() { }
-        public TMP_MeshInfo[] CopyMeshInfoVertexData() => meshInfo.ToArray();
+        public void Clear() { characterCount = spaceCount = wordCount = lineCount = pageCount = linkCount = spriteCount = 0; }
     }
 
     public interface ITextPreprocessor { string PreprocessText(string text); }
@@ -182,7 +98,6 @@ namespace TMPro
     public abstract class TMP_Text : MaskableGraphic
     {
         private static readonly Regex Tag = new Regex("<[^<>]*>");
-        private static readonly Regex Link = new Regex("<link=\"?([^\">]*)\"?>(.*?)</link>", RegexOptions.Singleline);
 
         private string content = "";
         private float size = 36f;
@@ -192,8 +107,6 @@ namespace TMPro
         private Material sharedMaterial;
 
         public event Action<TMP_TextInfo> OnPreRenderText;
-        public static event Func<int, string, TMP_FontAsset> OnFontAssetRequest;
-        public static event Func<int, string, TMP_SpriteAsset> OnSpriteAssetRequest;
 
         public virtual string text
         {
@@ -277,16 +190,11 @@ namespace TMPro
         public Vector4 margin { get; set; }
         public bool havePropertiesChanged { get; set; }
         public bool isVolumetricText { get; set; }
-        public TMP_SpriteAsset spriteAsset { get; set; }
         public bool tintAllSprites { get; set; }
-        public TMP_StyleSheet styleSheet { get; set; }
         public bool overrideColorTags { get; set; }
         public Color32 faceColor { get; set; } = new Color32(255, 255, 255, 255);
         public Color32 outlineColor { get; set; } = new Color32(0, 0, 0, 255);
         public float outlineWidth { get; set; }
-        public bool enableVertexGradient { get; set; }
-        public VertexGradient colorGradient { get; set; } = new VertexGradient(Color.white);
-        public TMP_ColorGradient colorGradientPreset { get; set; }
         public bool autoSizeTextContainer { get; set; }
         public Mesh mesh { get; } = new Mesh();
         public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
@@ -355,42 +263,28 @@ namespace TMPro
 
         public void UpdateMeshPadding() { }
         public void UpdateVertexData() { }
-        public void UpdateVertexData(TMP_VertexDataUpdateFlags flags) { }
         public void UpdateGeometry(Mesh mesh, int index) { }
         public void ClearMesh() { }
         public void ClearMesh(bool uploadGeometry) { }
         public void ComputeMarginSize() { }
         public virtual void SetAllDirtyAndRebuild() => SetAllDirty();
 
-        // Characters, words, lines and links of the parsed text, placed with the plain metrics.
+        // Characters and lines of the parsed text, placed with the plain metrics (wrapped to the rectangle).
         private void BuildTextInfo()
         {
             infoDirty = false;
-            info ??= new TMP_TextInfo(this);
+            if (info == null || info.textComponent != this) info = new TMP_TextInfo(this); // a copy made by Instantiate gets its own
             info.Clear();
-            var links = new List<TMP_LinkInfo>();
-            string raw = content;
-            if (richText)
-                foreach (Match m in Link.Matches(raw))
-                {
-                    string before = Tag.Replace(raw.Substring(0, m.Index), "");
-                    string inner = Tag.Replace(m.Groups[2].Value, "");
-                    links.Add(new TMP_LinkInfo { textComponent = this, id = m.Groups[1].Value, linkText = inner, linkTextfirstCharacterIndex = before.Length, linkTextLength = inner.Length, hashCode = m.Groups[1].Value.GetHashCode() });
-                }
             string parsed = GetParsedText();
             float adv = fontSize * 0.5f, lineH = fontSize * 1.2f;
             var chars = new TMP_CharacterInfo[parsed.Length];
-            var words = new List<TMP_WordInfo>();
             var lines = new List<TMP_LineInfo>();
-            int line = 0, col = 0, wordStart = -1, lineStart = 0;
             float width = rectTransform != null ? rectTransform.rect.width : 0;
             int perLine = enableWordWrapping && width > adv ? (int)(width / adv) : int.MaxValue;
             var origin = rectTransform != null ? new Vector2(rectTransform.rect.xMin, rectTransform.rect.yMax) : Vector2.zero;
-            void EndLine(int lastIndex)
-            {
-                lines.Add(new TMP_LineInfo { firstCharacterIndex = lineStart, lastCharacterIndex = lastIndex, characterCount = lastIndex - lineStart + 1, lineHeight = lineH, width = width, length = (lastIndex - lineStart + 1) * adv });
-                lineStart = lastIndex + 1;
-            }
+            int line = 0, col = 0, lineStart = 0;
+            bool inWord = false;
+            void EndLine(int last) { lines.Add(new TMP_LineInfo { firstCharacterIndex = lineStart, lastCharacterIndex = last, characterCount = last - lineStart + 1, lineHeight = lineH, width = width, length = (last - lineStart + 1) * adv }); lineStart = last + 1; }
             for (int i = 0; i < parsed.Length; i++)
             {
                 char ch = parsed[i];
@@ -399,30 +293,23 @@ namespace TMPro
                 chars[i] = new TMP_CharacterInfo
                 {
                     character = ch, index = i, stringLength = 1, lineNumber = line, isVisible = !char.IsWhiteSpace(ch), pointSize = fontSize, scale = 1,
-                    origin = x, xAdvance = x + adv, ascender = top, descender = top - lineH, baseLine = top - fontSize,
+                    origin = x, xAdvance = x + adv, ascender = top, descender = top - lineH, baseLine = top - fontSize, vertexIndex = i * 4,
                     bottomLeft = new Vector3(x, top - lineH), topLeft = new Vector3(x, top), topRight = new Vector3(x + adv, top), bottomRight = new Vector3(x + adv, top - lineH),
-                    color = color, style = fontStyle, vertexIndex = i * 4,
+                    color = color, style = fontStyle,
                 };
-                bool wordChar = char.IsLetterOrDigit(ch) || ch == '\'' || ch == '-';
-                if (wordChar && wordStart < 0) wordStart = i;
-                if (!wordChar && wordStart >= 0) { words.Add(new TMP_WordInfo { textComponent = this, firstCharacterIndex = wordStart, lastCharacterIndex = i - 1, characterCount = i - wordStart }); wordStart = -1; }
+                bool wordChar = char.IsLetterOrDigit(ch);
+                if (wordChar && !inWord) info.wordCount++;
+                inWord = wordChar;
                 if (ch == ' ') info.spaceCount++;
                 if (ch == '\n') { EndLine(i); line++; col = 0; } else col++;
             }
-            if (wordStart >= 0) words.Add(new TMP_WordInfo { textComponent = this, firstCharacterIndex = wordStart, lastCharacterIndex = parsed.Length - 1, characterCount = parsed.Length - wordStart });
-            if (parsed.Length > 0 && lineStart <= parsed.Length - 1) EndLine(parsed.Length - 1);
+            if (lineStart < parsed.Length) EndLine(parsed.Length - 1);
             info.characterInfo = chars;
             info.characterCount = chars.Length;
-            info.wordInfo = words.ToArray();
-            info.wordCount = words.Count;
             info.lineInfo = lines.ToArray();
             info.lineCount = lines.Count;
-            info.linkInfo = links.ToArray();
-            info.linkCount = links.Count;
             info.pageCount = 1;
             info.materialCount = 1;
-            int verts = chars.Length * 4;
-            info.meshInfo = new[] { new TMP_MeshInfo { mesh = mesh, vertexCount = verts, vertices = new Vector3[verts], colors32 = Enumerable.Repeat((Color32)color, verts).ToArray() } };
         }
 
         protected override void OnPopulateMesh(VertexHelper vh)
@@ -442,9 +329,6 @@ namespace TMPro
         public override string ToString() => $"{name} ({GetType().Name}): \"{content}\"";
     }
 
-    [Flags]
-    public enum TMP_VertexDataUpdateFlags { None = 0, Vertices = 1, Uv0 = 2, Uv2 = 4, Uv4 = 8, Colors32 = 16, All = 255 }
-
     public class TextMeshProUGUI : TMP_Text, ILayoutElement
     {
         public virtual void CalculateLayoutInputHorizontal() { }
@@ -455,50 +339,5 @@ namespace TMPro
     {
         public int sortingOrder { get; set; }
         public int sortingLayerID { get; set; }
-    }
-
-    public static class TMP_TextUtilities
-    {
-        private static Vector3 Local(TMP_Text text, Vector3 screen, Camera camera)
-        {
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(text.rectTransform, screen, camera, out var local);
-            return local;
-        }
-
-        public static int FindIntersectingCharacter(TMP_Text text, Vector3 position, Camera camera, bool visibleOnly)
-        {
-            var p = Local(text, position, camera);
-            var chars = text.textInfo.characterInfo;
-            for (int i = 0; i < text.textInfo.characterCount; i++)
-            {
-                var c = chars[i];
-                if (visibleOnly && !c.isVisible) continue;
-                if (p.x >= c.bottomLeft.x && p.x <= c.topRight.x && p.y >= c.bottomLeft.y && p.y <= c.topRight.y) return i;
-            }
-            return -1;
-        }
-
-        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
-        {
-            int ch = FindIntersectingCharacter(text, position, camera, false);
-            if (ch < 0) return -1;
-            var links = text.textInfo.linkInfo;
-            for (int i = 0; i < text.textInfo.linkCount; i++)
-                if (ch >= links[i].linkTextfirstCharacterIndex && ch < links[i].linkTextfirstCharacterIndex + links[i].linkTextLength) return i;
-            return -1;
-        }
-
-        public static int FindIntersectingWord(TMP_Text text, Vector3 position, Camera camera)
-        {
-            int ch = FindIntersectingCharacter(text, position, camera, false);
-            if (ch < 0) return -1;
-            var words = text.textInfo.wordInfo;
-            for (int i = 0; i < text.textInfo.wordCount; i++)
-                if (ch >= words[i].firstCharacterIndex && ch <= words[i].lastCharacterIndex) return i;
-            return -1;
-        }
-
-        public static bool IsIntersectingRectTransform(RectTransform rectTransform, Vector3 position, Camera camera) =>
-            RectTransformUtility.RectangleContainsScreenPoint(rectTransform, position, camera);
     }
 }

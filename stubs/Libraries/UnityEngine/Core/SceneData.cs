@@ -217,6 +217,7 @@ namespace UnityEngine
         private static object Remap(object v, Dictionary<Object, Object> map)
         {
             if (v is Object o) return !ReferenceEquals(o, null) && map.TryGetValue(o, out var m) ? m : v;
+            if (v is ICloneableStandIn c) return c.CloneForCopy();
             if (v != null && !(v is string) && v.GetType().IsClass && !(v is IList) && v.GetType().IsDefined(typeof(SerializableAttribute), false)
                 && v.GetType().Assembly != typeof(object).Assembly)
             {

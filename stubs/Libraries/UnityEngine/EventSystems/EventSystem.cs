@@ -299,15 +299,6 @@ namespace UnityEngine.EventSystems
         public BaseRaycaster rootRaycaster => this;
     }
 
-    public class PhysicsRaycaster : BaseRaycaster
-    {
-        public override Camera eventCamera => GetComponent<Camera>();
-        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
-        public LayerMask eventMask { get; set; }
-    }
-
-    public class Physics2DRaycaster : PhysicsRaycaster { }
-
     // EventTrigger: entries of (event id, callback) run for the events this object receives.
     public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IDragHandler, IDropHandler, IPointerDownHandler,
         IPointerUpHandler, IPointerClickHandler, ISelectHandler, IDeselectHandler, IScrollHandler, IMoveHandler, IUpdateSelectedHandler,
@@ -322,12 +313,19 @@ namespace UnityEngine.EventSystems
             public TriggerEvent callback = new TriggerEvent();
         }
 
-        private List<Entry> entries = new List<Entry>();
-        public List<Entry> triggers { get => entries; set => entries = value ?? new List<Entry>(); }
+        // Instantiate's copy gets its own entries, with their event ids and no run-time listeners.
+        private sealed class EntryList : ICloneableStandIn
+        {
+            public List<Entry> list = new List<Entry>();
+            public object CloneForCopy() => new EntryList { list = list.Select(e => new Entry { eventID = e.eventID }).ToList() };
+        }
+
+        private EntryList entries = new EntryList();
+        public List<Entry> triggers { get => entries.list; set => entries.list = value ?? new List<Entry>(); }
 
         private void Run(EventTriggerType id, BaseEventData data)
         {
-            foreach (var e in entries.ToArray())
+            foreach (var e in entries.list.ToArray())
                 if (e.eventID == id) e.callback?.Invoke(data);
         }
 

@@ -26,8 +26,7 @@ namespace UnityEngine.Events
         protected void RemoveDelegate(Delegate d)
         {
             if (d == null) return;
-            int i = listeners.FindLastIndex(x => x.Equals(d));
-            if (i >= 0) listeners.RemoveAt(i);
+            listeners.RemoveAll(x => x.Equals(d));
         }
 
         public void RemoveAllListeners() => listeners.Clear();

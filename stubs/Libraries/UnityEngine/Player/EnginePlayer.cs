@@ -192,42 +192,23 @@ namespace UnityEngine
             var go = Find(path);
             foreach (var h in ClickHandlers)
                 if (h(go)) return "clicked " + PathOf(go);
-            var button = go.GetComponent<UI.Button>();
-            if (button != null)
-            {
-                if (!button.IsInteractable() || !button.isActiveAndEnabled) return "not interactable: " + PathOf(go);
-                button.onClick.Invoke();
-                return "clicked " + PathOf(go);
-            }
-            var toggle = go.GetComponent<UI.Toggle>();
-            if (toggle != null) return Toggle(path);
-            if (UI.PointerClick.Click(go)) return "clicked " + PathOf(go);
-            return "nothing to click at " + PathOf(go);
+            var selectable = go.GetComponent<UI.Selectable>();
+            if (selectable != null && !selectable.IsInteractable()) return "not interactable: " + PathOf(go);
+            return UI.PointerClick.Click(go) ? "clicked " + PathOf(go) : "nothing to click at " + PathOf(go);
         }
 
         public string Toggle(string path)
         {
             var go = Find(path);
             var toggle = go.GetComponent<UI.Toggle>() ?? throw new ArgumentException("no toggle at " + path);
-            if (!toggle.IsInteractable() || !toggle.isActiveAndEnabled) return "not interactable: " + PathOf(go);
-            toggle.isOn = !toggle.isOn;
+            if (!toggle.IsInteractable() || !UI.PointerClick.Click(go)) return "not interactable: " + PathOf(go);
             return $"toggled {PathOf(go)} {(toggle.isOn ? "on" : "off")}";
         }
 
         public string Type(string path, string text)
         {
             var go = Find(path);
-            var tmp = go.GetComponent<TMPro.TMP_InputField>();
-            if (tmp != null)
-            {
-                if (!tmp.interactable) return "not interactable: " + PathOf(go);
-                tmp.SimulateTyping(text);
-                return $"typed into {PathOf(go)}";
-            }
-            var field = go.GetComponent<UI.InputField>() ?? throw new ArgumentException("no input field at " + path);
-            if (!field.interactable) return "not interactable: " + PathOf(go);
-            field.SimulateTyping(text);
-            return $"typed into {PathOf(go)}";
+            return UI.PointerClick.Type(go, text) ? $"typed into {PathOf(go)}" : "not interactable: " + PathOf(go);
         }
 
         public string Select(string path, int index)
@@ -235,13 +216,9 @@ namespace UnityEngine
             var go = Find(path);
             foreach (var h in SelectHandlers)
                 if (h(go, index)) return $"selected {index} in {PathOf(go)}";
-            var tmp = go.GetComponent<TMPro.TMP_Dropdown>();
-            if (tmp != null) { tmp.value = index; return $"selected {index} in {PathOf(go)}"; }
             var better = go.GetComponent<BetterUnityDropdown.BetterDropdown>();
             if (better != null) { better.Select(index); return $"selected {index} in {PathOf(go)}"; }
-            var dd = go.GetComponent<UI.Dropdown>() ?? throw new ArgumentException("no dropdown at " + path);
-            dd.value = index;
-            return $"selected {index} in {PathOf(go)}";
+            return UI.PointerClick.Select(go, index) ? $"selected {index} in {PathOf(go)}" : "not selectable: " + PathOf(go);
         }
 
         // ---- describing ----

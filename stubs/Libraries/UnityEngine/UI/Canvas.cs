@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's UI roots (Canvas, CanvasGroup, CanvasRenderer) and RectTransformUtility:
-// values are kept and reported back; Canvas.willRenderCanvases is raised once a frame (PostLateUpdate),
-// followed by the UI's own layout and graphic rebuilds. RectTransformUtility is plain math on the stored
+// values are kept and reported back; once a frame (PostLateUpdate) the UI's layout and graphic rebuilds run,
+// then Canvas.willRenderCanvases is raised (Unity's rebuild registry is its first subscriber). Root canvases
+// cover the screen. RectTransformUtility is plain math on the stored
 // transforms (screen space overlay when the camera is null).
 using System;
 using System.Collections.Generic;
@@ -37,9 +38,23 @@ namespace UnityEngine
         // A root canvas in screen space covers the screen: its rectangle is the screen's size (over the
         // CanvasScaler's factor) and its world units are pixels from the bottom-left corner (overlay), or it
         // sits planeDistance in front of its camera, scaled to fill the view.
+        private (Vector2 amin, Vector2 amax, Vector2 pivot, Vector2 size, Vector3 pos, Quaternion rot, Vector3 scale)? undriven;
+
         private void DriveRootTransform()
         {
-            if (renderMode == RenderMode.WorldSpace || !isRootCanvas || !(transform is RectTransform rt)) return;
+            if (!(transform is RectTransform rt)) return;
+            if (renderMode == RenderMode.WorldSpace || !isRootCanvas)
+            {
+                // A canvas made root for a moment (created, then parented under another) gets its own values back.
+                if (undriven is { } u)
+                {
+                    rt.anchorMin = u.amin; rt.anchorMax = u.amax; rt.pivot = u.pivot; rt.sizeDelta = u.size;
+                    rt.localPosition = u.pos; rt.localRotation = u.rot; rt.localScale = u.scale;
+                    undriven = null;
+                }
+                return;
+            }
+            undriven ??= (rt.anchorMin, rt.anchorMax, rt.pivot, rt.sizeDelta, rt.localPosition, rt.localRotation, rt.localScale);
             GetComponent<CanvasScaler>()?.UpdateScale(this);
             float k = scaleFactor > 0 ? scaleFactor : 1f;
             rt.anchorMin = rt.anchorMax = Vector2.zero;

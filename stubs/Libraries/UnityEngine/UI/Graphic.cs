@@ -52,11 +52,12 @@ namespace UnityEngine.UI
         private static readonly CanvasUpdateRegistry registry = new CanvasUpdateRegistry();
         private readonly List<ICanvasElement> layoutQueue = new List<ICanvasElement>();
         private readonly List<ICanvasElement> graphicQueue = new List<ICanvasElement>();
+        private readonly HashSet<ICanvasElement> graphicSet = new HashSet<ICanvasElement>();
         private bool rebuildingLayout, rebuildingGraphics;
 
         static CanvasUpdateRegistry()
         {
-            EngineLoop.ResetHooks += () => { registry.layoutQueue.Clear(); registry.graphicQueue.Clear(); };
+            EngineLoop.ResetHooks += () => { registry.layoutQueue.Clear(); registry.graphicQueue.Clear(); registry.graphicSet.Clear(); };
         }
 
         public static CanvasUpdateRegistry instance { get { Canvas.EnsureHooked(); return registry; } }
@@ -77,7 +78,7 @@ namespace UnityEngine.UI
         public static bool TryRegisterCanvasElementForGraphicRebuild(ICanvasElement element)
         {
             Canvas.EnsureHooked();
-            if (element == null || registry.rebuildingGraphics || registry.graphicQueue.Contains(element)) return false;
+            if (element == null || registry.rebuildingGraphics || !registry.graphicSet.Add(element)) return false;
             registry.graphicQueue.Add(element);
             return true;
         }
@@ -85,7 +86,7 @@ namespace UnityEngine.UI
         public static void UnRegisterCanvasElementForRebuild(ICanvasElement element)
         {
             registry.layoutQueue.Remove(element);
-            registry.graphicQueue.Remove(element);
+            if (registry.graphicSet.Remove(element)) registry.graphicQueue.Remove(element);
         }
 
         public static void DisableCanvasElementForRebuild(ICanvasElement element) => UnRegisterCanvasElementForRebuild(element);
@@ -111,12 +112,12 @@ namespace UnityEngine.UI
                 foreach (var e in layouts) e.LayoutComplete();
                 r.rebuildingLayout = false;
             }
-            ClipperRegistry.Cull();
             if (r.graphicQueue.Count > 0)
             {
                 r.rebuildingGraphics = true;
                 var graphics = r.graphicQueue.Where(Alive).ToList();
                 r.graphicQueue.Clear();
+                r.graphicSet.Clear();
                 for (var u = CanvasUpdate.PreRender; u < CanvasUpdate.MaxUpdateValue; u++)
                     foreach (var e in graphics) Run(e, u);
                 foreach (var e in graphics) e.GraphicUpdateComplete();
@@ -126,16 +127,6 @@ namespace UnityEngine.UI
 
         private static int Depth(Transform t) { int d = 0; for (; t != null; t = t.parent) d++; return d; }
     }
-
-    public class ClipperRegistry
-    {
-        public static ClipperRegistry instance { get; } = new ClipperRegistry();
-        public static void Register(IClipper c) { }
-        public static void Unregister(IClipper c) { }
-        internal static void Cull() { }
-    }
-
-    public interface IClipper { void PerformClipping(); }
 
     // Fades of CanvasRenderer colours over virtual time (Graphic.CrossFadeColor / CrossFadeAlpha).
     internal static class Fades
@@ -604,20 +595,6 @@ namespace UnityEngine.UI
                 ApplyShadow(list, effectColor, list.Count - n, list.Count, effectDistance.x * x, effectDistance.y * y);
             vh.Clear();
             vh.AddUIVertexTriangleStream(list);
-        }
-    }
-
-    public class PositionAsUV1 : BaseMeshEffect
-    {
-        public override void ModifyMesh(VertexHelper vh)
-        {
-            var v = new UIVertex();
-            for (int i = 0; i < vh.currentVertCount; i++)
-            {
-                vh.PopulateUIVertex(ref v, i);
-                v.uv1 = new Vector2(v.position.x, v.position.y);
-                vh.SetUIVertex(v, i);
-            }
         }
     }
 }

@@ -114,7 +114,7 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged { get => changed; set => changed = value; }
         [Obsolete] public OnChangeEvent onValueChange { get => changed; set => changed = value; }
         public OnValidateInput onValidateInput { get; set; }
-        public int characterLimit { get => limit; set { limit = Math.Max(0, value); SetText(content, true); } }
+        public int characterLimit { get => limit; set { limit = Math.Max(0, value); UpdateLabel(); } }
         public LineType lineType { get; set; }
         public InputType inputType { get; set; }
         public bool readOnly { get; set; }
@@ -151,11 +151,11 @@ namespace UnityEngine.UI
                 };
                 if (value != ContentType.Custom && value != ContentType.Standard && value != ContentType.Autocorrected) lineType = LineType.SingleLine;
                 inputType = value == ContentType.Password || value == ContentType.Pin ? InputType.Password : value == ContentType.Autocorrected ? InputType.AutoCorrect : InputType.Standard;
-                SetText(content, true);
+                UpdateLabel();
             }
         }
 
-        public CharacterValidation characterValidation { get => validation; set { validation = value; SetText(content, true); } }
+        public CharacterValidation characterValidation { get => validation; set { validation = value; UpdateLabel(); } }
 
         public string text { get => content; set => SetText(value, true); }
         public void SetTextWithoutNotify(string input) => SetText(input, false);

@@ -11,8 +11,9 @@ using UnityEngine.EventSystems;
 namespace UnityEngine
 {
     [Serializable]
-    public class RectOffset
+    public class RectOffset : ICloneableStandIn
     {
+        object ICloneableStandIn.CloneForCopy() => new RectOffset(left, right, top, bottom);
         public int left, right, top, bottom;
         public RectOffset() { }
         public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
@@ -194,13 +195,14 @@ namespace UnityEngine.UI
         protected override void OnRectTransformDimensionsChange() => SetDirty();
         protected virtual void OnTransformChildrenChanged() => SetDirty();
 
-        // The engine tells a group when its children change; the stand-in looks once a frame.
+        // The engine tells a group when its children or its size change; the stand-in looks once a frame.
         internal static void MarkChangedGroups()
         {
             foreach (var g in live.ToArray())
             {
                 if (g == null || !g.isActiveAndEnabled) continue;
-                int sig = 17;
+                var size = g.rectTransform != null ? g.rectTransform.rect.size : Vector2.zero;
+                int sig = HashCode.Combine(size.x, size.y);
                 foreach (Transform t in g.transform) sig = sig * 31 + (t.gameObject.activeSelf ? t.GetInstanceID() : 0);
                 if (sig != g.childSignature) { g.childSignature = sig; g.SetDirty(); }
             }
@@ -575,7 +577,7 @@ namespace UnityEngine.UI
         public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
     }
 
-    public class RectMask2D : UIBehaviour, IClipper, ICanvasRaycastFilter
+    public class RectMask2D : UIBehaviour, ICanvasRaycastFilter
     {
         private readonly HashSet<IClippable> clippables = new HashSet<IClippable>();
         public Vector4 padding { get; set; }
@@ -583,7 +585,6 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
         public Rect canvasRect => rectTransform.rect;
         public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => true;
-        public virtual void PerformClipping() { }
         public void AddClippable(IClippable clippable) { if (clippable != null) clippables.Add(clippable); }
         public void RemoveClippable(IClippable clippable) { if (clippable != null) clippables.Remove(clippable); }
     }

@@ -46,8 +46,9 @@ namespace UnityEngine.UI
     }
 
     [Serializable]
-    public class AnimationTriggers
+    public class AnimationTriggers : ICloneableStandIn
     {
+        object ICloneableStandIn.CloneForCopy() => MemberwiseClone();
         public string normalTrigger { get; set; } = "Normal";
         public string highlightedTrigger { get; set; } = "Highlighted";
         public string pressedTrigger { get; set; } = "Pressed";
