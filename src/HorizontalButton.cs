@@ -66,7 +66,7 @@ public class HorizontalButton : MonoBehaviour
     private void SetVisual(string text, bool isActive)
     {
         // Labels containing "T" use the assessment sprites; all others use the lesson sprites.
-        bool hasT = text.Contains("T");
+        bool hasT = text.Contains("Т");
 
         imageIcon.sprite = hasT ? assessmentIcon : lessonIcon;
         imageOutline.sprite = hasT ? assessmentOutline : lessonOutline;

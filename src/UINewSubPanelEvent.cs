@@ -1,5 +1,6 @@
 using Syvovo;
 using Syvovo.Events;
+using UIPanel = Syvovo.UIPanel;
 
 /// <summary>
 /// Carries a sub-panel and whether it starts active. Clone must pass both fields along.

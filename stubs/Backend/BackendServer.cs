@@ -34,6 +34,9 @@ namespace Backend
         /// <summary>Raised for each mail the server would send (address, text), e.g. a password-reset token.</summary>
         public static event Action<string, string> MailSent;
 
+        /// <summary>What the game sent to the learning record store under xapi/ (method, resource, query, body).</summary>
+        public static readonly System.Collections.Concurrent.ConcurrentQueue<JsonObject> ExperienceApiRecords = new System.Collections.Concurrent.ConcurrentQueue<JsonObject>();
+
         /// <summary>
         /// Options: <c>--urls URL</c> (default http://127.0.0.1:5080), <c>--data DIR</c> (folder of the state
         /// file, default ./backend-data), <c>--content DIR</c> (folder served under /content/, default the
@@ -142,6 +145,18 @@ namespace Backend
                 tt.MapDelete("Task", (HttpContext ctx) => DeleteWhere(S.Tasks, "uuid", ctx.Request.Query["uuid"]));
                 tt.MapGet("Task/byClassId/{classId}", (string classId) => Read(() => Raw(Json.Array(S.Tasks.Where(t => Json.Same(Json.Str(t, "classId"), classId))))));
                 tt.MapPost("UserRates", WithBody(PostRate));
+
+                // ---- Learning record store (xAPI): statements, states and agent profiles, kept as sent ----
+                app.MapMethods("xapi/{**resource}", new[] { "POST", "PUT" }, async (HttpContext ctx) =>
+                {
+                    using var reader = new StreamReader(ctx.Request.Body, Encoding.UTF8);
+                    ExperienceApiRecords.Enqueue(new JsonObject
+                    {
+                        ["method"] = ctx.Request.Method, ["resource"] = (string)ctx.Request.RouteValues["resource"],
+                        ["query"] = ctx.Request.QueryString.Value, ["body"] = await reader.ReadToEndAsync(),
+                    });
+                    return Results.NoContent();
+                });
             }
 
             // ================= responses =================

@@ -19,21 +19,31 @@ namespace Game.Tests
         public static void EnsureStarted()
         {
             if (app != null) return;
-            var data = Path.Combine(Path.GetTempPath(), "game-tests", "backend-" + Guid.NewGuid().ToString("N"));
-            app = Backend.BackendServer.Build(new[] { "--urls", "http://127.0.0.1:0", "--data", data });
+            var root = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            var content = Path.Combine(root, "content");
+            app = Backend.BackendServer.Build(new[] { "--urls", "http://127.0.0.1:0", "--data", Path.Combine(root, "backend"), "--content", content });
             app.StartAsync().GetAwaiter().GetResult();
             Url = app.Urls.First().TrimEnd('/');
 
-            var source = Path.Combine(AppContext.BaseDirectory, "Resources");
-            var copy = Path.Combine(Path.GetTempPath(), "game-tests", "resources-" + Guid.NewGuid().ToString("N"));
-            foreach (var file in Directory.Exists(source) ? Directory.GetFiles(source, "*", SearchOption.AllDirectories) : Array.Empty<string>())
+            // The settings and the served data name the server's address: copies name the test's port.
+            CopyWithAddress(Path.Combine(AppContext.BaseDirectory, "Data"), content);
+            var resources = Path.Combine(root, "resources");
+            CopyWithAddress(Path.Combine(AppContext.BaseDirectory, "Resources"), resources);
+            Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", resources);
+        }
+
+        private static void CopyWithAddress(string source, string target)
+        {
+            Directory.CreateDirectory(target);
+            if (!Directory.Exists(source)) return;
+            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
             {
-                var target = Path.Combine(copy, Path.GetRelativePath(source, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.WriteAllText(target, File.ReadAllText(file).Replace(SettingsAddress, Url));
+                var to = Path.Combine(target, Path.GetRelativePath(source, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                var ext = Path.GetExtension(file);
+                if (ext == ".json" || ext == ".txt" || ext == ".csv") File.WriteAllText(to, File.ReadAllText(file).Replace(SettingsAddress, Url));
+                else File.Copy(file, to);
             }
-            Directory.CreateDirectory(copy);
-            Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", copy);
         }
     }
 }

@@ -41,5 +41,13 @@ namespace Game.Tests
         }
 
         public string Tree() => Do("tree");
+
+        /// <summary>Confirms and starts the grade download that the game asks for, when its panel is open.</summary>
+        public void AcceptDownload()
+        {
+            if (!Tree().Contains("DownloadableContentView/confirmButton  [button]")) return;
+            Do("click DownloadableContentView/confirmButton");
+            Do("click DownloadableContentView/startDownloadButton");
+        }
     }
 }

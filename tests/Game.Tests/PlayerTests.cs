@@ -14,7 +14,7 @@ namespace Game.Tests
         public void StartsOnTheFirstSceneAndAnswersCommands()
         {
             var game = new GameHarness().Start();
-            Assert.Equal("scene: Startup", game.Do("scene").Trim());
+            Assert.Equal("scene: ChooseContext", game.Do("scene").Trim());
             Assert.Contains("SceneContext", game.Tree());
             Assert.StartsWith("error: no active object", game.Do("click Nowhere").Trim());
             Assert.False(game.Player.Execute("quit"));

@@ -223,7 +223,7 @@ namespace ALVERIX.Tutorial
             TeacherToolContext.ArrowHint.Hide();
 
             await Context.WaitForButtonClick(_dashboard.TagManager.Tags.FirstOrDefault().Button,
-                focusMaskConfig: Controller.FocusMaskConfigs[4]);
+                config: Controller.FocusMaskConfigs[4]);
 
             foreach (var studentListItem in _dashboard.StudentList.Items)
             {

@@ -58,7 +58,7 @@ namespace ALVERIX.Tutorial
             Context.HideAfterDelay(Controller.CancelTutorialButton.gameObject);
             
             await Context.WaitForButtonClick(_dashboard.AddGroupButton, 
-                focusMaskConfig: Controller.FocusMaskConfigs[0]);
+                config: Controller.FocusMaskConfigs[0]);
             
             Controller.CancelTutorialButton.gameObject.SetActive(false);
             

@@ -1,8 +1,8 @@
-using ALVERIX.Time;
+// using ALVERIX.Time;
 using ALVERIX.UI.Screens.TeachersTool;
 using ALVERIX.UI.Screens.TeachersTool.Pages;
 using ALVERIX.UI.Screens.TeachersTool.StudentManager;
-using ALVERIX.UI.Screens.TeachersTool.Tools;
+// using ALVERIX.UI.Screens.TeachersTool.Tools;
 using Cysharp.Threading.Tasks;
 using System;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using ALVERIX.Time;
+// using ALVERIX.Time;
 using ALVERIX.UI.Screens.TeachersTool;
 using Cysharp.Threading.Tasks;
 using System;

@@ -110,7 +110,7 @@ namespace ALVERIX.Tutorial
         /// <summary>
         /// These steps replay on a repeat tap until a highlight appears or the target is used.
         /// </summary>
-        public void ActivateRepeating(TutorialStepSO[] stepsForRepeat)
+        public void ActivateRepeating(params TutorialStepSO[] stepsForRepeat)
         {
             _stepsForRepeat = stepsForRepeat;
         }
@@ -159,7 +159,7 @@ namespace ALVERIX.Tutorial
             // Stops the countdown so the highlight cannot appear after the tap.
             cts.Cancel();
             DeactivateRepeating();
-            Controller.FocusMask.Hide(isAnimated: true);
+            Controller.FocusMask.Hide(immediately: false);
             DestroyOverridenComponents();
         }
         
@@ -187,7 +187,7 @@ namespace ALVERIX.Tutorial
             
             cts.Cancel();
             DeactivateRepeating();
-            Controller.FocusMask.Hide(isAnimated: true);
+            Controller.FocusMask.Hide(immediately: false);
             DestroyOverridenComponents();
         }
         public async UniTask WaitForButtonClick(Button button, RectTransform customFocusMaskTransform = null, bool keepOriginalSize = false, bool squareCutout = false, FocusMaskConfigSO config = null)
@@ -205,7 +205,7 @@ namespace ALVERIX.Tutorial
             
             cts.Cancel();
             DeactivateRepeating();
-            Controller.FocusMask.Hide(isAnimated: true);
+            Controller.FocusMask.Hide(immediately: false);
             DestroyOverridenComponents();
         }
         
@@ -311,7 +311,7 @@ namespace ALVERIX.Tutorial
             {
                 // Once the highlight shows, replay is turned off.
                 DeactivateRepeating();
-                Controller.FocusMask.ShowFor(target, keepOriginalSize, squareCutout, config, horizontalInCenter: false);        
+                Controller.FocusMask.ShowFor(target, keepOriginalSize, squareCutout, config);        
             }
         }
         
@@ -349,7 +349,7 @@ namespace ALVERIX.Tutorial
             
             cts.Cancel();
             DeactivateRepeating();
-            Controller.FocusMask.Hide(isAnimated: true);
+            Controller.FocusMask.Hide(immediately: false);
             DestroyOverridenComponents();
             
             return clickedButton;

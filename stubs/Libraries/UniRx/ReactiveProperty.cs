@@ -24,8 +24,11 @@ namespace UniRx
         private readonly List<IObserver<T>> observers = new List<IObserver<T>>();
         private bool disposed;
 
-        public ReactiveProperty() : this(default) { }
-        public ReactiveProperty(T initialValue) { value = initialValue; }
+        private bool hasValue;
+
+        // A property made without a value publishes nothing on subscribe until one is set, as in UniRx.
+        public ReactiveProperty() { }
+        public ReactiveProperty(T initialValue) { value = initialValue; hasValue = true; }
 
         protected virtual IEqualityComparer<T> EqualityComparer => EqualityComparer<T>.Default;
 
@@ -34,16 +37,17 @@ namespace UniRx
             get => value;
             set
             {
-                if (EqualityComparer.Equals(this.value, value)) return;
+                if (hasValue && EqualityComparer.Equals(this.value, value)) return;
                 SetValueAndForceNotify(value);
             }
         }
 
-        bool IReadOnlyReactiveProperty<T>.HasValue => true;
+        public bool HasValue => hasValue;
 
         public void SetValueAndForceNotify(T value)
         {
             this.value = value;
+            hasValue = true;
             if (disposed) return;
             foreach (var o in Snapshot()) o.OnNext(value);
         }
@@ -53,7 +57,7 @@ namespace UniRx
             if (observer == null) throw new ArgumentNullException(nameof(observer));
             if (disposed) { observer.OnCompleted(); return Disposable.Empty; }
             lock (observers) observers.Add(observer);
-            observer.OnNext(value);
+            if (hasValue) observer.OnNext(value);
             return Disposable.Create(() => { lock (observers) observers.Remove(observer); });
         }
 

@@ -1,6 +1,6 @@
 using System;
 using Cysharp.Threading.Tasks;
-using ALVERIX.DynamicData;
+// using ALVERIX.DynamicData;
 using ALVERIX.Tutorial;
 using ALVERIX.Utils;
 using Syvovo.ScreenTransition;
@@ -161,7 +161,7 @@ namespace ALVERIX.UI.Screens
         private async UniTask HandleLaunchExercise(ButtonConfig exercise)
         {
             await globalLoaderView.ShowAsync(animate: false);
-            await exerciseLaunchCommandFactory.Create(exercise.ExerciseId)
+            await exerciseLaunchCommandFactory.Create(exercise.ExerciseId, null, null, null)
                                               .ExecuteAndWait(ExerciseMode.TeacherPreview);
             await globalLoaderView.HideAsync(animate: false);
         }

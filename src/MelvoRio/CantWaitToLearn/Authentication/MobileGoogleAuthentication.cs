@@ -19,6 +19,7 @@ namespace MelvoRio.CantWaitToLearn.Authentication
         [Inject] private DemoMode demoMode;
         [Inject] private NotificationDialog notificationDialog;
         [Inject] private IEventDispatcher eventDispatcher;
+        [Inject] private AccessTokenRefresher accessTokenRefresher;
 
         protected GoogleAuth auth;
 
@@ -86,6 +87,7 @@ namespace MelvoRio.CantWaitToLearn.Authentication
             var decodedToken = DecodeToken(token);
 
             LogIfDemo("Google token received, expires at: " + decodedToken.ExpiresAt.ToString("o"));
+            accessTokenRefresher.SetToken(decodedToken, null);
 
             var httpClient = new HttpClient();
             var userInfoEndpoint = "https://www.googleapis.com/oauth2/v1/userinfo";

@@ -61,7 +61,7 @@ namespace MelvoRio.CantWaitToLearn.Authentication
                     string innerText = match.Groups[3].Value;
 
                     // Replace only the innerText within the tag
-                    string localizedText = Localization.Get(localizationKey);
+                    string localizedText = Polyglot.Localization.Get(localizationKey);
                     // Replaces every occurrence of the inner text in the element, including any in
                     // its attributes.
                     return fullMatch.Replace(innerText, localizedText);

@@ -18,6 +18,8 @@ using UniRx;
 
 namespace MelvoRio.CantWaitToLearn.DownloadableContent
 {
+    using Programme = MelvoRio.CantWaitToLearn.Programme.Model.Programme;
+
     /// <summary>
     /// Handles the menu where users can choose which programmes to download,
     /// or where users can confirm which programmes to download (when entering a programme without downloaded content)
@@ -266,7 +268,7 @@ namespace MelvoRio.CantWaitToLearn.DownloadableContent
                         .Subscribe(isOn =>
                         {
                             gradeToggle.ShowDownloadIcon(isOn);
-                            UpdateChunk(selectionView.ProgrammeContentStatus, gradeToggle.ChunkStatus, isOn ? IChunkStatus.ChunkAction.Download : IChunkStatus.ChunkAction.DoNothing);
+                            UpdateChunk(selectionView.ProgrammeContentStatus, gradeToggle.ChunkStatus, isOn ? IChunkStatus.ChunkAction.Download : IChunkStatus.ChunkAction.None);
                         })
                         .AddTo(this);
                 }
@@ -302,7 +304,7 @@ namespace MelvoRio.CantWaitToLearn.DownloadableContent
             // pending action, so Confirm can finish with DownloadFinished and no transfer.
             var shouldShow = programmeStatuses.Sum(programmeStatus => programmeStatus.GetTotalDownloadSizeBytes()) > 0
                 || programmeStatuses.SelectMany(programmeStatus => programmeStatus.ChunkStatuses)
-                    .Any(chunkStatus => chunkStatus.IsLocallyAvailable || chunkStatus.ActionToPerform != IChunkStatus.ChunkAction.DoNothing)
+                    .Any(chunkStatus => chunkStatus.IsLocallyAvailable || chunkStatus.ActionToPerform != IChunkStatus.ChunkAction.None)
                 || canContinueWithoutDownloading;
             
             view.ShowConfirmButton(shouldShow);

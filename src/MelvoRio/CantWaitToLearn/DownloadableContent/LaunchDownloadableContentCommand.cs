@@ -9,6 +9,8 @@ using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.DownloadableContent
 {
+    using Programme = MelvoRio.CantWaitToLearn.Programme.Model.Programme;
+
     public class LaunchDownloadableContentCommand
     {
         public class Factory : PlaceholderFactory<LaunchDownloadableContentCommand> { }

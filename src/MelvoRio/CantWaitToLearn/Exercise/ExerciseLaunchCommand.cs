@@ -57,7 +57,7 @@ namespace MelvoRio.CantWaitToLearn.Exercise
             var exerciseConfig = configProvider.GetExerciseConfig(args.ExerciseId);
 
            //ordered exercise
-            if (exerciseConfig.ExerciseType == EExerciseType.OrderedExercise)
+            if (exerciseConfig.ExerciseType == ExerciseType.OrderedExercise)
             {
                 // Fire-and-forget so the caller can await the result task directly; scene loading
                 // and unloading continue in the background.

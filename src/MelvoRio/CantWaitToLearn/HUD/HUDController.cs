@@ -502,7 +502,7 @@ namespace MelvoRio.CantWaitToLearn.HUD
             if (!gameContextController.IsInClassroomMode & isCurrentGradeDownloaded & !demoGradeCompleted)
             {
                 ButtonConfig demo = gradeDataProvider.DemoExercise;
-                ExerciseResult result = await exerciseLaunchCommandFactory.Create(demo.ExerciseId).ExecuteAndWait(ExerciseMode.Demo);
+                ExerciseResult result = await exerciseLaunchCommandFactory.Create(demo.ExerciseId, null, null, gradeDataProvider.LessonByExerciseId(demo.ExerciseId)).ExecuteAndWait(ExerciseMode.Demo);
                 // Leaving the demo unfinished logs the user out and returns to the account screen
                 // instead of entering the new programme.
                 if (result.CompletionStatus == ExerciseResult.CompletionState.Incomplete)

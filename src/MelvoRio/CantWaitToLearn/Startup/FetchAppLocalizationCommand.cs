@@ -32,7 +32,7 @@ namespace MelvoRio.CantWaitToLearn.Startup
             Uri uri = new Uri(UrlUtils.UrlCombine(remoteConfig.RemoteContentHostAddress, remoteConfig.LocalizationFileAddress));
             // The URL is the remote host joined with the localization file address from the remote
             // config, so the remote config must be loaded first.
-            WebRequest request = new WebRequest(uri);
+            WebRequest request = new WebRequest(uri, Best.HTTP.HTTPMethods.Get);
             await request.Send();
 
             if (request.IsSuccess)

@@ -13,7 +13,7 @@ using RSG;
 using UnityEngine;
 using UnityEngine.Networking;
 using MelvoRio.CantWaitToLearn.Content;
-using MelvoRio.CantWaitToLearn.Extensions;
+using MelvoRio.CantWaitToLearn.Utils;
 using MelvoRio.CantWaitToLearn.FileSystem.Util;
 using MelvoRio.CantWaitToLearn.Localization;
 using MelvoRio.CantWaitToLearn.Network;
@@ -80,7 +80,7 @@ namespace MelvoRio.CantWaitToLearn.Startup
         {
             // Fetch remote manifest
             Uri uri = new Uri(UrlUtils.UrlCombine(hostUrl, manifestEndpoint));
-            WebRequest request = new WebRequest(uri);
+            WebRequest request = new WebRequest(uri, HTTPMethods.Get);
             await request.Send();
             if (request.IsSuccess)
             {

@@ -4,9 +4,9 @@ using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;
-using MelvoRio.CantWaitToLearn.General;
-using MelvoRio.CantWaitToLearn.FirestoreStorage.Providers;
-using MelvoRio.CantWaitToLearn.TeacherScreen.SubPages;
+// using MelvoRio.CantWaitToLearn.General;
+// using MelvoRio.CantWaitToLearn.FirestoreStorage.Providers;
+// using MelvoRio.CantWaitToLearn.TeacherScreen.SubPages;
 using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.TeacherScreen

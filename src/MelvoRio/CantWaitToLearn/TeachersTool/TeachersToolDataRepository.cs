@@ -13,7 +13,7 @@ using MelvoRio.CantWaitToLearn.TeachersTool;
 using MelvoRio.CantWaitToLearn.TeachersTool.Model;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
-using MelvoRio.CantWaitToLearn.Workflow.Services;
+// using MelvoRio.CantWaitToLearn.Workflow.Services;
 using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.TeachersTool

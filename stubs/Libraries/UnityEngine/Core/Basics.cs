@@ -91,7 +91,18 @@ namespace UnityEngine
         public static event Action<bool> focusChanged;
         public static event Action<string, string, LogType> logMessageReceived { add => Debug.LogMessage += value; remove => Debug.LogMessage -= value; }
 
-        public static void Quit() { QuitRequested = true; quitting?.Invoke(); }
+        public static void Quit()
+        {
+            QuitRequested = true;
+            quitting?.Invoke();
+            foreach (var b in Object.FindObjectsOfType<MonoBehaviour>(true)) Lifecycle.InvokeMessage(b, "OnApplicationQuit");
+        }
+
+        // The program goes to the background (false) or comes back (true), as a device would report it.
+        public static void SetFocus(bool hasFocus)
+        {
+            focusChanged?.Invoke(hasFocus);
+        }
         public static void Quit(int exitCode) => Quit();
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
         internal static void ResetQuit() => QuitRequested = false;

@@ -188,27 +188,46 @@ namespace UnityEngine
             }
         }
 
+        // Real milliseconds without any post or I/O event before the program counts as idle (a response
+        // is read and handed back a little after its request ends).
+        public static int QuietMilliseconds = 100;
+
         // Runs frames until the program is idle, or until maxSeconds of virtual time (or maxRealSeconds) pass.
         // Returns true when it ended idle.
         public static bool RunUntilIdle(float maxSeconds = 30f, float maxRealSeconds = 60f)
         {
             if (SynchronizationContext.Current != MainContext) AttachToCurrentThread();
+            MarkActivity();
             float end = Time.time + maxSeconds;
             var real = Stopwatch.StartNew();
             int quietFrames = 0;
             while (Time.time < end && real.Elapsed.TotalSeconds < maxRealSeconds)
             {
-                // While real I/O is in flight and nothing is queued, wait for it rather than spend virtual time.
-                if (!MainContext.HasWork && (PendingIO > 0 || MsSinceActivity < 15))
+                // While real I/O is in flight (or just ended) and nothing is queued, wait for it rather than spend virtual time.
+                if (!MainContext.HasWork && (PendingIO > 0 || MsSinceActivity < QuietMilliseconds))
                 {
-                    MainContext.WaitForWork(5);
-                    if (!MainContext.HasWork && PendingIO > 0) continue;
+                    // Frames still run for what needs them, but no faster than the I/O lets real time pass.
+                    MainContext.WaitForWork(IsBusyWithFrames ? 10 : 5);
+                    if (!MainContext.HasWork && !IsBusyWithFrames) continue;
                 }
                 RunFrame();
-                if (IsBusy || MsSinceActivity < 15) quietFrames = 0;
+                if (IsBusy || MsSinceActivity < QuietMilliseconds) quietFrames = 0;
                 else if (++quietFrames >= 3) return true;
             }
             return false;
+        }
+
+        // Work that needs frames to finish (timed waits, tweens, scene loads): frames run even while I/O is pending.
+        private static bool IsBusyWithFrames
+        {
+            get
+            {
+                if (SceneManager.HasPendingLoads || Lifecycle.HasPendingStarts) return true;
+                if (timers.Any(t => t.due <= Time.time + IdleHorizon) || Coroutines.HasTimedWaitWithin(IdleHorizon)) return true;
+                foreach (var s in BusySources.ToArray())
+                    if (s()) return true;
+                return false;
+            }
         }
 
         // Runs frames for the given virtual seconds (the player's `wait`), waiting for real I/O as it goes.
@@ -219,7 +238,7 @@ namespace UnityEngine
             var real = Stopwatch.StartNew();
             while (Time.time < end && real.Elapsed.TotalSeconds < 120)
             {
-                if (!MainContext.HasWork && PendingIO > 0) { MainContext.WaitForWork(5); if (!MainContext.HasWork) continue; }
+                if (!MainContext.HasWork && PendingIO > 0) { MainContext.WaitForWork(IsBusyWithFrames ? 10 : 5); if (!MainContext.HasWork && !IsBusyWithFrames) continue; }
                 RunFrame();
             }
         }
@@ -241,30 +260,23 @@ namespace UnityEngine
         public static event Action ResetHooks;
     }
 
-    // Counts the HttpClient requests in flight (RestSharp and the web stand-ins go through HttpClient).
-    internal sealed class HttpActivityObserver : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    // Counts the HTTP requests in flight (HttpClient, HttpWebRequest under RestSharp, the web stand-ins) from
+    // the runtime's own "System.Net.Http" events.
+    internal sealed class HttpActivityObserver : System.Diagnostics.Tracing.EventListener
     {
-        private static bool installed;
+        private static HttpActivityObserver instance;
 
-        public static void Install()
+        public static void Install() => instance ??= new HttpActivityObserver();
+
+        protected override void OnEventSourceCreated(System.Diagnostics.Tracing.EventSource source)
         {
-            if (installed) return;
-            installed = true;
-            DiagnosticListener.AllListeners.Subscribe(new HttpActivityObserver());
+            if (source.Name == "System.Net.Http") EnableEvents(source, System.Diagnostics.Tracing.EventLevel.Informational);
         }
 
-        public void OnNext(DiagnosticListener listener)
+        protected override void OnEventWritten(System.Diagnostics.Tracing.EventWrittenEventArgs e)
         {
-            if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this, (name, a, b) => true);
+            if (e.EventName == "RequestStart") EngineLoop.BeginIO();
+            else if (e.EventName == "RequestStop") EngineLoop.EndIO();
         }
-
-        public void OnNext(KeyValuePair<string, object> e)
-        {
-            if (e.Key == "System.Net.Http.HttpRequestOut.Start") EngineLoop.BeginIO();
-            else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") EngineLoop.EndIO();
-        }
-
-        public void OnCompleted() { }
-        public void OnError(Exception error) { }
     }
 }

@@ -117,17 +117,18 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
 
+        // The object itself is searched whatever its state (as Unity does); children only when active, unless asked.
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
             var result = new List<Component>();
-            CollectInChildren(this, type, includeInactive, result);
+            CollectInChildren(this, type, includeInactive, result, true);
             return result.ToArray();
         }
 
-        private static void CollectInChildren(GameObject go, Type type, bool includeInactive, List<Component> result)
+        private static void CollectInChildren(GameObject go, Type type, bool includeInactive, List<Component> result, bool self = false)
         {
             if (go.destroyed) return;
-            if (!includeInactive && !go.activeSelfFlag) return;
+            if (!self && !includeInactive && !go.activeSelfFlag) return;
             foreach (var c in go.components) if (!c.destroyed && type.IsInstanceOfType(c)) result.Add(c);
             foreach (var child in go.transform.Children) CollectInChildren(child.gameObject, type, includeInactive, result);
         }

@@ -122,6 +122,7 @@ namespace UnityEngine
             foreach (var go in SceneManager.AllLiveRootObjects())
             foreach (var c in go.GetComponentsInChildren(typeof(Component), includeInactive))
             {
+                if (!includeInactive && !c.gameObject.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(c)) result.Add(c);
                 else if (type == typeof(GameObject) && c is Transform t) result.Add(t.gameObject);
             }

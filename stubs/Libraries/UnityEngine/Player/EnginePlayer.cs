@@ -175,14 +175,17 @@ namespace UnityEngine
             return string.Join("/", parts);
         }
 
-        // An active object by its full path, else the first whose path ends with "/PATH".
+        // An active object by its full path, else the first whose path ends with "/PATH"; "PATH#N" takes the
+        // N-th (from 0) of the objects with that path.
         public static GameObject Find(string path)
         {
+            int nth = 0, hash = path.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth)) path = path.Substring(0, hash);
             path = path.Trim('/');
             var all = ActiveObjects().ToList();
-            return all.FirstOrDefault(g => PathOf(g) == path)
-                   ?? all.FirstOrDefault(g => PathOf(g).EndsWith("/" + path, StringComparison.Ordinal))
-                   ?? throw new ArgumentException("no active object at " + path);
+            var exact = all.Where(g => PathOf(g) == path).ToList();
+            var matches = exact.Count > 0 ? exact : all.Where(g => PathOf(g).EndsWith("/" + path, StringComparison.Ordinal)).ToList();
+            return nth < matches.Count ? matches[nth] : throw new ArgumentException("no active object at " + path);
         }
 
         // ---- acting ----

@@ -1,6 +1,6 @@
 using ALVERIX.UI.Screens.TeachersTool.InfoPanel.Views;
 using ALVERIX.Utils;
-using MelvoRio.CantWaitToLearn.Control;
+// using MelvoRio.CantWaitToLearn.Control;
 using MelvoRio.CantWaitToLearn.Exercise;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.Programme.Model;
@@ -10,7 +10,7 @@ using MelvoRio.CantWaitToLearn.TeachersTool.Model;
 using MelvoRio.CantWaitToLearn.User.Services;
 using Zenject;
 using ALVERIX.UI.Screens.TeachersTool.Header;
-using MelvoRio.CantWaitToLearn.SceneLoading;
+// using MelvoRio.CantWaitToLearn.SceneLoading;
 
 namespace ALVERIX.UI.Screens.TeachersTool
 {

@@ -1,6 +1,6 @@
 using ALVERIX.UI.Screens.TeachersTool.InfoPanel.Views.Components;
 using System.Linq;
-using MelvoRio.CantWaitToLearn.Control;
+// using MelvoRio.CantWaitToLearn.Control;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.TeachersTool;
 using MelvoRio.CantWaitToLearn.TeachersTool.Model;

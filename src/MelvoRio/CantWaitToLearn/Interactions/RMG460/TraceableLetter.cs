@@ -15,7 +15,7 @@ namespace MelvoRio.CantWaitToLearn.Interactions.RMG460
     /// </summary>
     public class TraceableLetter : MonoBehaviour
     {
-        [SerializeField] public char CharacterId => character;
+        public char CharacterId => character;
         public char Character => character;
         public IReactiveProperty<bool> IsCompletedRX { get; } = new ReactiveProperty<bool>();
         

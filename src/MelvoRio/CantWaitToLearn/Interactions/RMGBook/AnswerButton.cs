@@ -4,7 +4,7 @@ using UniRx;
 using Zenject;
 using TMPro;
 using MelvoRio.CantWaitToLearn.Colors;
-using MelvoRio.CantWaitToLearn.Interactions.ReadingContent.BookData.PageQuestion;
+using static MelvoRio.CantWaitToLearn.Interactions.ReadingContent.BookData.PageQuestion;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.RMGBook
 {

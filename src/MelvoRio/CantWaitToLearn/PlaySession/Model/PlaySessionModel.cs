@@ -58,8 +58,9 @@ namespace MelvoRio.CantWaitToLearn.PlaySession.Model
                 // Frozen at the last suspend, minus earlier suspended time. Example: start 10:00,
                 // suspended 5 minutes before, last suspend 10:30 gives 25 minutes.
                 if (State == PlaySessionState.SUSPENDED) return LastSuspend.Value - Start - TimeThatSessionWasSuspended;
-                // PLAYING and ENDED keep counting to now and ignore both suspended time and End.
-                if (State == PlaySessionState.ENDED || State == PlaySessionState.PLAYING) return DateTime.Now - Start;
+                // PLAYING counts to now and ENDED to End, both less the time spent suspended.
+                if (State == PlaySessionState.ENDED) return End.Value - Start - TimeThatSessionWasSuspended;
+                if (State == PlaySessionState.PLAYING) return DateTime.Now - Start - TimeThatSessionWasSuspended;
                 return TimeSpan.Zero;
             }
         }
@@ -84,7 +85,7 @@ namespace MelvoRio.CantWaitToLearn.PlaySession.Model
         {
 
             // A session starts once only; ended sessions cannot be restarted.
-            if (State != PlaySessionState.IDLE)
+            if (State != PlaySessionState.UNKNOWN)
             {
                 Debug.LogWarning(
                     "[PlaySessionModel] Tried starting a play session that was already started or ended! Ignoring request...");
@@ -109,7 +110,7 @@ namespace MelvoRio.CantWaitToLearn.PlaySession.Model
             State = PlaySessionState.SUSPENDED;
         }
         /// <summary>
-        /// Does not add the time spent suspended to TimeThatSessionWasSuspended.
+        /// Adds the time spent suspended to TimeThatSessionWasSuspended.
         /// </summary>
         public void ResumeSession()
         {
@@ -120,6 +121,7 @@ namespace MelvoRio.CantWaitToLearn.PlaySession.Model
                 return;
             }
 
+            TimeThatSessionWasSuspended += DateTime.Now - LastSuspend.Value;
             State = PlaySessionState.PLAYING;
         }
 
@@ -131,6 +133,7 @@ namespace MelvoRio.CantWaitToLearn.PlaySession.Model
                 Debug.LogWarning("[PlaySessionModel] Tried ending a play session that was already ended! Ignoring request...");
                 return;
             }
+            if (State == PlaySessionState.SUSPENDED) TimeThatSessionWasSuspended += at - LastSuspend.Value;
             End = at;
             State = PlaySessionState.ENDED;
         }

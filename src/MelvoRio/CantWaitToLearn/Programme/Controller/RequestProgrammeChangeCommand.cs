@@ -151,7 +151,7 @@ namespace MelvoRio.CantWaitToLearn.Programme.Controller
             if (!await programmeProgress.HasProgressForUser(userService.Profile.PlayerGuid.Value)) return false;
 
             var progress = await programmeProgress.GetProgressForUser(userService.Profile.PlayerGuid.Value);
-            return progress.PlayerGrade != null && progress.PlayerGrade > 0;
+            return progress.PlayerGrade != null && progress.PlayerGrade.Value > 0;
         }
 
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Cysharp.Threading.Tasks;
 using MelvoRio.CantWaitToLearn.Colors;
 using MelvoRio.CantWaitToLearn.Content;

@@ -147,7 +147,7 @@ namespace MelvoRio.CantWaitToLearn.User.Controllers
         public void SetPlayingPlace(PlayingPlace playingPlace)
         {
             if (playingPlace == null) {
-                profile.PlayerPlayingPlace.Value = null;
+                profile.PlayerPlayingPlace.Value = default;
             } else {
                 profile.PlayerPlayingPlace.Value = playingPlace;
             }

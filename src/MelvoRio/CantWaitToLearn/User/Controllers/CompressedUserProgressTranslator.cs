@@ -74,9 +74,9 @@ namespace MelvoRio.CantWaitToLearn.User.Controllers
 
                     if (assessmentExerciseProgress.RemainingAttempts <= 0)
                     {
-                        // This field is spelled differently from mistakesMade, which the packer
-                        // reads.
-                        exerciseProgress.incorrectIteractions = NumberOfMistakesToFailAssessments - assessmentExerciseProgress.RemainingAttempts;
+                        // Both counters are set, as SetAssessementFailed does, since the packer
+                        // reads mistakesMade.
+                        exerciseProgress.mistakesMade = exerciseProgress.incorrectIteractions = NumberOfMistakesToFailAssessments - assessmentExerciseProgress.RemainingAttempts;
                         exerciseProgress.IsCompleted = false;
                     }
                 }

@@ -3,6 +3,7 @@ using _UkraineMath.Scripts.Login.Model;
 using _UkraineMath.Scripts.Remote.User;
 using _UkraineMath.Scripts.StudentRegistration.Model;
 using _UkraineMath.Scripts.TeacherRegistration.Model;
+using _UkraineMath.Scripts.Registration.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

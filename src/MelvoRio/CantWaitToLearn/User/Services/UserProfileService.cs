@@ -11,12 +11,12 @@ namespace MelvoRio.CantWaitToLearn.User.Services
         private IUserDataProvider userDataProvider;
 
         /// <summary>
-        /// Loads the profile via GetUserProfile, which takes no guid, then saves it under the given
+        /// Loads the profile with the given guid, then saves it under the same
         /// guid.
         /// </summary>
         public async void UpdateUserProfileName(Guid userGuid, string name)
         {
-            var userdata = await userDataProvider.GetUserProfile();
+            var userdata = userDataProvider.GetUserProfileByPlayerGuid(userGuid);
             userdata.PlayerName.Value = name;
 
             userDataProvider.SaveUserProfile(userGuid, userdata);

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using ALVERIX.UI.Screens.TeachersTool.Sidebar;
+using ALVERIX.UI.Screens.TeachersTool;
 using ALVERIX.UI.Screens.TeachersTool.StudentManager;
 using Cysharp.Threading.Tasks;
 using Sirenix.Utilities;

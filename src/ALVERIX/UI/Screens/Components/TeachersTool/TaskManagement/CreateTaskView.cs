@@ -4,7 +4,7 @@ using System.Linq;
 using Cysharp.Threading.Tasks;
 using ALVERIX.UI.Screens.TeachersTool;
 using ALVERIX.UI.Screens.TeachersTool.Pages;
-using ALVERIX.UI.Screens.TeachersTool.Popups;
+// using ALVERIX.UI.Screens.TeachersTool.Popups;
 using Polyglot;
 using TMPro;
 using UI.Dates;
@@ -14,7 +14,7 @@ using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
 using MelvoRio.CantWaitToLearn.TeachersTool.Model;
 using MelvoRio.CantWaitToLearn.Programme.Model;
-using MelvoRio.Utils;
+// using MelvoRio.Utils;
 
 namespace ALVERIX.UI.Screens.Components.TeachersTool.TaskManagement
 {

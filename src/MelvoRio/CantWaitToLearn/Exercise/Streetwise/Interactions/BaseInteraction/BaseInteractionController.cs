@@ -305,7 +305,7 @@ namespace MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteract
             data.IsSuccess = success;
             instructor.StopInstructions();
 
-            data.StateRX.Value = success ? InteractionState.Rewarded : InteractionState.Failed;
+            data.StateRX.Value = success ? InteractionState.Completed : InteractionState.GiveFeedbackFail;
 
             // Lives shown against MaxLives plus the launch's bonus lives.
             var currentLives = attemptSystemController.CurrentLivesRX.Value;
@@ -337,7 +337,7 @@ namespace MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteract
                     ProgrammeId = programmeId,
                     Lessons = new List<LessonProgress>()
                 };
-                var progressDTO = new ProgressDTO(uuid: System.Guid.NewGuid().ToString(),forStudentId: userId, forClassId: programmeId, progressData: newProgress);
+                var progressDTO = new ProgressDTO(uuid: System.Guid.NewGuid().ToString(),studentId: userId, programmeId: programmeId, data: newProgress);
                 _teacherToolStudentDataRepository.Data.Progress.Add(progressDTO);
             }
 

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace _UkraineMath.Scripts.StudentRegistration.View.Avatar._UkraineMath.Scripts.StudentRegistration.View.Avatar
+namespace _UkraineMath.Scripts.StudentRegistration.View.Avatar
 {
     /// <summary>
     /// Clickable avatar tile; it reports itself through AvatarSelected so a listener can read its

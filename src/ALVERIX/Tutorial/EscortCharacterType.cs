@@ -1,0 +1,9 @@
+namespace ALVERIX.Tutorial
+{
+    public enum EscortCharacterType
+    {
+        Male,
+        Female,
+        Sophia,
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+using System.Linq;
+using ALVERIX.UI.Screens.TeachersTool.InfoPanel.Views;
+using MelvoRio.CantWaitToLearn.Grades;
+using MelvoRio.CantWaitToLearn.TeachersTool;
+using MelvoRio.CantWaitToLearn.TeachersTool.Model;
+using Zenject;
+
+namespace ALVERIX.UI.Screens.TeachersTool
+{
+    /// <summary>
+    /// Dashboard state for a selected lesson: the students' success rates on it, its class-wide
+    /// figures and its exercises.
+    /// </summary>
+    public class LessonState : DashboardState
+    {
+        [Inject] private readonly ITeachersToolDataRepository dataRepository;
+
+        public override void SelectLesson(string lessonId)
+        {
+            // Clicking the selected lesson again returns to the class view.
+            if (Context.SelectedLessonId == lessonId)
+            {
+                Context.SelectedLessonId = string.Empty;
+                Context.SetState<ClassState>();
+                return;
+            }
+
+            Context.SelectedLessonId = lessonId;
+            Context.SetState<LessonState>();
+        }
+
+        public override void SelectStudent(string studentId)
+        {
+            if (string.IsNullOrEmpty(studentId)) return;
+            Context.SelectedStudentId = studentId;
+            Context.SetState<LessonStudentState>();
+        }
+
+        public override void SelectExercise(ButtonConfig exercise)
+        {
+            Context.SelectedExercise = exercise;
+            Context.SetState<LessonExerciseState>();
+        }
+
+        public override void TagClicked(string tagId)
+        {
+            if (tagId != LessonTagId) return;
+            Context.SelectedLessonId = string.Empty;
+            Context.SetState<ClassState>();
+        }
+
+        public override async void Set()
+        {
+            Context.SelectedStudentId = string.Empty;
+            Context.TagManager.ClearAll();
+            Context.TagManager.AddTag(LessonTagId, Context.GetLessonShortName());
+
+            Context.StudentList.ShowLessonProgress(Context.SelectedLessonId);
+
+            var classUserIds = Context.ClassUsers.Select(cu => cu.userUuid).ToList();
+            var rates = dataRepository.Data.UserRates
+                .Where(ur => ur.lessonId == Context.SelectedLessonId && classUserIds.Contains(ur.studentId))
+                .Where(ur => double.TryParse(ur.value, out _))
+                .GroupBy(ur => ur.param)
+                .Select(group => new UserRateDTO { param = group.Key, value = group.Sum(x => Convert.ToDouble(x.value)).ToString() });
+
+            var infoPanel = Context.InfoPanels.Select<LessonInfoPanel>();
+            infoPanel.Init(Context.GetLessonShortName(), rates);
+
+            // Exercises with progress of any class student get an outline.
+            var exercisesWithProgress = dataRepository.GetProgrammeProgress(Context.SelectedProgramme.Id)
+                .Where(p => classUserIds.Contains(p.StudentId))
+                .SelectMany(p => p.Lessons)
+                .Where(l => l.LessonId == Context.SelectedLessonId)
+                .SelectMany(l => l.Exercises)
+                .Select(e => e.ExerciseId);
+
+            infoPanel.ExerciseGrid.Clear();
+            await infoPanel.ExerciseGrid.AddRangeAsync(
+                Context.SelectedLesson.Configuration,
+                Context.SelectedLesson.IsAssessment ? Context.SelectedLesson.ShortName : null,
+                null,
+                exercisesWithProgress);
+            infoPanel.ExerciseGrid.IsInteractable = true;
+
+            Context.InfoPanels.Show<LessonInfoPanel>();
+        }
+
+        public override void Unset() { }
+    }
+}

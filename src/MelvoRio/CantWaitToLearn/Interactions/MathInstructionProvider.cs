@@ -1,0 +1,6 @@
+namespace MelvoRio.CantWaitToLearn.Interactions
+{
+    public class MathInstructionProvider : BaseInstructionProvider
+    {
+    }
+}

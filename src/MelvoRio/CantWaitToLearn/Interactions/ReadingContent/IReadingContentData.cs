@@ -1,0 +1,7 @@
+namespace MelvoRio.CantWaitToLearn.Interactions.ReadingContent
+{
+    public interface IReadingContentData
+    {
+        string Id { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace MelvoRio.CantWaitToLearn.Interactions.Shared.Feedback
+{
+    public enum CharacterAnim
+    {
+        Idle,
+        Talk,
+        Happy,
+        Sad,
+        Bounce,
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace MelvoRio.CantWaitToLearn.TeachersTool
+{
+    /// <summary>
+    /// The student's side of the teacher-tool service: classes, homework and start lessons.
+    /// </summary>
+    public interface ITeacherToolStudentDataRepository : IProgressData, IHomeworkData
+    {
+        StudentDataTT Data { get; }
+        List<string> GetLastUnlockedLesson(string programmeId);
+    }
+}

@@ -1,0 +1,4 @@
+// Imported by UserProfileController; nothing of it is used there.
+namespace MelvoRio.CantWaitToLearn.User.Managers
+{
+}

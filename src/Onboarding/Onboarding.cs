@@ -1,0 +1,4 @@
+// Imported by VirtualTeacherOnboardingView; nothing of it is used there.
+namespace Onboarding
+{
+}

@@ -1,0 +1,4 @@
+// Imported by TeacherSearchView; nothing of it is used there.
+namespace Syvovo.ScreenTransition.Polyglot
+{
+}

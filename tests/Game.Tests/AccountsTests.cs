@@ -1,0 +1,318 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The account scenes (choose context, registration, login, restore password, account entry,
+    /// profile, teacher search) driven through the player's commands against the server stand-in.
+    /// </summary>
+    public class AccountsTests
+    {
+        private static readonly HttpClient Http = new HttpClient();
+        private static readonly Random Random = new Random();
+
+        [Fact]
+        public void WithNoProfilesChooseContextOpensRegistrationAndLogin()
+        {
+            var game = Boot();
+            game.Do("click _registerWidgetView/RegisterStudentBtn");
+            Assert.Equal("scene: StudentRegistration", game.Do("scene").Trim());
+
+            game = Boot();
+            game.Do("click _registerWidgetView/RegisterTeacherBtn");
+            Assert.Equal("scene: TeacherRegistration", game.Do("scene").Trim());
+
+            game = Boot();
+            game.Do("click _registerWidgetView/LoginBtn");
+            Assert.Equal("scene: Login", game.Do("scene").Trim());
+        }
+
+        [Fact]
+        public void StudentRegistersThroughEveryStepAndLandsInProgramme()
+        {
+            var email = $"student-{Uid()}@example.com";
+            var game = Registration("RegisterStudentBtn");
+            PassCaregiverLock(game);
+            game.Do("click _stepAgreementView/Agree");
+            game.Do("type _stepName/_nameInput Оленка");
+            game.Do("click _stepName/Next");
+            game.Do("click _stepDoYouNeedPassword/Agree");
+            game.Do("type _stepPassword/_password secret1");
+            game.Do("type _stepPassword/_confirmPassword secret1");
+            game.Do("click _stepPassword/Next");
+            game.Do("click _stepEmail/Agree");
+            game.Do($"type _stepEmail/_email {email}");
+            game.Do("click _stepEmail/Confirm");
+            game.Do("type _stepAge/_ageInput 8");
+            game.Do("click _stepAge/Next");
+            game.Do("click _stepGender/Female");
+            var place = Regex.Match(game.Tree(), @"_stepWherePlay/_wherePlayGroup/(\w+)").Groups[1].Value;
+            game.Do($"toggle _stepWherePlay/_wherePlayGroup/{place}");
+            game.Do("click _stepWherePlay/Next");
+            game.Do("click _stepAvatarSelection/_avatarContainer/_content/avatar-2/_button");
+            game.Do("click _stepAvatarSelection/Next");
+            // The step's own gate, unless the registration tutorial (playing on a new device) skipped it.
+            PassCaregiverLock(game, required: false);
+            game.Do("click _stepSelectStudyProgramm/NextBtn");
+            CloseModal(game);
+            game.Do("wait 2");
+
+            Assert.Equal("scene: Programme", game.Do("scene").Trim());
+            Assert.Contains("Оленка", File.ReadAllText(Path.Combine(game.DataDir, "playerprefs.json")));
+            Assert.True(Post("api/Auth/Login", new { email, password = "secret1" }).IsSuccessStatusCode);
+        }
+
+        [Fact(Skip = "WIP: being mended")]
+        public void GoogleSignInOfANewUserPrefillsTheRegistration()
+        {
+            Cdm.Authentication.GoogleSignInStandIn.NextEmail = $"google-{Uid()}@example.com";
+            Cdm.Authentication.GoogleSignInStandIn.NextName = "Богдан";
+            try
+            {
+                var game = Boot();
+                game.Do("click _registerWidgetView/SignInWithGoogleButton");
+                game.Do("wait 1");
+                Assert.Equal("scene: StudentRegistration", game.Do("scene").Trim());
+                PassCaregiverLock(game);
+                game.Do("click _stepAgreementView/Agree");
+                Assert.Contains("_stepDoYouNeedPassword/Agree", game.Tree());
+            }
+            finally
+            {
+                Cdm.Authentication.GoogleSignInStandIn.Reset();
+            }
+        }
+
+        [Fact]
+        public void ValidationMessagesKeepTheStep()
+        {
+            var game = Registration("RegisterStudentBtn");
+            PassCaregiverLock(game);
+            game.Do("click _stepAgreementView/Agree");
+            game.Do("type _stepName/_nameInput A");
+            game.Do("click _stepName/Next");
+            var tree = game.Tree();
+            Assert.Contains("Недопустима довжина", tree);
+            Assert.Contains("_stepName/_nameInput", tree);
+            Assert.DoesNotContain("_stepDoYouNeedPassword/Agree", tree);
+        }
+
+        [Fact]
+        public void TeacherRegistersThroughTheTeacherGraph()
+        {
+            var email = $"teacher-{Uid()}@example.com";
+            var game = Registration("RegisterTeacherBtn");
+            PassCaregiverLock(game);
+            game.Do("click _stepAgreementView/Agree");
+            game.Do("type _stepName/_nameInput Марія Іванівна");
+            game.Do("click _stepName/Next");
+            game.Do("type _stepPassword/_password secret1");
+            game.Do("type _stepPassword/_confirmPassword secret1");
+            game.Do("click _stepPassword/Next");
+            game.Do("click _stepEmail/Agree");
+            game.Do($"type _stepEmail/_email {email}");
+            game.Do("click _stepEmail/Confirm");
+            game.Do("click _stepAvatarSelection/_avatarContainer/_content/avatar-3/_button");
+            game.Do("click _stepAvatarSelection/Next");
+            game.Do("type _stepAge/_ageInput 35");
+            game.Do("click _stepAge/Next");
+            game.Do("click _stepGender/Female");
+            game.Do("click _stepSelectStudyProgramm/NextBtn");
+            CloseModal(game);
+            game.Do("wait 2");
+
+            Assert.Equal("scene: Programme", game.Do("scene").Trim());
+            Assert.Contains("Марія Іванівна", File.ReadAllText(Path.Combine(game.DataDir, "playerprefs.json")));
+        }
+
+        [Fact]
+        public void LoginOnANewDevicePullsTheProfileAndOpensAccountEntry()
+        {
+            var email = $"login-{Uid()}@example.com";
+            ServerAccount(email, "secret1", "Student", "Тарас");
+            var game = Login(email, "secret1");
+
+            Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
+            Assert.Contains("Тарас", game.Tree());
+            Assert.Contains(email, File.ReadAllText(Path.Combine(game.DataDir, "playerprefs.json")));
+        }
+
+        [Fact]
+        public void WrongPasswordShowsTheServersError()
+        {
+            var email = $"wrong-{Uid()}@example.com";
+            ServerAccount(email, "secret1", "Student", "Петро");
+            var game = Login(email, "secret2");
+
+            Assert.Equal("scene: Login", game.Do("scene").Trim());
+            Assert.Contains("Неправильний пароль", game.Tree());
+        }
+
+        [Fact]
+        public void ATeacherPickedFromTheAccountListReentersThePassword()
+        {
+            var email = $"check-{Uid()}@example.com";
+            ServerAccount(email, "secret1", "Teacher", "Зоя");
+            var game = Login(email, "secret1");
+            game.Do("click _accountWidget/_switchAccountButton");
+            Assert.Equal("scene: Accounts", game.Do("scene").Trim());
+            var card = Regex.Match(game.Tree(), @"(\S*accountCardContainer/[^/\s]+/button)").Groups[1].Value;
+            game.Do($"click {card}");
+            Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
+            Assert.Contains("_checkPasswordView/_password", game.Tree());
+
+            game.Do("type _checkPasswordView/_password secret2");
+            game.Do("click _checkPasswordView/_confirmButton");
+            Assert.Contains("_checkPasswordView/_password", game.Tree());
+            game.Do("type _checkPasswordView/_password secret1");
+            game.Do("click _checkPasswordView/_confirmButton");
+            Assert.DoesNotContain("_checkPasswordView/_password", game.Tree());
+        }
+
+        [Fact]
+        public void RestorePasswordSetsANewPassword()
+        {
+            var email = $"restore-{Uid()}@example.com";
+            ServerAccount(email, "secret1", "Student", "Ганна");
+            string token = null;
+            Action<string, string> onMail = (to, text) => { if (to == email) token = text.Split(' ').Last(); };
+            Backend.BackendServer.MailSent += onMail;
+            try
+            {
+                var game = Boot();
+                game.Do("click _registerWidgetView/LoginBtn");
+                game.Do("click _formView/ResetPwdBtn");
+                Assert.Equal("scene: RestorePassword", game.Do("scene").Trim());
+                game.Do($"type _StepEnterEmail/_emailInput {email}");
+                game.Do("click _StepEnterEmail/_nextButton");
+                Assert.NotNull(token);
+                game.Do($"type _StepEnterToken/_tokenInput {token}");
+                game.Do("click _StepEnterToken/_nextButton");
+                game.Do("type _StepEnterNewPassword/_passwordInput secret9");
+                game.Do("type _StepEnterNewPassword/_passwordRepeatInput secret9");
+                game.Do("click _StepEnterNewPassword/_nextButton");
+                game.Do("wait 1");
+
+                Assert.Equal("scene: Login", game.Do("scene").Trim());
+                Assert.True(Post("api/Auth/Login", new { email, password = "secret9" }).IsSuccessStatusCode);
+            }
+            finally
+            {
+                Backend.BackendServer.MailSent -= onMail;
+            }
+        }
+
+        [Fact]
+        public void UserProfileShowsTheDataAndItsSettingsMenuWorks()
+        {
+            var email = $"profile-{Uid()}@example.com";
+            ServerAccount(email, "secret1", "Student", "Остап");
+            var game = Login(email, "secret1");
+            game.Do("click _accountWidget/_showProfileButton");
+            Assert.Equal("scene: UserProfile", game.Do("scene").Trim());
+            var tree = game.Tree();
+            Assert.Contains("Остап", tree);
+            Assert.Contains(email, tree);
+
+            game.Do("select _view/_profileSettingsDropdown 3");
+            Assert.Equal("scene: RestorePassword", game.Do("scene").Trim());
+        }
+
+        [Fact]
+        public void TeacherSearchByCodeSendsAnInviteToTheTeacher()
+        {
+            var code = new string(Enumerable.Range(0, 5).Select(_ => (char)('1' + Random.Next(6))).ToArray());
+            var teacher = ServerAccount($"t-{Uid()}@example.com", "secret1", "Teacher", "Вчителька", code);
+            var studentEmail = $"s-{Uid()}@example.com";
+            var student = ServerAccount(studentEmail, "secret1", "Student", "Учень");
+            var game = Login(studentEmail, "secret1");
+            game.Do("click _accountActionButtons/_findTeacherButton");
+            Assert.Equal("scene: TeacherSearch", game.Do("scene").Trim());
+            foreach (var digit in code)
+                game.Do($"click _symbolsPanelView/Symbol{digit}/_button");
+            game.Do("wait 1");
+            var confirm = Regex.Match(game.Tree(), @"(\S*_cardContainer/\S+/_confirmButton)").Groups[1].Value;
+            game.Do($"click {confirm}");
+            game.Do("wait 1");
+
+            Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
+            var data = Http.GetStringAsync($"{BackendFixture.Url}/api/teacher-tool/TeacherData/{teacher}").GetAwaiter().GetResult();
+            Assert.Contains(student, data);
+        }
+
+        // ---- helpers ----
+
+        /// <summary>Starts the game on a device with no profiles: Startup leads to ChooseContext.</summary>
+        private static GameHarness Boot()
+        {
+            var game = new GameHarness().Start();
+            Assert.Equal("scene: ChooseContext", game.Do("scene").Trim());
+            return game;
+        }
+
+        private static GameHarness Registration(string button)
+        {
+            var game = Boot();
+            game.Do($"click _registerWidgetView/{button}");
+            return game;
+        }
+
+        private const string Enrollments = "[{\"ProgrammeId\":\"ua-uk-math\",\"StartingGrade\":1}]";
+
+        private static string Uid() => Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        private static HttpResponseMessage Post(string path, object body)
+        {
+            BackendFixture.EnsureStarted();
+            return Http.PostAsync($"{BackendFixture.Url}/{path}", JsonContent.Create(body)).GetAwaiter().GetResult();
+        }
+
+        /// <summary>A user and profile made on the server only, as another device would have made them.</summary>
+        private static string ServerAccount(string email, string password, string role, string name, string code = "66666")
+        {
+            var uuid = Guid.NewGuid().ToString();
+            Assert.True(Post("api/User/", new { uuid, email, password, role, username = name, code }).IsSuccessStatusCode);
+            Assert.True(Post("api/Profile/", new { uuid, agreement = "true", name, age = 9, gender = "Male", avatarId = "avatar-1", enrollments = Enrollments }).IsSuccessStatusCode);
+            return uuid;
+        }
+
+        /// <summary>Logs in through the Login scene on a fresh device.</summary>
+        private static GameHarness Login(string email, string password)
+        {
+            var game = Boot();
+            game.Do("click _registerWidgetView/LoginBtn");
+            game.Do($"type _formView/_emailInput {email}");
+            game.Do($"type _formView/_passwordInput {password}");
+            game.Do("click _formView/NextBtn");
+            game.AcceptDownload();
+            game.Do("wait 2");
+            return game;
+        }
+
+        /// <summary>Closes the "game is ready" modal of the last step.</summary>
+        private static void CloseModal(GameHarness game)
+        {
+            var button = Regex.Match(game.Tree(), @"(\S*_modalViewManager/[^/\s]+/_button)").Groups[1].Value;
+            game.Do($"click {button}");
+        }
+
+        /// <summary>Answers the caregiver lock's question (a product of two numbers) with the right toggle.</summary>
+        private static void PassCaregiverLock(GameHarness game, bool required = true)
+        {
+            var tree = game.Tree();
+            var question = Regex.Match(tree, @"Скільки буде (\d+) × (\d+)");
+            if (!required && !question.Success) return;
+            Assert.True(question.Success, "the caregiver lock is not shown:\n" + tree);
+            var answer = int.Parse(question.Groups[1].Value) * int.Parse(question.Groups[2].Value);
+            var toggle = Regex.Match(tree, $@"(\S*CaregiverLockView/_answer\d)/Label\s+""{answer}""").Groups[1].Value;
+            game.Do($"toggle {toggle}");
+            game.Do("wait 1");
+        }
+    }
+}

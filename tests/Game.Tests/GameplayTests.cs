@@ -1,0 +1,273 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using _UkraineMath.Scripts.StudentRegistration.Model;
+using Cysharp.Threading.Tasks;
+using MelvoRio.CantWaitToLearn.App;
+using MelvoRio.CantWaitToLearn.Interactions.RMG460;
+using MelvoRio.CantWaitToLearn.Interactions.RMGBook;
+using MelvoRio.CantWaitToLearn.Programme.Controller;
+using MelvoRio.CantWaitToLearn.Programme.Model;
+using MelvoRio.CantWaitToLearn.RemoteContent;
+using MelvoRio.CantWaitToLearn.TeachersTool;
+using MelvoRio.CantWaitToLearn.User.Controllers;
+using MelvoRio.CantWaitToLearn.User.Providers;
+using MelvoRio.CantWaitToLearn.User.Services;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The game world, the lesson map and the mini-games of the sample programme, played by a new
+    /// pupil through the scenes with the player's commands, against the server stand-in.
+    /// </summary>
+    public class GameplayTests
+    {
+        private const string ProgrammeId = "ua-uk-math";
+        private static readonly HttpClient Http = new HttpClient();
+
+        [Fact]
+        public void GameworldShowsThePupilAndItsMapOpensTheCurrentBuildingsLessons()
+        {
+            var game = NewPupilInGameworld(out _);
+            Assert.Contains("HUDView/usernameText  \"Оленка\"", game.Tree());
+            Assert.Equal("avatar-2", UnityEngine.Object.FindObjectOfType<MelvoRio.CantWaitToLearn.HUD.HUDView>().AvatarId);
+
+            game.Do("click HUDView/mapButton");
+            Assert.Equal("scene: GamesPerBuilding", game.Do("scene").Trim());
+            var tree = game.Tree();
+            Assert.Contains("math-lesson-1/math-exercise-count  [button]", tree);
+            Assert.Contains("math-lesson-1/math-exercise-count/stateText  \"open\"", tree);
+        }
+
+        [Fact]
+        public void ALockedLessonAnswersATapWithFeedbackOnly()
+        {
+            var game = OnLessonMap(out _);
+            game.Do("click PageSwiper/nextButton");
+            Assert.Contains("math-lesson-2/math-exercise-compare/stateText  \"locked\"", game.Tree());
+            game.Do("click math-exercise-compare");
+            game.Do("wait 2");
+            Assert.Equal("scene: GamesPerBuilding", game.Do("scene").Trim());
+        }
+
+        [Fact]
+        public void SampleQuizTakesWrongAndRightAnswersAndRecordsTheResult()
+        {
+            var game = OnLessonMap(out var id);
+            game.Do("click math-exercise-count");
+            game.Do("wait 2");
+            Assert.Contains("questionText  \"2 + 1 = 3?\"", game.Tree());
+
+            game.Do("click incorrectButton");
+            game.Do("wait 2");
+            Assert.Contains("questionText  \"2 + 1 = 3?\"", game.Tree());
+
+            game.Do("click correctButton");
+            game.Do("wait 3");
+            Assert.Contains("questionText  \"1 + 1 = 2?\"", game.Tree());
+            game.Do("click correctButton");
+            WaitForScene(game, "GamesPerBuilding");
+            game.Do("wait 3");
+            Assert.Contains("math-exercise-count/stateText  \"completed\"", game.Tree());
+
+            Assert.Equal(2, Resolve<MelvoRio.CantWaitToLearn.Score.IScoreService>().GetStarsWonInExercise("math-exercise-count"));
+            var progress = Resolve<IUserService>().Progress.Grades["grade-1"].Buildings["math-grade-1-building-1"].Lessons["math-lesson-1"].Games["math-exercise-count"];
+            Assert.True(progress.IsCompleted);
+            Assert.Contains("math-sample-2", Get($"api/teacher-tool/Progress/studentProgress/{id}"));
+        }
+
+        [Fact]
+        public void LetterTracingAlongTheStrokeCompletesTheExercise()
+        {
+            var game = OnLessonMap(out _);
+            game.Do("click math-exercise-letter");
+            game.Do("wait 2");
+            var handle = UnityEngine.Object.FindObjectsOfType<DraggableAlongBezierController>().First(d => d.transform.parent.name.EndsWith("(Clone)"));
+            var start = (Vector2)handle.transform.position;
+            ExecuteEvents.Execute(handle.gameObject, new PointerEventData(EventSystem.current) { position = start }, ExecuteEvents.pointerDownHandler);
+            Input.SimulateMouseButtonDown(0, start);
+            for (var x = 0; x <= 220; x += 10)
+            {
+                Input.SimulateMousePosition(start + new Vector2(x, 0));
+                game.Do("wait 0.1");
+            }
+            Input.SimulateMouseButtonUp(0);
+            ExecuteEvents.Execute(handle.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
+
+            WaitForScene(game, "GamesPerBuilding");
+            Assert.Contains("math-exercise-letter/stateText  \"completed\"", game.Tree());
+        }
+
+        [Fact]
+        public void ReadAlongBookTurnsItsPagesAsksItsQuestionAndEndsAtTheBackCover()
+        {
+            var game = NewPupilInGameworld(out _, WriteBook);
+            game.Do("LaunchExercise exercise-book");
+            game.Do("wait 2");
+            game.Do("click bookStartButton");
+            Assert.Contains("Book Page 1/rightPageText  \"Кіт спить.\"", game.Tree());
+            game.Do("click \"Book Page 1/nextButton\"");
+            game.Do("wait 2");
+            Assert.Contains("Question Page 2/questionText  \"Хто спить?\"", game.Tree());
+
+            Answer("Пес");
+            game.Do("wait 2");
+            Assert.Contains("RMGBookInteractionView", game.Tree());
+            Answer("Кіт");
+            for (var i = 0; i < 10 && game.Tree().Contains("RMGBookInteractionView"); i++) game.Do("wait 1");
+            Assert.DoesNotContain("RMGBookInteractionView", game.Tree());
+            Assert.True(Resolve<IUserService>().Progress != null);
+        }
+
+        [Fact]
+        public void LeavingAnExerciseAsksForConfirmation()
+        {
+            var game = OnLessonMap(out _);
+            game.Do("click math-exercise-count");
+            game.Do("wait 2");
+            game.Do("click ExerciseView/backButton");
+            game.Do("click leaveExerciseButton");
+            Assert.Contains("confirmExitModal/confirmButton", game.Tree());
+            game.Do("click confirmExitModal/cancelButton");
+            Assert.Equal("scene: Exercise", game.Do("scene").Trim());
+
+            game.Do("click ExerciseView/backButton");
+            game.Do("click leaveExerciseButton");
+            game.Do("click confirmExitModal/confirmButton");
+            WaitForScene(game, "GamesPerBuilding");
+            Assert.Contains("math-exercise-count/stateText  \"open\"", game.Tree());
+        }
+
+        [Fact]
+        public void HudSettingsOpenAndCloseAndSwitchAccountLogsOut()
+        {
+            var game = NewPupilInGameworld(out _);
+            Assert.DoesNotContain("HUDView/gameworldSettings", game.Tree());
+            game.Do("click HUDView/settingsButton");
+            game.Do("wait 1");
+            Assert.Contains("HUDView/gameworldSettings", game.Tree());
+            game.Do("click HUDView/settingsButton");
+            game.Do("wait 1");
+            Assert.DoesNotContain("HUDView/gameworldSettings", game.Tree());
+
+            game.Do("click HUDView/switchAccountButton");
+            WaitForScene(game, "Accounts");
+            Assert.False(Resolve<IUserService>().Authenticated);
+        }
+
+        [Fact]
+        public void DiplomaOpensTheCelebrationAndClosingItReturnsToTheGameworld()
+        {
+            var game = NewPupilInGameworld(out _);
+            UnityEngine.Object.FindObjectOfType<MelvoRio.CantWaitToLearn.HUD.HUDController>().AwardDiploma();
+            game.Do("wait 1");
+            game.Do("click HUDView/diplomaButton");
+            game.Do("wait 2");
+            var tree = game.Tree();
+            Assert.Contains("CelebrationView/playerNameTextField  \"Оленка\"", tree);
+            Assert.Contains("Математика", tree);
+
+            game.Do("click CelebrationView/closeButton");
+            game.Do("wait 1");
+            Assert.DoesNotContain("CelebrationView", game.Tree());
+            Assert.Equal("scene: GameworldMath", game.Do("scene").Trim());
+        }
+
+        /// <summary>
+        /// A new pupil of the sample programme (its content as the server stand-in serves it), signed
+        /// in, in the programme's game world.
+        /// </summary>
+        private static GameHarness NewPupilInGameworld(out Guid id, Action<string> addContent = null)
+        {
+            var game = new GameHarness();
+            SceneManager.RegisterScene("GameplayTest", () => SceneCatalogue.Context());
+            game.Start("GameplayTest");
+            var programme = new Programme { Id = ProgrammeId, Label = "Математика", UserProgressDataPostfix = "math", Gameworld = "GameworldMath" };
+            Resolve<ProgrammeLibrary>().AddProgrammes(programme);
+            Run(() => Resolve<IUserDataProvider>().Initialize());
+            var contentPath = RemoteContentService.GetContentExtractedPath(programme);
+            CopyDirectory(Path.Combine(AppContext.BaseDirectory, "Data", "math", "files"), contentPath);
+            addContent?.Invoke(Path.Combine(contentPath, "content"));
+
+            var management = (UserManagementService)Resolve<IUserManagementService>();
+            id = Run(() => management.CreateLocalUserFromStudentModel(new StudentFormModel
+            {
+                Name = "Оленка", Email = $"pupil-{Guid.NewGuid():N}@example.com", Password = "secret1", Age = 8, Gender = "gender-girl", AvatarId = "avatar-2",
+                Enrollments = new List<ProgrammeEnrollment> { new ProgrammeEnrollment { ProgrammeId = ProgrammeId, StartingGrade = 1 } },
+            }));
+            var pupil = id;
+            Run(() => Resolve<IUserAuthService>().Login(pupil));
+            Run(() => Resolve<ChangeProgrammeCommand.Factory>().Create(ProgrammeId).Execute());
+            Run(() => ((TeacherToolStudentDataRepository)Resolve<ITeacherToolStudentDataRepository>()).FetchDataAsync());
+            Resolve<IUserService>().GameworldScene = programme.Gameworld;
+            SceneManager.LoadScene(programme.Gameworld);
+            game.Do("wait 1");
+            Assert.Equal("scene: GameworldMath", game.Do("scene").Trim());
+            return game;
+        }
+
+        private static GameHarness OnLessonMap(out Guid id)
+        {
+            var game = NewPupilInGameworld(out id);
+            game.Do("click HUDView/mapButton");
+            game.Do("wait 1");
+            return game;
+        }
+
+        /// <summary>A read-along book with a text page and a question, in an exercise of its own.</summary>
+        private static void WriteBook(string content)
+        {
+            Directory.CreateDirectory(Path.Combine(content, "bookcollection"));
+            File.WriteAllText(Path.Combine(content, "bookcollection", "book-1.json"),
+                "{ \"Title\": \"Кіт\", \"FrontCredits\": \"Автор\", \"Pages\": [ { \"Type\": \"PageText\", \"Id\": \"p1\", \"Text\": \"Кіт спить.\" }, " +
+                "{ \"Type\": \"PageQuestion\", \"Id\": \"q1\", \"Text\": \"Хто спить?\", \"Answers\": [ { \"Text\": \"Кіт\", \"IsCorrect\": true }, { \"Text\": \"Пес\", \"IsCorrect\": false } ] } ] }");
+            File.WriteAllText(Path.Combine(content, "interactions", "book-1.json"), "{ \"InteractionId\": \"book-1\", \"InteractionType\": \"MGBookInteraction\", \"BookId\": \"book-1\" }");
+            File.WriteAllText(Path.Combine(content, "exercises", "exercise-book.json"), "{ \"ExerciseId\": \"exercise-book\", \"Interactions\": [ { \"InteractionId\": \"book-1\" } ] }");
+        }
+
+        /// <summary>Taps the book's answer with this text (the answer buttons share one name).</summary>
+        private static void Answer(string text) =>
+            UnityEngine.Object.FindObjectsOfType<AnswerButton>().First(a => a.Answer?.Text == text).GetComponent<Button>().onClick.Invoke();
+
+        private static void WaitForScene(GameHarness game, string scene)
+        {
+            for (var i = 0; i < 20 && game.Do("scene").Trim() != "scene: " + scene; i++) game.Do("wait 1");
+            Assert.Equal("scene: " + scene, game.Do("scene").Trim());
+        }
+
+        private static void CopyDirectory(string from, string to)
+        {
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                var destination = Path.Combine(to, Path.GetRelativePath(from, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(destination));
+                File.Copy(file, destination, true);
+            }
+        }
+
+        private static string Get(string path) => Http.GetStringAsync($"{BackendFixture.Url}/{path}").GetAwaiter().GetResult();
+
+        private static T Resolve<T>() => ProjectContext.Instance.Container.Resolve<T>();
+
+        /// <summary>Runs the game's async call on the player's main thread until it ends.</summary>
+        private static T Run<T>(Func<UniTask<T>> call)
+        {
+            async Task<T> Await() => await call();
+            var task = Await();
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (!task.IsCompleted && DateTime.UtcNow < deadline) EngineLoop.RunFrame();
+            return task.GetAwaiter().GetResult();
+        }
+
+        private static void Run(Func<UniTask> call) => Run(async () => { await call(); return true; });
+    }
+}

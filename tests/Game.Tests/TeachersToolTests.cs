@@ -1,0 +1,221 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
+using MelvoRio.CantWaitToLearn.App;
+using UI.Dates;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The teachers' tool (scene "TeacherTool"), opened from AccountEntry by a teacher who signed in,
+    /// against the server stand-in. Pages are the ViewManager's copies "&lt;Page&gt;(Clone)".
+    /// </summary>
+    public class TeachersToolTests
+    {
+        private static readonly HttpClient Http = new HttpClient();
+
+        private sealed class Teacher
+        {
+            public GameHarness Game;
+            public string Id, StudentId, ClassId;
+        }
+
+        private static JsonNode Post(string route, object body)
+        {
+            var response = Http.PostAsJsonAsync($"{BackendFixture.Url}/{route}", body).GetAwaiter().GetResult();
+            return JsonNode.Parse(response.Content.ReadAsStringAsync().GetAwaiter().GetResult());
+        }
+
+        /// <summary>The path of the first object in the tree whose line holds all the fragments.</summary>
+        private static string FirstPath(string tree, params string[] fragments)
+            => tree.Split('\n').First(line => fragments.All(line.Contains)).Trim().Split("  ")[0];
+
+        private static JsonNode TeacherData(string teacherId)
+            => JsonNode.Parse(Http.GetStringAsync($"{BackendFixture.Url}/api/teacher-tool/TeacherData/{teacherId}").GetAwaiter().GetResult());
+
+        /// <summary>
+        /// A teacher and an invited student on the server (optionally in a class "Клас А"); the teacher
+        /// signs in and opens the tool. The tutorial is marked seen unless firstVisit.
+        /// </summary>
+        private static Teacher OpenTool(bool withClass = true, bool firstVisit = false)
+        {
+            BackendFixture.EnsureStarted();
+            var t = new Teacher { Id = Guid.NewGuid().ToString(), StudentId = Guid.NewGuid().ToString(), ClassId = Guid.NewGuid().ToString() };
+            var email = $"t{t.Id.Substring(0, 8)}@example.com";
+            Post("api/User", new { uuid = t.Id, email, password = "secret12", role = "Teacher", username = "Вчителька" });
+            Post("api/Profile", new { uuid = t.Id, agreement = "true", name = "Вчителька", age = 30, gender = "Female", avatarId = "avatar-1", enrollments = MathEnrollment });
+            Post("api/User", new { uuid = t.StudentId, email = $"s{t.StudentId.Substring(0, 8)}@example.com", password = "secret12", role = "Student", username = "Оля" });
+            Post("api/Profile", new { uuid = t.StudentId, agreement = "true", name = "Оля", age = 7, gender = "Female", avatarId = "avatar-2", enrollments = MathEnrollment });
+            Post("api/teacher-tool/TeacherInvites", new { uuid = Guid.NewGuid().ToString(), studentUuid = t.StudentId, teacherUuid = t.Id });
+            if (withClass)
+            {
+                Post("api/teacher-tool/Classes", new { uuid = t.ClassId, ClassId = t.ClassId, Name = "Клас А", StartFromLessons = new object[0] });
+                Post("api/teacher-tool/ClassesAndUsers", new { uuid = Guid.NewGuid().ToString(), classId = t.ClassId, studentId = t.Id });
+                Post("api/teacher-tool/ClassesAndUsers", new { uuid = Guid.NewGuid().ToString(), classId = t.ClassId, studentId = t.StudentId });
+            }
+
+            t.Game = new GameHarness().Start();
+            t.Game.Do("click _registerWidgetView/LoginBtn");
+            t.Game.Do($"type _formView/_emailInput {email}");
+            t.Game.Do("type _formView/_passwordInput secret12");
+            t.Game.Do("click _formView/NextBtn");
+            t.Game.AcceptDownload();
+            t.Game.Do("wait 2");
+            if (!firstVisit) PlayerPrefs.SetInt("TutorialTeacherToolState", 1);
+            t.Game.Do("click _accountActionButtons/_teacherToolButton");
+            Assert.Equal("scene: TeacherTool", t.Game.Do("scene").Trim());
+            // On a fresh device the tool first has the programme's grade downloaded.
+            if (t.Game.Tree().Contains("GradeSelectionController/grade-1"))
+            {
+                t.Game.Do("click GradeSelectionController/grade-1");
+                t.Game.Do("click DownloadableContentView/confirmButton");
+                t.Game.Do("click DownloadableContentView/startDownloadButton");
+                t.Game.Do("wait 5");
+            }
+            return t;
+        }
+
+        private const string MathEnrollment = "[{\"ProgrammeId\":\"ua-uk-math\",\"StartingGrade\":1}]";
+
+        [Fact]
+        public void OpensWithTheTeachersData()
+        {
+            var game = OpenTool().Game;
+            game.Do("click _sidebar/_dashboardButton");
+            var tree = game.Tree();
+            Assert.Contains("Клас А", tree);
+            Assert.Contains("1. Оля", tree);
+        }
+
+        [Fact]
+        public void TutorialPlaysOnTheFirstVisitAndCanBeCancelled()
+        {
+            var t = OpenTool(withClass: false, firstVisit: true);
+            Assert.Contains("TeachersToolScreen/_tutorial/", t.Game.Tree());
+            // The cancel button shows for its first 5 s only, which the player has let pass: pressed from here.
+            var controllerType = typeof(SceneCatalogue).Assembly.GetType("ALVERIX.Tutorial.TutorialController");
+            var controller = UnityEngine.Object.FindObjectOfType(controllerType);
+            ((Button)controllerType.GetField("CancelTutorialButton").GetValue(controller)).onClick.Invoke();
+            t.Game.Do("wait 1");
+            Assert.DoesNotContain("TeachersToolScreen/_tutorial/", t.Game.Tree());
+            Assert.Equal(2, PlayerPrefs.GetInt("TutorialTeacherToolState"));
+        }
+
+        [Fact(Skip = "WIP: being mended")]
+        public void CreatesAClass()
+        {
+            var t = OpenTool(withClass: false);
+            t.Game.Do("click _sidebar/_dashboardButton");
+            t.Game.Do("click _addClassButton");
+            t.Game.Do("type ClassManagerView(Clone)/_className Клас Б");
+            t.Game.Do("click ClassManagerView(Clone)/_toggleMath");
+            t.Game.Do("click ClassManagerView(Clone)/Grade1");
+            t.Game.Do("click _addKidsButton");
+            t.Game.Do($"click _selectStudentsList/_container/_itemPrefab(Clone)/_toggle");
+            t.Game.Do("click _selectStudentsList/_confirmButton");
+            Assert.StartsWith("clicked", t.Game.Do("click ClassManagerView(Clone)/_confirmButton").Trim());
+            t.Game.Do("wait 1");
+            var data = TeacherData(t.Id).ToJsonString();
+            Assert.Contains("Клас Б", data);
+            Assert.Contains(t.StudentId, data);
+        }
+
+        [Fact(Skip = "WIP: being mended")]
+        public void CreateStaysDisabledWithoutNameSubjectOrGrade()
+        {
+            var t = OpenTool(withClass: false);
+            const string confirm = "ClassManagerView(Clone)/_confirmButton  [button";
+            t.Game.Do("click _sidebar/_dashboardButton");
+            t.Game.Do("click _addClassButton");
+            t.Game.Do("click ClassManagerView(Clone)/_toggleMath");
+            t.Game.Do("click ClassManagerView(Clone)/Grade1");
+            Assert.Contains(confirm + " disabled]", t.Game.Tree());
+            t.Game.Do("type ClassManagerView(Clone)/_className Клас В");
+            Assert.Contains(confirm + "]", t.Game.Tree());
+            t.Game.Do("click ClassManagerView(Clone)/Grade1");
+            Assert.Contains(confirm + " disabled]", t.Game.Tree());
+            t.Game.Do("click ClassManagerView(Clone)/Grade1");
+            t.Game.Do("click ClassManagerView(Clone)/_toggleMath");
+            Assert.Contains(confirm + " disabled]", t.Game.Tree());
+        }
+
+        [Fact(Skip = "WIP: being mended")]
+        public void DashboardDrillsIntoALessonAStudentAndAnExercise()
+        {
+            var t = OpenTool();
+            t.Game.Do("click _sidebar/_dashboardButton");
+            Assert.Contains("ClassInfoPanel", t.Game.Tree());
+            t.Game.Do("click " + FirstPath(t.Game.Tree(), "container/buttonPrefab(Clone)/button"));
+            Assert.Contains("_tagManager/lesson", t.Game.Tree());
+            t.Game.Do($"click _studentList/_container/{t.StudentId}/_toggle");
+            Assert.Contains("_tagManager/student", t.Game.Tree());
+            t.Game.Do("click " + FirstPath(t.Game.Tree(), "LessonInfoPanel/_exerciseGrid/", "/_toggle"));
+            Assert.Contains("_tagManager/exercise", t.Game.Tree());
+            t.Game.Do("click _tagManager/lesson/_button");
+            Assert.DoesNotContain("_tagManager/lesson", t.Game.Tree());
+        }
+
+        [Fact]
+        public void AddsAndRemovesInvitedStudents()
+        {
+            var t = OpenTool();
+            t.Game.Do("click _sidebar/_studentManagerButton");
+            t.Game.Do("click StudentManagerView(Clone)/_deleteStudentsFromClassButton");
+            t.Game.Do("click _itemsContainer/_listItemPrefab(Clone)/_deleteStudent");
+            t.Game.Do("click _deleteConfirmButton");
+            t.Game.Do("wait 1");
+            Assert.DoesNotContain(t.StudentId, TeacherData(t.Id)["ClassesAndUsers"].ToJsonString());
+
+            t.Game.Do("click _cancelDeleteMode");
+            t.Game.Do("click _addStudentsToClassButton");
+            t.Game.Do("click _selectStudentsToClassList/_container/_itemPrefab(Clone)/_toggle");
+            t.Game.Do("click _selectStudentsToClassList/_confirmButton");
+            t.Game.Do("wait 1");
+            Assert.Contains(t.StudentId, TeacherData(t.Id)["ClassesAndUsers"].ToJsonString());
+            Assert.Contains("Оля", t.Game.Tree());
+        }
+
+        [Fact(Skip = "WIP: being mended")]
+        public void CreatesSendsAndDeletesAHomeworkTask()
+        {
+            var t = OpenTool();
+            t.Game.Do("click _sidebar/_homeworkManagerButton");
+            t.Game.Do("click _createFirstTaskButton");
+            UnityEngine.Object.FindObjectOfType<DatePicker_DateRange>().SetDateRange(DateTime.Today, DateTime.Today.AddDays(7));
+            t.Game.Do("click _lessonList/_container/_itemPrefab(Clone)/_toggle");
+            t.Game.Do("click _lessonList/_confirmButton");
+            Assert.StartsWith("clicked", t.Game.Do("click _createTaskView/_confirmButton").Trim());
+            t.Game.Do("wait 1");
+            Assert.Single(TeacherData(t.Id)["Homework"].AsArray());
+
+            t.Game.Do("click _homeworkViewPrefab(Clone)/_taskSelectedToggle");
+            t.Game.Do("click _sendTaskButton");
+            t.Game.Do("wait 1");
+            Assert.True(TeacherData(t.Id)["Homework"][0]["isSent"].GetValue<bool>());
+
+            t.Game.Do("click _enableDeleteModeButton");
+            t.Game.Do("click _homeworkViewPrefab(Clone)/_taskSelectedToggle");
+            t.Game.Do("click _showDeleteConfirmationButton");
+            t.Game.Do("click _confirmDeleteTasksButton");
+            t.Game.Do("wait 1");
+            Assert.Empty(TeacherData(t.Id)["Homework"].AsArray());
+        }
+
+        [Fact]
+        public void DeletesAClass()
+        {
+            var t = OpenTool();
+            t.Game.Do("click _sidebar/_dashboardButton");
+            t.Game.Do("click DashboardView(Clone)/Header/_dropdown");
+            t.Game.Do("click Options/Option0/_deleteClassButton");
+            t.Game.Do("wait 1");
+            Assert.Empty(TeacherData(t.Id)["Classes"].AsArray());
+            Assert.Contains("_emptyClassListView", t.Game.Tree());
+        }
+    }
+}
