@@ -44,8 +44,8 @@ namespace Game.Tests
             game.Do("click HUDView/mapButton");
             Assert.Equal("scene: GamesPerBuilding", game.Do("scene").Trim());
             var tree = game.Tree();
-            Assert.Contains("math-lesson-1/math-exercise-count  [button]", tree);
-            Assert.Contains("math-lesson-1/math-exercise-count/stateText  \"open\"", tree);
+            Assert.Contains("g1-b1-l1/math-exercise-count  [button]", tree);
+            Assert.Contains("g1-b1-l1/math-exercise-count/stateText  \"open\"", tree);
         }
 
         [Fact]
@@ -53,7 +53,7 @@ namespace Game.Tests
         {
             var game = OnLessonMap(out _);
             game.Do("click PageSwiper/nextButton");
-            Assert.Contains("math-lesson-2/math-exercise-compare/stateText  \"locked\"", game.Tree());
+            Assert.Contains("g1-b1-l2/math-exercise-compare/stateText  \"locked\"", game.Tree());
             game.Do("click math-exercise-compare");
             game.Do("wait 2");
             Assert.Equal("scene: GamesPerBuilding", game.Do("scene").Trim());
@@ -80,7 +80,7 @@ namespace Game.Tests
             Assert.Contains("math-exercise-count/stateText  \"completed\"", game.Tree());
 
             Assert.Equal(2, Resolve<MelvoRio.CantWaitToLearn.Score.IScoreService>().GetStarsWonInExercise("math-exercise-count"));
-            var progress = Resolve<IUserService>().Progress.Grades["grade-1"].Buildings["math-grade-1-building-1"].Lessons["math-lesson-1"].Games["math-exercise-count"];
+            var progress = Resolve<IUserService>().Progress.Grades["grade-1"].Buildings["math-grade-1-building-1"].Lessons["g1-b1-l1"].Games["math-exercise-count"];
             Assert.True(progress.IsCompleted);
             Assert.Contains("math-sample-2", Get($"api/teacher-tool/Progress/studentProgress/{id}"));
         }

@@ -125,7 +125,7 @@ namespace Game.Tests
             Assert.Contains(t.StudentId, data);
         }
 
-        [Fact(Skip = "WIP: being mended")]
+        [Fact]
         public void CreateStaysDisabledWithoutNameSubjectOrGrade()
         {
             var t = OpenTool(withClass: false);
