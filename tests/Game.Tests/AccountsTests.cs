@@ -68,14 +68,14 @@ namespace Game.Tests
             Assert.True(Post("api/Auth/Login", new { email, password = "secret1" }).IsSuccessStatusCode);
         }
 
-        [Fact(Skip = "WIP: being mended")]
+        [Fact]
         public void GoogleSignInOfANewUserPrefillsTheRegistration()
         {
-            Cdm.Authentication.GoogleSignInStandIn.NextEmail = $"google-{Uid()}@example.com";
-            Cdm.Authentication.GoogleSignInStandIn.NextName = "Богдан";
             try
             {
                 var game = Boot();
+                Cdm.Authentication.GoogleSignInStandIn.NextEmail = $"google-{Uid()}@example.com";
+                Cdm.Authentication.GoogleSignInStandIn.NextName = "Богдан";
                 game.Do("click _registerWidgetView/SignInWithGoogleButton");
                 game.Do("wait 1");
                 Assert.Equal("scene: StudentRegistration", game.Do("scene").Trim());

@@ -38,18 +38,19 @@ namespace Game.Tests
         private const string EmptyScene = "ClassroomTestScene";
         private static readonly HttpClient Http = new HttpClient();
 
-        [Fact(Skip = "WIP: being mended")]
+        [Fact]
         public void GoogleSignInOfAKnownEmailEntersTheAccount()
         {
             var email = $"known-{Guid.NewGuid():N}@example.com";
             var uuid = Guid.NewGuid().ToString();
             Assert.True(Post("api/User/", new { uuid, email, password = "secret1", role = "Student", username = "Марта", code = "66666" }).IsSuccessStatusCode);
-            Assert.True(Post("api/Profile/", new { uuid, agreement = "true", name = "Марта", age = 9, gender = "Female", avatarId = "avatar-1", enrollments = "[]" }).IsSuccessStatusCode);
-            Cdm.Authentication.GoogleSignInStandIn.NextEmail = email;
+            Assert.True(Post("api/Profile/", new { uuid, agreement = "true", name = "Марта", age = 9, gender = "Female", avatarId = "avatar-1", enrollments = "[{\"ProgrammeId\":\"ua-uk-math\",\"StartingGrade\":1}]" }).IsSuccessStatusCode);
             try
             {
-                var game = new GameHarness().Start("ChooseContext");
+                var game = new GameHarness().Start();
+                Cdm.Authentication.GoogleSignInStandIn.NextEmail = email;
                 game.Do("click _registerWidgetView/SignInWithGoogleButton");
+                game.AcceptDownload();
                 game.Do("wait 2");
                 Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
             }

@@ -106,7 +106,7 @@ namespace Game.Tests
             Assert.Equal(2, PlayerPrefs.GetInt("TutorialTeacherToolState"));
         }
 
-        [Fact(Skip = "WIP: being mended")]
+        [Fact]
         public void CreatesAClass()
         {
             var t = OpenTool(withClass: false);
@@ -120,7 +120,7 @@ namespace Game.Tests
             t.Game.Do("click _selectStudentsList/_confirmButton");
             Assert.StartsWith("clicked", t.Game.Do("click ClassManagerView(Clone)/_confirmButton").Trim());
             t.Game.Do("wait 1");
-            var data = TeacherData(t.Id).ToJsonString();
+            var data = TeacherData(t.Id).ToJsonString(new System.Text.Json.JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
             Assert.Contains("Клас Б", data);
             Assert.Contains(t.StudentId, data);
         }
@@ -144,7 +144,7 @@ namespace Game.Tests
             Assert.Contains(confirm + " disabled]", t.Game.Tree());
         }
 
-        [Fact(Skip = "WIP: being mended")]
+        [Fact]
         public void DashboardDrillsIntoALessonAStudentAndAnExercise()
         {
             var t = OpenTool();
@@ -180,12 +180,13 @@ namespace Game.Tests
             Assert.Contains("Оля", t.Game.Tree());
         }
 
-        [Fact(Skip = "WIP: being mended")]
+        [Fact]
         public void CreatesSendsAndDeletesAHomeworkTask()
         {
             var t = OpenTool();
             t.Game.Do("click _sidebar/_homeworkManagerButton");
             t.Game.Do("click _createFirstTaskButton");
+            t.Game.Do("type _createTaskView/_inputTaskName Завдання 1");
             UnityEngine.Object.FindObjectOfType<DatePicker_DateRange>().SetDateRange(DateTime.Today, DateTime.Today.AddDays(7));
             t.Game.Do("click _lessonList/_container/_itemPrefab(Clone)/_toggle");
             t.Game.Do("click _lessonList/_confirmButton");

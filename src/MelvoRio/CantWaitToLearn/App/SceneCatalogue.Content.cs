@@ -14,7 +14,7 @@ namespace MelvoRio.CantWaitToLearn.App
                 Context(typeof(ProgrammeSelectionInstaller));
                 // The button prefab is an asset in the game, not a shown object.
                 Root<ProgrammeView>().ProgrammeButtonPrefab.gameObject.SetActive(false);
-                Root<CaregiverLockView>();
+                Root<CaregiverLockView>().gameObject.SetActive(false);
             });
             SceneManager.RegisterScene("ContentChunkSample", () =>
             {

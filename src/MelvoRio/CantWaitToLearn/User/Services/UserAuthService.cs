@@ -1,6 +1,7 @@
 using System;
 using Cysharp.Threading.Tasks;
 using MelvoRio.CantWaitToLearn.Programme.Model;
+using MelvoRio.CantWaitToLearn.TeachersTool;
 using MelvoRio.CantWaitToLearn.User.Models;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using Zenject;
@@ -15,6 +16,7 @@ namespace MelvoRio.CantWaitToLearn.User.Services
         [Inject] private readonly IUserService userService;
         [Inject] private readonly IUserDataProvider userDataProvider;
         [Inject] private readonly ProgrammeLibrary programmeLibrary;
+        [Inject] private readonly TeacherToolStudentDataRepository teacherToolStudentData;
 
         /// <summary>
         /// The user's progress is taken from the current programme, if one is chosen; otherwise it
@@ -25,6 +27,8 @@ namespace MelvoRio.CantWaitToLearn.User.Services
             var profile = userDataProvider.GetUserProfileByPlayerGuid(playerGuid);
             userService.Profile = profile;
             userService.SetCurrentProgress(programmeLibrary.HasCurrentProgramme ? await userDataProvider.GetUserProgressByPlayerGuid(playerGuid) : null);
+            // The game world's HUD reads the pupil's classes and homework when it starts.
+            await teacherToolStudentData.FetchDataAsync();
             return profile;
         }
     }

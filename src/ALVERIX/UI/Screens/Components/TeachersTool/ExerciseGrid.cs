@@ -32,6 +32,7 @@ namespace ALVERIX.UI.Screens.Components.TeachersTool
         {
             _gamesPerBuildingImageProvider = gamesPerBuildingImageProvider;
             _toggleGroup = GetComponent<ToggleGroup>() ?? gameObject.AddComponent<ToggleGroup>();
+            _toggleGroup.allowSwitchOff = true;
         }
 
         /// <summary>

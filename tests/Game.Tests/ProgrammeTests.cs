@@ -1,0 +1,175 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Text.RegularExpressions;
+using MelvoRio.CantWaitToLearn.DownloadableContent;
+using MelvoRio.CantWaitToLearn.Programme.Model;
+using MelvoRio.CantWaitToLearn.RemoteContent;
+using MelvoRio.CantWaitToLearn.User.Providers;
+using MelvoRio.CantWaitToLearn.User.Services;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The Programme screen reached as the game reaches it: choosing a programme, its caregiver
+    /// question, grade selection and grade download, up to the programme's game world.
+    /// </summary>
+    public class ProgrammeTests
+    {
+        private static readonly HttpClient Http = new HttpClient();
+        private const string MathButton = "ProgrammeButtonPrefab(Clone)/programmeButton#0";
+
+        [Fact]
+        public void ChoosingAProgrammeAsksTheCaregiverOffersTheGradesAndOpensItsGameworld()
+        {
+            var game = OnProgrammeScreen();
+            var tree = game.Tree();
+            Assert.Contains("ProgrammeButtonPrefab(Clone)/labelTextField  \"Математика\"", tree);
+            Assert.Contains("ProgrammeButtonPrefab(Clone)/labelTextField  \"Читання\"", tree);
+            Assert.DoesNotContain("CaregiverLockView", tree);
+
+            game.Do($"click {MathButton}");
+            PassCaregiverLock(game);
+            Assert.Contains("GradeSelectionController/grade-1  [button]", game.Tree());
+            game.Do("click GradeSelectionController/grade-1");
+            WaitForScene(game, "GameworldMath");
+
+            var programme = Resolve<ProgrammeLibrary>().CurrentProgramme;
+            Assert.Equal("ua-uk-math", programme.Id);
+            var user = Resolve<IUserService>().Profile.PlayerGuid.Value;
+            var progress = Run(async () => await (await Resolve<ProgressProvider>().GetProgressForProgramme(programme)).GetProgressForUser(user));
+            Assert.Equal(1, progress.PlayerGrade.Value);
+        }
+
+        [Fact]
+        public void ChoosingAProgrammeWithoutItsContentDownloadsTheGradeAndCancellingLeavesNothing()
+        {
+            var game = RegisteredOnProgrammeScreen();
+            var service = Resolve<IRemoteContentService>();
+            var math = Resolve<ProgrammeLibrary>().GetProgrammeById("ua-uk-math");
+            Assert.True(service.GradeNeedsDownload(math, "grade-1"));
+
+            game.Do($"click {MathButton}");
+            Assert.Contains("DownloadableContentView/confirmButton  [button]", game.Tree());
+            game.Do("click DownloadableContentView/cancelButton");
+            game.Do("wait 1");
+            Assert.Equal("scene: Programme", game.Do("scene").Trim());
+            Assert.DoesNotContain("DownloadableContentView/confirmButton", game.Tree());
+            Assert.False(service.IsGradeLocallyAvailable(math, "grade-1"));
+            var path = RemoteContentService.GetContentExtractedPath(math);
+            Assert.True(!Directory.Exists(path) || Directory.EnumerateFiles(path, "*", SearchOption.AllDirectories).All(f => f.EndsWith(".manifest")));
+
+            game.Do($"click {MathButton}");
+            game.AcceptDownload();
+            WaitForScene(game, "GameworldMath");
+            Assert.True(service.IsGradeLocallyAvailable(math, "grade-1"));
+            var view = Resolve<DownloadableContentView>().transform;
+            Assert.Equal(1f, view.Find("progressBarFill").GetComponent<Image>().fillAmount);
+        }
+
+        // ---- helpers ----
+
+        /// <summary>
+        /// A pupil of the server (enrolled in reading only) logged in on a new device, in the
+        /// Programme screen opened with Play.
+        /// </summary>
+        internal static GameHarness OnProgrammeScreen()
+        {
+            var email = $"prog-{Guid.NewGuid():N}@example.com";
+            var uuid = Guid.NewGuid().ToString();
+            Assert.True(Post("api/User/", new { uuid, email, password = "secret1", role = "Student", username = "Марко", code = "66666" }).IsSuccessStatusCode);
+            Assert.True(Post("api/Profile/", new { uuid, agreement = "true", name = "Марко", age = 8, gender = "Male", avatarId = "avatar-1", enrollments = "[{\"ProgrammeId\":\"ua-uk-reading\",\"StartingGrade\":1}]" }).IsSuccessStatusCode);
+            var game = new GameHarness().Start();
+            game.Do("click _registerWidgetView/LoginBtn");
+            game.Do($"type _formView/_emailInput {email}");
+            game.Do("type _formView/_passwordInput secret1");
+            game.Do("click _formView/NextBtn");
+            game.AcceptDownload();
+            game.Do("wait 2");
+            Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
+            game.Do("click _accountActionButtons/_playButton");
+            WaitForScene(game, "Programme");
+            return game;
+        }
+
+        /// <summary>The sample programme's game world of that pupil, chosen in the Programme screen.</summary>
+        internal static GameHarness InGameworld()
+        {
+            var game = OnProgrammeScreen();
+            game.Do($"click {MathButton}");
+            PassCaregiverLock(game);
+            game.Do("click GradeSelectionController/grade-1");
+            WaitForScene(game, "GameworldMath");
+            return game;
+        }
+
+        /// <summary>A pupil registered on this device (no content downloaded), in the Programme screen.</summary>
+        private static GameHarness RegisteredOnProgrammeScreen()
+        {
+            var game = new GameHarness().Start();
+            game.Do("click _registerWidgetView/RegisterStudentBtn");
+            PassCaregiverLock(game);
+            game.Do("click _stepAgreementView/Agree");
+            game.Do("type _stepName/_nameInput Оленка");
+            game.Do("click _stepName/Next");
+            game.Do("click _stepDoYouNeedPassword/Agree");
+            game.Do("type _stepPassword/_password secret1");
+            game.Do("type _stepPassword/_confirmPassword secret1");
+            game.Do("click _stepPassword/Next");
+            game.Do("click _stepEmail/Agree");
+            game.Do($"type _stepEmail/_email reg-{Guid.NewGuid():N}@example.com");
+            game.Do("click _stepEmail/Confirm");
+            game.Do("type _stepAge/_ageInput 8");
+            game.Do("click _stepAge/Next");
+            game.Do("click _stepGender/Female");
+            var place = Regex.Match(game.Tree(), @"_stepWherePlay/_wherePlayGroup/(\w+)").Groups[1].Value;
+            game.Do($"toggle _stepWherePlay/_wherePlayGroup/{place}");
+            game.Do("click _stepWherePlay/Next");
+            game.Do("click _stepAvatarSelection/_avatarContainer/_content/avatar-2/_button");
+            game.Do("click _stepAvatarSelection/Next");
+            PassCaregiverLock(game, required: false);
+            game.Do("click _stepSelectStudyProgramm/NextBtn");
+            game.Do("click " + Regex.Match(game.Tree(), @"(\S*_modalViewManager/[^/\s]+/_button)").Groups[1].Value);
+            WaitForScene(game, "Programme");
+            return game;
+        }
+
+        private static void PassCaregiverLock(GameHarness game, bool required = true)
+        {
+            var tree = game.Tree();
+            var question = Regex.Match(tree, @"Скільки буде (\d+) × (\d+)");
+            if (!required && !question.Success) return;
+            Assert.True(question.Success, "the caregiver lock is not shown:\n" + tree);
+            var answer = int.Parse(question.Groups[1].Value) * int.Parse(question.Groups[2].Value);
+            game.Do("toggle " + Regex.Match(tree, $@"(\S*CaregiverLockView/_answer\d)/Label\s+""{answer}""").Groups[1].Value);
+            game.Do("wait 1");
+        }
+
+        internal static void WaitForScene(GameHarness game, string scene)
+        {
+            for (var i = 0; i < 20 && game.Do("scene").Trim() != "scene: " + scene; i++) game.Do("wait 1");
+            Assert.Equal("scene: " + scene, game.Do("scene").Trim());
+        }
+
+        internal static T Resolve<T>() => ProjectContext.Instance.Container.Resolve<T>();
+
+        private static T Run<T>(Func<Cysharp.Threading.Tasks.UniTask<T>> call)
+        {
+            async System.Threading.Tasks.Task<T> Await() => await call();
+            var task = Await();
+            for (var deadline = DateTime.UtcNow.AddSeconds(30); !task.IsCompleted && DateTime.UtcNow < deadline;) UnityEngine.EngineLoop.RunFrame();
+            return task.GetAwaiter().GetResult();
+        }
+
+        private static HttpResponseMessage Post(string path, object body)
+        {
+            BackendFixture.EnsureStarted();
+            return Http.PostAsync($"{BackendFixture.Url}/{path}", JsonContent.Create(body)).GetAwaiter().GetResult();
+        }
+    }
+}
