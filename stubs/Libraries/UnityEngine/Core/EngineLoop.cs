@@ -109,7 +109,12 @@ namespace UnityEngine
         }
 
         public static void BeginIO() { Interlocked.Increment(ref pendingIO); MarkActivity(); }
-        public static void EndIO() { Interlocked.Decrement(ref pendingIO); MarkActivity(); }
+        public static void EndIO()
+        {
+            int n;
+            do { n = Volatile.Read(ref pendingIO); } while (n > 0 && Interlocked.CompareExchange(ref pendingIO, n - 1, n) != n);
+            MarkActivity();
+        }
         public static int PendingIO => Volatile.Read(ref pendingIO);
         internal static void MarkActivity() => Interlocked.Exchange(ref lastActivityTicks, clock.ElapsedTicks);
         private static double MsSinceActivity => (clock.ElapsedTicks - Interlocked.Read(ref lastActivityTicks)) * 1000.0 / Stopwatch.Frequency;
@@ -251,7 +256,10 @@ namespace UnityEngine
             timers.Clear();
             Coroutines.Clear();
             Lifecycle.Clear();
-            MainContext.Pump();
+            // What the stopped program still had queued is dropped with its context, as when play stops.
+            MainContext = new MainThreadContext();
+            AttachToCurrentThread();
+            Interlocked.Exchange(ref pendingIO, 0);
             Time.time = 0; Time.unscaledTime = 0; Time.frameCount = 0; Time.timeScale = 1f;
             Invoke(ResetHooks);
         }
