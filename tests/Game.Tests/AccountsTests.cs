@@ -69,6 +69,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RegistrationTutorialPlaysOnlyOnTheFirstStudentRegistrationOnADevice()
+        {
+            var game = Boot();
+            game.Do("click _registerWidgetView/RegisterStudentBtn");
+            Assert.Contains("_tutorial/EscortContainer/", game.Tree());
+            game.Do("click CaregiverLockView/_backButton");
+            game.Do("wait 1");
+            Assert.Equal("scene: ChooseContext", game.Do("scene").Trim());
+            Assert.NotEqual(0, UnityEngine.PlayerPrefs.GetInt("TutorialStudentRegistration"));
+
+            game.Do("click _registerWidgetView/RegisterStudentBtn");
+            var tree = game.Tree();
+            Assert.Contains("_stepAgreementView/Agree", tree);
+            Assert.DoesNotContain("_tutorial/EscortContainer/", tree);
+        }
+
+        [Fact]
         public void GoogleSignInOfANewUserPrefillsTheRegistration()
         {
             try
@@ -189,6 +206,9 @@ namespace Game.Tests
                 game.Do("click _registerWidgetView/LoginBtn");
                 game.Do("click _formView/ResetPwdBtn");
                 Assert.Equal("scene: RestorePassword", game.Do("scene").Trim());
+                game.Do($"type _StepEnterEmail/_emailInput nobody-{Uid()}@example.com");
+                game.Do("click _StepEnterEmail/_nextButton");
+                Assert.Contains("Користувача з таким Email не знайдено", game.Tree());
                 game.Do($"type _StepEnterEmail/_emailInput {email}");
                 game.Do("click _StepEnterEmail/_nextButton");
                 Assert.NotNull(token);
@@ -201,6 +221,12 @@ namespace Game.Tests
 
                 Assert.Equal("scene: Login", game.Do("scene").Trim());
                 Assert.True(Post("api/Auth/Login", new { email, password = "secret9" }).IsSuccessStatusCode);
+                game.Do($"type _formView/_emailInput {email}");
+                game.Do("type _formView/_passwordInput secret9");
+                game.Do("click _formView/NextBtn");
+                game.AcceptDownload();
+                game.Do("wait 2");
+                Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
             }
             finally
             {
@@ -222,6 +248,62 @@ namespace Game.Tests
 
             game.Do("select _view/_profileSettingsDropdown 3");
             Assert.Equal("scene: RestorePassword", game.Do("scene").Trim());
+        }
+
+        [Fact]
+        public void DeletingTheAccountFromTheProfileAsksThenRemovesItHereAndOnTheServer()
+        {
+            var email = $"delete-{Uid()}@example.com";
+            var id = ServerAccount(email, "secret1", "Student", "Олесь");
+            var game = Login(email, "secret1");
+            game.Do("click _accountWidget/_showProfileButton");
+            game.Do("select _view/_profileSettingsDropdown 2");
+            Assert.Contains("_deleteConfirmation/_yesButton", game.Tree());
+            game.Do("click _view/_deleteConfirmation/_yesButton");
+            game.Do("wait 1");
+
+            Assert.Equal("scene: Accounts", game.Do("scene").Trim());
+            Assert.DoesNotContain(email, File.ReadAllText(Path.Combine(game.DataDir, "playerprefs.json")));
+            Assert.Equal(System.Net.HttpStatusCode.NotFound, Http.GetAsync($"{BackendFixture.Url}/api/User/{id}").GetAwaiter().GetResult().StatusCode);
+        }
+
+        [Fact]
+        public void ChangingTheGradeInTheProfileUpdatesEnrolmentAndProgress()
+        {
+            var email = $"grade-{Uid()}@example.com";
+            var id = ServerAccount(email, "secret1", "Student", "Устим");
+            var game = Login(email, "secret1");
+            game.Do("click _accountWidget/_showProfileButton");
+            game.Do("click _programmesPanelContainer/_programmePanelPrefab(Clone)/_changeGradeButton");
+            game.Do("select _downloadContentPanel/_gradeDropdown 2");
+            game.Do("click _downloadContentPanel/_proceedButton");
+            game.Do("wait 1");
+
+            Assert.Contains("_gradeNumberLabel  \"3 клас\"", game.Tree());
+            var prefs = File.ReadAllText(Path.Combine(game.DataDir, "playerprefs.json"));
+            Assert.Contains("\\\"PlayerGrade\\\":{\\\"Value\\\":3", prefs);
+            var profile = Http.GetStringAsync($"{BackendFixture.Url}/api/Profile/{id}").GetAwaiter().GetResult();
+            Assert.Contains("\\\"StartingGrade\\\":3", profile);
+        }
+
+        [Fact]
+        public void TeacherSearchWithAnUnknownCodeFindsNobody()
+        {
+            var studentEmail = $"s-{Uid()}@example.com";
+            ServerAccount(studentEmail, "secret1", "Student", "Учениця");
+            string code;
+            do code = new string(Enumerable.Range(0, 5).Select(_ => (char)('1' + Random.Next(6))).ToArray());
+            while (Http.GetStringAsync($"{BackendFixture.Url}/api/User/all-by-code?code={code}").GetAwaiter().GetResult().Contains("uuid"));
+            var game = Login(studentEmail, "secret1");
+            game.Do("click _accountActionButtons/_findTeacherButton");
+            foreach (var digit in code)
+                game.Do($"click _symbolsPanelView/Symbol{digit}/_button");
+            game.Do("wait 1");
+
+            var tree = game.Tree();
+            Assert.Equal("scene: TeacherSearch", game.Do("scene").Trim());
+            Assert.DoesNotContain("_confirmButton", tree);
+            Assert.Contains("_symbolsPanelView/Symbol1/_button", tree);
         }
 
         [Fact]

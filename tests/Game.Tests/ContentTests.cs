@@ -123,6 +123,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCleanUpAtTheNextStartRemovesAPackageNoLongerInTheManifest()
+        {
+            var game = new GameHarness().Start();
+            var programme = ProjectContext.Instance.Container.Resolve<ProgrammeLibrary>().GetProgrammeById("ua-uk-math");
+            var launch = ProjectContext.Instance.Container.Resolve<MelvoRio.CantWaitToLearn.DownloadableContent.LaunchDownloadableContentCommand.Factory>().Create()
+                .ExecuteDownloadConfirmationForGrades(true, new Dictionary<Programme, List<string>> { [programme] = new List<string> { "grade-1" } });
+            game.Do("wait 1");
+            game.Do("click DownloadableContentView/startDownloadButton");
+            for (var i = 0; i < 15 && launch.Status == Cysharp.Threading.Tasks.UniTaskStatus.Pending; i++) game.Do("wait 1");
+            Assert.Equal(MelvoRio.CantWaitToLearn.DownloadableContent.DownloadContentResult.ResultState.DownloadFinished, launch.GetAwaiter().GetResult().State);
+
+            // An old archive package that the manifests no longer list, extracted beside the content.
+            var content = RemoteContentService.GetContentExtractedPath(programme);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(content, "math-grade-0.meta"), "{\"PackageId\":\"math-grade-0\",\"Files\":[\"math-grade-0.json\"]}");
+            System.IO.File.WriteAllText(System.IO.Path.Combine(content, "math-grade-0.json"), "{}");
+
+            var log = game.Start().Do("wait 1");
+            programme = ProjectContext.Instance.Container.Resolve<ProgrammeLibrary>().GetProgrammeById("ua-uk-math");
+            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(content, "math-grade-0.meta")), log);
+            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(content, "math-grade-0.json")));
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(content, "local-assets.manifest")));
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(content, "content", "exercises", "math-exercise-count.json")));
+            Assert.False(ProjectContext.Instance.Container.Resolve<IRemoteContentService>().GradeNeedsDownload(programme, "grade-1"));
+        }
+
+        [Fact]
         public void DownloadModeSelectionKeepsTheChosenMode()
         {
             var game = new GameHarness().Start();

@@ -19,6 +19,9 @@ namespace Game.Tests
         public GameHarness()
         {
             BackendFixture.EnsureStarted();
+            // The previous game stops on its own device before this one's data folder is chosen.
+            EngineLoop.AttachToCurrentThread();
+            EngineLoop.Reset();
             DataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);

@@ -1,24 +1,18 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Http.Json;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using _UkraineMath.Scripts.StudentRegistration.Model;
 using Cysharp.Threading.Tasks;
-using MelvoRio.CantWaitToLearn.App;
 using MelvoRio.CantWaitToLearn.Interactions.RMG460;
 using MelvoRio.CantWaitToLearn.Interactions.RMGBook;
-using MelvoRio.CantWaitToLearn.Programme.Controller;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
-using MelvoRio.CantWaitToLearn.TeachersTool;
-using MelvoRio.CantWaitToLearn.User.Controllers;
-using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
@@ -183,36 +177,43 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A new pupil of the sample programme (its content as the server stand-in serves it), signed
-        /// in, in the programme's game world.
+        /// A new pupil of the server, signed in on a new device from the start of the program, who
+        /// chooses the sample programme (its caregiver question, grade 1) and is in its game world.
         /// </summary>
         private static GameHarness NewPupilInGameworld(out Guid id, Action<string> addContent = null)
         {
-            var game = new GameHarness();
-            SceneManager.RegisterScene("GameplayTest", () => SceneCatalogue.Context());
-            game.Start("GameplayTest");
-            var programme = new Programme { Id = ProgrammeId, Label = "Математика", UserProgressDataPostfix = "math", Gameworld = "GameworldMath" };
-            Resolve<ProgrammeLibrary>().AddProgrammes(programme);
-            Run(() => Resolve<IUserDataProvider>().Initialize());
-            var contentPath = RemoteContentService.GetContentExtractedPath(programme);
-            CopyDirectory(Path.Combine(AppContext.BaseDirectory, "Data", "math", "files"), contentPath);
-            addContent?.Invoke(Path.Combine(contentPath, "content"));
-
-            var management = (UserManagementService)Resolve<IUserManagementService>();
-            id = Run(() => management.CreateLocalUserFromStudentModel(new StudentFormModel
-            {
-                Name = "Оленка", Email = $"pupil-{Guid.NewGuid():N}@example.com", Password = "secret1", Age = 8, Gender = "gender-girl", AvatarId = "avatar-2",
-                Enrollments = new List<ProgrammeEnrollment> { new ProgrammeEnrollment { ProgrammeId = ProgrammeId, StartingGrade = 1 } },
-            }));
-            var pupil = id;
-            Run(() => Resolve<IUserAuthService>().Login(pupil));
-            Run(() => Resolve<ChangeProgrammeCommand.Factory>().Create(ProgrammeId).Execute());
-            Run(() => ((TeacherToolStudentDataRepository)Resolve<ITeacherToolStudentDataRepository>()).FetchDataAsync());
-            Resolve<IUserService>().GameworldScene = programme.Gameworld;
-            SceneManager.LoadScene(programme.Gameworld);
-            game.Do("wait 1");
-            Assert.Equal("scene: GameworldMath", game.Do("scene").Trim());
+            var email = $"pupil-{Guid.NewGuid():N}@example.com";
+            var uuid = Guid.NewGuid().ToString();
+            Assert.True(Post("api/User/", new { uuid, email, password = "secret1", role = "Student", username = "Оленка", code = "66666" }).IsSuccessStatusCode);
+            Assert.True(Post("api/Profile/", new { uuid, agreement = "true", name = "Оленка", age = 8, gender = "Female", avatarId = "avatar-2", enrollments = "[{\"ProgrammeId\":\"ua-uk-reading\",\"StartingGrade\":1}]" }).IsSuccessStatusCode);
+            var game = new GameHarness().Start();
+            game.Do("click _registerWidgetView/LoginBtn");
+            game.Do($"type _formView/_emailInput {email}");
+            game.Do("type _formView/_passwordInput secret1");
+            game.Do("click _formView/NextBtn");
+            game.AcceptDownload();
+            game.Do("wait 2");
+            Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
+            game.Do("click _accountActionButtons/_playButton");
+            WaitForScene(game, "Programme");
+            game.Do("click ProgrammeButtonPrefab(Clone)/programmeButton#0");
+            PassCaregiverLock(game);
+            game.Do("click GradeSelectionController/grade-1");
+            game.AcceptDownload();
+            WaitForScene(game, "GameworldMath");
+            id = Resolve<IUserService>().Profile.PlayerGuid.Value;
+            addContent?.Invoke(Path.Combine(RemoteContentService.GetContentExtractedPath(Resolve<ProgrammeLibrary>().CurrentProgramme), "content"));
             return game;
+        }
+
+        private static void PassCaregiverLock(GameHarness game)
+        {
+            var tree = game.Tree();
+            var question = Regex.Match(tree, @"Скільки буде (\d+) × (\d+)");
+            Assert.True(question.Success, "the caregiver lock is not shown:\n" + tree);
+            var answer = int.Parse(question.Groups[1].Value) * int.Parse(question.Groups[2].Value);
+            game.Do("toggle " + Regex.Match(tree, $@"(\S*CaregiverLockView/_answer\d)/Label\s+""{answer}""").Groups[1].Value);
+            game.Do("wait 1");
         }
 
         private static GameHarness OnLessonMap(out Guid id)
@@ -244,17 +245,13 @@ namespace Game.Tests
             Assert.Equal("scene: " + scene, game.Do("scene").Trim());
         }
 
-        private static void CopyDirectory(string from, string to)
-        {
-            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                var destination = Path.Combine(to, Path.GetRelativePath(from, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(destination));
-                File.Copy(file, destination, true);
-            }
-        }
-
         private static string Get(string path) => Http.GetStringAsync($"{BackendFixture.Url}/{path}").GetAwaiter().GetResult();
+
+        private static HttpResponseMessage Post(string path, object body)
+        {
+            BackendFixture.EnsureStarted();
+            return Http.PostAsync($"{BackendFixture.Url}/{path}", JsonContent.Create(body)).GetAwaiter().GetResult();
+        }
 
         private static T Resolve<T>() => ProjectContext.Instance.Container.Resolve<T>();
 
