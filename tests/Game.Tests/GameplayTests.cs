@@ -34,6 +34,7 @@ namespace Game.Tests
             var game = NewPupilInGameworld(out _);
             Assert.Contains("HUDView/usernameText  \"Оленка\"", game.Tree());
             Assert.Equal("avatar-2", UnityEngine.Object.FindObjectOfType<MelvoRio.CantWaitToLearn.HUD.HUDView>().AvatarId);
+            Assert.DoesNotContain("HUDView/homeworkButton", game.Tree());
 
             game.Do("click HUDView/mapButton");
             Assert.Equal("scene: GamesPerBuilding", game.Do("scene").Trim());
@@ -83,6 +84,12 @@ namespace Game.Tests
         public void LetterTracingAlongTheStrokeCompletesTheExercise()
         {
             var game = OnLessonMap(out _);
+            TraceLetter(game);
+            Assert.Contains("math-exercise-letter/stateText  \"completed\"", game.Tree());
+        }
+
+        private static void TraceLetter(GameHarness game)
+        {
             game.Do("click math-exercise-letter");
             game.Do("wait 2");
             var handle = UnityEngine.Object.FindObjectsOfType<DraggableAlongBezierController>().First(d => d.transform.parent.name.EndsWith("(Clone)"));
@@ -98,7 +105,58 @@ namespace Game.Tests
             ExecuteEvents.Execute(handle.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
 
             WaitForScene(game, "GamesPerBuilding");
-            Assert.Contains("math-exercise-letter/stateText  \"completed\"", game.Tree());
+            game.Do("wait 3");
+        }
+
+        [Fact]
+        public void FinishingALessonFliesItsRewardsUnlocksTheNextAndSurvivesARestart()
+        {
+            var game = NewPupilInGameworld(out _, seed: uuid => JoinClass(uuid, "g1-b1-l1"));
+            game.Do("click HUDView/mapButton");
+            game.Do("wait 1");
+            TraceLetter(game);
+            Assert.True(UnityEngine.Object.FindObjectsOfType<MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding.GameButton>().Single(b => b.exerciseId == "math-exercise-letter").Progress > 0);
+            WaitForScene(game, "GameworldMath");
+            game.Do("click HUDView/mapButton");
+            game.Do("wait 1");
+            game.Do("click math-exercise-count");
+            game.Do("wait 2");
+            for (var i = 0; i < 3 && game.Do("scene").Trim() == "scene: Exercise"; i++) { game.Do("click correctButton"); game.Do("wait 3"); }
+            // Each finished exercise so far also earns an upgrade present, which sends the pupil back to the game world.
+            WaitForScene(game, "GameworldMath");
+
+            game.Start();
+            game.Do("click _accountActionButtons/_playButton");
+            WaitForScene(game, "Programme");
+            game.Do("click ProgrammeButtonPrefab(Clone)/programmeButton#0");
+            WaitForScene(game, "GameworldMath");
+            Assert.True(Resolve<IUserService>().Progress.Grades["grade-1"].Buildings["math-grade-1-building-1"].Lessons["g1-b1-l1"].IsCompleted);
+            game.Do("click HUDView/mapButton");
+            game.Do("wait 1");
+            // The map opens on the first lesson not yet completed.
+            Assert.Contains("g1-b1-l2/math-exercise-compare/stateText  \"open\"", game.Tree());
+        }
+
+        [Fact]
+        public void CaregiverButtonOpensTheUserProfile()
+        {
+            var game = NewPupilInGameworld(out _);
+            game.Do("click HUDView/caregiverButton");
+            WaitForScene(game, "UserProfile");
+        }
+
+        [Fact]
+        public void HomeworkSentToThePupilsClassShowsItsButtonAndHighlightsItsExercises()
+        {
+            var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            var game = NewPupilInGameworld(out _, seed: uuid => Post("api/teacher-tool/Task", new { uuid = Guid.NewGuid().ToString(), classId = JoinClass(uuid),
+                name = "Завдання", programmeId = ProgrammeId, lessonId = "g1-b1-l1", isSent = true, startDate = now - 60, endDate = now + 86400 }));
+            Assert.Contains("HUDView/homeworkButton", game.Tree());
+            game.Do("click HUDView/homeworkButton");
+            WaitForScene(game, "GamesPerBuilding");
+            game.Do("wait 2");
+            var marked = UnityEngine.Object.FindObjectsOfType<MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding.GameButton>().Where(b => b.IsHomework).Select(b => b.exerciseId).OrderBy(x => x);
+            Assert.Equal(new[] { "math-exercise-count", "math-exercise-letter" }, marked);
         }
 
         [Fact]
@@ -180,12 +238,13 @@ namespace Game.Tests
         /// A new pupil of the server, signed in on a new device from the start of the program, who
         /// chooses the sample programme (its caregiver question, grade 1) and is in its game world.
         /// </summary>
-        private static GameHarness NewPupilInGameworld(out Guid id, Action<string> addContent = null)
+        private static GameHarness NewPupilInGameworld(out Guid id, Action<string> addContent = null, Action<string> seed = null)
         {
             var email = $"pupil-{Guid.NewGuid():N}@example.com";
             var uuid = Guid.NewGuid().ToString();
             Assert.True(Post("api/User/", new { uuid, email, password = "secret1", role = "Student", username = "Оленка", code = "66666" }).IsSuccessStatusCode);
             Assert.True(Post("api/Profile/", new { uuid, agreement = "true", name = "Оленка", age = 8, gender = "Female", avatarId = "avatar-2", enrollments = "[{\"ProgrammeId\":\"ua-uk-reading\",\"StartingGrade\":1}]" }).IsSuccessStatusCode);
+            seed?.Invoke(uuid);
             var game = new GameHarness().Start();
             game.Do("click _registerWidgetView/LoginBtn");
             game.Do($"type _formView/_emailInput {email}");
@@ -204,6 +263,16 @@ namespace Game.Tests
             id = Resolve<IUserService>().Profile.PlayerGuid.Value;
             addContent?.Invoke(Path.Combine(RemoteContentService.GetContentExtractedPath(Resolve<ProgrammeLibrary>().CurrentProgramme), "content"));
             return game;
+        }
+
+        /// <summary>Puts the pupil in a new class of the server (its lessons open up to startLesson); returns the class id.</summary>
+        private static string JoinClass(string pupil, string startLesson = null)
+        {
+            var classId = Guid.NewGuid().ToString();
+            var start = startLesson == null ? new object[0] : new object[] { new { ProgrammeId, LessonId = startLesson } };
+            Post("api/teacher-tool/Classes", new { uuid = classId, ClassId = classId, Name = "Клас А", StartFromLessons = start });
+            Post("api/teacher-tool/ClassesAndUsers", new { uuid = Guid.NewGuid().ToString(), classId, studentId = pupil });
+            return classId;
         }
 
         private static void PassCaregiverLock(GameHarness game)

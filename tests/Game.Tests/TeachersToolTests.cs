@@ -160,6 +160,35 @@ namespace Game.Tests
             Assert.DoesNotContain("_tagManager/lesson", t.Game.Tree());
         }
 
+        // The stand-in's GetSceneByName gives null for a scene that isn't loaded.
+        private static bool ExerciseLoaded() => UnityEngine.SceneManagement.SceneManager.GetSceneByName("Exercise")?.isLoaded == true;
+
+        [Fact]
+        public void PreviewsAnExerciseAdditivelyAndReturns()
+        {
+            var t = OpenTool();
+            t.Game.Do("click _sidebar/_dashboardButton");
+            t.Game.Do("click " + FirstPath(t.Game.Tree(), "container/buttonPrefab(Clone)/button"));
+            t.Game.Do("click " + FirstPath(t.Game.Tree(), "LessonInfoPanel/_exerciseGrid/", "/_toggle"));
+            t.Game.Do("click LessonExerciseInfoPanel/_playExerciseButton");
+            t.Game.Do("wait 2");
+            Assert.Equal("scene: TeacherTool", t.Game.Do("scene").Trim());
+            Assert.True(ExerciseLoaded());
+            Assert.Contains("questionText  \"2 + 1 = 3?\"", t.Game.Tree());
+
+            t.Game.Do("click correctButton");
+            t.Game.Do("wait 3");
+            t.Game.Do("click correctButton");
+            for (var i = 0; i < 15 && ExerciseLoaded(); i++) t.Game.Do("wait 1");
+            Assert.False(ExerciseLoaded());
+            Assert.Equal("scene: TeacherTool", t.Game.Do("scene").Trim());
+            Assert.DoesNotContain("SampleInteractionView", t.Game.Tree());
+            var loader = Zenject.ProjectContext.Instance.Container.ResolveId<Syvovo.ScreenTransition.FadeLoaderView>(LoaderInstances.GlobalLoader);
+            Assert.Equal(Syvovo.ScreenTransition.FadeLoaderState.Hidden, loader.State);
+            t.Game.Do("click _tagManager/lesson/_button");
+            Assert.DoesNotContain("_tagManager/lesson", t.Game.Tree());
+        }
+
         [Fact]
         public void AddsAndRemovesInvitedStudents()
         {
