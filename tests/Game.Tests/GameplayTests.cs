@@ -138,6 +138,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SwitchProgrammeOpensTheOtherProgrammesGameworld()
+        {
+            var game = NewPupilInGameworld(out _);
+            game.Do("click HUDView/ua-uk-reading");
+            if (game.Tree().Contains("Скільки буде")) PassCaregiverLock(game);
+            WaitForScene(game, "GameworldReading");
+            Assert.Equal("ua-uk-reading", Resolve<ProgrammeLibrary>().CurrentProgramme.Id);
+        }
+
+        [Fact]
         public void CaregiverButtonOpensTheUserProfile()
         {
             var game = NewPupilInGameworld(out _);
