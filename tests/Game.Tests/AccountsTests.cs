@@ -38,7 +38,7 @@ namespace Game.Tests
         {
             var email = $"student-{Uid()}@example.com";
             var game = Registration("RegisterStudentBtn");
-            PassCaregiverLock(game);
+            game.PassCaregiverLock();
             game.Do("click _stepAgreementView/Agree");
             game.Do("type _stepName/_nameInput Оленка");
             game.Do("click _stepName/Next");
@@ -58,14 +58,14 @@ namespace Game.Tests
             game.Do("click _stepAvatarSelection/_avatarContainer/_content/avatar-2/_button");
             game.Do("click _stepAvatarSelection/Next");
             // The step's own gate, unless the registration tutorial (playing on a new device) skipped it.
-            PassCaregiverLock(game, required: false);
+            game.PassCaregiverLock(required: false);
             game.Do("click _stepSelectStudyProgramm/NextBtn");
             CloseModal(game);
             game.Do("wait 2");
 
             Assert.Equal("scene: Programme", game.Do("scene").Trim());
             Assert.Contains("Оленка", File.ReadAllText(Path.Combine(game.DataDir, "playerprefs.json")));
-            Assert.True(Post("api/Auth/Login", new { email, password = "secret1" }).IsSuccessStatusCode);
+            Assert.True(BackendFixture.Post("api/Auth/Login", new { email, password = "secret1" }).IsSuccessStatusCode);
         }
 
         [Fact]
@@ -96,7 +96,7 @@ namespace Game.Tests
                 game.Do("click _registerWidgetView/SignInWithGoogleButton");
                 game.Do("wait 1");
                 Assert.Equal("scene: StudentRegistration", game.Do("scene").Trim());
-                PassCaregiverLock(game);
+                game.PassCaregiverLock();
                 game.Do("click _stepAgreementView/Agree");
                 Assert.Contains("_stepDoYouNeedPassword/Agree", game.Tree());
             }
@@ -110,7 +110,7 @@ namespace Game.Tests
         public void ValidationMessagesKeepTheStep()
         {
             var game = Registration("RegisterStudentBtn");
-            PassCaregiverLock(game);
+            game.PassCaregiverLock();
             game.Do("click _stepAgreementView/Agree");
             game.Do("type _stepName/_nameInput A");
             game.Do("click _stepName/Next");
@@ -125,7 +125,7 @@ namespace Game.Tests
         {
             var email = $"teacher-{Uid()}@example.com";
             var game = Registration("RegisterTeacherBtn");
-            PassCaregiverLock(game);
+            game.PassCaregiverLock();
             game.Do("click _stepAgreementView/Agree");
             game.Do("type _stepName/_nameInput Марія Іванівна");
             game.Do("click _stepName/Next");
@@ -220,7 +220,7 @@ namespace Game.Tests
                 game.Do("wait 1");
 
                 Assert.Equal("scene: Login", game.Do("scene").Trim());
-                Assert.True(Post("api/Auth/Login", new { email, password = "secret9" }).IsSuccessStatusCode);
+                Assert.True(BackendFixture.Post("api/Auth/Login", new { email, password = "secret9" }).IsSuccessStatusCode);
                 game.Do($"type _formView/_emailInput {email}");
                 game.Do("type _formView/_passwordInput secret9");
                 game.Do("click _formView/NextBtn");
@@ -349,18 +349,12 @@ namespace Game.Tests
 
         private static string Uid() => Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        private static HttpResponseMessage Post(string path, object body)
-        {
-            BackendFixture.EnsureStarted();
-            return Http.PostAsync($"{BackendFixture.Url}/{path}", JsonContent.Create(body)).GetAwaiter().GetResult();
-        }
-
         /// <summary>A user and profile made on the server only, as another device would have made them.</summary>
         private static string ServerAccount(string email, string password, string role, string name, string code = "66666")
         {
             var uuid = Guid.NewGuid().ToString();
-            Assert.True(Post("api/User/", new { uuid, email, password, role, username = name, code }).IsSuccessStatusCode);
-            Assert.True(Post("api/Profile/", new { uuid, agreement = "true", name, age = 9, gender = "Male", avatarId = "avatar-1", enrollments = Enrollments }).IsSuccessStatusCode);
+            Assert.True(BackendFixture.Post("api/User/", new { uuid, email, password, role, username = name, code }).IsSuccessStatusCode);
+            Assert.True(BackendFixture.Post("api/Profile/", new { uuid, agreement = "true", name, age = 9, gender = "Male", avatarId = "avatar-1", enrollments = Enrollments }).IsSuccessStatusCode);
             return uuid;
         }
 
@@ -384,17 +378,5 @@ namespace Game.Tests
             game.Do($"click {button}");
         }
 
-        /// <summary>Answers the caregiver lock's question (a product of two numbers) with the right toggle.</summary>
-        private static void PassCaregiverLock(GameHarness game, bool required = true)
-        {
-            var tree = game.Tree();
-            var question = Regex.Match(tree, @"Скільки буде (\d+) × (\d+)");
-            if (!required && !question.Success) return;
-            Assert.True(question.Success, "the caregiver lock is not shown:\n" + tree);
-            var answer = int.Parse(question.Groups[1].Value) * int.Parse(question.Groups[2].Value);
-            var toggle = Regex.Match(tree, $@"(\S*CaregiverLockView/_answer\d)/Label\s+""{answer}""").Groups[1].Value;
-            game.Do($"toggle {toggle}");
-            game.Do("wait 1");
-        }
     }
 }

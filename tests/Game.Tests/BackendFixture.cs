@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Json;
 using Microsoft.AspNetCore.Builder;
 
 namespace Game.Tests
@@ -13,6 +15,7 @@ namespace Game.Tests
     {
         private const string SettingsAddress = "http://127.0.0.1:5080";
         private static WebApplication app;
+        private static readonly HttpClient Http = new HttpClient();
 
         public static string Url { get; private set; }
 
@@ -30,6 +33,13 @@ namespace Game.Tests
             var resources = Path.Combine(root, "resources");
             CopyWithAddress(Path.Combine(AppContext.BaseDirectory, "Resources"), resources);
             Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", resources);
+        }
+
+        /// <summary>Posts to the server as another device or the teachers' web side would.</summary>
+        public static HttpResponseMessage Post(string path, object body)
+        {
+            EnsureStarted();
+            return Http.PostAsync($"{Url}/{path}", JsonContent.Create(body)).GetAwaiter().GetResult();
         }
 
         private static void CopyWithAddress(string source, string target)

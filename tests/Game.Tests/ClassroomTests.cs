@@ -43,8 +43,8 @@ namespace Game.Tests
         {
             var email = $"known-{Guid.NewGuid():N}@example.com";
             var uuid = Guid.NewGuid().ToString();
-            Assert.True(Post("api/User/", new { uuid, email, password = "secret1", role = "Student", username = "Марта", code = "66666" }).IsSuccessStatusCode);
-            Assert.True(Post("api/Profile/", new { uuid, agreement = "true", name = "Марта", age = 9, gender = "Female", avatarId = "avatar-1", enrollments = "[{\"ProgrammeId\":\"ua-uk-math\",\"StartingGrade\":1}]" }).IsSuccessStatusCode);
+            Assert.True(BackendFixture.Post("api/User/", new { uuid, email, password = "secret1", role = "Student", username = "Марта", code = "66666" }).IsSuccessStatusCode);
+            Assert.True(BackendFixture.Post("api/Profile/", new { uuid, agreement = "true", name = "Марта", age = 9, gender = "Female", avatarId = "avatar-1", enrollments = "[{\"ProgrammeId\":\"ua-uk-math\",\"StartingGrade\":1}]" }).IsSuccessStatusCode);
             try
             {
                 var game = new GameHarness().Start();
@@ -197,10 +197,5 @@ namespace Game.Tests
             handler?.Invoke(focus);
         }
 
-        private static HttpResponseMessage Post(string path, object body)
-        {
-            BackendFixture.EnsureStarted();
-            return Http.PostAsync($"{BackendFixture.Url}/{path}", JsonContent.Create(body)).GetAwaiter().GetResult();
-        }
     }
 }

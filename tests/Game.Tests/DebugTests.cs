@@ -26,7 +26,7 @@ namespace Game.Tests
         {
             var game = ProgrammeTests.InGameworld();
             game.Do("click HUDView/mapButton");
-            ProgrammeTests.WaitForScene(game, "GamesPerBuilding");
+            game.WaitForScene("GamesPerBuilding");
 
             Assert.Equal("ok", game.Do("ListExercises").Trim());
             var list = RuntimeConsole.Console.Instance.Lines.Last().message;
@@ -44,7 +44,7 @@ namespace Game.Tests
             Assert.Contains("[open] math-exercise-compare", RuntimeConsole.Console.Instance.Lines.Last().message);
 
             game.Do("LaunchExercise math-exercise-compare");
-            ProgrammeTests.WaitForScene(game, "Exercise");
+            game.WaitForScene("Exercise");
             Assert.Contains("Launching exercise 'math-exercise-compare'", string.Join("\n", UnityEngine.Debug.Lines.Select(l => l.message)));
         }
 

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using MelvoRio.CantWaitToLearn.App;
 using UnityEngine;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -44,6 +46,25 @@ namespace Game.Tests
         }
 
         public string Tree() => Do("tree");
+
+        /// <summary>Answers the caregiver lock's question (a product of two numbers) with the right toggle.</summary>
+        public void PassCaregiverLock(bool required = true)
+        {
+            var tree = Tree();
+            var question = Regex.Match(tree, @"Скільки буде (\d+) × (\d+)");
+            if (!required && !question.Success) return;
+            Assert.True(question.Success, "the caregiver lock is not shown:\n" + tree);
+            var answer = int.Parse(question.Groups[1].Value) * int.Parse(question.Groups[2].Value);
+            Do("toggle " + Regex.Match(tree, $@"(\S*CaregiverLockView/_answer\d)/Label\s+""{answer}""").Groups[1].Value);
+            Do("wait 1");
+        }
+
+        /// <summary>Lets time pass until the scene is open (20 s at most).</summary>
+        public void WaitForScene(string scene)
+        {
+            for (var i = 0; i < 20 && Do("scene").Trim() != "scene: " + scene; i++) Do("wait 1");
+            Assert.Equal("scene: " + scene, Do("scene").Trim());
+        }
 
         /// <summary>Confirms and starts the grade download that the game asks for, when its panel is open.</summary>
         public void AcceptDownload()

@@ -70,7 +70,7 @@ namespace Game.Tests
             game.Do("wait 3");
             Assert.Contains("questionText  \"1 + 1 = 2?\"", game.Tree());
             game.Do("click correctButton");
-            WaitForScene(game, "GamesPerBuilding");
+            game.WaitForScene("GamesPerBuilding");
             game.Do("wait 3");
             Assert.Contains("math-exercise-count/stateText  \"completed\"", game.Tree());
 
@@ -104,7 +104,7 @@ namespace Game.Tests
             Input.SimulateMouseButtonUp(0);
             ExecuteEvents.Execute(handle.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
 
-            WaitForScene(game, "GamesPerBuilding");
+            game.WaitForScene("GamesPerBuilding");
             game.Do("wait 3");
         }
 
@@ -116,20 +116,20 @@ namespace Game.Tests
             game.Do("wait 1");
             TraceLetter(game);
             Assert.True(UnityEngine.Object.FindObjectsOfType<MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding.GameButton>().Single(b => b.exerciseId == "math-exercise-letter").Progress > 0);
-            WaitForScene(game, "GameworldMath");
+            game.WaitForScene("GameworldMath");
             game.Do("click HUDView/mapButton");
             game.Do("wait 1");
             game.Do("click math-exercise-count");
             game.Do("wait 2");
             for (var i = 0; i < 3 && game.Do("scene").Trim() == "scene: Exercise"; i++) { game.Do("click correctButton"); game.Do("wait 3"); }
             // Each finished exercise so far also earns an upgrade present, which sends the pupil back to the game world.
-            WaitForScene(game, "GameworldMath");
+            game.WaitForScene("GameworldMath");
 
             game.Start();
             game.Do("click _accountActionButtons/_playButton");
-            WaitForScene(game, "Programme");
+            game.WaitForScene("Programme");
             game.Do("click ProgrammeButtonPrefab(Clone)/programmeButton#0");
-            WaitForScene(game, "GameworldMath");
+            game.WaitForScene("GameworldMath");
             Assert.True(Resolve<IUserService>().Progress.Grades["grade-1"].Buildings["math-grade-1-building-1"].Lessons["g1-b1-l1"].IsCompleted);
             game.Do("click HUDView/mapButton");
             game.Do("wait 1");
@@ -142,8 +142,8 @@ namespace Game.Tests
         {
             var game = NewPupilInGameworld(out _);
             game.Do("click HUDView/ua-uk-reading");
-            if (game.Tree().Contains("Скільки буде")) PassCaregiverLock(game);
-            WaitForScene(game, "GameworldReading");
+            if (game.Tree().Contains("Скільки буде")) game.PassCaregiverLock();
+            game.WaitForScene("GameworldReading");
             Assert.Equal("ua-uk-reading", Resolve<ProgrammeLibrary>().CurrentProgramme.Id);
         }
 
@@ -152,18 +152,18 @@ namespace Game.Tests
         {
             var game = NewPupilInGameworld(out _);
             game.Do("click HUDView/caregiverButton");
-            WaitForScene(game, "UserProfile");
+            game.WaitForScene("UserProfile");
         }
 
         [Fact]
         public void HomeworkSentToThePupilsClassShowsItsButtonAndHighlightsItsExercises()
         {
             var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            var game = NewPupilInGameworld(out _, seed: uuid => Post("api/teacher-tool/Task", new { uuid = Guid.NewGuid().ToString(), classId = JoinClass(uuid),
+            var game = NewPupilInGameworld(out _, seed: uuid => BackendFixture.Post("api/teacher-tool/Task", new { uuid = Guid.NewGuid().ToString(), classId = JoinClass(uuid),
                 name = "Завдання", programmeId = ProgrammeId, lessonId = "g1-b1-l1", isSent = true, startDate = now - 60, endDate = now + 86400 }));
             Assert.Contains("HUDView/homeworkButton", game.Tree());
             game.Do("click HUDView/homeworkButton");
-            WaitForScene(game, "GamesPerBuilding");
+            game.WaitForScene("GamesPerBuilding");
             game.Do("wait 2");
             var marked = UnityEngine.Object.FindObjectsOfType<MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding.GameButton>().Where(b => b.IsHomework).Select(b => b.exerciseId).OrderBy(x => x);
             Assert.Equal(new[] { "math-exercise-count", "math-exercise-letter" }, marked);
@@ -205,7 +205,7 @@ namespace Game.Tests
             game.Do("click ExerciseView/backButton");
             game.Do("click leaveExerciseButton");
             game.Do("click confirmExitModal/confirmButton");
-            WaitForScene(game, "GamesPerBuilding");
+            game.WaitForScene("GamesPerBuilding");
             Assert.Contains("math-exercise-count/stateText  \"open\"", game.Tree());
         }
 
@@ -222,7 +222,7 @@ namespace Game.Tests
             Assert.DoesNotContain("HUDView/gameworldSettings", game.Tree());
 
             game.Do("click HUDView/switchAccountButton");
-            WaitForScene(game, "Accounts");
+            game.WaitForScene("Accounts");
             Assert.False(Resolve<IUserService>().Authenticated);
         }
 
@@ -252,8 +252,8 @@ namespace Game.Tests
         {
             var email = $"pupil-{Guid.NewGuid():N}@example.com";
             var uuid = Guid.NewGuid().ToString();
-            Assert.True(Post("api/User/", new { uuid, email, password = "secret1", role = "Student", username = "Оленка", code = "66666" }).IsSuccessStatusCode);
-            Assert.True(Post("api/Profile/", new { uuid, agreement = "true", name = "Оленка", age = 8, gender = "Female", avatarId = "avatar-2", enrollments = "[{\"ProgrammeId\":\"ua-uk-reading\",\"StartingGrade\":1}]" }).IsSuccessStatusCode);
+            Assert.True(BackendFixture.Post("api/User/", new { uuid, email, password = "secret1", role = "Student", username = "Оленка", code = "66666" }).IsSuccessStatusCode);
+            Assert.True(BackendFixture.Post("api/Profile/", new { uuid, agreement = "true", name = "Оленка", age = 8, gender = "Female", avatarId = "avatar-2", enrollments = "[{\"ProgrammeId\":\"ua-uk-reading\",\"StartingGrade\":1}]" }).IsSuccessStatusCode);
             seed?.Invoke(uuid);
             var game = new GameHarness().Start();
             game.Do("click _registerWidgetView/LoginBtn");
@@ -264,12 +264,12 @@ namespace Game.Tests
             game.Do("wait 2");
             Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
             game.Do("click _accountActionButtons/_playButton");
-            WaitForScene(game, "Programme");
+            game.WaitForScene("Programme");
             game.Do("click ProgrammeButtonPrefab(Clone)/programmeButton#0");
-            PassCaregiverLock(game);
+            game.PassCaregiverLock();
             game.Do("click GradeSelectionController/grade-1");
             game.AcceptDownload();
-            WaitForScene(game, "GameworldMath");
+            game.WaitForScene("GameworldMath");
             id = Resolve<IUserService>().Profile.PlayerGuid.Value;
             addContent?.Invoke(Path.Combine(RemoteContentService.GetContentExtractedPath(Resolve<ProgrammeLibrary>().CurrentProgramme), "content"));
             return game;
@@ -280,19 +280,9 @@ namespace Game.Tests
         {
             var classId = Guid.NewGuid().ToString();
             var start = startLesson == null ? new object[0] : new object[] { new { ProgrammeId, LessonId = startLesson } };
-            Post("api/teacher-tool/Classes", new { uuid = classId, ClassId = classId, Name = "Клас А", StartFromLessons = start });
-            Post("api/teacher-tool/ClassesAndUsers", new { uuid = Guid.NewGuid().ToString(), classId, studentId = pupil });
+            BackendFixture.Post("api/teacher-tool/Classes", new { uuid = classId, ClassId = classId, Name = "Клас А", StartFromLessons = start });
+            BackendFixture.Post("api/teacher-tool/ClassesAndUsers", new { uuid = Guid.NewGuid().ToString(), classId, studentId = pupil });
             return classId;
-        }
-
-        private static void PassCaregiverLock(GameHarness game)
-        {
-            var tree = game.Tree();
-            var question = Regex.Match(tree, @"Скільки буде (\d+) × (\d+)");
-            Assert.True(question.Success, "the caregiver lock is not shown:\n" + tree);
-            var answer = int.Parse(question.Groups[1].Value) * int.Parse(question.Groups[2].Value);
-            game.Do("toggle " + Regex.Match(tree, $@"(\S*CaregiverLockView/_answer\d)/Label\s+""{answer}""").Groups[1].Value);
-            game.Do("wait 1");
         }
 
         private static GameHarness OnLessonMap(out Guid id)
@@ -318,19 +308,7 @@ namespace Game.Tests
         private static void Answer(string text) =>
             UnityEngine.Object.FindObjectsOfType<AnswerButton>().First(a => a.Answer?.Text == text).GetComponent<Button>().onClick.Invoke();
 
-        private static void WaitForScene(GameHarness game, string scene)
-        {
-            for (var i = 0; i < 20 && game.Do("scene").Trim() != "scene: " + scene; i++) game.Do("wait 1");
-            Assert.Equal("scene: " + scene, game.Do("scene").Trim());
-        }
-
         private static string Get(string path) => Http.GetStringAsync($"{BackendFixture.Url}/{path}").GetAwaiter().GetResult();
-
-        private static HttpResponseMessage Post(string path, object body)
-        {
-            BackendFixture.EnsureStarted();
-            return Http.PostAsync($"{BackendFixture.Url}/{path}", JsonContent.Create(body)).GetAwaiter().GetResult();
-        }
 
         private static T Resolve<T>() => ProjectContext.Instance.Container.Resolve<T>();
 

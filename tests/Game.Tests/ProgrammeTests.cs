@@ -34,10 +34,10 @@ namespace Game.Tests
             Assert.DoesNotContain("CaregiverLockView", tree);
 
             game.Do($"click {MathButton}");
-            PassCaregiverLock(game);
+            game.PassCaregiverLock();
             Assert.Contains("GradeSelectionController/grade-1  [button]", game.Tree());
             game.Do("click GradeSelectionController/grade-1");
-            WaitForScene(game, "GameworldMath");
+            game.WaitForScene("GameworldMath");
 
             var programme = Resolve<ProgrammeLibrary>().CurrentProgramme;
             Assert.Equal("ua-uk-math", programme.Id);
@@ -66,7 +66,7 @@ namespace Game.Tests
 
             game.Do($"click {MathButton}");
             game.AcceptDownload();
-            WaitForScene(game, "GameworldMath");
+            game.WaitForScene("GameworldMath");
             Assert.True(service.IsGradeLocallyAvailable(math, "grade-1"));
             var view = Resolve<DownloadableContentView>().transform;
             Assert.Equal(1f, view.Find("progressBarFill").GetComponent<Image>().fillAmount);
@@ -82,8 +82,8 @@ namespace Game.Tests
         {
             var email = $"prog-{Guid.NewGuid():N}@example.com";
             var uuid = Guid.NewGuid().ToString();
-            Assert.True(Post("api/User/", new { uuid, email, password = "secret1", role = "Student", username = "Марко", code = "66666" }).IsSuccessStatusCode);
-            Assert.True(Post("api/Profile/", new { uuid, agreement = "true", name = "Марко", age = 8, gender = "Male", avatarId = "avatar-1", enrollments = "[{\"ProgrammeId\":\"ua-uk-reading\",\"StartingGrade\":1}]" }).IsSuccessStatusCode);
+            Assert.True(BackendFixture.Post("api/User/", new { uuid, email, password = "secret1", role = "Student", username = "Марко", code = "66666" }).IsSuccessStatusCode);
+            Assert.True(BackendFixture.Post("api/Profile/", new { uuid, agreement = "true", name = "Марко", age = 8, gender = "Male", avatarId = "avatar-1", enrollments = "[{\"ProgrammeId\":\"ua-uk-reading\",\"StartingGrade\":1}]" }).IsSuccessStatusCode);
             var game = new GameHarness().Start();
             game.Do("click _registerWidgetView/LoginBtn");
             game.Do($"type _formView/_emailInput {email}");
@@ -93,7 +93,7 @@ namespace Game.Tests
             game.Do("wait 2");
             Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
             game.Do("click _accountActionButtons/_playButton");
-            WaitForScene(game, "Programme");
+            game.WaitForScene("Programme");
             return game;
         }
 
@@ -102,9 +102,9 @@ namespace Game.Tests
         {
             var game = OnProgrammeScreen();
             game.Do($"click {MathButton}");
-            PassCaregiverLock(game);
+            game.PassCaregiverLock();
             game.Do("click GradeSelectionController/grade-1");
-            WaitForScene(game, "GameworldMath");
+            game.WaitForScene("GameworldMath");
             return game;
         }
 
@@ -113,7 +113,7 @@ namespace Game.Tests
         {
             var game = new GameHarness().Start();
             game.Do("click _registerWidgetView/RegisterStudentBtn");
-            PassCaregiverLock(game);
+            game.PassCaregiverLock();
             game.Do("click _stepAgreementView/Agree");
             game.Do("type _stepName/_nameInput Оленка");
             game.Do("click _stepName/Next");
@@ -132,28 +132,11 @@ namespace Game.Tests
             game.Do("click _stepWherePlay/Next");
             game.Do("click _stepAvatarSelection/_avatarContainer/_content/avatar-2/_button");
             game.Do("click _stepAvatarSelection/Next");
-            PassCaregiverLock(game, required: false);
+            game.PassCaregiverLock(required: false);
             game.Do("click _stepSelectStudyProgramm/NextBtn");
             game.Do("click " + Regex.Match(game.Tree(), @"(\S*_modalViewManager/[^/\s]+/_button)").Groups[1].Value);
-            WaitForScene(game, "Programme");
+            game.WaitForScene("Programme");
             return game;
-        }
-
-        private static void PassCaregiverLock(GameHarness game, bool required = true)
-        {
-            var tree = game.Tree();
-            var question = Regex.Match(tree, @"Скільки буде (\d+) × (\d+)");
-            if (!required && !question.Success) return;
-            Assert.True(question.Success, "the caregiver lock is not shown:\n" + tree);
-            var answer = int.Parse(question.Groups[1].Value) * int.Parse(question.Groups[2].Value);
-            game.Do("toggle " + Regex.Match(tree, $@"(\S*CaregiverLockView/_answer\d)/Label\s+""{answer}""").Groups[1].Value);
-            game.Do("wait 1");
-        }
-
-        internal static void WaitForScene(GameHarness game, string scene)
-        {
-            for (var i = 0; i < 20 && game.Do("scene").Trim() != "scene: " + scene; i++) game.Do("wait 1");
-            Assert.Equal("scene: " + scene, game.Do("scene").Trim());
         }
 
         internal static T Resolve<T>() => ProjectContext.Instance.Container.Resolve<T>();
@@ -166,10 +149,5 @@ namespace Game.Tests
             return task.GetAwaiter().GetResult();
         }
 
-        private static HttpResponseMessage Post(string path, object body)
-        {
-            BackendFixture.EnsureStarted();
-            return Http.PostAsync($"{BackendFixture.Url}/{path}", JsonContent.Create(body)).GetAwaiter().GetResult();
-        }
     }
 }
