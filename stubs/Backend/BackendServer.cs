@@ -86,6 +86,7 @@ namespace Backend
             app.UseRouting();
 
             new Routes(store, app.Logger).Map(app);
+            GoogleClassroomStandIn.Map(app);
             return app;
         }
 

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Cysharp.Threading.Tasks;
+using MelvoRio.CantWaitToLearn.ChooseContext;
 using MelvoRio.CantWaitToLearn.ChooseContext.Controller;
 using MelvoRio.CantWaitToLearn.Classroom;
 using MelvoRio.CantWaitToLearn.ExperienceApi.Controller;
@@ -30,8 +31,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// Classroom mode, Google sign-in, play sessions, online status and xAPI. The services are driven
-    /// through the project context on an empty scene (start-up is covered elsewhere); the classroom's
-    /// Google hosts (classroom.googleapis.com, blob storage) are never called.
+    /// through the project context on an empty scene (start-up is covered elsewhere); Google Classroom is
+    /// the server stand-in's; blob storage is never called.
     /// </summary>
     public class ClassroomTests
     {
@@ -58,6 +59,38 @@ namespace Game.Tests
             {
                 Cdm.Authentication.GoogleSignInStandIn.Reset();
             }
+        }
+
+        [Fact]
+        public void ClassroomModeListsTheSignedInTeachersCoursesAndStudents()
+        {
+            var course = $"course-{Guid.NewGuid():N}";
+            Assert.True(BackendFixture.Post("classroom/v1/courses", new { id = course, name = "3-Б", ownerId = "me", courseState = "ACTIVE" }).IsSuccessStatusCode);
+            Assert.True(BackendFixture.Post("classroom/v1/courses", new { id = course + "-pupil", name = "Гурток", courseState = "ACTIVE" }).IsSuccessStatusCode);
+            Assert.True(BackendFixture.Post($"classroom/v1/courses/{course}/students", new { courseId = course, userId = "41", profile = new { id = "41", name = new { fullName = "Оля Коваль" }, emailAddress = "olia@example.com" } }).IsSuccessStatusCode);
+            var game = new GameHarness().Start();
+            Run(game, async () => { await UnityEngine.Object.FindObjectOfType<ChooseContextController>().StartSchoolFlow(); return true; });
+            game.WaitForScene("ClassroomLogin");
+            var container = ProjectContext.Instance.Container;
+            try
+            {
+                Cdm.Authentication.GoogleSignInStandIn.NextEmail = "teacher@example.com";
+                Assert.NotNull(Run(game, () => container.Resolve<MelvoRio.CantWaitToLearn.Authentication.AbstractGoogleAuthenticationController>().Authenticate()));
+            }
+            finally
+            {
+                Cdm.Authentication.GoogleSignInStandIn.Reset();
+            }
+
+            var classes = container.Resolve<ClassDataProvider>();
+            var all = Run(game, () => classes.GetAllCourseData()).Select(c => c.Id).ToList();
+            Assert.Contains(course, all);
+            Assert.Contains(course + "-pupil", all);
+            var taught = Run(game, () => classes.GetAllTeacherCourseData()).Select(c => c.Id).ToList();
+            Assert.Contains(course, taught);
+            Assert.DoesNotContain(course + "-pupil", taught);
+            var student = Assert.Single(Run(game, () => classes.GetStudentsDataByClass(course)));
+            Assert.Equal(("41", "Оля Коваль", "olia@example.com"), (student.Id, student.Name, student.EmailAddress));
         }
 
         [Fact]
