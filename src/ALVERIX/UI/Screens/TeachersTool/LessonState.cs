@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using Cysharp.Threading.Tasks;
 using ALVERIX.UI.Screens.TeachersTool.InfoPanel.Views;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.TeachersTool;
@@ -60,13 +62,7 @@ namespace ALVERIX.UI.Screens.TeachersTool
 
             var classUserIds = Context.ClassUsers.Select(cu => cu.userUuid).ToList();
             var rates = dataRepository.Data.UserRates
-                .Where(ur => ur.lessonId == Context.SelectedLessonId && classUserIds.Contains(ur.studentId))
-                .Where(ur => double.TryParse(ur.value, out _))
-                .GroupBy(ur => ur.param)
-                .Select(group => new UserRateDTO { param = group.Key, value = group.Sum(x => Convert.ToDouble(x.value)).ToString() });
-
-            var infoPanel = Context.InfoPanels.Select<LessonInfoPanel>();
-            infoPanel.Init(Context.GetLessonShortName(), rates);
+                .Where(ur => ur.lessonId == Context.SelectedLessonId && classUserIds.Contains(ur.studentId));
 
             // Exercises with progress of any class student get an outline.
             var exercisesWithProgress = dataRepository.GetProgrammeProgress(Context.SelectedProgramme.Id)
@@ -76,15 +72,33 @@ namespace ALVERIX.UI.Screens.TeachersTool
                 .SelectMany(l => l.Exercises)
                 .Select(e => e.ExerciseId);
 
+            await ShowLessonPanel(Context, SumPerParam(rates), exercisesWithProgress);
+        }
+
+        /// <summary>The rates with a number for a value, summed per figure (param) as the info panels show them.</summary>
+        internal static IEnumerable<UserRateDTO> SumPerParam(IEnumerable<UserRateDTO> rates)
+        {
+            return rates
+                .Where(ur => double.TryParse(ur.value, out _))
+                .GroupBy(ur => ur.param)
+                .Select(group => new UserRateDTO { param = group.Key, value = group.Sum(x => Convert.ToDouble(x.value)).ToString() });
+        }
+
+        /// <summary>Fills and shows the lesson panel: the figures, and the lesson's exercises with an outline on those with progress.</summary>
+        internal static async UniTask ShowLessonPanel(DashboardStateManager context, IEnumerable<UserRateDTO> rates, IEnumerable<string> exercisesWithProgress)
+        {
+            var infoPanel = context.InfoPanels.Select<LessonInfoPanel>();
+            infoPanel.Init(context.GetLessonShortName(), rates);
+
             infoPanel.ExerciseGrid.Clear();
             await infoPanel.ExerciseGrid.AddRangeAsync(
-                Context.SelectedLesson.Configuration,
-                Context.SelectedLesson.IsAssessment ? Context.SelectedLesson.ShortName : null,
+                context.SelectedLesson.Configuration,
+                context.SelectedLesson.IsAssessment ? context.SelectedLesson.ShortName : null,
                 null,
                 exercisesWithProgress);
             infoPanel.ExerciseGrid.IsInteractable = true;
 
-            Context.InfoPanels.Show<LessonInfoPanel>();
+            context.InfoPanels.Show<LessonInfoPanel>();
         }
 
         public override void Unset() { }

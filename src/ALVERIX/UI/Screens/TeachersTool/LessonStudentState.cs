@@ -1,9 +1,6 @@
-using System;
 using System.Linq;
-using ALVERIX.UI.Screens.TeachersTool.InfoPanel.Views;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.TeachersTool;
-using MelvoRio.CantWaitToLearn.TeachersTool.Model;
 using Zenject;
 
 namespace ALVERIX.UI.Screens.TeachersTool
@@ -75,13 +72,7 @@ namespace ALVERIX.UI.Screens.TeachersTool
             Context.StudentList.ShowLessonProgress(Context.SelectedLessonId);
 
             var rates = dataRepository.Data.UserRates
-                .Where(ur => ur.studentId == Context.SelectedStudentId && ur.lessonId == Context.SelectedLessonId)
-                .Where(ur => double.TryParse(ur.value, out _))
-                .GroupBy(ur => ur.param)
-                .Select(group => new UserRateDTO { param = group.Key, value = group.Sum(x => Convert.ToDouble(x.value)).ToString() });
-
-            var infoPanel = Context.InfoPanels.Select<LessonInfoPanel>();
-            infoPanel.Init(Context.GetLessonShortName(), rates);
+                .Where(ur => ur.studentId == Context.SelectedStudentId && ur.lessonId == Context.SelectedLessonId);
 
             var exercisesWithProgress = dataRepository.GetProgrammeProgress(Context.SelectedProgramme.Id)
                 .FirstOrDefault(p => p.StudentId == Context.SelectedStudentId)
@@ -89,15 +80,7 @@ namespace ALVERIX.UI.Screens.TeachersTool
                 .FirstOrDefault(l => l.LessonId == Context.SelectedLessonId)
                 ?.Exercises.Select(e => e.ExerciseId);
 
-            infoPanel.ExerciseGrid.Clear();
-            await infoPanel.ExerciseGrid.AddRangeAsync(
-                Context.SelectedLesson.Configuration,
-                Context.SelectedLesson.IsAssessment ? Context.SelectedLesson.ShortName : null,
-                null,
-                exercisesWithProgress);
-            infoPanel.ExerciseGrid.IsInteractable = true;
-
-            Context.InfoPanels.Show<LessonInfoPanel>();
+            await LessonState.ShowLessonPanel(Context, LessonState.SumPerParam(rates), exercisesWithProgress);
         }
 
         public override void Unset() { }

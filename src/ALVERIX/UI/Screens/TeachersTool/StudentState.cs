@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using ALVERIX.UI.Screens.TeachersTool.InfoPanel.Views;
 using MelvoRio.CantWaitToLearn.Grades;
@@ -51,12 +50,7 @@ namespace ALVERIX.UI.Screens.TeachersTool
             Context.TagManager.ClearAll();
             Context.TagManager.AddTag(StudentTagId, Context.SelectedStudentName ?? "");
 
-            var rates = dataRepository.Data.UserRates
-                .Where(ur => ur.studentId == Context.SelectedStudentId)
-                .Where(ur => double.TryParse(ur.value, out _))
-                .GroupBy(ur => ur.param)
-                .Select(group => new UserRateDTO { param = group.Key, value = group.Sum(x => Convert.ToDouble(x.value)).ToString() })
-                .ToList();
+            var rates = LessonState.SumPerParam(dataRepository.Data.UserRates.Where(ur => ur.studentId == Context.SelectedStudentId)).ToList();
 
             var homeworks = dataRepository.Data.Homework.Where(task => task.classId == Context.Header.ActiveClass.ClassId
                                                                        && task.programmeId == Context.SelectedProgramme.Id
