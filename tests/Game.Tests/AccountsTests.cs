@@ -37,30 +37,8 @@ namespace Game.Tests
         public void StudentRegistersThroughEveryStepAndLandsInProgramme()
         {
             var email = $"student-{Uid()}@example.com";
-            var game = Registration("RegisterStudentBtn");
-            game.PassCaregiverLock();
-            game.Do("click _stepAgreementView/Agree");
-            game.Do("type _stepName/_nameInput Оленка");
-            game.Do("click _stepName/Next");
-            game.Do("click _stepDoYouNeedPassword/Agree");
-            game.Do("type _stepPassword/_password secret1");
-            game.Do("type _stepPassword/_confirmPassword secret1");
-            game.Do("click _stepPassword/Next");
-            game.Do("click _stepEmail/Agree");
-            game.Do($"type _stepEmail/_email {email}");
-            game.Do("click _stepEmail/Confirm");
-            game.Do("type _stepAge/_ageInput 8");
-            game.Do("click _stepAge/Next");
-            game.Do("click _stepGender/Female");
-            var place = Regex.Match(game.Tree(), @"_stepWherePlay/_wherePlayGroup/(\w+)").Groups[1].Value;
-            game.Do($"toggle _stepWherePlay/_wherePlayGroup/{place}");
-            game.Do("click _stepWherePlay/Next");
-            game.Do("click _stepAvatarSelection/_avatarContainer/_content/avatar-2/_button");
-            game.Do("click _stepAvatarSelection/Next");
-            // The step's own gate, unless the registration tutorial (playing on a new device) skipped it.
-            game.PassCaregiverLock(required: false);
-            game.Do("click _stepSelectStudyProgramm/NextBtn");
-            CloseModal(game);
+            var game = Boot();
+            game.RegisterStudent(email);
             game.Do("wait 2");
 
             Assert.Equal("scene: Programme", game.Do("scene").Trim());

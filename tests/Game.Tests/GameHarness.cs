@@ -59,6 +59,35 @@ namespace Game.Tests
             Do("wait 1");
         }
 
+        /// <summary>Registers a new pupil from ChooseContext through every step (name Оленка, password secret1, age 8, avatar-2) and closes the programme step's modal.</summary>
+        public void RegisterStudent(string email)
+        {
+            Do("click _registerWidgetView/RegisterStudentBtn");
+            PassCaregiverLock();
+            Do("click _stepAgreementView/Agree");
+            Do("type _stepName/_nameInput Оленка");
+            Do("click _stepName/Next");
+            Do("click _stepDoYouNeedPassword/Agree");
+            Do("type _stepPassword/_password secret1");
+            Do("type _stepPassword/_confirmPassword secret1");
+            Do("click _stepPassword/Next");
+            Do("click _stepEmail/Agree");
+            Do($"type _stepEmail/_email {email}");
+            Do("click _stepEmail/Confirm");
+            Do("type _stepAge/_ageInput 8");
+            Do("click _stepAge/Next");
+            Do("click _stepGender/Female");
+            var place = Regex.Match(Tree(), @"_stepWherePlay/_wherePlayGroup/(\w+)").Groups[1].Value;
+            Do($"toggle _stepWherePlay/_wherePlayGroup/{place}");
+            Do("click _stepWherePlay/Next");
+            Do("click _stepAvatarSelection/_avatarContainer/_content/avatar-2/_button");
+            Do("click _stepAvatarSelection/Next");
+            // The step's own gate, unless the registration tutorial (playing on a new device) skipped it.
+            PassCaregiverLock(required: false);
+            Do("click _stepSelectStudyProgramm/NextBtn");
+            Do("click " + Regex.Match(Tree(), @"(\S*_modalViewManager/[^/\s]+/_button)").Groups[1].Value);
+        }
+
         /// <summary>Lets time pass until the scene is open (20 s at most).</summary>
         public void WaitForScene(string scene)
         {

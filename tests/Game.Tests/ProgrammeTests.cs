@@ -112,29 +112,7 @@ namespace Game.Tests
         private static GameHarness RegisteredOnProgrammeScreen()
         {
             var game = new GameHarness().Start();
-            game.Do("click _registerWidgetView/RegisterStudentBtn");
-            game.PassCaregiverLock();
-            game.Do("click _stepAgreementView/Agree");
-            game.Do("type _stepName/_nameInput Оленка");
-            game.Do("click _stepName/Next");
-            game.Do("click _stepDoYouNeedPassword/Agree");
-            game.Do("type _stepPassword/_password secret1");
-            game.Do("type _stepPassword/_confirmPassword secret1");
-            game.Do("click _stepPassword/Next");
-            game.Do("click _stepEmail/Agree");
-            game.Do($"type _stepEmail/_email reg-{Guid.NewGuid():N}@example.com");
-            game.Do("click _stepEmail/Confirm");
-            game.Do("type _stepAge/_ageInput 8");
-            game.Do("click _stepAge/Next");
-            game.Do("click _stepGender/Female");
-            var place = Regex.Match(game.Tree(), @"_stepWherePlay/_wherePlayGroup/(\w+)").Groups[1].Value;
-            game.Do($"toggle _stepWherePlay/_wherePlayGroup/{place}");
-            game.Do("click _stepWherePlay/Next");
-            game.Do("click _stepAvatarSelection/_avatarContainer/_content/avatar-2/_button");
-            game.Do("click _stepAvatarSelection/Next");
-            game.PassCaregiverLock(required: false);
-            game.Do("click _stepSelectStudyProgramm/NextBtn");
-            game.Do("click " + Regex.Match(game.Tree(), @"(\S*_modalViewManager/[^/\s]+/_button)").Groups[1].Value);
+            game.RegisterStudent($"reg-{Guid.NewGuid():N}@example.com");
             game.WaitForScene("Programme");
             return game;
         }
