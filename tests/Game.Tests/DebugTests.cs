@@ -52,7 +52,7 @@ namespace Game.Tests
         private static bool CompareIsLockedInTheSave(GameHarness game)
         {
             var prefs = JObject.Parse(File.ReadAllText(Path.Combine(game.DataDir, "playerprefs.json")));
-            var user = ProgrammeTests.Resolve<IUserService>().Profile.PlayerGuid.Value.ToString();
+            var user = GameHarness.Resolve<IUserService>().Profile.PlayerGuid.Value.ToString();
             var progress = JObject.Parse((string)prefs["PlayerProgress_math"])[user];
             return (bool)progress["Grades"]["grade-1"]["Buildings"]["math-grade-1-building-1"]["Lessons"]["g1-b1-l2"]["Games"]["math-exercise-compare"]["IsLocked"];
         }

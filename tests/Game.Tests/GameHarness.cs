@@ -1,9 +1,12 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Cysharp.Threading.Tasks;
 using MelvoRio.CantWaitToLearn.App;
 using UnityEngine;
 using Xunit;
+using Zenject;
 
 namespace Game.Tests
 {
@@ -36,6 +39,21 @@ namespace Game.Tests
             Player.Start(scene);
             return this;
         }
+
+        /// <summary>A service of the game's project context.</summary>
+        public static T Resolve<T>() => ProjectContext.Instance.Container.Resolve<T>();
+
+        /// <summary>Runs the game's async call on the player's main thread until it ends (30 s at most).</summary>
+        public static T Run<T>(Func<UniTask<T>> call)
+        {
+            async Task<T> Await() => await call();
+            var task = Await();
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (!task.IsCompleted && DateTime.UtcNow < deadline) EngineLoop.RunFrame();
+            return task.GetAwaiter().GetResult();
+        }
+
+        public static void Run(Func<UniTask> call) => Run(async () => { await call(); return true; });
 
         /// <summary>Runs one player command and returns what it printed.</summary>
         public string Do(string command)
@@ -86,6 +104,20 @@ namespace Game.Tests
             PassCaregiverLock(required: false);
             Do("click _stepSelectStudyProgramm/NextBtn");
             Do("click " + Regex.Match(Tree(), @"(\S*_modalViewManager/[^/\s]+/_button)").Groups[1].Value);
+        }
+
+        /// <summary>Logs in from ChooseContext with the server account's email (password secret1), accepting the download, and plays to the Programme screen.</summary>
+        public void LogInToProgrammeScreen(string email)
+        {
+            Do("click _registerWidgetView/LoginBtn");
+            Do($"type _formView/_emailInput {email}");
+            Do("type _formView/_passwordInput secret1");
+            Do("click _formView/NextBtn");
+            AcceptDownload();
+            Do("wait 2");
+            Assert.Equal("scene: AccountEntry", Do("scene").Trim());
+            Do("click _accountActionButtons/_playButton");
+            WaitForScene("Programme");
         }
 
         /// <summary>Lets time pass until the scene is open (20 s at most).</summary>

@@ -17,6 +17,8 @@ using UnityEngine.UI;
 using Xunit;
 using Zenject;
 
+using static Game.Tests.GameHarness;
+
 namespace Game.Tests
 {
     /// <summary>
@@ -256,15 +258,7 @@ namespace Game.Tests
             Assert.True(BackendFixture.Post("api/Profile/", new { uuid, agreement = "true", name = "Оленка", age = 8, gender = "Female", avatarId = "avatar-2", enrollments = "[{\"ProgrammeId\":\"ua-uk-reading\",\"StartingGrade\":1}]" }).IsSuccessStatusCode);
             seed?.Invoke(uuid);
             var game = new GameHarness().Start();
-            game.Do("click _registerWidgetView/LoginBtn");
-            game.Do($"type _formView/_emailInput {email}");
-            game.Do("type _formView/_passwordInput secret1");
-            game.Do("click _formView/NextBtn");
-            game.AcceptDownload();
-            game.Do("wait 2");
-            Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
-            game.Do("click _accountActionButtons/_playButton");
-            game.WaitForScene("Programme");
+            game.LogInToProgrammeScreen(email);
             game.Do("click ProgrammeButtonPrefab(Clone)/programmeButton#0");
             game.PassCaregiverLock();
             game.Do("click GradeSelectionController/grade-1");
@@ -309,19 +303,5 @@ namespace Game.Tests
             UnityEngine.Object.FindObjectsOfType<AnswerButton>().First(a => a.Answer?.Text == text).GetComponent<Button>().onClick.Invoke();
 
         private static string Get(string path) => Http.GetStringAsync($"{BackendFixture.Url}/{path}").GetAwaiter().GetResult();
-
-        private static T Resolve<T>() => ProjectContext.Instance.Container.Resolve<T>();
-
-        /// <summary>Runs the game's async call on the player's main thread until it ends.</summary>
-        private static T Run<T>(Func<UniTask<T>> call)
-        {
-            async Task<T> Await() => await call();
-            var task = Await();
-            var deadline = DateTime.UtcNow.AddSeconds(30);
-            while (!task.IsCompleted && DateTime.UtcNow < deadline) EngineLoop.RunFrame();
-            return task.GetAwaiter().GetResult();
-        }
-
-        private static void Run(Func<UniTask> call) => Run(async () => { await call(); return true; });
     }
 }

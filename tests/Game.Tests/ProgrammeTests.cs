@@ -13,6 +13,8 @@ using UnityEngine.UI;
 using Xunit;
 using Zenject;
 
+using static Game.Tests.GameHarness;
+
 namespace Game.Tests
 {
     /// <summary>
@@ -85,15 +87,7 @@ namespace Game.Tests
             Assert.True(BackendFixture.Post("api/User/", new { uuid, email, password = "secret1", role = "Student", username = "Марко", code = "66666" }).IsSuccessStatusCode);
             Assert.True(BackendFixture.Post("api/Profile/", new { uuid, agreement = "true", name = "Марко", age = 8, gender = "Male", avatarId = "avatar-1", enrollments = "[{\"ProgrammeId\":\"ua-uk-reading\",\"StartingGrade\":1}]" }).IsSuccessStatusCode);
             var game = new GameHarness().Start();
-            game.Do("click _registerWidgetView/LoginBtn");
-            game.Do($"type _formView/_emailInput {email}");
-            game.Do("type _formView/_passwordInput secret1");
-            game.Do("click _formView/NextBtn");
-            game.AcceptDownload();
-            game.Do("wait 2");
-            Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
-            game.Do("click _accountActionButtons/_playButton");
-            game.WaitForScene("Programme");
+            game.LogInToProgrammeScreen(email);
             return game;
         }
 
@@ -115,16 +109,6 @@ namespace Game.Tests
             game.RegisterStudent($"reg-{Guid.NewGuid():N}@example.com");
             game.WaitForScene("Programme");
             return game;
-        }
-
-        internal static T Resolve<T>() => ProjectContext.Instance.Container.Resolve<T>();
-
-        private static T Run<T>(Func<Cysharp.Threading.Tasks.UniTask<T>> call)
-        {
-            async System.Threading.Tasks.Task<T> Await() => await call();
-            var task = Await();
-            for (var deadline = DateTime.UtcNow.AddSeconds(30); !task.IsCompleted && DateTime.UtcNow < deadline;) UnityEngine.EngineLoop.RunFrame();
-            return task.GetAwaiter().GetResult();
         }
 
     }

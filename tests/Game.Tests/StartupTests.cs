@@ -18,6 +18,8 @@ using UnityEngine;
 using Xunit;
 using Zenject;
 
+using static Game.Tests.GameHarness;
+
 namespace Game.Tests
 {
     /// <summary>
@@ -133,18 +135,6 @@ namespace Game.Tests
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return port;
-        }
-
-        private static T Resolve<T>() => ProjectContext.Instance.Container.Resolve<T>();
-
-        /// <summary>Runs the game's async call on the player's main thread until it ends.</summary>
-        private static T Run<T>(Func<UniTask<T>> call)
-        {
-            async Task<T> Await() => await call();
-            var task = Await();
-            var deadline = DateTime.UtcNow.AddSeconds(30);
-            while (!task.IsCompleted && DateTime.UtcNow < deadline) EngineLoop.RunFrame();
-            return task.GetAwaiter().GetResult();
         }
     }
 }

@@ -22,6 +22,8 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
 
+using static Game.Tests.GameHarness;
+
 namespace Game.Tests
 {
     /// <summary>
@@ -196,22 +198,8 @@ namespace Game.Tests
             Resolve<RewardProvider>().LoadEntryCollection();
         }
 
-        private static T Resolve<T>() => ProjectContext.Instance.Container.Resolve<T>();
-
         private static string NewEmail() => $"user-{Guid.NewGuid():N}@example.com";
 
         private static HttpStatusCode Get(string path) => Http.GetAsync($"{BackendFixture.Url}/{path}").GetAwaiter().GetResult().StatusCode;
-
-        /// <summary>Runs the game's async call on the player's main thread until it ends.</summary>
-        private static T Run<T>(Func<UniTask<T>> call)
-        {
-            async Task<T> Await() => await call();
-            var task = Await();
-            var deadline = DateTime.UtcNow.AddSeconds(30);
-            while (!task.IsCompleted && DateTime.UtcNow < deadline) EngineLoop.RunFrame();
-            return task.GetAwaiter().GetResult();
-        }
-
-        private static void Run(Func<UniTask> call) => Run(async () => { await call(); return true; });
     }
 }
