@@ -150,11 +150,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CaregiverButtonOpensTheUserProfile()
+        public void CaregiverButtonOpensThePupilsProfileAndATeachersTool()
         {
             var game = NewPupilInGameworld(out _);
             game.Do("click HUDView/caregiverButton");
             game.WaitForScene("UserProfile");
+
+            game = NewPupilInGameworld(out _, role: "Teacher");
+            game.Do("click HUDView/caregiverButton");
+            game.WaitForScene("TeacherTool");
         }
 
         [Fact]
@@ -250,17 +254,18 @@ namespace Game.Tests
         /// A new pupil of the server, signed in on a new device from the start of the program, who
         /// chooses the sample programme (its caregiver question, grade 1) and is in its game world.
         /// </summary>
-        private static GameHarness NewPupilInGameworld(out Guid id, Action<string> addContent = null, Action<string> seed = null)
+        private static GameHarness NewPupilInGameworld(out Guid id, Action<string> addContent = null, Action<string> seed = null, string role = "Student")
         {
             var email = $"pupil-{Guid.NewGuid():N}@example.com";
             var uuid = Guid.NewGuid().ToString();
-            Assert.True(BackendFixture.Post("api/User/", new { uuid, email, password = "secret1", role = "Student", username = "Оленка", code = "66666" }).IsSuccessStatusCode);
+            Assert.True(BackendFixture.Post("api/User/", new { uuid, email, password = "secret1", role, username = "Оленка", code = "66666" }).IsSuccessStatusCode);
             Assert.True(BackendFixture.Post("api/Profile/", new { uuid, agreement = "true", name = "Оленка", age = 8, gender = "Female", avatarId = "avatar-2", enrollments = "[{\"ProgrammeId\":\"ua-uk-reading\",\"StartingGrade\":1}]" }).IsSuccessStatusCode);
             seed?.Invoke(uuid);
             var game = new GameHarness().Start();
             game.LogInToProgrammeScreen(email);
             game.Do("click ProgrammeButtonPrefab(Clone)/programmeButton#0");
-            game.PassCaregiverLock();
+            // Teachers are never asked the caregiver question.
+            game.PassCaregiverLock(required: role == "Student");
             game.Do("click GradeSelectionController/grade-1");
             game.AcceptDownload();
             game.WaitForScene("GameworldMath");
