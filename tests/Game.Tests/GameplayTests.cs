@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -147,6 +148,27 @@ namespace Game.Tests
             if (game.Tree().Contains("Скільки буде")) game.PassCaregiverLock();
             game.WaitForScene("GameworldReading");
             Assert.Equal("ua-uk-reading", Resolve<ProgrammeLibrary>().CurrentProgramme.Id);
+        }
+
+        [Fact]
+        public void SwitchingToAProgrammeWhoseGradeIsNotDownloadedPlaysItsDemoAndLeavingItLogsOut()
+        {
+            var game = NewPupilInGameworld(out _);
+            var reading = Resolve<ProgrammeLibrary>().GetProgrammeById("ua-uk-reading");
+            var removal = Resolve<MelvoRio.CantWaitToLearn.RemoveContent.RemoveContentController>();
+            removal.RemoveGradesPerProgramme(new Dictionary<Programme, List<string>> { [reading] = new List<string> { "grade-1" } }, true);
+            var removed = removal.WaitForCompletion();
+            game.Do("click contentRemovalConfirmationPanelView(Clone)/confirmButton");
+            Run(async () => { await removed; await Resolve<IRemoteContentService>().RefreshRemoteContentStatus(reading); });
+
+            game.Do("click HUDView/ua-uk-reading");
+            game.WaitForScene("Exercise");
+            Assert.Equal("ua-uk-reading", Resolve<ProgrammeLibrary>().CurrentProgramme.Id);
+            game.Do("click ExerciseView/backButton");
+            game.Do("click leaveExerciseButton");
+            game.Do("click confirmExitModal/confirmButton");
+            game.WaitForScene("Accounts");
+            Assert.False(Resolve<IUserService>().Authenticated);
         }
 
         [Fact]
