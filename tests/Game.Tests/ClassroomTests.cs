@@ -72,6 +72,9 @@ namespace Game.Tests
             Run(game, async () => { await UnityEngine.Object.FindObjectOfType<ChooseContextController>().StartSchoolFlow(); return true; });
             game.WaitForScene("ClassroomLogin");
             var container = ProjectContext.Instance.Container;
+            var classes = container.Resolve<ClassDataProvider>();
+            // No Google user yet: nothing is read, and the empty list isn't kept.
+            Assert.Empty(Run(game, () => classes.GetAllCourseData()));
             try
             {
                 Cdm.Authentication.GoogleSignInStandIn.NextEmail = "teacher@example.com";
@@ -82,7 +85,6 @@ namespace Game.Tests
                 Cdm.Authentication.GoogleSignInStandIn.Reset();
             }
 
-            var classes = container.Resolve<ClassDataProvider>();
             var all = Run(game, () => classes.GetAllCourseData()).Select(c => c.Id).ToList();
             Assert.Contains(course, all);
             Assert.Contains(course + "-pupil", all);
