@@ -4,7 +4,6 @@
 // student to classroom/v1/courses/{id}/students, the signed-in user's profile to classroom/v1/userProfiles/me),
 // kept in memory. Its user is the one signed-in Google user: teacherId=me matches the courses posted with
 // "ownerId": "me". Reads need a Bearer token, as Google's do.
-using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
@@ -35,8 +34,8 @@ namespace Backend
             {
                 if (!ctx.Request.Headers.Authorization.ToString().StartsWith("Bearer ")) return Results.Unauthorized();
                 var path = (string)ctx.Request.RouteValues["path"];
-                List<JsonObject> items;
-                lock (posted.GetOrAdd(path, _ => new List<JsonObject>())) items = posted[path].ToList();
+                var items = new List<JsonObject>();
+                if (posted.TryGetValue(path, out var list)) lock (list) items = list.ToList();
                 var segment = path.Split('/').Last();
                 if (segment == "me") return items.Count == 0 ? Results.NotFound() : Results.Text(items.Last().ToJsonString(), "application/json");
 
