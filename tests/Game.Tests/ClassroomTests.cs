@@ -27,6 +27,8 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
 
+using static Game.Tests.GameHarness;
+
 namespace Game.Tests
 {
     /// <summary>
@@ -69,46 +71,46 @@ namespace Game.Tests
             Assert.True(BackendFixture.Post("classroom/v1/courses", new { id = course + "-pupil", name = "Гурток", courseState = "ACTIVE" }).IsSuccessStatusCode);
             Assert.True(BackendFixture.Post($"classroom/v1/courses/{course}/students", new { courseId = course, userId = "41", profile = new { id = "41", name = new { fullName = "Оля Коваль" }, emailAddress = "olia@example.com" } }).IsSuccessStatusCode);
             var game = new GameHarness().Start();
-            Run(game, async () => { await UnityEngine.Object.FindObjectOfType<ChooseContextController>().StartSchoolFlow(); return true; });
+            Run(() => UnityEngine.Object.FindObjectOfType<ChooseContextController>().StartSchoolFlow());
             game.WaitForScene("ClassroomLogin");
             var container = ProjectContext.Instance.Container;
             var classes = container.Resolve<ClassDataProvider>();
             // No Google user yet: nothing is read, and the empty list isn't kept.
-            Assert.Empty(Run(game, () => classes.GetAllCourseData()));
+            Assert.Empty(Run(() => classes.GetAllCourseData()));
             try
             {
                 Cdm.Authentication.GoogleSignInStandIn.NextEmail = "teacher@example.com";
-                Assert.NotNull(Run(game, () => container.Resolve<MelvoRio.CantWaitToLearn.Authentication.AbstractGoogleAuthenticationController>().Authenticate()));
+                Assert.NotNull(Run(() => container.Resolve<MelvoRio.CantWaitToLearn.Authentication.AbstractGoogleAuthenticationController>().Authenticate()));
             }
             finally
             {
                 Cdm.Authentication.GoogleSignInStandIn.Reset();
             }
 
-            var all = Run(game, () => classes.GetAllCourseData()).Select(c => c.Id).ToList();
+            var all = Run(() => classes.GetAllCourseData()).Select(c => c.Id).ToList();
             Assert.Contains(course, all);
             Assert.Contains(course + "-pupil", all);
-            var taught = Run(game, () => classes.GetAllTeacherCourseData()).Select(c => c.Id).ToList();
+            var taught = Run(() => classes.GetAllTeacherCourseData()).Select(c => c.Id).ToList();
             Assert.Contains(course, taught);
             Assert.DoesNotContain(course + "-pupil", taught);
-            var student = Assert.Single(Run(game, () => classes.GetStudentsDataByClass(course)));
+            var student = Assert.Single(Run(() => classes.GetStudentsDataByClass(course)));
             Assert.Equal(("41", "Оля Коваль", "olia@example.com"), (student.Id, student.Name, student.EmailAddress));
         }
 
         [Fact]
         public void ClassStartingGradeIsAppliedToANewPlayer()
         {
-            var game = StartEmpty(out var container, out var programme);
+            StartEmpty(out var container, out var programme);
             var classes = container.Resolve<ClassDataProvider>();
             classes.Initialize(GameContextMode.Local);
             var player = Guid.NewGuid();
 
-            var course = Run(game, async () => (await classes.GetAllCourseData()).Single());
-            var alverixClass = Run(game, () => classes.InitializeALVERIXClassFromCourse(course, new ProgrammeStartingGrade { ProgrammeId = programme.Id, StartingGrade = 3 }));
-            Run(game, async () => { await classes.SetCurrentClass(player, alverixClass); return true; });
+            var course = Run(async () => (await classes.GetAllCourseData()).Single());
+            var alverixClass = Run(() => classes.InitializeALVERIXClassFromCourse(course, new ProgrammeStartingGrade { ProgrammeId = programme.Id, StartingGrade = 3 }));
+            Run(() => classes.SetCurrentClass(player, alverixClass));
 
             Assert.Same(alverixClass, classes.CurrentClass);
-            var progress = Run(game, async () => await (await container.Resolve<ProgressProvider>().GetProgressForProgramme(programme)).GetProgressForUser(player));
+            var progress = Run(async () => await (await container.Resolve<ProgressProvider>().GetProgressForProgramme(programme)).GetProgressForUser(player));
             Assert.Equal(3, progress.PlayerGrade.Value);
         }
 
@@ -116,9 +118,9 @@ namespace Game.Tests
         public void PlaySessionAddsPlayTimeWithoutTheTimeInTheBackground()
         {
             var game = StartEmpty(out var container, out var programme);
-            var profile = SavedProfile(game, container, consent: false);
-            var progress = Run(game, async () => await (await container.Resolve<ProgressProvider>().GetProgressForProgramme(programme)).GetProgressForUser(profile.PlayerGuid.Value));
-            Run(game, async () => { await container.Resolve<PlaySessionController>().Initialize(); return true; });
+            var profile = SavedProfile(container, consent: false);
+            var progress = Run(async () => await (await container.Resolve<ProgressProvider>().GetProgressForProgramme(programme)).GetProgressForUser(profile.PlayerGuid.Value));
+            Run(() => container.Resolve<PlaySessionController>().Initialize());
             var events = container.Resolve<IEventDispatcher>();
             TimeSpan? added = null;
             events.AddEventListener<UserTotalPlaytimeChangedEvent>(e => added = e.NewPlaytime - e.OldPlaytime);
@@ -165,9 +167,9 @@ namespace Game.Tests
         public void LessonAndGradeStatementsReachTheServer()
         {
             var game = StartEmpty(out var container, out var programme);
-            var profile = SavedProfile(game, container, consent: true);
-            Run(game, async () => await container.Resolve<IUserAuthService>().Login(profile.PlayerGuid.Value));
-            Run(game, async () => { await container.Resolve<IExperienceApiService>().Initialize(); return true; });
+            var profile = SavedProfile(container, consent: true);
+            Run(async () => await container.Resolve<IUserAuthService>().Login(profile.PlayerGuid.Value));
+            Run(() => container.Resolve<IExperienceApiService>().Initialize());
             var events = container.Resolve<IEventDispatcher>();
             var before = Backend.BackendServer.ExperienceApiRecords.Count;
 
@@ -203,7 +205,7 @@ namespace Game.Tests
             return game;
         }
 
-        private static UserProfileData SavedProfile(GameHarness game, DiContainer container, bool consent)
+        private static UserProfileData SavedProfile(DiContainer container, bool consent)
         {
             var profile = new UserProfileData();
             profile.PlayerName.Value = "Тарас";
@@ -211,18 +213,8 @@ namespace Game.Tests
             profile.PlayerConsentPrefs.Value = consent;
             profile.Enrollments.Value.Add(new ProgrammeEnrollment { ProgrammeId = "ua-uk-math", StartingGrade = 1 });
             var users = container.Resolve<IUserDataProvider>();
-            Run(game, async () => { await users.Initialize(); await users.SaveUserProfile(profile.PlayerGuid.Value, profile); return true; });
+            Run(async () => { await users.Initialize(); await users.SaveUserProfile(profile.PlayerGuid.Value, profile); });
             return profile;
-        }
-
-        /// <summary>Runs async game code on the player's main thread, letting frames pass until it ends.</summary>
-        private static T Run<T>(GameHarness game, Func<UniTask<T>> action)
-        {
-            Task<T> task = null;
-            EngineLoop.MainContext.Post(_ => task = action().AsTask(), null);
-            for (var i = 0; i < 40 && (task == null || !task.IsCompleted); i++) game.Do("wait 0.5");
-            Assert.NotNull(task);
-            return task.GetAwaiter().GetResult();
         }
 
         /// <summary>The app going to the background (false) and back (true), as Unity raises Application.focusChanged.</summary>
