@@ -276,7 +276,7 @@ namespace Game.Tests
         /// A new pupil of the server, signed in on a new device from the start of the program, who
         /// chooses the sample programme (its caregiver question, grade 1) and is in its game world.
         /// </summary>
-        private static GameHarness NewPupilInGameworld(out Guid id, Action<string> addContent = null, Action<string> seed = null, string role = "Student")
+        internal static GameHarness NewPupilInGameworld(out Guid id, Action<string> addContent = null, Action<string> seed = null, string role = "Student")
         {
             var email = $"pupil-{Guid.NewGuid():N}@example.com";
             var uuid = Guid.NewGuid().ToString();

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using MelvoRio.CantWaitToLearn.App;
 using UI.Dates;
 using UnityEngine;
@@ -35,14 +36,18 @@ namespace Game.Tests
         private static string FirstPath(string tree, params string[] fragments)
             => tree.Split('\n').First(line => fragments.All(line.Contains)).Trim().Split("  ")[0];
 
+        /// <summary>The figures that an info panel's activity list shows, in order.</summary>
+        private static string[] Values(string tree, string activity)
+            => Regex.Matches(tree, Regex.Escape(activity + "/_valuePrefab(Clone)") + "  \"([^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
+
         private static JsonNode TeacherData(string teacherId)
             => JsonNode.Parse(Http.GetStringAsync($"{BackendFixture.Url}/api/teacher-tool/TeacherData/{teacherId}").GetAwaiter().GetResult());
 
         /// <summary>
         /// A teacher and an invited student on the server (optionally in a class "Клас А"); the teacher
-        /// signs in and opens the tool. The tutorial is marked seen unless firstVisit.
+        /// signs in and opens the tool. The tutorial is marked seen unless firstVisit; before runs first.
         /// </summary>
-        private static Teacher OpenTool(bool withClass = true, bool firstVisit = false)
+        private static Teacher OpenTool(bool withClass = true, bool firstVisit = false, Action<Teacher> before = null)
         {
             BackendFixture.EnsureStarted();
             var t = new Teacher { Id = Guid.NewGuid().ToString(), StudentId = Guid.NewGuid().ToString(), ClassId = Guid.NewGuid().ToString() };
@@ -59,6 +64,7 @@ namespace Game.Tests
                 Post("api/teacher-tool/ClassesAndUsers", new { uuid = Guid.NewGuid().ToString(), classId = t.ClassId, studentId = t.StudentId });
             }
 
+            before?.Invoke(t);
             t.Game = new GameHarness().Start();
             t.Game.Do("click _registerWidgetView/LoginBtn");
             t.Game.Do($"type _formView/_emailInput {email}");
@@ -158,6 +164,29 @@ namespace Game.Tests
             Assert.Contains("_tagManager/exercise", t.Game.Tree());
             t.Game.Do("click _tagManager/lesson/_button");
             Assert.DoesNotContain("_tagManager/lesson", t.Game.Tree());
+        }
+
+        [Fact]
+        public void PupilsLessonAndExercisePanelsShowItsMistakeAndCompletion()
+        {
+            var pupil = Guid.Empty;
+            var t = OpenTool(before: teacher => {
+                var game = GameplayTests.NewPupilInGameworld(out pupil, seed: uuid => Post("api/teacher-tool/ClassesAndUsers", new { uuid = Guid.NewGuid().ToString(), classId = teacher.ClassId, studentId = uuid }));
+                game.Do("click HUDView/mapButton");
+                game.Do("wait 1");
+                game.Do("click math-exercise-count");
+                game.Do("wait 2");
+                foreach (var answer in new[] { "incorrect", "correct", "correct" }) { game.Do($"click {answer}Button"); game.Do("wait 3"); }
+                game.WaitForScene("GamesPerBuilding");
+            });
+            t.Game.Do("click _sidebar/_dashboardButton");
+            t.Game.Do("click " + FirstPath(t.Game.Tree(), "container/buttonPrefab(Clone)/button"));
+            t.Game.Do($"click _studentList/_container/{pupil}/_toggle");
+            var tree = t.Game.Tree();
+            Assert.Equal(new[] { "1", "1" }, Values(tree, "LessonInfoPanel/_activity"));
+            t.Game.Do("click " + FirstPath(tree, "LessonInfoPanel/_exerciseGrid/math-exercise-count/_toggle"));
+            // Interactions, mistakes, finished.
+            Assert.Equal(new[] { "2", "1", "Так" }, Values(t.Game.Tree(), "LessonStudentExerciseInfoPanel/_lessonActivity").Take(3));
         }
 
         // The stand-in's GetSceneByName gives null for a scene that isn't loaded.

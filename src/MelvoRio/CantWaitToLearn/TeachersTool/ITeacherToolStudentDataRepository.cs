@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Cysharp.Threading.Tasks;
 
 namespace MelvoRio.CantWaitToLearn.TeachersTool
 {
@@ -9,5 +10,6 @@ namespace MelvoRio.CantWaitToLearn.TeachersTool
     {
         StudentDataTT Data { get; }
         List<string> GetLastUnlockedLesson(string programmeId);
+        UniTask PostMetric(string metric, string lesson, string exercise, string value);
     }
 }

@@ -7,8 +7,10 @@ using MelvoRio.CantWaitToLearn.App;
 using MelvoRio.CantWaitToLearn.Exercise.Model;
 using MelvoRio.CantWaitToLearn.Exercise.ProgressionSystem;
 using MelvoRio.CantWaitToLearn.Exercise.View;
+using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
 using MelvoRio.CantWaitToLearn.Score;
+using MelvoRio.CantWaitToLearn.TeachersTool;
 using MelvoRio.CantWaitToLearn.User.Services;
 using Zenject;
 
@@ -30,6 +32,8 @@ namespace MelvoRio.CantWaitToLearn.Exercise.Controller
         [Inject] protected ExerciseProgressionSystemController progression;
         [Inject] protected ExerciseSettingsController settingsController;
         [Inject] protected ExerciseSettingsModal settingsModal;
+        [Inject] protected ITeacherToolStudentDataRepository teacherToolStudentDataRepository;
+        [Inject] protected IGradeDataProvider gradeDataProvider;
         [Inject(Optional = true)] protected ExerciseView exerciseView;
         [Inject(Id = LoaderInstances.GlobalLoader)] protected FadeLoaderView globalLoaderView;
 
@@ -89,6 +93,7 @@ namespace MelvoRio.CantWaitToLearn.Exercise.Controller
             if (finished) return;
             scoreService.UpdateMinigameProgression(args.ExerciseId, args.BuildingId, progression.CurrentRewardArray,
                 finishedInteractions, mistakesMade, isAssessment);
+            teacherToolStudentDataRepository.PostMetric("completed bubble", gradeDataProvider.LessonByExerciseId(args.ExerciseId).LessonId, args.ExerciseId, "1").Forget();
             await progression.ShowFruitReward();
             Finish(ExerciseResult.CompletionState.Complete, success ? ExerciseResult.SuccessState.Passed : ExerciseResult.SuccessState.Failed);
         }

@@ -188,6 +188,7 @@ namespace MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteract
             else
             {
                 attemptSystemController.CurrentMistakesRX.Value++;
+                _teacherToolStudentDataRepository.PostMetric("mistake", gradeDataProvider.LessonByExerciseId(userService.LastExerciseId).LessonId, userService.LastExerciseId, "1").Forget();
             }
 
             CheckIfInteractionShouldEnd().Forget();
