@@ -222,20 +222,27 @@ namespace Game.Tests
         public void AddsAndRemovesInvitedStudents()
         {
             var t = OpenTool();
+            void RemoveAndOpenAddStudents()
+            {
+                t.Game.Do("click StudentManagerView(Clone)/_deleteStudentsFromClassButton");
+                t.Game.Do("click _itemsContainer/_listItemPrefab(Clone)/_deleteStudent");
+                t.Game.Do("click _deleteConfirmButton");
+                t.Game.Do("wait 1");
+                Assert.DoesNotContain(t.StudentId, TeacherData(t.Id)["ClassesAndUsers"].ToJsonString());
+                t.Game.Do("click _cancelDeleteMode");
+                t.Game.Do("click _addStudentsToClassButton");
+            }
             t.Game.Do("click _sidebar/_studentManagerButton");
-            t.Game.Do("click StudentManagerView(Clone)/_deleteStudentsFromClassButton");
-            t.Game.Do("click _itemsContainer/_listItemPrefab(Clone)/_deleteStudent");
-            t.Game.Do("click _deleteConfirmButton");
-            t.Game.Do("wait 1");
-            Assert.DoesNotContain(t.StudentId, TeacherData(t.Id)["ClassesAndUsers"].ToJsonString());
-
-            t.Game.Do("click _cancelDeleteMode");
-            t.Game.Do("click _addStudentsToClassButton");
+            RemoveAndOpenAddStudents();
             t.Game.Do("click _selectStudentsToClassList/_container/_itemPrefab(Clone)/_toggle");
             t.Game.Do("click _selectStudentsToClassList/_confirmButton");
             t.Game.Do("wait 1");
             Assert.Contains(t.StudentId, TeacherData(t.Id)["ClassesAndUsers"].ToJsonString());
             Assert.Contains("Оля", t.Game.Tree());
+            // The accepted invitation is deleted: not on the server, not offered again.
+            Assert.Empty(TeacherData(t.Id)["TeacherInvites"].AsArray());
+            RemoveAndOpenAddStudents();
+            Assert.DoesNotContain("_selectStudentsToClassList/_container/_itemPrefab(Clone)", t.Game.Tree());
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace MelvoRio.CantWaitToLearn.TeachersTool
         void DeleteClass(ClassDTO data);
         void DeleteClassAndUsers(string classId);
         void DeleteUserFromClass(string classId, string studentId);
-        void DeleteTeachersInvite(string teacherId, string studentId);
+        UniTask DeleteTeachersInvite(string teacherId, string studentId);
         void PostHomework(TaskDTO task);
         void DeleteHomework(TaskDTO taskInfo);
     }

@@ -344,7 +344,7 @@ namespace MelvoRio.CantWaitToLearn.TeachersTool
             }
         }
 
-        public async void DeleteTeachersInvite(string teacherId, string studentId)
+        public async UniTask DeleteTeachersInvite(string teacherId, string studentId)
         {
             var invite = Data.TeacherInvites.Find(a => a.teacherUuid == teacherId && a.studentUuid == studentId);
 

@@ -289,12 +289,10 @@ namespace ALVERIX.UI.Screens.TeachersTool.Pages
 
 			dataRepository.PostClassUsers(classUsersToPost);
 
-			var userData = await userDataProvider.GetUserProfile();
-
-			var teacherUuid = userData.PlayerGuid.Value.ToString();
+			var teacherUuid = dataRepository.TeacherId;
 			foreach (var studentId in studentIds)
 			{
-				dataRepository.DeleteTeachersInvite(teacherUuid, studentId);
+				await dataRepository.DeleteTeachersInvite(teacherUuid, studentId);
 			}
 
 			// After the refetch, profiles for the new students are read again.
