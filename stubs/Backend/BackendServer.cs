@@ -35,7 +35,7 @@ namespace Backend
         public static event Action<string, string> MailSent;
 
         /// <summary>What the game sent to the learning record store under xapi/ (method, resource, query, body).</summary>
-        public static readonly System.Collections.Concurrent.ConcurrentQueue<JsonObject> ExperienceApiRecords = new System.Collections.Concurrent.ConcurrentQueue<JsonObject>();
+        private static readonly System.Collections.Concurrent.ConcurrentQueue<JsonObject> ExperienceApiRecords = new System.Collections.Concurrent.ConcurrentQueue<JsonObject>();
 
         /// <summary>
         /// Options: <c>--urls URL</c> (default http://127.0.0.1:5080), <c>--data DIR</c> (folder of the state
@@ -147,7 +147,7 @@ namespace Backend
                 tt.MapGet("Task/byClassId/{classId}", (string classId) => Read(() => Raw(Json.Array(S.Tasks.Where(t => Json.Same(Json.Str(t, "classId"), classId))))));
                 tt.MapPost("UserRates", WithBody(PostRate));
 
-                // ---- Learning record store (xAPI): statements, states and agent profiles, kept as sent ----
+                // ---- Learning record store (xAPI): statements, states and agent profiles, kept as sent; GET statements lists them ----
                 app.MapMethods("xapi/{**resource}", new[] { "POST", "PUT" }, async (HttpContext ctx) =>
                 {
                     using var reader = new StreamReader(ctx.Request.Body, Encoding.UTF8);
@@ -158,6 +158,8 @@ namespace Backend
                     });
                     return Results.NoContent();
                 });
+                app.MapGet("xapi/statements", () => Raw(new JsonObject { ["statements"] = Json.Array(ExperienceApiRecords
+                    .Where(r => (string)r["method"] == "POST" && (string)r["resource"] == "statements").Select(r => JsonNode.Parse((string)r["body"]) as JsonObject)) }));
             }
 
             // ================= responses =================

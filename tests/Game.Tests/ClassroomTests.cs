@@ -1,24 +1,22 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 using Cysharp.Threading.Tasks;
 using MelvoRio.CantWaitToLearn.ChooseContext;
 using MelvoRio.CantWaitToLearn.ChooseContext.Controller;
 using MelvoRio.CantWaitToLearn.Classroom;
-using MelvoRio.CantWaitToLearn.ExperienceApi.Controller;
-using MelvoRio.CantWaitToLearn.ExperienceApi.Events;
 using MelvoRio.CantWaitToLearn.Network.Events;
-using MelvoRio.CantWaitToLearn.PlaySession.Controller;
 using MelvoRio.CantWaitToLearn.PlaySession.Events;
+using MelvoRio.CantWaitToLearn.PlaySession.Model;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteConfiguration;
 using MelvoRio.CantWaitToLearn.User.Controllers;
-using MelvoRio.CantWaitToLearn.User.Events;
-using MelvoRio.CantWaitToLearn.User.Models;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
 using Syvovo.Events;
@@ -32,9 +30,9 @@ using static Game.Tests.GameHarness;
 namespace Game.Tests
 {
     /// <summary>
-    /// Classroom mode, Google sign-in, play sessions, online status and xAPI. The services are driven
-    /// through the project context on an empty scene (start-up is covered elsewhere); Google Classroom is
-    /// the server stand-in's; blob storage is never called.
+    /// Classroom mode, Google sign-in, play sessions, online status and xAPI. Play time and the xAPI
+    /// statements are played by new pupils from the start; the other services are driven through the
+    /// project context on an empty scene; Google Classroom is the server stand-in's; blob storage is never called.
     /// </summary>
     public class ClassroomTests
     {
@@ -115,28 +113,32 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PlaySessionAddsPlayTimeWithoutTheTimeInTheBackground()
+        public void PlayingAndLeavingTheGameworldAddsThePlayTimeWithoutTheTimeInTheBackground()
         {
-            var game = StartEmpty(out var container, out var programme);
-            var profile = SavedProfile(container, consent: false);
-            var progress = Run(async () => await (await container.Resolve<ProgressProvider>().GetProgressForProgramme(programme)).GetProgressForUser(profile.PlayerGuid.Value));
-            Run(() => container.Resolve<PlaySessionController>().Initialize());
-            var events = container.Resolve<IEventDispatcher>();
-            TimeSpan? added = null;
-            events.AddEventListener<UserTotalPlaytimeChangedEvent>(e => added = e.NewPlaytime - e.OldPlaytime);
+            var game = PupilInGameworld(agree: true, out _);
+            var inGameworld = Stopwatch.StartNew();
+            var progress = Resolve<IUserService>().Progress;
+            // 59 s played before: a session of a second or more makes it a minute on the profile.
+            progress.TotalPlaytime.Value = TimeSpan.FromSeconds(59);
+            PlaySessionModel session = null;
+            Resolve<IEventDispatcher>().AddEventListener<PlaySessionEndedEvent>(e => session = e.PlaySessionModel);
 
-            events.DispatchEvent(new StartPlaySessionEvent { At = DateTime.Now, UserProfileData = profile, UserProgressData = progress, ProgrammeId = programme.Id });
-            Thread.Sleep(300);
+            game.Do("click HUDView/mapButton");
+            game.Do("click math-exercise-count");
+            game.Do("wait 2");
             SetFocus(false);
-            Thread.Sleep(1000);
+            Thread.Sleep(2000);
             SetFocus(true);
-            Thread.Sleep(300);
-            events.DispatchEvent(new EndPlaySessionEvent { At = DateTime.Now });
-            game.Do("wait 1");
+            for (var i = 0; i < 3 && game.Do("scene").Trim() == "scene: Exercise"; i++) { game.Do("click correctButton"); game.Do("wait 3"); }
+            game.WaitForScene("GameworldMath");
+            Thread.Sleep(1000);
+            inGameworld.Stop();
+            game.Do("click HUDView/caregiverButton");
+            game.WaitForScene("UserProfile");
 
-            Assert.NotNull(added);
-            Assert.InRange(added.Value.TotalMilliseconds, 550, 1100);
-            Assert.Equal(added.Value, progress.TotalPlaytime.Value);
+            Assert.Equal(("ua-uk-math", progress.TotalPlaytime.Value), (session.ProgrammeId, TimeSpan.FromSeconds(59) + session.Duration));
+            Assert.InRange(session.Duration, inGameworld.Elapsed - TimeSpan.FromSeconds(2), inGameworld.Elapsed);
+            Assert.Contains("\"0 днів 0 годин 1 хвилин\"", game.Tree());
         }
 
         [Fact]
@@ -164,25 +166,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LessonAndGradeStatementsReachTheServer()
+        public void OnlyAPupilWhoAgreedHasItsLessonStartedStatementListedByTheServer()
         {
-            var game = StartEmpty(out var container, out var programme);
-            var profile = SavedProfile(container, consent: true);
-            Run(async () => await container.Resolve<IUserAuthService>().Login(profile.PlayerGuid.Value));
-            Run(() => container.Resolve<IExperienceApiService>().Initialize());
-            var events = container.Resolve<IEventDispatcher>();
-            var before = Backend.BackendServer.ExperienceApiRecords.Count;
+            var declined = StartFirstLesson(agree: false, out _);
+            var agreed = StartFirstLesson(agree: true, out var game);
+            JsonArray Statements() => (JsonArray)JsonNode.Parse(Http.GetStringAsync(BackendFixture.Url + "/xapi/statements").Result)["statements"];
+            for (var i = 0; i < 10 && !Statements().ToJsonString().Contains(agreed.ToString()); i++) game.Do("wait 1");
 
-            events.DispatchEvent(new UserGradeChangedEvent { PlayerGuid = profile.PlayerGuid.Value, Programme = programme, GradeNumber = 2 });
-            events.DispatchEvent(new LearnerStartedLessonEvent { LessonId = "lesson-7", LessonType = "Exercise", BuildingId = "building-1", GradeId = "grade-2" });
-            for (var i = 0; i < 10 && Backend.BackendServer.ExperienceApiRecords.Count < before + 2; i++) game.Do("wait 1");
-
-            var statements = Backend.BackendServer.ExperienceApiRecords.Skip(before)
-                .Where(r => (string)r["resource"] == "statements").Select(r => (string)r["body"]).ToList();
-            Assert.Equal(2, statements.Count);
-            Assert.All(statements, s => Assert.Contains(profile.PlayerGuid.Value.ToString(), s));
-            Assert.Contains(statements, s => s.Contains("/grades/grade-2\"") && s.Contains("verbs/attempted"));
-            Assert.Contains(statements, s => s.Contains("/lessons/lesson-7\"") && s.Contains(programme.Id));
+            var statements = Statements().Select(st => st.ToJsonString()).ToList();
+            Assert.DoesNotContain(statements, st => st.Contains(declined.ToString()));
+            Assert.Contains(statements, st => st.Contains(agreed.ToString()) && st.Contains("verbs/attempted") && st.Contains("/programmes/ua-uk-math/grades/grade-1/buildings/math-grade-1-building-1/lessons/g1-b1-l1\""));
         }
 
         // ---- helpers ----
@@ -205,16 +198,27 @@ namespace Game.Tests
             return game;
         }
 
-        private static UserProfileData SavedProfile(DiContainer container, bool consent)
+        /// <summary>A pupil registered on a new device (agreeing to the data collection or not) who chooses maths and is in its game world.</summary>
+        private static GameHarness PupilInGameworld(bool agree, out Guid id)
         {
-            var profile = new UserProfileData();
-            profile.PlayerName.Value = "Тарас";
-            profile.PlayerMail.Value = $"pupil-{Guid.NewGuid():N}@example.com";
-            profile.PlayerConsentPrefs.Value = consent;
-            profile.Enrollments.Value.Add(new ProgrammeEnrollment { ProgrammeId = "ua-uk-math", StartingGrade = 1 });
-            var users = container.Resolve<IUserDataProvider>();
-            Run(async () => { await users.Initialize(); await users.SaveUserProfile(profile.PlayerGuid.Value, profile); });
-            return profile;
+            var game = new GameHarness().Start();
+            game.RegisterStudent($"pupil-{Guid.NewGuid():N}@example.com", agree);
+            game.WaitForScene("Programme");
+            game.Do("click ProgrammeButtonPrefab(Clone)/programmeButton#0");
+            game.AcceptDownload();
+            game.WaitForScene("GameworldMath");
+            id = Resolve<IUserService>().Profile.PlayerGuid.Value;
+            return game;
+        }
+
+        /// <summary>A new pupil who starts the first lesson of maths on its map; returns the pupil's id.</summary>
+        private static Guid StartFirstLesson(bool agree, out GameHarness game)
+        {
+            game = PupilInGameworld(agree, out var id);
+            game.Do("click HUDView/mapButton");
+            game.Do("click math-exercise-count");
+            game.Do("wait 2");
+            return id;
         }
 
         /// <summary>The app going to the background (false) and back (true), as Unity raises Application.focusChanged.</summary>

@@ -77,12 +77,12 @@ namespace Game.Tests
             Do("wait 1");
         }
 
-        /// <summary>Registers a new pupil from ChooseContext through every step (name Оленка, password secret1, age 8, avatar-2) and closes the programme step's modal.</summary>
-        public void RegisterStudent(string email)
+        /// <summary>Registers a new pupil from ChooseContext through every step (agreeing unless told not to; name Оленка, password secret1, age 8, avatar-2) and closes the programme step's modal.</summary>
+        public void RegisterStudent(string email, bool agree = true)
         {
             Do("click _registerWidgetView/RegisterStudentBtn");
             PassCaregiverLock();
-            Do("click _stepAgreementView/Agree");
+            Do(agree ? "click _stepAgreementView/Agree" : "click _stepAgreementView/Decline");
             Do("type _stepName/_nameInput Оленка");
             Do("click _stepName/Next");
             Do("click _stepDoYouNeedPassword/Agree");

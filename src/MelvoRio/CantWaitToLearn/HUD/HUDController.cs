@@ -24,6 +24,7 @@ using MelvoRio.CantWaitToLearn.User.Services;
 using MelvoRio.CantWaitToLearn.DownloadableContent;
 using MelvoRio.CantWaitToLearn.Exercise.Model;
 using MelvoRio.CantWaitToLearn.Onboarding;
+using MelvoRio.CantWaitToLearn.PlaySession.Events;
 using MelvoRio.CantWaitToLearn.RemoteContent;
 using Zenject;
 using UnityEngine.SceneManagement;
@@ -399,6 +400,7 @@ namespace MelvoRio.CantWaitToLearn.HUD
             audioController.PlayOneShot(AudioIds.Click, 1f);
             await globalLoaderView.ShowWithDelayAsync(0.1f);
 
+            eventDispatcher.DispatchEvent(new EndPlaySessionEvent { At = DateTime.Now });
             // The user is logged out and the Google data is reset before the Accounts scene loads,
             // so the next account does not inherit the previous session.
             await userService.LogOut();
@@ -420,6 +422,7 @@ namespace MelvoRio.CantWaitToLearn.HUD
                 sceneName = "TeacherTool";
             }
 
+            eventDispatcher.DispatchEvent(new EndPlaySessionEvent { At = DateTime.Now });
             await sceneLoader.LoadSceneAsync(sceneName);
 
             await globalLoaderView.HideAsync();
@@ -486,6 +489,7 @@ namespace MelvoRio.CantWaitToLearn.HUD
 
             // Start loading the remote content of the new programme
             remoteContentService.LoadProgrammeContent(newProgramme);
+            eventDispatcher.DispatchEvent(new EndPlaySessionEvent { At = DateTime.Now });
             // Need to load the programme in the command. 
             await changeProgrammeCommandFactory.Create(newProgramme.Id).Execute();
 

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
+using Syvovo.Events;
 using Syvovo.ScreenTransition;
 using MelvoRio.CantWaitToLearn.App;
 using MelvoRio.CantWaitToLearn.Authentication;
@@ -9,6 +11,7 @@ using MelvoRio.CantWaitToLearn.Classroom;
 using MelvoRio.CantWaitToLearn.DownloadableContent;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.Onboarding;
+using MelvoRio.CantWaitToLearn.PlaySession.Events;
 using MelvoRio.CantWaitToLearn.Placement.Controller;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
@@ -37,6 +40,7 @@ namespace MelvoRio.CantWaitToLearn.Programme.Controller
         [Inject] private readonly GameContextController gameContextController;
         [Inject] private readonly GoogleDataService googleDataService;
         [Inject] private readonly GoogleClassroomPlacementService googleClassroomPlacementService;
+        [Inject] private readonly IEventDispatcher eventDispatcher;
 
         private CaregiverLockController caregiverLockController;
         private Model.Programme programme;
@@ -133,6 +137,7 @@ namespace MelvoRio.CantWaitToLearn.Programme.Controller
             await globalLoaderView.ShowAsync(false);
             await changeProgrammeCommandFactory.Create(programme.Id).Execute();
             userService.GameworldScene = programme.Gameworld;
+            eventDispatcher.DispatchEvent(new StartPlaySessionEvent { At = DateTime.Now, UserProfileData = userService.Profile, UserProgressData = progress, ProgrammeId = programme.Id });
             // Placements are processed after the switch so they apply to the new current
             // programme.
             await processPlacementsCommandFactory.Create().ProgressPlacementsForProgramme(programme);

@@ -114,6 +114,7 @@ namespace MelvoRio.CantWaitToLearn.User.Services
             accountBuilder.SetPassword(model.Password);
             accountBuilder.SetUsername(model.Name);
             accountBuilder.SetUserType(UserType.Student);
+            accountBuilder.SetDataCollectionConsent(model.Agreement);
             accountBuilder.SetAge(model.Age);
             accountBuilder.SetAvatarId(model.AvatarId);
             accountBuilder.SetGender(model.Gender);
@@ -136,6 +137,7 @@ namespace MelvoRio.CantWaitToLearn.User.Services
             accountBuilder.SetPassword(model.Password);
             accountBuilder.SetUsername(model.Name);
             accountBuilder.SetUserType(UserType.Teacher);
+            accountBuilder.SetDataCollectionConsent(model.Agreement);
             accountBuilder.SetAge(model.Age);
             accountBuilder.SetAvatarId(model.AvatarId);
             accountBuilder.SetGender(model.Gender);
