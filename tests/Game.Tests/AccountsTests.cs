@@ -115,7 +115,8 @@ namespace Game.Tests
             game.Do("click _stepEmail/Confirm");
             game.Do("click _stepAvatarSelection/_avatarContainer/_content/avatar-3/_button");
             game.Do("click _stepAvatarSelection/Next");
-            game.Do("type _stepAge/_ageInput 35");
+            // The age field takes digits only: "3.5" reads 35.
+            game.Do("type _stepAge/_ageInput 3.5");
             game.Do("click _stepAge/Next");
             game.Do("click _stepGender/Female");
             game.Do("click _stepSelectStudyProgramm/NextBtn");
@@ -135,6 +136,7 @@ namespace Game.Tests
 
             Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
             Assert.Contains("Тарас", game.Tree());
+            Assert.Contains("\"Вік: 9\"", game.Tree());
             Assert.Contains(email, File.ReadAllText(Path.Combine(game.DataDir, "playerprefs.json")));
         }
 
@@ -157,6 +159,7 @@ namespace Game.Tests
             var game = Login(email, "secret1");
             game.Do("click _accountWidget/_switchAccountButton");
             Assert.Equal("scene: Accounts", game.Do("scene").Trim());
+            Assert.Contains("\"Вчитель\"", game.Tree());
             var card = Regex.Match(game.Tree(), @"(\S*accountCardContainer/[^/\s]+/button)").Groups[1].Value;
             game.Do($"click {card}");
             Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
@@ -223,6 +226,8 @@ namespace Game.Tests
             var tree = game.Tree();
             Assert.Contains("Остап", tree);
             Assert.Contains(email, tree);
+            Assert.Contains("_age  \"Вік: 9\"", tree);
+            Assert.Contains("_grade  \"Клас: 1\"", tree);
 
             game.Do("select _view/_profileSettingsDropdown 3");
             Assert.Equal("scene: RestorePassword", game.Do("scene").Trim());

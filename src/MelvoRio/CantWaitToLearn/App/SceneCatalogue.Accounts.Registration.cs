@@ -10,6 +10,7 @@ using _UkraineMath.Scripts.StudentRegistration.View.Avatar;
 using _UkraineMath.Scripts.TeacherRegistration.Context;
 using _UkraineMath.Scripts.TeacherRegistration.Controller;
 using ALVERIX.Tutorial;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using MelvoRio.CantWaitToLearn.Onboarding;
@@ -51,6 +52,8 @@ namespace MelvoRio.CantWaitToLearn.App
             foreach (var avatars in controller.GetComponentsInChildren<AvatarContainer>(true))
                 Field<AvatarItemView>(avatars, "_avatarItemPrefab").gameObject.AddComponent<Image>();
             Inputs(controller);
+            // The age step's input is an integer field.
+            Field<TMP_InputField>(Field<Component>(controller, "_stepAge"), "_ageInput").contentType = TMP_InputField.ContentType.IntegerNumber;
             return controller;
         }
     }

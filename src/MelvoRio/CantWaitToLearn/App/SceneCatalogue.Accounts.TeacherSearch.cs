@@ -3,6 +3,7 @@ using _UkraineMath.Scripts.TeacherSearch.Controller;
 using _UkraineMath.Scripts.TeacherSearch.Model;
 using _UkraineMath.Scripts.TeacherSearch.View;
 using _UkraineMath.Scripts.TeacherSearch.View.EnterSymbols;
+using Polyglot;
 using UnityEngine;
 using MelvoRio.CantWaitToLearn.Onboarding;
 using System.Linq;
@@ -20,6 +21,7 @@ namespace MelvoRio.CantWaitToLearn.App
             var view = Field<TeacherSearchView>(Root<TeacherSearchController>(), "_view");
             foreach (var page in views) page.transform.SetParent(view.transform, false);
             Set(view, "_views", views);
+            Field<LocalizedTextMeshProUGUI>(Field<FindTeacherCard>(views[2], "_teacherCardPrefab"), "_teacherAge").Key = "find-teacher-card-age";
             Root<CaregiverLockView>().gameObject.SetActive(false);
             // The keypad: six symbols standing for the code's digits 1–6, five places for the code.
             var panel = Field<SymbolsPanelView>(bySymbols, "_symbolsPanelView");

@@ -3,6 +3,7 @@ using _UkraineMath.Scripts.UserProfile.Controller;
 using _UkraineMath.Scripts.UserProfile.View;
 using _UkraineMath.Scripts.UserProfile.Views;
 using BetterUnityDropdown;
+using Polyglot;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
@@ -16,6 +17,8 @@ namespace MelvoRio.CantWaitToLearn.App
             Context(typeof(UserProfileInstaller));
             var view = Field<UserProfileView>(Root<UserProfileController>(), "_view");
             Root<NotificationDialog>();
+            Field<LocalizedTextMeshProUGUI>(view, "_age").Key = "user-profile-age";
+            Field<LocalizedTextMeshProUGUI>(view, "_grade").Key = "user-profile-grade";
             // Shown only when asked for: the delete question and the grade panel.
             foreach (var hidden in new[] { "_deleteConfirmation", "_downloadContentPanel" })
                 Field<Component>(view, hidden).gameObject.SetActive(false);
