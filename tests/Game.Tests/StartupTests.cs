@@ -75,6 +75,10 @@ namespace Game.Tests
                 Assert.Equal("scene: Startup", game.Do("scene").Trim());
                 Assert.Contains("updatePanel", game.Tree());
                 Assert.Contains("Оновити", game.Tree());
+                Assert.Contains("Потрібно оновити застосунок", game.Tree());
+                // The prompt's button opens the configuration's store address.
+                game.Do("click StartupView/startUpdateButton");
+                Assert.Contains($"OpenURL {BackendFixture.Url}/store", UnityEngine.Debug.Lines.Select(l => l.message));
                 // Start-up returned before the programmes were set up.
                 Assert.Empty(Resolve<ProgrammeLibrary>().Programmes);
             }

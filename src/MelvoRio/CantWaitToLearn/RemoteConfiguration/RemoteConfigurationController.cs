@@ -69,7 +69,7 @@ namespace MelvoRio.CantWaitToLearn.RemoteConfiguration
             var config = remoteConfigurationProvider.GetRemoteConfig();
             eventDispatcher.DispatchEvent(new CriticalUpdateRequiredEvent(appVersion.GetVersionString(false), config?.MinimumAppVersion, config?.StoreUrl));
             var startupView = UnityEngine.Object.FindObjectOfType<StartupView>();
-            if (startupView != null) startupView.ShowUpdatePanel(true);
+            if (startupView != null) startupView.ShowAppUpdatePanel(config?.StoreUrl);
         }
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 namespace MelvoRio.CantWaitToLearn.Startup
 {
     /// <summary>
-    /// The start-up screen: a loading bar, and a panel that offers a content update.
+    /// The start-up screen: a loading bar, and a panel that offers a content update (or asks for an app update).
     /// </summary>
     public class StartupView : MonoBehaviour
     {
@@ -34,6 +34,14 @@ namespace MelvoRio.CantWaitToLearn.Startup
             updatePanel.SetActive(show);
             updateMessage.gameObject.SetActive(show);
             startUpdateButton.gameObject.SetActive(show);
+        }
+
+        /// <summary>Turns the panel into the app-update prompt, whose button opens the store.</summary>
+        public void ShowAppUpdatePanel(string storeUrl)
+        {
+            updateMessage.text = "Потрібно оновити застосунок до нової версії.";
+            startUpdateButton.onClick.AddListener(() => Application.OpenURL(storeUrl));
+            ShowUpdatePanel(true);
         }
     }
 }
