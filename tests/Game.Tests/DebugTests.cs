@@ -46,6 +46,11 @@ namespace Game.Tests
             game.Do("LaunchExercise math-exercise-compare");
             game.WaitForScene("Exercise");
             Assert.Contains("Launching exercise 'math-exercise-compare'", string.Join("\n", UnityEngine.Debug.Lines.Select(l => l.message)));
+
+            // An id with no launcher leaves the running interaction in place and says why.
+            game.Do("LaunchInteraction no-such-id");
+            Assert.Contains("No launcher for interaction 'no-such-id'", RuntimeConsole.Console.Instance.Lines.Last().message);
+            Assert.Contains("SampleInteractionView/questionPanelView/questionText  \"5 > 3?\"", game.Tree());
         }
 
         /// <summary>The second lesson's exercise lock as saved in the pupil's progress on this device.</summary>

@@ -26,12 +26,18 @@ namespace MelvoRio.CantWaitToLearn.Exercise
             launchArgs = new InteractionLaunchArgs(interactionId, isFirstInteraction, bonusLives, isAssessment);
         }
 
-        public IPromise<BaseInteractionData> Execute()
+        // Runs when the command is made, so that an id with no launcher fails before anything runs.
+        [Inject]
+        private void FindLauncher()
         {
             var type = configProvider.GetInteractionConfig<BaseInteractionData>(interactionId)?.InteractionType;
             Launcher = launchers.FirstOrDefault(l => l.InteractionType == type);
             if (Launcher == null)
-                return Promise<BaseInteractionData>.Rejected(new KeyNotFoundException($"No launcher for interaction '{interactionId}' of type '{type}'"));
+                throw new KeyNotFoundException($"No launcher for interaction '{interactionId}' of type '{type}'");
+        }
+
+        public IPromise<BaseInteractionData> Execute()
+        {
             return Launcher.Launch(interactionId, launchArgs);
         }
 
