@@ -200,8 +200,12 @@ namespace Game.Tests
         [Fact]
         public void ReadAlongBookTurnsItsPagesAsksItsQuestionAndEndsAtTheBackCover()
         {
-            var game = NewPupilInGameworld(out _, WriteBook);
-            game.Do("LaunchExercise exercise-book");
+            var game = NewPupilInGameworld(out _);
+            game.Do("click HUDView/ua-uk-reading");
+            game.WaitForScene("GameworldReading");
+            game.Do("click HUDView/mapButton");
+            game.Do("wait 1");
+            game.Do("click g1-b1-l1/reading-exercise-book");
             game.Do("wait 2");
             game.Do("click bookStartButton");
             Assert.Contains("Book Page 1/rightPageText  \"Кіт спить.\"", game.Tree());
@@ -215,7 +219,9 @@ namespace Game.Tests
             Answer("Кіт");
             for (var i = 0; i < 10 && game.Tree().Contains("RMGBookInteractionView"); i++) game.Do("wait 1");
             Assert.DoesNotContain("RMGBookInteractionView", game.Tree());
-            Assert.True(Resolve<IUserService>().Progress != null);
+            game.WaitForScene("GamesPerBuilding");
+            game.Do("wait 3");
+            Assert.Contains("reading-exercise-book/stateText  \"completed\"", game.Tree());
         }
 
         [Fact]
@@ -276,7 +282,7 @@ namespace Game.Tests
         /// A new pupil of the server, signed in on a new device from the start of the program, who
         /// chooses the sample programme (its caregiver question, grade 1) and is in its game world.
         /// </summary>
-        private static GameHarness NewPupilInGameworld(out Guid id, Action<string> addContent = null, Action<string> seed = null, string role = "Student")
+        private static GameHarness NewPupilInGameworld(out Guid id, Action<string> seed = null, string role = "Student")
         {
             var email = $"pupil-{Guid.NewGuid():N}@example.com";
             var uuid = Guid.NewGuid().ToString();
@@ -292,7 +298,6 @@ namespace Game.Tests
             game.AcceptDownload();
             game.WaitForScene("GameworldMath");
             id = Resolve<IUserService>().Profile.PlayerGuid.Value;
-            addContent?.Invoke(Path.Combine(RemoteContentService.GetContentExtractedPath(Resolve<ProgrammeLibrary>().CurrentProgramme), "content"));
             return game;
         }
 
@@ -312,17 +317,6 @@ namespace Game.Tests
             game.Do("click HUDView/mapButton");
             game.Do("wait 1");
             return game;
-        }
-
-        /// <summary>A read-along book with a text page and a question, in an exercise of its own.</summary>
-        private static void WriteBook(string content)
-        {
-            Directory.CreateDirectory(Path.Combine(content, "bookcollection"));
-            File.WriteAllText(Path.Combine(content, "bookcollection", "book-1.json"),
-                "{ \"Title\": \"Кіт\", \"FrontCredits\": \"Автор\", \"Pages\": [ { \"Type\": \"PageText\", \"Id\": \"p1\", \"Text\": \"Кіт спить.\" }, " +
-                "{ \"Type\": \"PageQuestion\", \"Id\": \"q1\", \"Text\": \"Хто спить?\", \"Answers\": [ { \"Text\": \"Кіт\", \"IsCorrect\": true }, { \"Text\": \"Пес\", \"IsCorrect\": false } ] } ] }");
-            File.WriteAllText(Path.Combine(content, "interactions", "book-1.json"), "{ \"InteractionId\": \"book-1\", \"InteractionType\": \"MGBookInteraction\", \"BookId\": \"book-1\" }");
-            File.WriteAllText(Path.Combine(content, "exercises", "exercise-book.json"), "{ \"ExerciseId\": \"exercise-book\", \"Interactions\": [ { \"InteractionId\": \"book-1\" } ] }");
         }
 
         /// <summary>Taps the book's answer with this text (the answer buttons share one name).</summary>
