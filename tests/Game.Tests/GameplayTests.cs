@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -13,7 +12,6 @@ using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
 using MelvoRio.CantWaitToLearn.User.Services;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
@@ -87,7 +85,18 @@ namespace Game.Tests
         public void LetterTracingAlongTheStrokeCompletesTheExercise()
         {
             var game = OnLessonMap(out _);
-            TraceLetter(game);
+            game.Do("click math-exercise-letter");
+            game.Do("wait 2");
+            // A short drag moves the handle along the stroke and leaves it open.
+            game.Do("drag TraceableLetterA(Clone)/sharedDraggable 60 0");
+            game.Do("wait 1");
+            var t = EnginePlayer.Find("TraceableLetterA(Clone)/sharedDraggable").GetComponent<DraggableAlongBezierController>().CurrentNormalizedT;
+            Assert.InRange(t, 0.1f, 0.9f);
+            Assert.Equal("scene: Exercise", game.Do("scene").Trim());
+
+            game.Do("drag TraceableLetterA(Clone)/sharedDraggable 160 0");
+            game.WaitForScene("GamesPerBuilding");
+            game.Do("wait 3");
             Assert.Contains("math-exercise-letter/stateText  \"completed\"", game.Tree());
         }
 
@@ -95,18 +104,7 @@ namespace Game.Tests
         {
             game.Do("click math-exercise-letter");
             game.Do("wait 2");
-            var handle = UnityEngine.Object.FindObjectsOfType<DraggableAlongBezierController>().First(d => d.transform.parent.name.EndsWith("(Clone)"));
-            var start = (Vector2)handle.transform.position;
-            ExecuteEvents.Execute(handle.gameObject, new PointerEventData(EventSystem.current) { position = start }, ExecuteEvents.pointerDownHandler);
-            Input.SimulateMouseButtonDown(0, start);
-            for (var x = 0; x <= 220; x += 10)
-            {
-                Input.SimulateMousePosition(start + new Vector2(x, 0));
-                game.Do("wait 0.1");
-            }
-            Input.SimulateMouseButtonUp(0);
-            ExecuteEvents.Execute(handle.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
-
+            game.Do("drag TraceableLetterA(Clone)/sharedDraggable 220 0");
             game.WaitForScene("GamesPerBuilding");
             game.Do("wait 3");
         }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity player: starts the program on its first scene and takes commands, one a line
-// (tree, click, type, toggle, select, wait, scene, quit); after each command it runs frames until the
+// (tree, click, drag, type, toggle, select, wait, scene, quit); after each command it runs frames until the
 // program is idle (or a bound of virtual time passes) and prints what happens.
 using System;
 using System.Collections.Generic;
@@ -113,6 +113,8 @@ namespace UnityEngine
                     return "";
                 case "click":
                     return Settle(Click(Arg(1)));
+                case "drag":
+                    return Settle(Drag(Arg(1), float.Parse(Arg(2), System.Globalization.CultureInfo.InvariantCulture), float.Parse(Arg(3), System.Globalization.CultureInfo.InvariantCulture)));
                 case "type":
                     return Settle(Type(Arg(1), string.Join(" ", args.Skip(2))));
                 case "toggle":
@@ -198,6 +200,14 @@ namespace UnityEngine
             var selectable = go.GetComponent<UI.Selectable>();
             if (selectable != null && !selectable.IsInteractable()) return "not interactable: " + PathOf(go);
             return UI.PointerClick.Click(go) ? "clicked " + PathOf(go) : "nothing to click at " + PathOf(go);
+        }
+
+        // Presses on the object, moves the pointer by (dx, dy) screen pixels in steps of 10 at most, a frame each, and releases.
+        public string Drag(string path, float dx, float dy)
+        {
+            var go = Find(path);
+            var delta = new Vector2(dx, dy);
+            return UI.PointerClick.Drag(go, delta, null, (int)Math.Ceiling(delta.magnitude / 10f)) ? "dragged " + PathOf(go) : "nothing to drag at " + PathOf(go);
         }
 
         public string Toggle(string path)
