@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -179,6 +180,25 @@ namespace Game.Tests
             game = NewPupilInGameworld(out _, role: "Teacher");
             game.Do("click HUDView/caregiverButton");
             game.WaitForScene("TeacherTool");
+        }
+
+        [Fact]
+        public void ChoosingAStreamingModeOffersToRemoveTheStreamableGradeAndConfirmingRemovesIt()
+        {
+            var game = NewPupilInGameworld(out _);
+            var reading = Resolve<ProgrammeLibrary>().GetProgrammeById("ua-uk-reading");
+            var sound = Path.Combine(RemoteContentService.GetContentExtractedPath(reading), "content", "exercises", "reading-exercise-sound.json");
+            Assert.True(File.Exists(sound));
+            game.Do("click HUDView/caregiverButton");
+            game.WaitForScene("UserProfile");
+            game.Do("click _downloadModeBtn");
+            game.Do("toggle DownloadModeView/ModeStreamingWifiOnly/toggle");
+            game.Do("click DownloadModeView/confirmButton");
+            game.Do("click contentRemovalConfirmationPanelView(Clone)/confirmButton");
+            game.Do("wait 2");
+            Assert.DoesNotContain("FadeLoaderView", game.Tree());
+            Assert.False(File.Exists(sound));
+            Assert.False(Resolve<IRemoteContentService>().IsGradeLocallyAvailable(reading, "grade-1"));
         }
 
         [Fact]

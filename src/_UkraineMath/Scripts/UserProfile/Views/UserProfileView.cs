@@ -5,11 +5,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using Polyglot;
+using Syvovo.ScreenTransition;
 using BetterUnityDropdown;
 using _UkraineMath.Scripts.StudentRegistration.View.SelectStudyProgramm;
 using _UkraineMath.Scripts.UserProfile.Controller;
 using _UkraineMath.Scripts.UserProfile.View;
+using MelvoRio.CantWaitToLearn.App;
 using MelvoRio.CantWaitToLearn.DownloadMode;
+using MelvoRio.CantWaitToLearn.RemoveContent;
 using MelvoRio.CantWaitToLearn.User.Controllers;
 using Zenject;
 
@@ -70,6 +73,12 @@ namespace _UkraineMath.Scripts.UserProfile.Views
         private DiContainer _diContainer;
         [Inject]
         private LaunchDownloadModeCommand.Factory launchDownloadModeFactory;
+        [Inject]
+        private DownloadModeModel downloadModeModel;
+        [Inject]
+        private LaunchRemoveContentFlowCommand.Factory launchRemoveContentFlowFactory;
+        [Inject(Id = LoaderInstances.GlobalLoader)]
+        private FadeLoaderView globalLoaderView;
 
         /// <summary>
         /// Panels built by SetProgrammes; kept so they can be destroyed on rebuild, unsubscribed in
@@ -316,10 +325,17 @@ namespace _UkraineMath.Scripts.UserProfile.Views
         private async UniTaskVoid PromptEditDownloadMode()
         {
             LaunchDownloadModeCommand command = launchDownloadModeFactory.Create();
-            await command.PromptDownloadModeSelection(
+            bool confirmed = await command.PromptDownloadModeSelection(
                 canCancel: true,
                 backBtnActive: true
             );
+            // A streaming mode leaves streamable packages on the host: offer to remove the downloaded ones.
+            // The removal flow leaves the global loader shown.
+            if (confirmed && downloadModeModel.PreferStreaming)
+            {
+                await launchRemoveContentFlowFactory.Create().PromptRemoveAllStreamableChunks();
+                await globalLoaderView.HideAsync();
+            }
         }
     }
 }
