@@ -13,7 +13,6 @@ using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
 using MelvoRio.CantWaitToLearn.User.Services;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
@@ -87,7 +86,18 @@ namespace Game.Tests
         public void LetterTracingAlongTheStrokeCompletesTheExercise()
         {
             var game = OnLessonMap(out _);
-            TraceLetter(game);
+            game.Do("click math-exercise-letter");
+            game.Do("wait 2");
+            // A short drag moves the handle along the stroke and leaves it open.
+            game.Do("drag TraceableLetterA(Clone)/sharedDraggable 60 0");
+            game.Do("wait 1");
+            var t = EnginePlayer.Find("TraceableLetterA(Clone)/sharedDraggable").GetComponent<DraggableAlongBezierController>().CurrentNormalizedT;
+            Assert.InRange(t, 0.1f, 0.9f);
+            Assert.Equal("scene: Exercise", game.Do("scene").Trim());
+
+            game.Do("drag TraceableLetterA(Clone)/sharedDraggable 160 0");
+            game.WaitForScene("GamesPerBuilding");
+            game.Do("wait 3");
             Assert.Contains("math-exercise-letter/stateText  \"completed\"", game.Tree());
         }
 
@@ -95,18 +105,7 @@ namespace Game.Tests
         {
             game.Do("click math-exercise-letter");
             game.Do("wait 2");
-            var handle = UnityEngine.Object.FindObjectsOfType<DraggableAlongBezierController>().First(d => d.transform.parent.name.EndsWith("(Clone)"));
-            var start = (Vector2)handle.transform.position;
-            ExecuteEvents.Execute(handle.gameObject, new PointerEventData(EventSystem.current) { position = start }, ExecuteEvents.pointerDownHandler);
-            Input.SimulateMouseButtonDown(0, start);
-            for (var x = 0; x <= 220; x += 10)
-            {
-                Input.SimulateMousePosition(start + new Vector2(x, 0));
-                game.Do("wait 0.1");
-            }
-            Input.SimulateMouseButtonUp(0);
-            ExecuteEvents.Execute(handle.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
-
+            game.Do("drag TraceableLetterA(Clone)/sharedDraggable 220 0");
             game.WaitForScene("GamesPerBuilding");
             game.Do("wait 3");
         }
@@ -184,6 +183,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ChoosingAStreamingModeOffersToRemoveTheStreamableGradeAndConfirmingRemovesIt()
+        {
+            var game = NewPupilInGameworld(out _);
+            var reading = Resolve<ProgrammeLibrary>().GetProgrammeById("ua-uk-reading");
+            var sound = Path.Combine(RemoteContentService.GetContentExtractedPath(reading), "content", "exercises", "reading-exercise-sound.json");
+            Assert.True(File.Exists(sound));
+            game.Do("click HUDView/caregiverButton");
+            game.WaitForScene("UserProfile");
+            game.Do("click _downloadModeBtn");
+            game.Do("toggle DownloadModeView/ModeStreamingWifiOnly/toggle");
+            game.Do("click DownloadModeView/confirmButton");
+            game.Do("click contentRemovalConfirmationPanelView(Clone)/confirmButton");
+            game.Do("wait 2");
+            Assert.DoesNotContain("FadeLoaderView", game.Tree());
+            Assert.False(File.Exists(sound));
+            Assert.False(Resolve<IRemoteContentService>().IsGradeLocallyAvailable(reading, "grade-1"));
+        }
+
+        [Fact]
         public void HomeworkSentToThePupilsClassShowsItsButtonAndHighlightsItsExercises()
         {
             var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
@@ -200,8 +218,12 @@ namespace Game.Tests
         [Fact]
         public void ReadAlongBookTurnsItsPagesAsksItsQuestionAndEndsAtTheBackCover()
         {
-            var game = NewPupilInGameworld(out _, WriteBook);
-            game.Do("LaunchExercise exercise-book");
+            var game = NewPupilInGameworld(out _);
+            game.Do("click HUDView/ua-uk-reading");
+            game.WaitForScene("GameworldReading");
+            game.Do("click HUDView/mapButton");
+            game.Do("wait 1");
+            game.Do("click g1-b1-l1/reading-exercise-book");
             game.Do("wait 2");
             game.Do("click bookStartButton");
             Assert.Contains("Book Page 1/rightPageText  \"Кіт спить.\"", game.Tree());
@@ -215,7 +237,9 @@ namespace Game.Tests
             Answer("Кіт");
             for (var i = 0; i < 10 && game.Tree().Contains("RMGBookInteractionView"); i++) game.Do("wait 1");
             Assert.DoesNotContain("RMGBookInteractionView", game.Tree());
-            Assert.True(Resolve<IUserService>().Progress != null);
+            game.WaitForScene("GamesPerBuilding");
+            game.Do("wait 3");
+            Assert.Contains("reading-exercise-book/stateText  \"completed\"", game.Tree());
         }
 
         [Fact]
@@ -276,7 +300,7 @@ namespace Game.Tests
         /// A new pupil of the server, signed in on a new device from the start of the program, who
         /// chooses the sample programme (its caregiver question, grade 1) and is in its game world.
         /// </summary>
-        internal static GameHarness NewPupilInGameworld(out Guid id, Action<string> addContent = null, Action<string> seed = null, string role = "Student")
+        internal static GameHarness NewPupilInGameworld(out Guid id, Action<string> seed = null, string role = "Student")
         {
             var email = $"pupil-{Guid.NewGuid():N}@example.com";
             var uuid = Guid.NewGuid().ToString();
@@ -292,7 +316,6 @@ namespace Game.Tests
             game.AcceptDownload();
             game.WaitForScene("GameworldMath");
             id = Resolve<IUserService>().Profile.PlayerGuid.Value;
-            addContent?.Invoke(Path.Combine(RemoteContentService.GetContentExtractedPath(Resolve<ProgrammeLibrary>().CurrentProgramme), "content"));
             return game;
         }
 
@@ -312,17 +335,6 @@ namespace Game.Tests
             game.Do("click HUDView/mapButton");
             game.Do("wait 1");
             return game;
-        }
-
-        /// <summary>A read-along book with a text page and a question, in an exercise of its own.</summary>
-        private static void WriteBook(string content)
-        {
-            Directory.CreateDirectory(Path.Combine(content, "bookcollection"));
-            File.WriteAllText(Path.Combine(content, "bookcollection", "book-1.json"),
-                "{ \"Title\": \"Кіт\", \"FrontCredits\": \"Автор\", \"Pages\": [ { \"Type\": \"PageText\", \"Id\": \"p1\", \"Text\": \"Кіт спить.\" }, " +
-                "{ \"Type\": \"PageQuestion\", \"Id\": \"q1\", \"Text\": \"Хто спить?\", \"Answers\": [ { \"Text\": \"Кіт\", \"IsCorrect\": true }, { \"Text\": \"Пес\", \"IsCorrect\": false } ] } ] }");
-            File.WriteAllText(Path.Combine(content, "interactions", "book-1.json"), "{ \"InteractionId\": \"book-1\", \"InteractionType\": \"MGBookInteraction\", \"BookId\": \"book-1\" }");
-            File.WriteAllText(Path.Combine(content, "exercises", "exercise-book.json"), "{ \"ExerciseId\": \"exercise-book\", \"Interactions\": [ { \"InteractionId\": \"book-1\" } ] }");
         }
 
         /// <summary>Taps the book's answer with this text (the answer buttons share one name).</summary>
