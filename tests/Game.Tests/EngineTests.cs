@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Best.HTTP;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
@@ -99,7 +100,8 @@ namespace Game.Tests
             Fetch("/content/README.md").Forget();
             Fetch("/content/missing.json").Forget();
             EngineLoop.RunUntilIdle();
-            Assert.Equal(new[] { WebRequest.ResultStateType.Success, WebRequest.ResultStateType.ErrorResponse }, results);
+            // The two answers may come back in either order.
+            Assert.Equal(new[] { WebRequest.ResultStateType.Success, WebRequest.ResultStateType.ErrorResponse }, results.OrderBy(r => r));
         }
     }
 
