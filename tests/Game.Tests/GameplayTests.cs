@@ -255,21 +255,38 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DiplomaOpensTheCelebrationAndClosingItReturnsToTheGameworld()
+        public void AfterTheGradesLastExerciseTheDiplomaButtonShowsOnceAndOpensTheCelebration()
         {
-            var game = NewPupilInGameworld(out _);
-            UnityEngine.Object.FindObjectOfType<MelvoRio.CantWaitToLearn.HUD.HUDController>().AwardDiploma();
+            // Another device saved the first lesson's exercises as done; the pupil's class opens the second, the grade's last.
+            var game = NewPupilInGameworld(out _, seed: uuid => { SaveProgress(uuid, "math-exercise-count", "math-exercise-letter"); JoinClass(uuid, "g1-b1-l2"); });
+            Assert.DoesNotContain("HUDView/diplomaButton", game.Tree());
+            game.Do("click HUDView/mapButton");
+            game.Do("wait 1");
+            game.Do("click PageSwiper/nextButton");
+            game.Do("click math-exercise-compare");
+            game.Do("wait 2");
+            game.Do("click correctButton");
+            // The exercise also earns the stage's minor present, which sends the pupil to the game world.
+            game.WaitForScene("GameworldMath");
             game.Do("wait 1");
             game.Do("click HUDView/diplomaButton");
             game.Do("wait 2");
             var tree = game.Tree();
             Assert.Contains("CelebrationView/playerNameTextField  \"Оленка\"", tree);
             Assert.Contains("Математика", tree);
+            Assert.Equal("CharacterIdle", UnityEngine.Object.FindObjectOfType<MelvoRio.CantWaitToLearn.Celebration.AnimationComponent>().CurrentAnimation);
 
             game.Do("click CelebrationView/closeButton");
             game.Do("wait 1");
             Assert.DoesNotContain("CelebrationView", game.Tree());
             Assert.Equal("scene: GameworldMath", game.Do("scene").Trim());
+
+            // The diploma is awarded once: the game world opened again offers no new one.
+            game.Do("click HUDView/mapButton");
+            game.Do("wait 1");
+            game.Do("click GamesPerBuildingView/backButton");
+            game.WaitForScene("GameworldMath");
+            Assert.DoesNotContain("HUDView/diplomaButton", game.Tree());
         }
 
         /// <summary>
@@ -286,10 +303,14 @@ namespace Game.Tests
             var game = new GameHarness().Start();
             game.LogInToProgrammeScreen(email);
             game.Do("click ProgrammeButtonPrefab(Clone)/programmeButton#0");
-            // Teachers are never asked the caregiver question.
-            game.PassCaregiverLock(required: role == "Student");
-            game.Do("click GradeSelectionController/grade-1");
-            game.AcceptDownload();
+            // A pupil whose saved progress names the grade goes straight to the game world.
+            if (game.Do("scene").Trim() != "scene: GameworldMath")
+            {
+                // Teachers are never asked the caregiver question.
+                game.PassCaregiverLock(required: role == "Student");
+                game.Do("click GradeSelectionController/grade-1");
+                game.AcceptDownload();
+            }
             game.WaitForScene("GameworldMath");
             id = Resolve<IUserService>().Profile.PlayerGuid.Value;
             addContent?.Invoke(Path.Combine(RemoteContentService.GetContentExtractedPath(Resolve<ProgrammeLibrary>().CurrentProgramme), "content"));
@@ -305,6 +326,11 @@ namespace Game.Tests
             BackendFixture.Post("api/teacher-tool/ClassesAndUsers", new { uuid = Guid.NewGuid().ToString(), classId, studentId = pupil });
             return classId;
         }
+
+        /// <summary>Saves the pupil's progress in the math programme on the server (grade 1, these exercises completed), as another device would.</summary>
+        private static void SaveProgress(string pupil, params string[] completed) =>
+            BackendFixture.Post("api/Progress", new { userId = pupil, programme = "Math", progress = System.Text.Json.JsonSerializer.Serialize(new
+                { PlayerGrade = 1, CompletedExerciseIds = completed, AssessmentProgress = new object[0], CompletedGradeIds = new string[0] }) });
 
         private static GameHarness OnLessonMap(out Guid id)
         {

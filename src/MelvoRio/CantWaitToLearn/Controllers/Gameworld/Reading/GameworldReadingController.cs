@@ -33,6 +33,13 @@ namespace MelvoRio.CantWaitToLearn.Gameworld.Reading
                 userService.Progress.PlayerCurrentBuilding.Value = buildings[0].BuildingId;
             hudController.OnBackButton = () => sceneLoader.LoadScene("GamesPerBuilding");
             OnMajorUpgradeReceivedRx.Subscribe(OnMajorUpgradeReceived).AddTo(this);
+            var gradeId = userService.CurrentGradeConfig.GradeId;
+            if (userService.Progress.CompletedGrade(gradeId) && !userService.Progress.AwardedDiplomaForGrade(gradeId))
+            {
+                userService.Progress.MarkDiplomaForGradeAsAwarded(gradeId);
+                userDataProvider.SaveUserProgress(userService.Profile.PlayerGuid.Value, userService.Progress);
+                hudController.AwardDiploma();
+            }
 
             await UniTask.Yield();
             var upgrade = CurrentBuildingUpgrades().FirstOrDefault(u => u.Progress == null || u.Progress.IsLocked);
