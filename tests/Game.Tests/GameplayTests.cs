@@ -125,15 +125,18 @@ namespace Game.Tests
             game.Do("click math-exercise-count");
             game.Do("wait 2");
             for (var i = 0; i < 3 && game.Do("scene").Trim() == "scene: Exercise"; i++) { game.Do("click correctButton"); game.Do("wait 3"); }
-            // Each finished exercise so far also earns an upgrade present, which sends the pupil back to the game world.
-            game.WaitForScene("GameworldMath");
+            // The letter earned the stage's one minor present (it sent the pupil to the game world); this exercise earns none.
+            for (var i = 0; i < 20 && game.Do("scene").Trim() == "scene: GamesPerBuilding"; i++) game.Do("wait 1");
+            Assert.Equal("scene: GamesPerBuilding", game.Do("scene").Trim());
 
             game.Start();
             game.Do("click _accountActionButtons/_playButton");
             game.WaitForScene("Programme");
             game.Do("click ProgrammeButtonPrefab(Clone)/programmeButton#0");
             game.WaitForScene("GameworldMath");
-            Assert.True(Resolve<IUserService>().Progress.Grades["grade-1"].Buildings["math-grade-1-building-1"].Lessons["g1-b1-l1"].IsCompleted);
+            var building = Resolve<IUserService>().Progress.Grades["grade-1"].Buildings["math-grade-1-building-1"];
+            Assert.True(building.Lessons["g1-b1-l1"].IsCompleted);
+            Assert.False(building.MinorUpgrades["math-grade-1-upgrade-1-a"].IsLocked);
             game.Do("click HUDView/mapButton");
             game.Do("wait 1");
             // The map opens on the first lesson not yet completed.

@@ -3,6 +3,7 @@ using Cysharp.Threading.Tasks;
 using UniRx;
 using UnityEngine;
 using MelvoRio.CantWaitToLearn.HUD;
+using MelvoRio.CantWaitToLearn.Upgrades;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
 using Zenject;
@@ -11,7 +12,7 @@ namespace MelvoRio.CantWaitToLearn.Gameworld.Reading
 {
     /// <summary>
     /// The game world: its map button opens the lesson map of the child's current building, and a
-    /// major upgrade won there is revealed in the story when the world opens.
+    /// major upgrade won there is revealed in the story when the world opens, and a minor one unlocked.
     /// </summary>
     public class GameworldReadingController : MonoBehaviour
     {
@@ -19,6 +20,7 @@ namespace MelvoRio.CantWaitToLearn.Gameworld.Reading
         [Inject] private IUserDataProvider userDataProvider;
         [Inject] private ZenjectSceneLoader sceneLoader;
         [Inject] private HUDController hudController;
+        [Inject] private UpgradeInfoProvider upgradeInfoProvider;
         [SerializeField] private GameworldStoryView story;
 
         public ISubject<MajorUpgradeStruc> OnOpenedRewardMajorRx { get; } = new Subject<MajorUpgradeStruc>();
@@ -45,6 +47,13 @@ namespace MelvoRio.CantWaitToLearn.Gameworld.Reading
             var upgrade = CurrentBuildingUpgrades().FirstOrDefault(u => u.Progress == null || u.Progress.IsLocked);
             if (userService.UpgradeMajorAvailable && upgrade != null)
                 OnOpenedRewardMajorRx.OnNext(new MajorUpgradeStruc { nextId = upgrade.MajorUpgradeId });
+            var minor = buildings.Where(b => b.BuildingId == userService.Progress.PlayerCurrentBuilding.Value).SelectMany(upgradeInfoProvider.GetLockedMinorUpgradesForCurrentBuildingStage).FirstOrDefault();
+            if (userService.UpgradeMinorAvailable && minor?.Progress != null)
+            {
+                minor.Progress.IsLocked = false;
+                userService.UpgradeMinorAvailable = false;
+                userDataProvider.SaveUserProgress(userService.Profile.PlayerGuid.Value, userService.Progress);
+            }
         }
 
         private System.Collections.Generic.IEnumerable<Grades.MajorUpgrade> CurrentBuildingUpgrades() =>
