@@ -189,15 +189,20 @@ namespace Game.Tests
         [Fact]
         public void HomeworkSentToThePupilsClassShowsItsButtonAndHighlightsItsExercises()
         {
-            var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            var game = NewPupilInGameworld(out _, seed: uuid => BackendFixture.Post("api/teacher-tool/Task", new { uuid = Guid.NewGuid().ToString(), classId = JoinClass(uuid),
-                name = "Завдання", programmeId = ProgrammeId, lessonId = "g1-b1-l1", isSent = true, startDate = now - 60, endDate = now + 86400 }));
+            var game = NewPupilInGameworld(out _, seed: SendHomework);
             Assert.Contains("HUDView/homeworkButton", game.Tree());
             game.Do("click HUDView/homeworkButton");
             game.WaitForScene("GamesPerBuilding");
             game.Do("wait 2");
             var marked = UnityEngine.Object.FindObjectsOfType<MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding.GameButton>().Where(b => b.IsHomework).Select(b => b.exerciseId).OrderBy(x => x);
             Assert.Equal(new[] { "math-exercise-count", "math-exercise-letter" }, marked);
+        }
+
+        [Fact]
+        public void HomeworkWhoseExercisesAreDoneShowsNoButton()
+        {
+            var game = NewPupilInGameworld(out _, seed: uuid => { SaveProgress(uuid, "math-exercise-count", "math-exercise-letter"); SendHomework(uuid); });
+            Assert.DoesNotContain("HUDView/homeworkButton", game.Tree());
         }
 
         [Fact]
@@ -328,6 +333,14 @@ namespace Game.Tests
             BackendFixture.Post("api/teacher-tool/Classes", new { uuid = classId, ClassId = classId, Name = "Клас А", StartFromLessons = start });
             BackendFixture.Post("api/teacher-tool/ClassesAndUsers", new { uuid = Guid.NewGuid().ToString(), classId, studentId = pupil });
             return classId;
+        }
+
+        /// <summary>Sends the first lesson as homework to a new class of the pupil, open from a minute ago until tomorrow.</summary>
+        private static void SendHomework(string pupil)
+        {
+            var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            BackendFixture.Post("api/teacher-tool/Task", new { uuid = Guid.NewGuid().ToString(), classId = JoinClass(pupil),
+                name = "Завдання", programmeId = ProgrammeId, lessonId = "g1-b1-l1", isSent = true, startDate = now - 60, endDate = now + 86400 });
         }
 
         /// <summary>Saves the pupil's progress in the math programme on the server (grade 1, these exercises completed), as another device would.</summary>

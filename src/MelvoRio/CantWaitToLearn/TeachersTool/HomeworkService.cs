@@ -35,7 +35,7 @@ namespace MelvoRio.CantWaitToLearn.TeachersTool
         public bool IsAllHomeworkExercisesFinished(TaskDTO homework, IGradeDataProvider gradeDataProvider, IUserService userService)
         {
             var lesson = HomeworkLesson(homework, gradeDataProvider);
-            return lesson != null && lesson.Configuration.All(b => b.IsCompleted || b.IsOptional);
+            return lesson != null && lesson.Configuration.All(b => userService.Progress.GetExerciseProgress(b.ExerciseId)?.IsCompleted == true || b.IsOptional);
         }
     }
 }
