@@ -124,15 +124,18 @@ namespace Game.Tests
             game.Do("click math-exercise-count");
             game.Do("wait 2");
             for (var i = 0; i < 3 && game.Do("scene").Trim() == "scene: Exercise"; i++) { game.Do("click correctButton"); game.Do("wait 3"); }
-            // Each finished exercise so far also earns an upgrade present, which sends the pupil back to the game world.
-            game.WaitForScene("GameworldMath");
+            // The letter earned the stage's one minor present (it sent the pupil to the game world); this exercise earns none.
+            for (var i = 0; i < 20 && game.Do("scene").Trim() == "scene: GamesPerBuilding"; i++) game.Do("wait 1");
+            Assert.Equal("scene: GamesPerBuilding", game.Do("scene").Trim());
 
             game.Start();
             game.Do("click _accountActionButtons/_playButton");
             game.WaitForScene("Programme");
             game.Do("click ProgrammeButtonPrefab(Clone)/programmeButton#0");
             game.WaitForScene("GameworldMath");
-            Assert.True(Resolve<IUserService>().Progress.Grades["grade-1"].Buildings["math-grade-1-building-1"].Lessons["g1-b1-l1"].IsCompleted);
+            var building = Resolve<IUserService>().Progress.Grades["grade-1"].Buildings["math-grade-1-building-1"];
+            Assert.True(building.Lessons["g1-b1-l1"].IsCompleted);
+            Assert.False(building.MinorUpgrades["math-grade-1-upgrade-1-a"].IsLocked);
             game.Do("click HUDView/mapButton");
             game.Do("wait 1");
             // The map opens on the first lesson not yet completed.
@@ -204,15 +207,20 @@ namespace Game.Tests
         [Fact]
         public void HomeworkSentToThePupilsClassShowsItsButtonAndHighlightsItsExercises()
         {
-            var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            var game = NewPupilInGameworld(out _, seed: uuid => BackendFixture.Post("api/teacher-tool/Task", new { uuid = Guid.NewGuid().ToString(), classId = JoinClass(uuid),
-                name = "Завдання", programmeId = ProgrammeId, lessonId = "g1-b1-l1", isSent = true, startDate = now - 60, endDate = now + 86400 }));
+            var game = NewPupilInGameworld(out _, seed: SendHomework);
             Assert.Contains("HUDView/homeworkButton", game.Tree());
             game.Do("click HUDView/homeworkButton");
             game.WaitForScene("GamesPerBuilding");
             game.Do("wait 2");
             var marked = UnityEngine.Object.FindObjectsOfType<MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding.GameButton>().Where(b => b.IsHomework).Select(b => b.exerciseId).OrderBy(x => x);
             Assert.Equal(new[] { "math-exercise-count", "math-exercise-letter" }, marked);
+        }
+
+        [Fact]
+        public void HomeworkWhoseExercisesAreDoneShowsNoButton()
+        {
+            var game = NewPupilInGameworld(out _, seed: uuid => { SaveProgress(uuid, "math-exercise-count", "math-exercise-letter"); SendHomework(uuid); });
+            Assert.DoesNotContain("HUDView/homeworkButton", game.Tree());
         }
 
         [Fact]
@@ -279,21 +287,38 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DiplomaOpensTheCelebrationAndClosingItReturnsToTheGameworld()
+        public void AfterTheGradesLastExerciseTheDiplomaButtonShowsOnceAndOpensTheCelebration()
         {
-            var game = NewPupilInGameworld(out _);
-            UnityEngine.Object.FindObjectOfType<MelvoRio.CantWaitToLearn.HUD.HUDController>().AwardDiploma();
+            // Another device saved the first lesson's exercises as done; the pupil's class opens the second, the grade's last.
+            var game = NewPupilInGameworld(out _, seed: uuid => { SaveProgress(uuid, "math-exercise-count", "math-exercise-letter"); JoinClass(uuid, "g1-b1-l2"); });
+            Assert.DoesNotContain("HUDView/diplomaButton", game.Tree());
+            game.Do("click HUDView/mapButton");
+            game.Do("wait 1");
+            game.Do("click PageSwiper/nextButton");
+            game.Do("click math-exercise-compare");
+            game.Do("wait 2");
+            game.Do("click correctButton");
+            // The exercise also earns the stage's minor present, which sends the pupil to the game world.
+            game.WaitForScene("GameworldMath");
             game.Do("wait 1");
             game.Do("click HUDView/diplomaButton");
             game.Do("wait 2");
             var tree = game.Tree();
             Assert.Contains("CelebrationView/playerNameTextField  \"Оленка\"", tree);
             Assert.Contains("Математика", tree);
+            Assert.Equal("CharacterIdle", UnityEngine.Object.FindObjectOfType<MelvoRio.CantWaitToLearn.Celebration.AnimationComponent>().CurrentAnimation);
 
             game.Do("click CelebrationView/closeButton");
             game.Do("wait 1");
             Assert.DoesNotContain("CelebrationView", game.Tree());
             Assert.Equal("scene: GameworldMath", game.Do("scene").Trim());
+
+            // The diploma is awarded once: the game world opened again offers no new one.
+            game.Do("click HUDView/mapButton");
+            game.Do("wait 1");
+            game.Do("click GamesPerBuildingView/backButton");
+            game.WaitForScene("GameworldMath");
+            Assert.DoesNotContain("HUDView/diplomaButton", game.Tree());
         }
 
         /// <summary>
@@ -310,10 +335,14 @@ namespace Game.Tests
             var game = new GameHarness().Start();
             game.LogInToProgrammeScreen(email);
             game.Do("click ProgrammeButtonPrefab(Clone)/programmeButton#0");
-            // Teachers are never asked the caregiver question.
-            game.PassCaregiverLock(required: role == "Student");
-            game.Do("click GradeSelectionController/grade-1");
-            game.AcceptDownload();
+            // A pupil whose saved progress names the grade goes straight to the game world.
+            if (game.Do("scene").Trim() != "scene: GameworldMath")
+            {
+                // Teachers are never asked the caregiver question.
+                game.PassCaregiverLock(required: role == "Student");
+                game.Do("click GradeSelectionController/grade-1");
+                game.AcceptDownload();
+            }
             game.WaitForScene("GameworldMath");
             id = Resolve<IUserService>().Profile.PlayerGuid.Value;
             return game;
@@ -328,6 +357,19 @@ namespace Game.Tests
             BackendFixture.Post("api/teacher-tool/ClassesAndUsers", new { uuid = Guid.NewGuid().ToString(), classId, studentId = pupil });
             return classId;
         }
+
+        /// <summary>Sends the first lesson as homework to a new class of the pupil, open from a minute ago until tomorrow.</summary>
+        private static void SendHomework(string pupil)
+        {
+            var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            BackendFixture.Post("api/teacher-tool/Task", new { uuid = Guid.NewGuid().ToString(), classId = JoinClass(pupil),
+                name = "Завдання", programmeId = ProgrammeId, lessonId = "g1-b1-l1", isSent = true, startDate = now - 60, endDate = now + 86400 });
+        }
+
+        /// <summary>Saves the pupil's progress in the math programme on the server (grade 1, these exercises completed), as another device would.</summary>
+        private static void SaveProgress(string pupil, params string[] completed) =>
+            BackendFixture.Post("api/Progress", new { userId = pupil, programme = "Math", progress = System.Text.Json.JsonSerializer.Serialize(new
+                { PlayerGrade = 1, CompletedExerciseIds = completed, AssessmentProgress = new object[0], CompletedGradeIds = new string[0] }) });
 
         private static GameHarness OnLessonMap(out Guid id)
         {
