@@ -107,6 +107,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TutorialPlaysToItsEndOnceOnTheFirstVisit()
+        {
+            var t = OpenTool(withClass: false, firstVisit: true);
+            // The tutorial's targets in turn: a class of maths' second grade, two students, the chart's
+            // points 3 and 10 and a student, then a homework task sent.
+            foreach (var target in new[]
+            {
+                "_addClassButton", "ClassManagerView(Clone)/_toggleMath", "ClassManagerView(Clone)/Grade2", "ClickableArea",
+                "_selectStudentsToClassList/_container/_itemPrefab(Clone)/_toggle#0", "_selectStudentsToClassList/_container/_itemPrefab(Clone)/_toggle#1",
+                "_selectStudentsToClassList/_confirmButton", "_tutorial/ProceedButton", "ClickableArea", "_tagManager/lesson/_button",
+                "ClickableArea", "_studentList/_container/tutorial-user-1/_toggle", "_createFirstTaskButton", "_createTaskView/_selectLessonButton",
+                "_lessonList/_container/_itemPrefab(Clone)/_toggle#0", "ClickableArea", "_homeworkViewPrefab(Clone)/_taskSelectedToggle",
+                "_sendTaskButton", "HomeworkManagerView(Clone)/Header/_showSidebarButton",
+            })
+                Assert.StartsWith("clicked", t.Game.Do("click " + target).Trim());
+            t.Game.Do("wait 10");
+            Assert.DoesNotContain("TeachersToolScreen/_tutorial/", t.Game.Tree());
+            Assert.Equal(1, PlayerPrefs.GetInt("TutorialTeacherToolState"));
+
+            t.Game.Do("click TeachersToolScreen/_backButton");
+            t.Game.WaitForScene("AccountEntry");
+            t.Game.Do("click _accountActionButtons/_teacherToolButton");
+            t.Game.WaitForScene("TeacherTool");
+            Assert.DoesNotContain("TeachersToolScreen/_tutorial/", t.Game.Tree());
+        }
+
+        [Fact]
         public void CreatesAClass()
         {
             var t = OpenTool(withClass: false);

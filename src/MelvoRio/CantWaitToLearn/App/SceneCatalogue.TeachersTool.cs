@@ -48,6 +48,12 @@ namespace MelvoRio.CantWaitToLearn.App
 
             var homework = TeachersToolPage<HomeworkManagerView, ClassHeader>(templates);
             Swap(homework, "_changeProgrammeButton", homework.ChangeProgrammeButton);
+            // The create-task form's lesson rows: a template in the list whose toggle is in the list's
+            // toggle group (the tutorial switches the group's allowSwitchOff).
+            var taskLessons = homework.CreateTaskView.LessonList;
+            var lessonRow = Child<SelectLessonsListItem>(taskLessons, "_itemPrefab");
+            lessonRow.Toggle.group = taskLessons.gameObject.AddComponent<ToggleGroup>();
+            Set(taskLessons, "_itemPrefab", lessonRow);
 
             // The find-student-by-code panel of the student picker starts closed, with its two pages.
             var studentManager = TeachersToolPage<StudentManagerView, ClassHeader>(templates);
