@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using MelvoRio.CantWaitToLearn.App;
-using UI.Dates;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -49,7 +48,7 @@ namespace Game.Tests
             var email = $"t{t.Id.Substring(0, 8)}@example.com";
             Post("api/User", new { uuid = t.Id, email, password = "secret12", role = "Teacher", username = "Вчителька" });
             Post("api/Profile", new { uuid = t.Id, agreement = "true", name = "Вчителька", age = 30, gender = "Female", avatarId = "avatar-1", enrollments = MathEnrollment });
-            Post("api/User", new { uuid = t.StudentId, email = $"s{t.StudentId.Substring(0, 8)}@example.com", password = "secret12", role = "Student", username = "Оля" });
+            Post("api/User", new { uuid = t.StudentId, email = StudentEmail(t), password = "secret1", role = "Student", username = "Оля" });
             Post("api/Profile", new { uuid = t.StudentId, agreement = "true", name = "Оля", age = 7, gender = "Female", avatarId = "avatar-2", enrollments = MathEnrollment });
             Post("api/teacher-tool/TeacherInvites", new { uuid = Guid.NewGuid().ToString(), studentUuid = t.StudentId, teacherUuid = t.Id });
             if (withClass)
@@ -59,9 +58,15 @@ namespace Game.Tests
                 Post("api/teacher-tool/ClassesAndUsers", new { uuid = Guid.NewGuid().ToString(), classId = t.ClassId, studentId = t.StudentId });
             }
 
+            return SignIn(t, firstVisit);
+        }
+
+        /// <summary>The teacher signs in on a new device and opens the tool.</summary>
+        private static Teacher SignIn(Teacher t, bool firstVisit = false)
+        {
             t.Game = new GameHarness().Start();
             t.Game.Do("click _registerWidgetView/LoginBtn");
-            t.Game.Do($"type _formView/_emailInput {email}");
+            t.Game.Do($"type _formView/_emailInput t{t.Id.Substring(0, 8)}@example.com");
             t.Game.Do("type _formView/_passwordInput secret12");
             t.Game.Do("click _formView/NextBtn");
             t.Game.AcceptDownload();
@@ -79,6 +84,8 @@ namespace Game.Tests
             }
             return t;
         }
+
+        private static string StudentEmail(Teacher t) => $"s{t.StudentId.Substring(0, 8)}@example.com";
 
         private const string MathEnrollment = "[{\"ProgrammeId\":\"ua-uk-math\",\"StartingGrade\":1}]";
 
@@ -243,7 +250,11 @@ namespace Game.Tests
             t.Game.Do("click _sidebar/_homeworkManagerButton");
             t.Game.Do("click _createFirstTaskButton");
             t.Game.Do("type _createTaskView/_inputTaskName Завдання 1");
-            UnityEngine.Object.FindObjectOfType<DatePicker_DateRange>().SetDateRange(DateTime.Today, DateTime.Today.AddDays(7));
+            // From today to a week on, clicked on the picker (turning to the next month when the week ends there).
+            var end = DateTime.Today.AddDays(7);
+            t.Game.Do($"click _dateRange/Days/{DateTime.Today.Day}");
+            if (end.Month != DateTime.Today.Month) t.Game.Do("click _dateRange/NextMonth");
+            t.Game.Do($"click _dateRange/Days/{end.Day}");
             t.Game.Do("click _lessonList/_container/_itemPrefab(Clone)/_toggle");
             t.Game.Do("click _lessonList/_confirmButton");
             Assert.StartsWith("clicked", t.Game.Do("click _createTaskView/_confirmButton").Trim());
@@ -255,6 +266,14 @@ namespace Game.Tests
             t.Game.Do("wait 1");
             Assert.True(TeacherData(t.Id)["Homework"][0]["isSent"].GetValue<bool>());
 
+            var pupil = new GameHarness().Start();
+            pupil.LogInToProgrammeScreen(StudentEmail(t));
+            pupil.Do("click ProgrammeButtonPrefab(Clone)/programmeButton#0");
+            pupil.WaitForScene("GameworldMath");
+            Assert.Contains("HUDView/homeworkButton", pupil.Tree());
+
+            SignIn(t);
+            t.Game.Do("click _sidebar/_homeworkManagerButton");
             t.Game.Do("click _enableDeleteModeButton");
             t.Game.Do("click _homeworkViewPrefab(Clone)/_taskSelectedToggle");
             t.Game.Do("click _showDeleteConfirmationButton");

@@ -1,11 +1,12 @@
 // Stand-in for the UI Dates date picker (namespace UI.Dates): the range picker, its config and the
-// serializable date, beside the enums and DatePickerEventConfig already in src/UI/Dates. Dates are
-// picked from code (SelectDate / SetDateRange), as a click on a day would.
+// serializable date, beside the enums and DatePickerEventConfig already in src/UI/Dates. It shows the
+// month's days as buttons and buttons to the previous and next month; a click on a day picks it.
 using System;
 using System.Globalization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace UI.Dates
 {
@@ -67,6 +68,8 @@ namespace UI.Dates
         private DatePickerConfig config = new DatePickerConfig();
         private SerializableDate fromDate = new SerializableDate();
         private SerializableDate toDate = new SerializableDate();
+        private DateTime shownMonth;
+        private TMP_Text monthLabel;
 
         public DatePickerConfig Config { get => config; set => config = value ?? new DatePickerConfig(); }
 
@@ -87,6 +90,36 @@ namespace UI.Dates
                 go.transform.SetParent(transform, false);
                 return go.AddComponent<TextMeshProUGUI>();
             }
+        }
+
+        private void Awake()
+        {
+            monthLabel = NewChild(transform, "Month").AddComponent<TextMeshProUGUI>();
+            NewChild(transform, "PreviousMonth").AddComponent<Button>().onClick.AddListener(() => ShowMonth(shownMonth.AddMonths(-1)));
+            NewChild(transform, "NextMonth").AddComponent<Button>().onClick.AddListener(() => ShowMonth(shownMonth.AddMonths(1)));
+            ShowMonth(DateTime.Today);
+        }
+
+        // Shows the date's month ("MM/yyyy") and its days as buttons under "Days", named by number.
+        private void ShowMonth(DateTime date)
+        {
+            shownMonth = new DateTime(date.Year, date.Month, 1);
+            monthLabel.text = shownMonth.ToString("MM/yyyy", CultureInfo.InvariantCulture);
+            var days = transform.Find("Days");
+            if (days != null) DestroyImmediate(days.gameObject);
+            days = NewChild(transform, "Days").transform;
+            for (var day = shownMonth; day.Month == shownMonth.Month; day = day.AddDays(1))
+            {
+                var picked = day;
+                NewChild(days, day.Day.ToString()).AddComponent<Button>().onClick.AddListener(() => SelectDate(picked));
+            }
+        }
+
+        private static GameObject NewChild(Transform parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go;
         }
 
         public void UpdateDisplay()
@@ -122,15 +155,6 @@ namespace UI.Dates
             UpdateDisplay();
             config.Events.OnDaySelected.Invoke(date);
             return true;
-        }
-
-        // Picks both ends, as two clicks would.
-        public bool SetDateRange(DateTime from, DateTime to)
-        {
-            if (to.Date < from.Date) return false;
-            fromDate = new SerializableDate();
-            toDate = new SerializableDate();
-            return SelectDate(from) && SelectDate(to);
         }
     }
 }
