@@ -45,7 +45,7 @@ namespace Game.Tests
             reset.GetAwaiter().GetResult();
 
             var grades = container.Resolve<IGradeDataProvider>();
-            Assert.Equal(new[] { "g1-b1-l1", "g1-b1-l2" }, grades.Grades.Single(g => !g.IsDemoGrade).Buildings.Single().Lessons.Select(l => l.LessonId));
+            Assert.Equal(new[] { "g1-b1-l1", "g1-b1-l2" }, grades.Grades.Single(g => g.GradeId == "grade-1").Buildings.Single().Lessons.Select(l => l.LessonId));
             Assert.Equal("g1-b1-l1", grades.LessonByExerciseId("math-exercise-letter").LessonId);
             var exercise = (MelvoRio.CantWaitToLearn.Exercise.Model.OrderedExerciseConfig)container.Resolve<MelvoRio.CantWaitToLearn.Exercise.ExerciseConfigProvider>().GetExerciseConfig("math-exercise-count");
             Assert.Equal(new[] { "math-sample-1", "math-sample-2" }, exercise.Interactions.Select(x => x.InteractionId));

@@ -33,7 +33,7 @@ namespace Game.Tests
             Assert.Contains("[open] math-exercise-count", list);
             Assert.Contains("[open] math-exercise-letter", list);
             Assert.Contains("lock</color>] math-exercise-compare", list);
-            Assert.Contains("4 exercise(s) listed", list);
+            Assert.Contains("15 exercise(s) listed", list);
             Assert.True(CompareIsLockedInTheSave(game));
 
             Assert.Equal("ok", game.Do("UnlockAllGames").Trim());
