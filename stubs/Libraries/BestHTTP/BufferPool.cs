@@ -20,7 +20,6 @@ namespace Best.HTTP.Shared.PlatformSupport.Memory
             Count = count;
         }
 
-        public BufferSegment Slice(int offset) => new BufferSegment(Data, offset, Count - (offset - Offset));
         public override string ToString() => $"[BufferSegment Offset: {Offset:N0}, Count: {Count:N0}, Data.Length: {Data?.Length ?? 0:N0}]";
     }
 

@@ -36,7 +36,6 @@ namespace Best.HTTP.Response
         // A detached stream is owned by its consumer, which disposes it (the response leaves it alone).
         public bool IsDetached { get; set; }
         public Exception CompletedWith { get; private set; }
-        public bool IsFull { get { lock (gate) return buffered >= MaxBuffered; } }
         // True once the body has ended and every segment has been taken.
         public bool IsCompleted { get { lock (gate) return completed && segments.Count == 0 && partial.Count == 0; } }
 

@@ -28,7 +28,6 @@ namespace Best.HTTP
         public int StatusCode { get; }
         public string Message { get; }
         public bool IsSuccess => (StatusCode >= 200 && StatusCode < 300) || StatusCode == 304;
-        public bool IsFromCache => false;
         public Dictionary<string, List<string>> Headers { get; }
         // The body, when it was not streamed to a DownloadStream.
         public byte[] Data { get; private set; }

@@ -68,7 +68,6 @@ namespace BetterUnityDropdown
         // Index of the picked item; -1 while the default text shows.
         public int Value { get; private set; } = -1;
         public bool IsOpen { get; private set; }
-        public string DefaultText { get => defaultText; set { defaultText = value ?? ""; if (Value < 0) Label.text = defaultText; } }
 
         // Copied for each row when the dropdown opens; a plain OptionScript row when unset.
         public OptionScript OptionTemplate { get; set; }

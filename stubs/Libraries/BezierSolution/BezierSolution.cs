@@ -15,9 +15,6 @@ namespace BezierSolution
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Vector3 localPosition { get => transform.localPosition; set => transform.localPosition = value; }
 
-        public Vector3 precedingControlPointLocalPosition { get => precedingLocal; set => precedingLocal = value; }
-        public Vector3 followingControlPointLocalPosition { get => followingLocal; set => followingLocal = value; }
-
         public Vector3 precedingControlPointPosition
         {
             get => transform.TransformPoint(precedingLocal);

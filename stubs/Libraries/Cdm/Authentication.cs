@@ -145,11 +145,7 @@ namespace Cdm.Authentication.OAuth2
             this.browser = browser;
         }
 
-        public TimeSpan loginTimeout { get; set; } = TimeSpan.FromMinutes(10);
-
-        public bool ShouldAuthenticate() => AccessTokenResponse.IsNullOrExpired(client.accessTokenResponse) && !client.ShouldRefreshToken();
         public bool ShouldRefreshToken() => client.ShouldRefreshToken();
-        public bool SupportsUserInfo() => client is IUserInfoProvider;
 
         // Opens the sign-in window; a closed window throws AuthenticationException (error Cancelled).
         public async Task<AccessTokenResponse> AuthenticateAsync(CancellationToken cancellationToken = default)
@@ -227,7 +223,6 @@ namespace Cdm.Authentication.Clients
         [JsonProperty("given_name")] public string givenName { get; set; }
         [JsonProperty("family_name")] public string familyName { get; set; }
         [JsonProperty("email")] public string email { get; set; }
-        [JsonProperty("verified_email")] public bool verifiedEmail { get; set; }
         [JsonProperty("picture")] public string picture { get; set; }
         [JsonProperty("locale")] public string locale { get; set; }
     }

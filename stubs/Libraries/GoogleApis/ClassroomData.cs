@@ -9,20 +9,12 @@ namespace Google.Apis.Classroom.v1.Data
     {
         [JsonProperty("id")] public virtual string Id { get; set; }
         [JsonProperty("name")] public virtual string Name { get; set; }
-        [JsonProperty("section")] public virtual string Section { get; set; }
         [JsonProperty("description")] public virtual string Description { get; set; }
-        [JsonProperty("descriptionHeading")] public virtual string DescriptionHeading { get; set; }
-        [JsonProperty("room")] public virtual string Room { get; set; }
-        [JsonProperty("ownerId")] public virtual string OwnerId { get; set; }
         [JsonProperty("courseState")] public virtual string CourseState { get; set; }
-        [JsonProperty("enrollmentCode")] public virtual string EnrollmentCode { get; set; }
-        [JsonProperty("alternateLink")] public virtual string AlternateLink { get; set; }
     }
 
     public class Name
     {
-        [JsonProperty("givenName")] public virtual string GivenName { get; set; }
-        [JsonProperty("familyName")] public virtual string FamilyName { get; set; }
         [JsonProperty("fullName")] public virtual string FullName { get; set; }
     }
 
@@ -31,8 +23,6 @@ namespace Google.Apis.Classroom.v1.Data
         [JsonProperty("id")] public virtual string Id { get; set; }
         [JsonProperty("name")] public virtual Name Name { get; set; }
         [JsonProperty("emailAddress")] public virtual string EmailAddress { get; set; }
-        [JsonProperty("photoUrl")] public virtual string PhotoUrl { get; set; }
-        [JsonProperty("verifiedTeacher")] public virtual bool? VerifiedTeacher { get; set; }
     }
 
     public class Student
@@ -50,8 +40,6 @@ namespace Google.Apis.Classroom.v1.Data
         [JsonProperty("description")] public virtual string Description { get; set; }
         [JsonProperty("state")] public virtual string State { get; set; }
         [JsonProperty("workType")] public virtual string WorkType { get; set; }
-        [JsonProperty("maxPoints")] public virtual double? MaxPoints { get; set; }
-        [JsonProperty("creatorUserId")] public virtual string CreatorUserId { get; set; }
     }
 
     public class ShortAnswerSubmission
@@ -67,8 +55,6 @@ namespace Google.Apis.Classroom.v1.Data
         [JsonProperty("userId")] public virtual string UserId { get; set; }
         [JsonProperty("state")] public virtual string State { get; set; }
         [JsonProperty("courseWorkType")] public virtual string CourseWorkType { get; set; }
-        [JsonProperty("assignedGrade")] public virtual double? AssignedGrade { get; set; }
-        [JsonProperty("draftGrade")] public virtual double? DraftGrade { get; set; }
         [JsonProperty("shortAnswerSubmission")] public virtual ShortAnswerSubmission ShortAnswerSubmission { get; set; }
     }
 

@@ -8,8 +8,6 @@ namespace Sirenix.OdinInspector
 {
     public abstract class SerializedScriptableObject : ScriptableObject { }
 
-    public abstract class SerializedMonoBehaviour : MonoBehaviour { }
-
     public struct ValueDropdownItem<T>
     {
         public string Text;

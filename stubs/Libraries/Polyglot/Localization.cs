@@ -19,8 +19,6 @@ namespace Polyglot
         // Raised after the table changes, so localized components rewrite their texts.
         public static event Action Localized;
 
-        public static IReadOnlyDictionary<string, string> Strings => table;
-
         // Replaces the table with the given key -> text pairs.
         public static void SetStrings(IDictionary<string, string> strings)
         {

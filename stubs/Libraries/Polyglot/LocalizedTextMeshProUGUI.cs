@@ -30,8 +30,6 @@ namespace Polyglot
             OnLocalize();
         }
 
-        public void ClearParameters() => SetParameters();
-
         private void Awake() { _ = Text; }
 
         private void OnEnable()

@@ -70,6 +70,5 @@ namespace Proyecto26
         public long StatusCode { get; }
         // The body the server sent with the error.
         public string Response { get; }
-        public string ServerMessage => string.IsNullOrEmpty(Response) ? Message : Response;
     }
 }

@@ -41,7 +41,6 @@ namespace TMPro
 
         public TMP_Text textComponent { get => label; set { label = value; UpdateLabel(); } }
         public Graphic placeholder { get => placeholderGraphic; set { placeholderGraphic = value; UpdateLabel(); } }
-        public RectTransform textViewport { get => viewport; set => viewport = value; }
         public Scrollbar verticalScrollbar { get; set; }
         public float scrollSensitivity { get; set; } = 1f;
         public SubmitEvent onSubmit { get => submitted; set => submitted = value; }
@@ -49,24 +48,15 @@ namespace TMPro
         public OnChangeEvent onValueChanged { get => changed; set => changed = value; }
         public SelectionEvent onSelect { get => selected; set => selected = value; }
         public SelectionEvent onDeselect { get => deselected; set => deselected = value; }
-        public TextSelectionEvent onTextSelection { get => textSelection; set => textSelection = value; }
-        public TextSelectionEvent onEndTextSelection { get => endTextSelection; set => endTextSelection = value; }
-        public TouchScreenKeyboardEvent onTouchScreenKeyboardStatusChanged { get => keyboardStatus; set => keyboardStatus = value; }
         public OnValidateInput onValidateInput { get; set; }
         public int characterLimit { get => limit; set { limit = Math.Max(0, value); UpdateLabel(); } }
         public LineType lineType { get; set; }
-        public int lineLimit { get; set; }
         public InputType inputType { get; set; }
         public bool readOnly { get; set; }
         public bool richText { get; set; } = true;
-        public bool isRichTextEditingAllowed { get; set; }
         public bool shouldHideMobileInput { get; set; }
-        public bool shouldHideSoftKeyboard { get; set; }
         public bool shouldActivateOnSelect { get; set; } = true;
-        public bool onFocusSelectAll { get; set; } = true;
-        public bool resetOnDeActivation { get; set; } = true;
         public bool restoreOriginalTextOnEscape { get; set; } = true;
-        public bool keepTextSelectionVisible { get; set; }
         public char asteriskChar { get; set; } = '*';
         public float caretBlinkRate { get; set; } = 0.85f;
         public int caretWidth { get; set; } = 1;
@@ -76,11 +66,8 @@ namespace TMPro
         public TMP_FontAsset fontAsset { get => label?.font; set { if (label != null) label.font = value; } }
         public float pointSize { get => label != null ? label.fontSize : 0; set { if (label != null) label.fontSize = value; } }
         public int caretPosition { get; set; }
-        public int stringPosition { get => caretPosition; set => caretPosition = value; }
         public int selectionAnchorPosition { get; set; }
         public int selectionFocusPosition { get; set; }
-        public int selectionStringAnchorPosition { get; set; }
-        public int selectionStringFocusPosition { get; set; }
         public bool isFocused => focused;
         public bool wasCanceled { get; private set; }
         public bool multiLine => lineType != LineType.SingleLine;
@@ -164,11 +151,6 @@ namespace TMPro
 
         public void MoveTextEnd(bool shift) => caretPosition = content.Length;
         public void MoveTextStart(bool shift) => caretPosition = 0;
-        public void MoveToEndOfLine(bool shift, bool ctrl) => caretPosition = content.Length;
-        public void MoveToStartOfLine(bool shift, bool ctrl) => caretPosition = 0;
-        public void ReleaseSelection() { }
-        public void SetGlobalPointSize(float pointSize) => this.pointSize = pointSize;
-        public void SetGlobalFontAsset(TMP_FontAsset fontAsset) => this.fontAsset = fontAsset;
 
         // A user's typing: select the field (onSelect), replace the text key by key (each raises
         // onValueChanged), press Enter (onSubmit), and leave (onEndEdit, onDeselect). Returns false when the
@@ -282,7 +264,6 @@ namespace TMPro
         public List<OptionData> options { get => list.options; set { list.options = value ?? new List<OptionData>(); RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => changed; set => changed = value; }
         public float alphaFadeSpeed { get; set; } = 0.15f;
-        public bool MultiSelect { get; set; }
         public bool IsExpanded => expanded;
 
         public int value { get => current; set => Set(value, true); }

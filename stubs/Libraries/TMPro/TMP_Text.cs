@@ -34,24 +34,17 @@ namespace TMPro
     public enum TextureMappingOptions { Character = 0, Line = 1, Paragraph = 2, MatchAspect = 3 }
     public enum TextRenderFlags { DontRender = 0, Render = 255 }
     public enum TMP_TextElementType { Character, Sprite }
-    public enum ColorMode { Single, HorizontalGradient, VerticalGradient, FourCornersGradient }
     public enum VertexSortingOrder { Normal, Reverse }
 
     public class TMP_Asset : ScriptableObject
     {
-        public int instanceID => GetInstanceID();
-        public int hashCode { get; set; }
         public Material material { get; set; }
-        public int materialHashCode { get; set; }
     }
 
     public class TMP_FontAsset : TMP_Asset
     {
-        public List<TMP_FontAsset> fallbackFontAssetTable { get; set; } = new List<TMP_FontAsset>();
         public Texture2D atlasTexture { get; set; } = new Texture2D(1, 1);
-        public Texture2D[] atlasTextures => new[] { atlasTexture };
         public Font sourceFontFile { get; set; }
-        public bool isMultiAtlasTexturesEnabled { get; set; }
         // Every character is available: the stand-in draws none.
         public bool HasCharacter(char character, bool searchFallbacks = false, bool tryAddCharacter = false) => true;
         public bool HasCharacter(int character) => true;
@@ -59,15 +52,12 @@ namespace TMPro
         public bool HasCharacters(string text, out List<char> missingCharacters) { missingCharacters = new List<char>(); return true; }
         public bool TryAddCharacters(string characters) => true;
         public bool TryAddCharacters(string characters, out string missingCharacters) { missingCharacters = ""; return true; }
-        public void ClearFontAssetData(bool setAtlasSizeToZero = false) { }
-        public static TMP_FontAsset CreateFontAsset(Font font) { var a = CreateInstance<TMP_FontAsset>(); a.sourceFontFile = font; a.name = font != null ? font.name : "Font"; return a; }
     }
 
     public struct TMP_CharacterInfo
     {
         public char character;
-        public int index, stringLength, lineNumber, pageNumber, vertexIndex, materialReferenceIndex;
-        public TMP_TextElementType elementType;
+        public int index, stringLength, lineNumber, pageNumber, vertexIndex;
         public bool isVisible;
         public float pointSize, scale, origin, xAdvance, ascender, baseLine, descender;
         public Vector3 bottomLeft, topLeft, topRight, bottomRight;
@@ -77,7 +67,7 @@ namespace TMPro
 
     public struct TMP_LineInfo
     {
-        public int characterCount, visibleCharacterCount, spaceCount, wordCount, firstCharacterIndex, firstVisibleCharacterIndex, lastCharacterIndex, lastVisibleCharacterIndex;
+        public int characterCount, visibleCharacterCount, spaceCount, wordCount, firstCharacterIndex, firstVisibleCharacterIndex, lastCharacterIndex;
         public float length, lineHeight, ascender, baseline, descender, maxAdvance, width;
     }
 
@@ -122,35 +112,17 @@ namespace TMPro
             SetLayoutDirty();
         }
 
-        public ITextPreprocessor textPreprocessor { get; set; }
-        public bool isRightToLeftText { get; set; }
         public TMP_FontAsset font { get => fontAsset; set { fontAsset = value; Changed(); } }
         public virtual Material fontSharedMaterial { get => sharedMaterial ?? fontAsset?.material; set => sharedMaterial = value; }
         public virtual Material[] fontSharedMaterials { get => new[] { fontSharedMaterial }; set { } }
-        public Material fontMaterial { get => fontSharedMaterial; set => fontSharedMaterial = value; }
-        public virtual Material[] fontMaterials { get => fontSharedMaterials; set { } }
         public float fontSize { get => size; set { if (size == value) return; size = value; Changed(); } }
-        public float fontScale => 1f;
-        public FontWeight fontWeight { get; set; } = FontWeight.Regular;
         public float pixelsPerUnit => 1f;
         public bool enableAutoSizing { get; set; }
-        public float fontSizeMin { get; set; } = 18f;
-        public float fontSizeMax { get; set; } = 72f;
         public FontStyles fontStyle { get; set; }
-        public bool isUsingBold => (fontStyle & FontStyles.Bold) != 0;
-        public HorizontalAlignmentOptions horizontalAlignment { get => (HorizontalAlignmentOptions)((int)alignment & 0xFF); set => alignment = (TextAlignmentOptions)((int)value | ((int)alignment & 0xFF00)); }
-        public VerticalAlignmentOptions verticalAlignment { get => (VerticalAlignmentOptions)((int)alignment & 0xFF00); set => alignment = (TextAlignmentOptions)((int)value | ((int)alignment & 0xFF)); }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
-        public float characterSpacing { get; set; }
-        public float wordSpacing { get; set; }
         public float lineSpacing { get; set; }
-        public float lineSpacingAdjustment { get; set; }
-        public float paragraphSpacing { get; set; }
-        public float characterWidthAdjustment { get; set; }
         public TextWrappingModes textWrappingMode { get; set; } = TextWrappingModes.Normal;
         public bool enableWordWrapping { get => textWrappingMode == TextWrappingModes.Normal || textWrappingMode == TextWrappingModes.PreserveWhitespace; set => textWrappingMode = value ? TextWrappingModes.Normal : TextWrappingModes.NoWrap; }
-        public float wordWrappingRatios { get; set; } = 0.4f;
-        public TextOverflowModes overflowMode { get; set; }
         // Whether the text, at its size, needs more room than its rectangle gives (wrapped to its width).
         public bool isTextOverflowing
         {
@@ -163,39 +135,10 @@ namespace TMPro
                 return preferredHeight > h + 0.01f;
             }
         }
-        public int firstOverflowCharacterIndex => isTextOverflowing ? 0 : -1;
-        public TMP_Text linkedTextComponent { get; set; }
-        public bool isTextTruncated => false;
-        public bool enableKerning { get; set; } = true;
-        public bool extraPadding { get; set; }
         public bool richText { get; set; } = true;
-        public bool parseCtrlCharacters { get; set; } = true;
-        public bool isOverlay { get; set; }
-        public bool isOrthographic { get; set; } = true;
-        public bool enableCulling { get; set; }
-        public bool ignoreVisibility { get; set; }
-        public TextureMappingOptions horizontalMapping { get; set; }
-        public TextureMappingOptions verticalMapping { get; set; }
-        public float mappingUvLineOffset { get; set; }
         public TextRenderFlags renderMode { get; set; } = TextRenderFlags.Render;
-        public VertexSortingOrder geometrySortingOrder { get; set; }
-        public bool isTextObjectScaleStatic { get; set; }
-        public bool vertexBufferAutoSizeReduction { get; set; }
-        public int firstVisibleCharacter { get; set; }
-        public int maxVisibleCharacters { get; set; } = 99999;
-        public int maxVisibleWords { get; set; } = 99999;
-        public int maxVisibleLines { get; set; } = 99999;
-        public bool useMaxVisibleDescender { get; set; } = true;
-        public int pageToDisplay { get; set; } = 1;
         public Vector4 margin { get; set; }
         public bool havePropertiesChanged { get; set; }
-        public bool isVolumetricText { get; set; }
-        public bool tintAllSprites { get; set; }
-        public bool overrideColorTags { get; set; }
-        public Color32 faceColor { get; set; } = new Color32(255, 255, 255, 255);
-        public Color32 outlineColor { get; set; } = new Color32(0, 0, 0, 255);
-        public float outlineWidth { get; set; }
-        public bool autoSizeTextContainer { get; set; }
         public Mesh mesh { get; } = new Mesh();
         public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
 
@@ -203,7 +146,6 @@ namespace TMPro
 
         // Text as shown: without rich-text tags (when rich text is on).
         public string GetParsedText() => richText ? Tag.Replace(content, "") : content;
-        public TMP_TextInfo GetTextInfo(string text) { this.text = text; ForceMeshUpdate(); return textInfo; }
 
         public float preferredWidth => TextSize.Width(GetParsedText(), fontSize);
         public float preferredHeight => TextSize.Height(GetParsedText(), fontSize, 1f + lineSpacing / 100f, enableWordWrapping && rectTransform != null ? rectTransform.rect.width - margin.x - margin.z : 0);
@@ -211,13 +153,10 @@ namespace TMPro
         public float flexibleHeight => -1;
         public float minWidth => 0;
         public float minHeight => 0;
-        public float maxWidth => float.MaxValue;
-        public float maxHeight => float.MaxValue;
         public int layoutPriority => 0;
         public float renderedWidth => Mathf.Min(preferredWidth, rectTransform != null ? rectTransform.rect.width : preferredWidth);
         public float renderedHeight => preferredHeight;
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(renderedWidth, renderedHeight, 0));
-        public Bounds textBounds => bounds;
 
         public Vector2 GetPreferredValues() => new Vector2(preferredWidth, preferredHeight);
         public Vector2 GetPreferredValues(float width, float height) =>
@@ -261,13 +200,9 @@ namespace TMPro
             OnPreRenderText?.Invoke(info);
         }
 
-        public void UpdateMeshPadding() { }
-        public void UpdateVertexData() { }
         public void UpdateGeometry(Mesh mesh, int index) { }
         public void ClearMesh() { }
         public void ClearMesh(bool uploadGeometry) { }
-        public void ComputeMarginSize() { }
-        public virtual void SetAllDirtyAndRebuild() => SetAllDirty();
 
         // Characters and lines of the parsed text, placed with the plain metrics (wrapped to the rectangle).
         private void BuildTextInfo()

@@ -30,7 +30,6 @@ namespace UniRx
         public CompositeDisposable(params IDisposable[] disposables) { foreach (var d in disposables) Add(d); }
         public CompositeDisposable(IEnumerable<IDisposable> disposables) { foreach (var d in disposables) Add(d); }
 
-        public bool IsDisposed { get { lock (items) return disposed; } }
         public int Count { get { lock (items) return items.Count; } }
         public bool IsReadOnly => false;
 

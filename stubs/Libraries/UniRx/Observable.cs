@@ -12,7 +12,6 @@ namespace UniRx
     {
         // Factories (the synchronous ones are plain: they emit at once, on the subscriber's thread)
         public static IObservable<T> Return<T>(T value) => Create<T>(o => { o.OnNext(value); o.OnCompleted(); return Disposable.Empty; });
-        public static IObservable<Unit> ReturnUnit() => Return(Unit.Default);
         public static IObservable<T> Empty<T>() => Create<T>(o => { o.OnCompleted(); return Disposable.Empty; });
         public static IObservable<T> Never<T>() => Create<T>(o => Disposable.Empty);
         public static IObservable<T> Throw<T>(Exception error) => Create<T>(o => { o.OnError(error); return Disposable.Empty; });
@@ -67,7 +66,6 @@ namespace UniRx
         public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime) => Rx.Delay(source, dueTime, Scheduler.MainThread);
         public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime, IScheduler scheduler) => Rx.Delay(source, dueTime, scheduler);
         public static IObservable<T> Sample<T>(this IObservable<T> source, TimeSpan interval) => Rx.Sample(source, interval, Scheduler.MainThread);
-        public static IObservable<T> ObserveOnMainThread<T>(this IObservable<T> source) => Rx.ObserveOn(source, EngineLoop.MainContext);
     }
 
     // Subscribe overloads, as UniRx has them in its own namespace. System.Reactive has the same ones in

@@ -95,20 +95,6 @@ namespace UniRx
             return group;
         });
 
-        public static IObservable<T> DistinctUntilChanged<T>(this IObservable<T> source) => Create<T>(o =>
-        {
-            bool has = false;
-            T last = default;
-            var comparer = EqualityComparer<T>.Default;
-            return source.Subscribe(new Relay<T>(v =>
-            {
-                if (has && comparer.Equals(last, v)) return;
-                has = true;
-                last = v;
-                o.OnNext(v);
-            }, o.OnError, o.OnCompleted));
-        });
-
         public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext) => Create<T>(o =>
             source.Subscribe(new Relay<T>(v =>
             {
@@ -186,8 +172,6 @@ namespace UniRx
                 });
             });
         }
-
-        public static IObservable<T> Share<T>(this IObservable<T> source) => source.Publish().RefCount();
 
         private sealed class Connectable<T> : IConnectableObservable<T>
         {

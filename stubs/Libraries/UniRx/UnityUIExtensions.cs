@@ -21,8 +21,6 @@ namespace UniRx
         public static IObservable<string> OnValueChangedAsObservable(this InputField inputField) =>
             WithCurrent(() => inputField.text, inputField.onValueChanged.AsObservable());
 
-        public static IObservable<string> OnEndEditAsObservable(this InputField inputField) => inputField.onEndEdit.AsObservable();
-
         public static IObservable<int> OnValueChangedAsObservable(this Dropdown dropdown) =>
             WithCurrent(() => dropdown.value, dropdown.onValueChanged.AsObservable());
 

@@ -60,8 +60,6 @@ public class UniWebViewAuthenticationFlowGoogle : UniWebViewAuthenticationCommon
     public string clientId = "";
     public string redirectUri = "";
     public string scope = "";
-    public bool enablePKCE = true;
-    public bool enableState = true;
 
     public UnityEvent<UniWebViewAuthenticationGoogleToken> OnAuthenticationFinished = new UnityEvent<UniWebViewAuthenticationGoogleToken>();
     public UnityEvent<long, string> OnAuthenticationErrored = new UnityEvent<long, string>();

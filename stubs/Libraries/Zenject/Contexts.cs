@@ -148,14 +148,6 @@ namespace Zenject
             }
         }
 
-        public static void ResetInstance()
-        {
-            var old = instance;
-            instance = null;
-            ZenjectSceneLoader.ClearExtraBindings();
-            if (old != null) Object.DestroyImmediate(old.gameObject);
-        }
-
         private static void Create()
         {
             Kernel.EnsureHooks();

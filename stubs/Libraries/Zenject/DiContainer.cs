@@ -43,7 +43,6 @@ namespace Zenject
         public DiContainer() : this(null) { }
         public DiContainer(DiContainer parentContainer) { parent = parentContainer; }
 
-        public DiContainer ParentContainer => parent;
         public DiContainer CreateSubContainer() => new DiContainer(this);
 
         // ---- Binding ----
@@ -62,8 +61,6 @@ namespace Zenject
 
         public BindingBuilder<T> BindInterfacesAndSelfTo<T>() =>
             new BindingBuilder<T>(StartBinding(typeof(T), new[] { typeof(T) }.Concat(typeof(T).GetInterfaces())));
-
-        public BindingBuilder<T> BindInterfacesTo<T>() => new BindingBuilder<T>(StartBinding(typeof(T), typeof(T).GetInterfaces()));
 
         public FactoryBindingBuilder<TValue> BindFactory<TValue, TFactory>() where TFactory : PlaceholderFactory<TValue> => BindFactoryOf<TValue>(typeof(TFactory));
         public FactoryBindingBuilder<TValue> BindFactory<TParam1, TValue, TFactory>() where TFactory : PlaceholderFactory<TParam1, TValue> => BindFactoryOf<TValue>(typeof(TFactory));
@@ -126,7 +123,6 @@ namespace Zenject
 
         public List<TContract> ResolveAll<TContract>() => ResolveAll(typeof(TContract)).Cast<TContract>().ToList();
         public IList ResolveAll(Type contract) => ResolveAllInternal(new InjectContext(contract, null, true, InjectSources.Any, null, null));
-        public List<TContract> ResolveIdAll<TContract>(object id) => ResolveAllInternal(new InjectContext(typeof(TContract), id, true, InjectSources.Any, null, null)).Cast<TContract>().ToList();
 
         internal object ResolveContext(InjectContext ctx)
         {

@@ -14,8 +14,6 @@ namespace UniRx.Triggers
         private Subject<Unit> onDestroy;
         private CompositeDisposable disposablesOnDestroy;
 
-        public bool IsCalledOnDestroy => calledDestroy;
-
         internal static ObservableDestroyTrigger GetOrAdd(GameObject gameObject)
         {
             var trigger = gameObject.GetComponent<ObservableDestroyTrigger>();

@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
         public TextureWrapMode wrapMode { get; set; }
     }
 
@@ -26,15 +25,6 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { this.format = format; }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear) : this(width, height) { this.format = format; }
         public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
-        public bool isReadable => true;
-        public static Texture2D whiteTexture => new Texture2D(4, 4);
-        public static Texture2D blackTexture => new Texture2D(4, 4);
-        public Color GetPixel(int x, int y) => x >= 0 && y >= 0 && x < width && y < height ? pixels[y * width + x] : Color.clear;
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-        public Color[] GetPixels() => (Color[])pixels.Clone();
-        public void SetPixels(Color[] colors) { if (colors.Length == pixels.Length) pixels = (Color[])colors.Clone(); }
-        public Color32[] GetPixels32() => Array.ConvertAll(pixels, c => (Color32)c);
-        public void SetPixels32(Color32[] colors) { if (colors.Length == pixels.Length) pixels = Array.ConvertAll(colors, c => (Color)c); }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
@@ -44,8 +34,6 @@ namespace UnityEngine
         public byte[] RawData { get; private set; } = Array.Empty<byte>();
         public bool LoadImage(byte[] data) { RawData = data ?? Array.Empty<byte>(); return data != null && data.Length > 0; }
         public bool LoadImage(byte[] data, bool markNonReadable) => LoadImage(data);
-        public void LoadRawTextureData(byte[] data) { RawData = data; }
-        public byte[] EncodeToPNG() => RawData;
     }
 
     public partial class RenderTexture : Texture { public RenderTexture(int w, int h, int d) { width = w; height = h; } }
@@ -54,7 +42,6 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect => rect;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Vector4 border { get; private set; }
@@ -81,7 +68,6 @@ namespace UnityEngine
     }
 
     public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
-    public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
 
     // An AudioClip keeps its length; AudioSource plays it for that long in virtual time.
     public partial class AudioClip : Object
@@ -90,8 +76,6 @@ namespace UnityEngine
         public int samples => (int)(length * frequency);
         public int frequency { get; private set; } = 44100;
         public int channels { get; private set; } = 1;
-        public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
-        public bool LoadAudioData() => true;
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
             new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f, channels = channels, frequency = frequency };
         public bool SetData(float[] data, int offsetSamples) => true;
@@ -101,7 +85,6 @@ namespace UnityEngine
     public partial class Shader : Object
     {
         public static Shader Find(string name) => new Shader { name = name };
-        public static int PropertyToID(string name) => name.GetHashCode();
     }
 
     public partial class Material : Object
@@ -113,7 +96,6 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get; set; }
-        public int renderQueue { get; set; }
         public void SetColor(string name, Color c) => props[name] = c;
         public Color GetColor(string name) => props.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
         public void SetFloat(string name, float v) => props[name] = v;
@@ -121,11 +103,7 @@ namespace UnityEngine
         public float GetFloat(string name) => props.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void SetInt(string name, int v) => props[name] = v;
         public int GetInt(string name) => props.TryGetValue(name, out var v) && v is int i ? i : 0;
-        public void SetVector(string name, Vector4 v) => props[name] = v;
         public void SetTexture(string name, Texture t) => props[name] = t;
-        public bool HasProperty(string name) => true;
-        public void EnableKeyword(string k) { }
-        public void DisableKeyword(string k) { }
     }
 
     public partial class Font : Object { }

@@ -13,21 +13,14 @@ namespace UnityEngine
     public static partial class Time
     {
         public static float time { get; internal set; }
-        public static double timeAsDouble => time;
         public static float deltaTime { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float smoothDeltaTime => deltaTime;
         public static float realtimeSinceStartup => unscaledTime;
-        public static double realtimeSinceStartupAsDouble => unscaledTime;
-        public static float timeSinceLevelLoad => time - SceneManager.LastLoadTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime => time;
-        public static float fixedUnscaledTime => unscaledTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static bool inFixedTimeStep => false;
     }
 
     // The main thread's SynchronizationContext: posts run on the player's thread when it pumps.
@@ -54,7 +47,6 @@ namespace UnityEngine
             }
         }
 
-        public override SynchronizationContext CreateCopy() => this;
         public bool HasWork => !queue.IsEmpty;
         internal bool WaitForWork(int milliseconds) => signal.Wait(milliseconds);
 
@@ -276,15 +268,5 @@ namespace UnityEngine
 
         public static void Install() => instance ??= new HttpActivityObserver();
 
-        protected override void OnEventSourceCreated(System.Diagnostics.Tracing.EventSource source)
-        {
-            if (source.Name == "System.Net.Http") EnableEvents(source, System.Diagnostics.Tracing.EventLevel.Informational);
-        }
-
-        protected override void OnEventWritten(System.Diagnostics.Tracing.EventWrittenEventArgs e)
-        {
-            if (e.EventName == "RequestStart") EngineLoop.BeginIO();
-            else if (e.EventName == "RequestStop") EngineLoop.EndIO();
-        }
     }
 }

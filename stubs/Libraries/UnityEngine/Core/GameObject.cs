@@ -61,7 +61,6 @@ namespace UnityEngine
 
         public string tag { get => tagName; set => tagName = value; }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool CompareTag(string t) => tagName == t;
 
         public void SetActive(bool value)
@@ -185,7 +184,6 @@ namespace UnityEngine
         }
 
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
 
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             SceneManager.AllLiveRootObjects()

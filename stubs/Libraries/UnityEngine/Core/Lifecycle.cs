@@ -42,8 +42,6 @@ namespace UnityEngine
                     AwakeAndEnable(b, s);
         }
 
-        public static bool IsDeferring => deferDepth > 0;
-
         private static int ExecutionOrder(Component c) => c.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
 
         internal static bool IsAwakening(Behaviour b) => awakening.Contains(b);
@@ -174,8 +172,6 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, target as Object); }
             catch (Exception e) { Debug.LogException(e, target as Object); }
         }
-
-        public static bool HasMessage(Type type, string method) => FindMessage(type, method) != null;
 
         private static MethodInfo FindMessage(Type type, string method)
         {

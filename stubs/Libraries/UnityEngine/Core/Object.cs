@@ -20,7 +20,6 @@ namespace UnityEngine
         private string objectName;
 
         public virtual string name { get => objectName ?? ""; set => objectName = value; }
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => instanceId;
         public override int GetHashCode() => instanceId;
@@ -109,7 +108,6 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type, bool includeInactive) => FindObjectsOfType(type, includeInactive).FirstOrDefault();
         public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
         public static T FindAnyObjectByType<T>(FindObjectsInactive inactive) where T : Object => FindObjectOfType<T>(inactive == FindObjectsInactive.Include);
-        public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => FindObjectsOfType(typeof(T), includeInactive).Cast<T>().ToArray();
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => FindObjectsOfType<T>(false);
@@ -189,9 +187,6 @@ namespace UnityEngine
 
     public partial class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; }
-        public static void print(object message) => Debug.Log(message);
-
         public Coroutine StartCoroutine(System.Collections.IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -208,12 +203,10 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(routine);
         public void StopCoroutine(System.Collections.IEnumerator routine) => Coroutines.Stop(this, routine);
-        public void StopAllCoroutines() => Coroutines.StopAll(this);
 
         public void Invoke(string methodName, float time) =>
             EngineLoop.Schedule(time, () => { if (this) GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null); });
 
-        public void CancelInvoke() { }
     }
 
     public partial class ScriptableObject : Object

@@ -57,7 +57,6 @@ namespace UnityEngine.SceneManagement
         public int handle { get; }
         public string path => "Assets/Scenes/" + name + ".unity";
         public bool isLoaded { get; internal set; }
-        public int rootCount => roots.Count;
         public bool IsValid() => true;
         public GameObject[] GetRootGameObjects() => roots.Where(r => !r.destroyed).ToArray();
         public void GetRootGameObjects(List<GameObject> list) { list.Clear(); list.AddRange(GetRootGameObjects()); }
@@ -112,17 +111,7 @@ namespace UnityEngine.SceneManagement
         public static IReadOnlyList<string> RegisteredScenes => buildOrder;
 
         public static int sceneCount => loaded.Count;
-        public static int sceneCountInBuildSettings => buildOrder.Count;
-        public static int loadedSceneCount => loaded.Count;
         public static Scene GetActiveScene() => active ?? SceneForNewObjects;
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene == null || !loaded.Contains(scene)) return false;
-            var old = active;
-            active = scene;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
 
         public static Scene GetSceneAt(int index) => loaded[index];
         public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
@@ -214,12 +203,8 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static void MoveGameObjectToScene(GameObject go, Scene scene) => go.MoveToScene(scene);
-
         internal static IEnumerable<GameObject> AllLiveRootObjects() =>
             loaded.Concat(new[] { DontDestroyOnLoadScene }).SelectMany(s => s.GetRootGameObjects()).ToList();
-
-        internal static IEnumerable<Scene> LoadedScenesAndPersistent => loaded.Concat(new[] { DontDestroyOnLoadScene });
 
         internal static void UnloadEverything()
         {

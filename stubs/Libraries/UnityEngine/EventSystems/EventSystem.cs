@@ -17,18 +17,14 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDestroy() { }
         public virtual bool IsActive() => isActiveAndEnabled;
         public bool IsDestroyed() => this == null;
-        protected virtual void OnValidate() { }
         protected virtual void Reset() { }
         protected virtual void OnRectTransformDimensionsChange() { }
-        protected virtual void OnBeforeTransformParentChanged() { }
         protected virtual void OnTransformParentChanged() { }
         protected virtual void OnDidApplyAnimationProperties() { }
         protected virtual void OnCanvasGroupChanged() { }
-        protected virtual void OnCanvasHierarchyChanged() { }
     }
 
     public enum MoveDirection { Left, Up, Right, Down, None }
-    public enum EventHandle { Used, Unused }
 
     public class BaseEventData
     {
@@ -39,14 +35,11 @@ namespace UnityEngine.EventSystems
         public void Reset() => used = false;
         public EventSystem eventSystem => system;
         public BaseInputModule currentInputModule => system?.currentInputModule;
-        public GameObject selectedObject { get => system?.currentSelectedGameObject; set => system?.SetSelectedGameObject(value, this); }
     }
 
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 moveVector { get; set; }
-        public MoveDirection moveDir { get; set; }
     }
 
     public struct RaycastResult
@@ -54,8 +47,8 @@ namespace UnityEngine.EventSystems
         public GameObject gameObject { get; set; }
         public BaseRaycaster module;
         public float distance, index;
-        public int depth, sortingLayer, sortingOrder, displayIndex;
-        public Vector3 worldPosition, worldNormal;
+        public int depth, sortingLayer, sortingOrder;
+        public Vector3 worldPosition;
         public Vector2 screenPosition;
         public bool isValid => module != null && gameObject != null;
         public void Clear() { this = default; }
@@ -64,7 +57,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-        public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
@@ -86,14 +78,9 @@ namespace UnityEngine.EventSystems
         public float clickTime { get; set; }
         public int clickCount { get; set; }
         public Vector2 scrollDelta { get; set; }
-        public bool useDragThreshold { get; set; } = true;
         public bool dragging { get; set; }
         public InputButton button { get; set; }
         public float pressure { get; set; } = 1f;
-        public Camera enterEventCamera => pointerCurrentRaycast.module?.eventCamera;
-        public Camera pressEventCamera => pointerPressRaycast.module?.eventCamera;
-        public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
-        public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
         public override string ToString() => $"pointer {pointerId} at {position} press={pointerPress?.name}";
     }
 
@@ -127,7 +114,6 @@ namespace UnityEngine.EventSystems
             return t;
         }
 
-        public static EventFunction<IPointerMoveHandler> pointerMoveHandler { get; } = (h, d) => h.OnPointerMove(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
@@ -138,13 +124,8 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IDropHandler> dropHandler { get; } = (h, d) => h.OnDrop(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IScrollHandler> scrollHandler { get; } = (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler { get; } = (h, d) => h.OnUpdateSelected(d);
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
-        public static EventFunction<IMoveHandler> moveHandler { get; } = (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));
-        public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
-        public static EventFunction<ICancelHandler> cancelHandler { get; } = (h, d) => h.OnCancel(d);
 
         // The components of the object that handle T and are active and enabled.
         private static List<T> Handlers<T>(GameObject go) where T : IEventSystemHandler
@@ -213,8 +194,6 @@ namespace UnityEngine.EventSystems
             set { if (value != null) { systems.Remove(value); systems.Add(value); } }
         }
 
-        public bool sendNavigationEvents { get; set; } = true;
-        public int pixelDragThreshold { get; set; } = 10;
         public BaseInputModule currentInputModule => GetComponent<BaseInputModule>();
         public GameObject firstSelectedGameObject { get; set; }
         public GameObject currentSelectedGameObject => selected != null ? selected : null;
@@ -252,19 +231,13 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int pointerId) => false;
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
-        public void UpdateModules() { }
         public override string ToString() => "EventSystem selected=" + currentSelectedGameObject?.name;
     }
 
     public abstract class BaseInputModule : UIBehaviour
     {
         public BaseInput input { get; } = new BaseInput();
-        public virtual void Process() { }
         public virtual bool IsPointerOverGameObject(int pointerId) => false;
-        public virtual void ActivateModule() { }
-        public virtual void DeactivateModule() { }
-        public virtual bool ShouldActivateModule() => enabled;
-        public virtual bool IsModuleSupported() => true;
     }
 
     public class BaseInput : UIBehaviour
@@ -276,27 +249,17 @@ namespace UnityEngine.EventSystems
 
     public abstract class PointerInputModule : BaseInputModule
     {
-        public const int kMouseLeftId = -1, kMouseRightId = -2, kMouseMiddleId = -3, kFakeTouchesId = -4;
     }
 
     public class StandaloneInputModule : PointerInputModule
     {
-        public string horizontalAxis { get; set; } = "Horizontal";
-        public string verticalAxis { get; set; } = "Vertical";
-        public string submitButton { get; set; } = "Submit";
         public string cancelButton { get; set; } = "Cancel";
-        public float inputActionsPerSecond { get; set; } = 10f;
-        public float repeatDelay { get; set; } = 0.5f;
-        public bool forceModuleActive { get; set; }
     }
 
     public abstract class BaseRaycaster : UIBehaviour
     {
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
         public abstract Camera eventCamera { get; }
-        public virtual int sortOrderPriority => int.MinValue;
-        public virtual int renderOrderPriority => int.MinValue;
-        public BaseRaycaster rootRaycaster => this;
     }
 
     // EventTrigger: entries of (event id, callback) run for the events this object receives.

@@ -13,7 +13,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     public enum UnityEventCallState { Off = 0, EditorAndRuntime = 1, RuntimeOnly = 2 }
-    public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
 
     // Listeners added at run time are not serialized, so Instantiate's copy starts with none (as in Unity).
     [Serializable]
@@ -30,11 +29,6 @@ namespace UnityEngine.Events
         }
 
         public void RemoveAllListeners() => listeners.Clear();
-        public int ListenerCount => listeners.Count;
-        public int GetPersistentEventCount() => 0;
-        public string GetPersistentMethodName(int index) => "";
-        public Object GetPersistentTarget(int index) => null;
-        public void SetPersistentListenerState(int index, UnityEventCallState state) { }
 
         protected void InvokeAll(Action<Delegate> call)
         {

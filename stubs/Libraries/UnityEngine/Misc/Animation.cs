@@ -12,7 +12,6 @@ namespace UnityEngine
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
     public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
 
     public class Motion : Object { }
 
@@ -24,18 +23,9 @@ namespace UnityEngine
         public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; }
-        public bool isLooping => wrapMode == WrapMode.Loop;
         public bool empty => curvesLength < 0f;
         public Bounds localBounds { get; set; }
 
-        // The clip's length follows the last key of its curves (the curves themselves are not applied).
-        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
-        {
-            if (curve != null && curve.length > 0) curvesLength = Math.Max(curvesLength, curve[curve.length - 1].time);
-        }
-
-        public void ClearCurves() => curvesLength = -1f;
-        public void EnsureQuaternionContinuity() { }
     }
 
     // A controller's states and transitions. Without controller assets, code (a scene builder or a test)
@@ -48,7 +38,6 @@ namespace UnityEngine
         internal readonly List<State> States = new List<State>();
         internal readonly List<Transition> Transitions = new List<Transition>();
         public string defaultState { get; set; }
-        public AnimationClip[] animationClips => Array.Empty<AnimationClip>();
 
         // A state lasting `length` seconds at speed 1; when `next` is given and it does not loop, it goes there at its end.
         public RuntimeAnimatorController AddState(string name, float length = 1f, bool loop = false, string next = null)
@@ -82,7 +71,6 @@ namespace UnityEngine
         internal string name;
         public int fullPathHash { get; internal set; }
         public int shortNameHash { get; internal set; }
-        public int nameHash => fullPathHash;
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
         public float speed { get; internal set; }
@@ -90,7 +78,6 @@ namespace UnityEngine
         public int tagHash { get; internal set; }
         public bool loop { get; internal set; }
         public bool IsName(string n) => name != null && (n == name || n == "Base Layer." + name);
-        public bool IsTag(string tag) => tagHash == Animator.StringToHash(tag);
     }
 
     public struct AnimatorClipInfo
@@ -130,19 +117,8 @@ namespace UnityEngine
             set { controller = value; started = false; }
         }
 
-        public bool applyRootMotion { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public bool keepAnimatorStateOnDisable { get; set; }
-        public bool isInitialized => true;
-        public bool hasBoundPlayables => false;
-        public int layerCount => 1;
-        public bool isHuman => false;
         public Avatar avatar { get; set; }
-        public float GetLayerWeight(int layer) => layer == 0 ? 1f : 0f;
-        public void SetLayerWeight(int layer, float weight) { }
-        public string GetLayerName(int layer) => layer == 0 ? "Base Layer" : "";
-        public int GetLayerIndex(string layerName) => layerName == "Base Layer" ? 0 : -1;
 
         public float speed
         {
@@ -154,8 +130,6 @@ namespace UnityEngine
         // Seconds of the current state played at the current speed.
         private float Elapsed => (Clock - enteredClock) * speedValue;
 
-        // The last state entered (by Play, CrossFade or a transition), for tests.
-        public string CurrentStateName { get { Advance(); return stateName; } }
         // The parameters by name, for tests.
         public IReadOnlyDictionary<string, object> Parameters =>
             values.ToDictionary(kv => names.TryGetValue(kv.Key, out var n) ? n : kv.Key.ToString(), kv => kv.Value);
@@ -166,7 +140,6 @@ namespace UnityEngine
         public void SetTrigger(int id) { triggers.Add(id); values[id] = true; }
         public void ResetTrigger(string name) => ResetTrigger(Key(name));
         public void ResetTrigger(int id) { triggers.Remove(id); values.Remove(id); }
-        public bool GetTrigger(int id) => triggers.Contains(id);
         public void SetBool(string name, bool value) => values[Key(name)] = value;
         public void SetBool(int id, bool value) => values[id] = value;
         public bool GetBool(string name) => GetBool(StringToHash(name));
@@ -187,7 +160,6 @@ namespace UnityEngine
         public void Play(int stateNameHash) => Play(stateNameHash, -1, float.NegativeInfinity);
         public void Play(int stateNameHash, int layer) => Play(stateNameHash, layer, float.NegativeInfinity);
         public void Play(int stateNameHash, int layer, float normalizedTime) => Enter(null, stateNameHash, normalizedTime);
-        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = 0f) => Enter(stateName, null, 0f);
         public void CrossFade(string stateName, float normalizedTransitionDuration) => Play(stateName);
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) => Play(stateName, layer);
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) => Play(stateName, layer, normalizedTimeOffset);
@@ -196,13 +168,7 @@ namespace UnityEngine
         public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) => Play(stateName);
         public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer) => Play(stateName, layer);
 
-        public bool HasState(int layerIndex, int stateID) => controller == null || controller.States.Count == 0 || controller.Find(stateID) != null;
-        public void Rebind() { values.Clear(); triggers.Clear(); started = false; }
         public void Update(float deltaTime) { enteredClock -= deltaTime; Advance(); }
-        public bool IsInTransition(int layerIndex) => false;
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => Array.Empty<AnimatorClipInfo>();
-        public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) => Array.Empty<AnimatorClipInfo>();
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -293,13 +259,10 @@ namespace UnityEngine
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
-        public bool animatePhysics { get; set; }
 
-        public void AddClip(AnimationClip clip, string newName) { if (clip != null) clips[newName] = clip; }
         public void RemoveClip(string clipName) => clips.Remove(clipName);
         public void RemoveClip(AnimationClip clip) { foreach (var k in clips.Where(kv => kv.Value == clip).Select(kv => kv.Key).ToList()) clips.Remove(k); }
         public AnimationClip GetClip(string name) => clips.TryGetValue(name, out var c) ? c : (clip != null && clip.name == name ? clip : null);
-        public int GetClipCount() => clips.Count;
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => clips.Values.GetEnumerator();
 
         private AnimationClip Current => playingName == null ? null : GetClip(playingName) ?? (playingName == "" ? clip : null);
@@ -335,7 +298,6 @@ namespace UnityEngine
         public void CrossFade(string animation, float fadeLength) => Play(animation);
         public void Stop() => playingName = null;
         public void Stop(string name) { if (IsPlaying(name)) playingName = null; }
-        public void Rewind() => startedAt = Time.time;
         public void Sample() { }
 
         private void OnEnable() { if (playAutomatically && clip != null) Play(); }
@@ -367,7 +329,6 @@ namespace UnityEngine
         public float outTangent { get => m_OutTangent; set => m_OutTangent = value; }
         public float inWeight { get => m_InWeight; set => m_InWeight = value; }
         public float outWeight { get => m_OutWeight; set => m_OutWeight = value; }
-        public WeightedMode weightedMode { get => (WeightedMode)m_WeightedMode; set => m_WeightedMode = (int)value; }
     }
 
     // Keys evaluated with cubic Hermite segments (each key's out tangent to the next key's in tangent; an
@@ -441,12 +402,6 @@ namespace UnityEngine
             return Array.FindIndex(m_Curve, k => k.time == key.time);
         }
 
-        public int MoveKey(int index, Keyframe key)
-        {
-            RemoveKey(index);
-            return AddKey(key);
-        }
-
         public void RemoveKey(int index)
         {
             var list = m_Curve.ToList();
@@ -466,9 +421,6 @@ namespace UnityEngine
             k[index].outTangent = slope;
         }
 
-        public void ClearKeys() => m_Curve = Array.Empty<Keyframe>();
-        public void CopyFrom(AnimationCurve other) { keys = other.keys; preWrapMode = other.preWrapMode; postWrapMode = other.postWrapMode; }
-
         public static AnimationCurve Constant(float timeStart, float timeEnd, float value) =>
             Linear(timeStart, value, timeEnd, value);
 
@@ -477,12 +429,6 @@ namespace UnityEngine
             if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
             float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
 
         public bool Equals(AnimationCurve other) =>

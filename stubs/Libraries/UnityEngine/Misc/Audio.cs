@@ -60,17 +60,8 @@ namespace UnityEngine
         public bool mute { get; set; }
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
-        public float panStereo { get; set; }
         public int priority { get; set; } = 128;
-        public float minDistance { get; set; } = 1f;
-        public float maxDistance { get; set; } = 500f;
         public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
-        public bool bypassEffects { get; set; }
-        public bool bypassListenerEffects { get; set; }
-        public bool bypassReverbZones { get; set; }
-        public bool isVirtual => false;
 
         public float pitch
         {
@@ -129,12 +120,6 @@ namespace UnityEngine
             set { if (paused) pausedPosition = value; else if (playing) Anchor(Mathf.Clamp(value, 0f, Length)); else startOffset = value; }
         }
 
-        public int timeSamples
-        {
-            get => audioClip != null ? (int)(time * audioClip.frequency) : 0;
-            set { if (audioClip != null && audioClip.frequency > 0) time = (float)value / audioClip.frequency; }
-        }
-
         public void Play() => PlayDelayed(0f);
         public void Play(ulong delaySamples) => PlayDelayed(audioClip != null && audioClip.frequency > 0 ? (float)delaySamples / audioClip.frequency : 0f);
 
@@ -150,8 +135,6 @@ namespace UnityEngine
             sounding.Add(this);
             Played.Add(audioClip.name);
         }
-
-        public void PlayScheduled(double time) => PlayDelayed(Math.Max(0f, (float)time - Now));
 
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
 
@@ -193,13 +176,6 @@ namespace UnityEngine
             pausedPosition = Position(out var ended);
             if (ended) { playing = false; return; }
             paused = true;
-        }
-
-        public void UnPause()
-        {
-            if (!paused) return;
-            paused = false;
-            Anchor(pausedPosition);
         }
 
         private void OnEnable() { if (playOnAwake && audioClip != null && !playing) Play(); }

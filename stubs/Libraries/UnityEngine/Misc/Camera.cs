@@ -27,8 +27,6 @@ namespace UnityEngine
         // The first enabled, active camera tagged "MainCamera"; null when the loaded scenes have none.
         public static Camera main => Live.FirstOrDefault(c => c.CompareTag("MainCamera"));
         public static Camera current => main;
-        public static Camera[] allCameras => Live.ToArray();
-        public static int allCamerasCount => Live.Count();
 
         private static IEnumerable<Camera> Live
         {
@@ -43,23 +41,14 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.30f, 0.47f, 0f);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture { get; set; }
         public int targetDisplay { get; set; }
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
 
-        public int pixelWidth => (int)(PixelSize.x);
-        public int pixelHeight => (int)(PixelSize.y);
         public Rect pixelRect => new Rect(rect.x * ScreenW, rect.y * ScreenH, PixelSize.x, PixelSize.y);
         public float aspect { get => aspectOverride ?? (PixelSize.y > 0 ? PixelSize.x / PixelSize.y : 1f); set => aspectOverride = value; }
         private float? aspectOverride;
-        public void ResetAspect() => aspectOverride = null;
 
         private float ScreenW => targetTexture != null ? targetTexture.width : Screen.width;
         private float ScreenH => targetTexture != null ? targetTexture.height : Screen.height;
@@ -96,7 +85,6 @@ namespace UnityEngine
             return new Ray(transform.position, far - transform.position);
         }
 
-        public Ray ScreenPointToRay(Vector3 s) => ViewportPointToRay(ScreenToViewportPoint(s));
         public void Render() { }
     }
 
@@ -127,18 +115,10 @@ namespace UnityEngine
         public static int height { get => h; set => h = value; }
         public static float dpi { get; set; } = 96f;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static bool fullScreen { get; set; } = true;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static float brightness { get; set; } = 1f;
-        public static Rect safeArea => new Rect(0, 0, w, h);
-        public static Rect[] cutouts => Array.Empty<Rect>();
         public static Resolution currentResolution => new Resolution { width = w, height = h, refreshRate = 60 };
-        public static Resolution[] resolutions => new[] { currentResolution };
 
         public static void SetResolution(int width, int height, bool fullscreen) { w = width; h = height; fullScreen = fullscreen; }
         public static void SetResolution(int width, int height, FullScreenMode mode) { w = width; h = height; fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }

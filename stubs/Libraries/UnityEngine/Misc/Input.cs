@@ -70,15 +70,9 @@ namespace UnityEngine
 
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool touchSupported { get; set; } = true;
-        public static bool mousePresent { get; set; } = true;
-        public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool imeIsSelected => false;
-        public static string compositionString => "";
         public static Vector3 mousePosition => mouse;
-        public static Vector2 mouseScrollDelta { get; set; }
         public static string inputString => typed;
         public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
         public static int touchCount => currentTouches.Length;
         public static Touch[] touches => (Touch[])currentTouches.Clone();
         public static Touch GetTouch(int index) => currentTouches[index];
@@ -91,11 +85,7 @@ namespace UnityEngine
         public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => Math.Sign(GetAxis(axisName));
-        public static bool GetButton(string buttonName) => GetAxis(buttonName) != 0f;
-        public static void ResetInputAxes() { axes.Clear(); held.Clear(); }
 
         private static KeyCode KeyFromName(string name)
         {
@@ -111,25 +101,15 @@ namespace UnityEngine
         public static void SimulateKeyDown(KeyCode key) => pendingKeys.Add((key, true));
         // The key goes up at the next frame (GetKeyUp true for that frame).
         public static void SimulateKeyUp(KeyCode key) => pendingKeys.Add((key, false));
-        // Down at the next frame, up at the frame after.
-        public static void SimulateKeyPress(KeyCode key) { SimulateKeyDown(key); SimulateKeyUp(key); }
 
         public static void SimulateMousePosition(Vector2 position) => pendingMouse = position;
         public static void SimulateMouseButtonDown(int button, Vector2 position) { pendingMouse = position; SimulateKeyDown(KeyCode.Mouse0 + button); }
         public static void SimulateMouseButtonUp(int button) => SimulateKeyUp(KeyCode.Mouse0 + button);
-        // Mouse button down at the next frame and up at the frame after, at the given screen position.
-        public static void SimulateClick(Vector2 position, int button = 0) { SimulateMouseButtonDown(button, position); SimulateMouseButtonUp(button); }
-
-        // Characters typed during the next frame (inputString).
-        public static void SimulateText(string text) => pendingText += text;
 
         // Touches present during the next frame (one frame each; send Moved/Stationary again to keep a finger down).
         public static void SimulateTouch(int fingerId, Vector2 position, TouchPhase phase) =>
             pendingTouches.Add(new Touch { fingerId = fingerId, position = position, rawPosition = position, phase = phase, tapCount = 1, pressure = 1f, maximumPossiblePressure = 1f });
         public static void SimulateTouch(Touch touch) => pendingTouches.Add(touch);
-
-        // An axis (or virtual button, non-zero = pressed) value that stays until changed.
-        public static void SimulateAxis(string axisName, float value) => axes[axisName] = value;
 
         // Runs at the start of each frame: applies what was queued, one key transition per key per frame.
         private static void BeginFrame()
@@ -174,7 +154,6 @@ namespace UnityEngine
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
         public static Texture2D texture { get; private set; }
         public static Vector2 hotspot { get; private set; }
         public static CursorMode mode { get; private set; }
@@ -188,7 +167,5 @@ namespace UnityEngine
     public partial class GUIUtility
     {
         public static string systemCopyBuffer { get; set; } = "";
-        public static int hotControl { get; set; }
-        public static int keyboardControl { get; set; }
     }
 }

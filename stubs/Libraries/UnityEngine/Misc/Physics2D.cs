@@ -15,24 +15,17 @@ namespace UnityEngine
     public partial class Rigidbody2D : Component
     {
         public RigidbodyType2D bodyType { get; set; }
-        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public bool simulated { get; set; } = true;
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
-        public float gravityScale { get; set; } = 1f;
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
         public RigidbodyConstraints2D constraints { get; set; }
         public RigidbodyInterpolation2D interpolation { get; set; }
-        public CollisionDetectionMode2D collisionDetectionMode { get; set; }
-        public bool freezeRotation { get => (constraints & RigidbodyConstraints2D.FreezeRotation) != 0; set => constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation; }
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
         public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.Euler(0, 0, value); }
         public bool IsSleeping() => velocity == Vector2.zero && angularVelocity == 0f;
-        public bool IsAwake() => !IsSleeping();
         public void Sleep() { velocity = Vector2.zero; angularVelocity = 0f; }
-        public void WakeUp() { }
 
         // Forces change the velocity (an impulse at once; a force as if applied for one fixed step).
         public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
@@ -44,8 +37,6 @@ namespace UnityEngine
 
         public void AddTorque(float torque) => AddTorque(torque, ForceMode2D.Force);
         public void AddTorque(float torque, ForceMode2D mode) { if (bodyType == RigidbodyType2D.Dynamic && mass > 0f) angularVelocity += torque / mass * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime); }
-        public void MovePosition(Vector2 p) => position = p;
-        public void MoveRotation(float angle) => rotation = angle;
     }
 
     public partial class PhysicsMaterial2D : Object
@@ -57,7 +48,6 @@ namespace UnityEngine
     public abstract partial class Collider2D : Behaviour
     {
         public bool isTrigger { get; set; }
-        public bool usedByEffector { get; set; }
         public Vector2 offset { get; set; }
         public PhysicsMaterial2D sharedMaterial { get; set; }
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
@@ -83,34 +73,21 @@ namespace UnityEngine
         }
 
         public bool OverlapPoint(Vector2 point) => isActiveAndEnabled && ContainsLocal(ToLocal(point));
-        public bool IsTouching(Collider2D other) => Physics2D.Overlapping(this, other);
-        public Vector2 ClosestPoint(Vector2 position) => OverlapPoint(position) ? position : (Vector2)bounds.center;
     }
 
     public partial class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
         public float edgeRadius { get; set; }
-        public bool autoTiling { get; set; }
         internal override bool ContainsLocal(Vector2 p) => Math.Abs(p.x) <= size.x / 2 + edgeRadius && Math.Abs(p.y) <= size.y / 2 + edgeRadius;
         internal override IEnumerable<Vector2> LocalOutline() { var h = size / 2; return new[] { -h, h, new Vector2(-h.x, h.y), new Vector2(h.x, -h.y) }; }
-    }
-
-    public partial class CircleCollider2D : Collider2D
-    {
-        public float radius { get; set; } = 0.5f;
-        internal override bool ContainsLocal(Vector2 p) => p.magnitude <= radius;
-        internal override IEnumerable<Vector2> LocalOutline() => new[] { new Vector2(-radius, -radius), new Vector2(radius, radius) };
     }
 
     public partial class EdgeCollider2D : Collider2D
     {
         private Vector2[] pts = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
         public Vector2[] points { get => (Vector2[])pts.Clone(); set => pts = value == null || value.Length < 2 ? pts : (Vector2[])value.Clone(); }
-        public int pointCount => pts.Length;
-        public int edgeCount => pts.Length - 1;
         public float edgeRadius { get; set; }
-        public bool SetPoints(List<Vector2> list) { points = list?.ToArray(); return list != null && list.Count >= 2; }
         public int GetPoints(List<Vector2> list) { list.Clear(); list.AddRange(pts); return pts.Length; }
 
         internal override bool ContainsLocal(Vector2 p)
@@ -128,28 +105,6 @@ namespace UnityEngine
         internal override IEnumerable<Vector2> LocalOutline() => pts;
     }
 
-    public partial class PolygonCollider2D : Collider2D
-    {
-        private readonly List<Vector2[]> paths = new List<Vector2[]> { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
-        public Vector2[] points { get => (Vector2[])paths[0].Clone(); set { paths.Clear(); paths.Add((Vector2[])value.Clone()); } }
-        public int pathCount { get => paths.Count; set { while (paths.Count < value) paths.Add(Array.Empty<Vector2>()); if (value < paths.Count) paths.RemoveRange(value, paths.Count - value); } }
-        public Vector2[] GetPath(int index) => (Vector2[])paths[index].Clone();
-        public void SetPath(int index, Vector2[] path) { pathCount = Math.Max(pathCount, index + 1); paths[index] = (Vector2[])path.Clone(); }
-        public int GetTotalPointCount() => paths.Sum(p => p.Length);
-
-        internal override bool ContainsLocal(Vector2 p)
-        {
-            bool inside = false;
-            foreach (var poly in paths)
-                for (int i = 0, j = poly.Length - 1; i < poly.Length; j = i++)
-                    if ((poly[i].y > p.y) != (poly[j].y > p.y) && p.x < (poly[j].x - poly[i].x) * (p.y - poly[i].y) / (poly[j].y - poly[i].y) + poly[i].x)
-                        inside = !inside;
-            return inside;
-        }
-
-        internal override IEnumerable<Vector2> LocalOutline() => paths.SelectMany(p => p);
-    }
-
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
@@ -158,7 +113,6 @@ namespace UnityEngine
         public float distance { get; internal set; }
         public float fraction { get; internal set; }
         public Vector2 centroid { get; internal set; }
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
         public Transform transform => collider != null ? collider.transform : null;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -167,11 +121,9 @@ namespace UnityEngine
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
         public static bool queriesHitTriggers { get; set; } = true;
         public static bool queriesStartInColliders { get; set; } = true;
-        public static bool autoSimulation { get; set; } = true;
 
         private static readonly HashSet<(int, int)> ignoredPairs = new HashSet<(int, int)>();
         private static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
@@ -189,10 +141,8 @@ namespace UnityEngine
         }
 
         public static bool GetIgnoreCollision(Collider2D a, Collider2D b) => a != null && b != null && ignoredPairs.Contains(Pair(a.GetInstanceID(), b.GetInstanceID()));
-        public static void IgnoreLayerCollision(int a, int b, bool ignore = true) { if (ignore) ignoredLayers.Add(Pair(a, b)); else ignoredLayers.Remove(Pair(a, b)); }
         public static bool GetIgnoreLayerCollision(int a, int b) => ignoredLayers.Contains(Pair(a, b));
         public static bool Simulate(float step) => true;
-        public static void SyncTransforms() { }
 
         internal static bool Overlapping(Collider2D a, Collider2D b)
         {
@@ -205,10 +155,6 @@ namespace UnityEngine
 
         public static Collider2D OverlapPoint(Vector2 point) => OverlapPoint(point, DefaultRaycastLayers);
         public static Collider2D OverlapPoint(Vector2 point, int layerMask) => Candidates(layerMask).FirstOrDefault(c => c.OverlapPoint(point));
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers) => Candidates(layerMask).Where(c => c.OverlapPoint(point)).ToArray();
-
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) =>
-            Candidates(layerMask).FirstOrDefault(c => c.OverlapPoint(point) || ((Vector2)c.bounds.center - point).magnitude <= radius + c.bounds.extents.magnitude);
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, DefaultRaycastLayers);
@@ -236,6 +182,5 @@ namespace UnityEngine
             return hits.OrderBy(h => h.distance).ToArray();
         }
 
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers) => Raycast(start, end - start, (end - start).magnitude, layerMask);
     }
 }

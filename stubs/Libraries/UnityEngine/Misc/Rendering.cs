@@ -17,9 +17,6 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public int sortingLayerID { get; set; }
-        public int rendererPriority { get; set; }
-        public bool receiveShadows { get; set; }
-        public bool forceRenderingOff { get; set; }
 
         public Material sharedMaterial { get => sharedMaterials.FirstOrDefault(); set => sharedMaterials = new[] { value }; }
 
@@ -58,10 +55,6 @@ namespace UnityEngine
         private Vector2? sizeOverride;
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
-        public SpriteDrawMode drawMode { get; set; }
-        public SpriteMaskInteraction maskInteraction { get; set; }
 
         public Vector2 size
         {
@@ -90,16 +83,10 @@ namespace UnityEngine
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public float widthMultiplier { get; set; } = 1f;
-        public AnimationCurve widthCurve { get; set; } = AnimationCurve.Constant(0f, 1f, 1f);
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public int numCornerVertices { get; set; }
-        public int numCapVertices { get; set; }
         public LineAlignment alignment { get; set; }
         public void SetPosition(int index, Vector3 position) => points[index] = position;
-        public Vector3 GetPosition(int index) => points[index];
-        public void SetPositions(Vector3[] positions) { positionCount = positions.Length; Array.Copy(positions, points, positions.Length); }
-        public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, points.Length); Array.Copy(points, positions, n); return n; }
 
         public override Bounds bounds
         {
@@ -122,8 +109,6 @@ namespace UnityEngine
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
         public bool emitting { get; set; } = true;
-        public bool autodestruct { get; set; }
-        public float minVertexDistance { get; set; } = 0.1f;
         public int positionCount => 0;
         public void Clear() { }
     }
@@ -171,19 +156,9 @@ namespace UnityEngine
             public bool loop { get => ps.looping; set => ps.looping = value; }
             public bool playOnAwake { get => ps.playOnAwakeValue; set => ps.playOnAwakeValue = value; }
             public MinMaxCurve startLifetime { get => ps.lifetime; set => ps.lifetime = value; }
-            public MinMaxCurve startDelay { get => ps.delay; set => ps.delay = value; }
-            public MinMaxCurve startSpeed { get => ps.startSpeedValue; set => ps.startSpeedValue = value; }
-            public MinMaxCurve startSize { get => ps.startSizeValue; set => ps.startSizeValue = value; }
             public MinMaxCurve startRotation { get => ps.startRotationValue; set => ps.startRotationValue = value; }
             public MinMaxGradient startColor { get => ps.startColorValue; set => ps.startColorValue = value; }
-            public MinMaxCurve gravityModifier { get => ps.gravity; set => ps.gravity = value; }
             public float simulationSpeed { get => ps.simSpeed; set => ps.simSpeed = value; }
-            public int maxParticles { get => ps.maxParticlesValue; set => ps.maxParticlesValue = value; }
-            public bool prewarm { get => ps.prewarmValue; set => ps.prewarmValue = value; }
-            public bool useUnscaledTime { get => ps.unscaled; set => ps.unscaled = value; }
-            public ParticleSystemSimulationSpace simulationSpace { get => ps.space; set => ps.space = value; }
-            public ParticleSystemScalingMode scalingMode { get => ps.scaling; set => ps.scaling = value; }
-            public ParticleSystemStopAction stopAction { get => ps.stopActionValue; set => ps.stopActionValue = value; }
         }
 
         public struct EmissionModule
@@ -191,10 +166,6 @@ namespace UnityEngine
             private readonly ParticleSystem ps;
             internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
             public bool enabled { get => ps.emissionEnabled; set => ps.emissionEnabled = value; }
-            public MinMaxCurve rateOverTime { get => ps.rate; set => ps.rate = value; }
-            public float rateOverTimeMultiplier { get => ps.rate.Max; set => ps.rate = value; }
-            public MinMaxCurve rateOverDistance { get; set; }
-            public int burstCount => 0;
         }
 
         private float duration = 5f;
@@ -216,8 +187,6 @@ namespace UnityEngine
 
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
-        public bool useAutoRandomSeed { get; set; } = true;
-        public uint randomSeed { get; set; }
 
         private float Clock => paused ? pausedAtClock : (unscaled ? Time.unscaledTime : Time.time) * simSpeed + clockShift;
         private float clockShift;
@@ -225,10 +194,7 @@ namespace UnityEngine
         private float EmissionEnd => !float.IsNaN(stoppedAtClock) ? stoppedAtClock : looping ? float.PositiveInfinity : EmissionStart + duration;
         private float AliveUntil => EmissionEnd + lifetime.Max;
 
-        public bool isEmitting => playing && !paused && Clock >= EmissionStart && Clock < EmissionEnd;
         public bool isPlaying => playing && !paused && float.IsNaN(stoppedAtClock) && Clock < AliveUntil;
-        public bool isPaused => paused;
-        public bool isStopped => !paused && !IsAlive(false);
 
         public float time
         {
@@ -237,19 +203,6 @@ namespace UnityEngine
         }
 
         public float totalTime => playing ? Math.Max(0f, Clock - EmissionStart) : 0f;
-
-        public int particleCount
-        {
-            get
-            {
-                if (!playing && emitted.Count == 0) return 0;
-                float now = Clock, life = lifetime.Max;
-                float from = Math.Max(Math.Max(EmissionStart, now - life), clearedAtClock), to = Math.Min(now, EmissionEnd);
-                float fromRate = emissionEnabled && playing && to > from ? (to - from) * rate.Max : 0f;
-                int fromEmit = emitted.Where(e => e.at > now - life && e.at > clearedAtClock).Sum(e => e.count);
-                return Math.Min(maxParticlesValue, (int)fromRate + fromEmit);
-            }
-        }
 
         private IEnumerable<ParticleSystem> Family(bool withChildren) =>
             withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };

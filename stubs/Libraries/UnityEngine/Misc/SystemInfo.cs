@@ -11,8 +11,6 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public const string unsupportedIdentifier = "n/a";
-
         public static string deviceUniqueIdentifier
         {
             get
@@ -29,28 +27,6 @@ namespace UnityEngine
             }
         }
 
-        public static string deviceModel { get; set; } = "PC";
-        public static string deviceName { get; set; } = "Player";
-        public static DeviceType deviceType { get; set; } = DeviceType.Desktop;
-        public static string operatingSystem => RuntimeInformation.OSDescription;
-        public static OperatingSystemFamily operatingSystemFamily =>
-            RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? OperatingSystemFamily.Windows :
-            RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? OperatingSystemFamily.MacOSX :
-            RuntimeInformation.IsOSPlatform(OSPlatform.Linux) ? OperatingSystemFamily.Linux : OperatingSystemFamily.Other;
-        public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
-        public static int processorCount => Environment.ProcessorCount;
-        public static string processorType => RuntimeInformation.ProcessArchitecture.ToString();
-        public static int processorFrequency => 0;
-        public static string graphicsDeviceName => "None";
-        public static string graphicsDeviceVendor => "None";
-        public static string graphicsDeviceVersion => "None";
-        public static int graphicsMemorySize => 0;
-        public static int maxTextureSize => 16384;
-        public static float batteryLevel => -1f;
-        public static bool supportsVibration => false;
-        public static bool supportsAccelerometer => false;
-        public static bool supportsGyroscope => false;
-        public static bool supportsLocationService => false;
     }
 
     public struct LayerMask
@@ -62,15 +38,8 @@ namespace UnityEngine
 
         // The layers Unity always has; others are not defined in a scene built by code.
         private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] : "";
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
 
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            foreach (var n in layerNames) { var l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 
     // Editor drawing aids: nothing is drawn.
@@ -80,10 +49,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawRay(Ray r) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
         public static void DrawIcon(Vector3 center, string name) { }
         public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
     }

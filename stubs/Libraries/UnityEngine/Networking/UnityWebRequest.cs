@@ -43,7 +43,6 @@ namespace UnityEngine.Networking
     public sealed class DownloadHandlerFile : DownloadHandler
     {
         private readonly string path;
-        public bool removeFileOnAbort { get; set; }
         public DownloadHandlerFile(string path) { this.path = path; }
         public DownloadHandlerFile(string path, bool append) : this(path) { }
         public override byte[] data => null;
@@ -109,12 +108,8 @@ namespace UnityEngine.Networking
         public UploadHandler uploadHandler { get; set; }
         // Seconds; 0 means no timeout.
         public int timeout { get; set; }
-        public int redirectLimit { get; set; } = 32;
-        public bool useHttpContinue { get; set; } = true;
-        public bool chunkedTransfer { get; set; }
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public bool disposeUploadHandlerOnDispose { get; set; } = true;
-        public bool disposeCertificateHandlerOnDispose { get; set; } = true;
 
         public bool isDone { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
@@ -122,9 +117,6 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         public ulong downloadedBytes { get; private set; }
         public ulong uploadedBytes { get; private set; }
-        public float downloadProgress => isDone ? 1f : (sent ? 0f : -1f);
-        public float uploadProgress => isDone ? 1f : (sent ? 0f : -1f);
-        public bool isModifiable => !sent;
         [Obsolete] public bool isNetworkError => result == Result.ConnectionError || result == Result.DataProcessingError;
         [Obsolete] public bool isHttpError => result == Result.ProtocolError;
 
@@ -133,10 +125,6 @@ namespace UnityEngine.Networking
             if (sent) throw new InvalidOperationException("UnityWebRequest has already been sent; cannot modify headers");
             requestHeaders[name] = value;
         }
-
-        public string GetRequestHeader(string name) => requestHeaders.TryGetValue(name, out var v) ? v : null;
-        public string GetResponseHeader(string name) => responseHeaders != null && responseHeaders.TryGetValue(name, out var v) ? v : null;
-        public Dictionary<string, string> GetResponseHeaders() => responseHeaders == null ? null : new Dictionary<string, string>(responseHeaders);
 
         // --- constructors of common requests ---
 
@@ -163,7 +151,6 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields) =>
             Post(uri, Encoding.UTF8.GetBytes(string.Join("&", formFields.Select(kv => EscapeURL(kv.Key) + "=" + EscapeURL(kv.Value)))), "application/x-www-form-urlencoded");
 
-        public static UnityWebRequest PostWwwForm(string uri, string form) => Post(uri, form);
         public static UnityWebRequest Post(Uri uri, string postData) => Post(uri.AbsoluteUri, postData);
         public static UnityWebRequest Post(Uri uri, string postData, string contentType) => Post(uri.AbsoluteUri, postData, contentType);
 

@@ -86,8 +86,6 @@ namespace UnityEngine.Playables
             Raise(onPaused);
         }
 
-        public void Resume() { if (playing.Contains(this) && state == PlayState.Paused) { state = PlayState.Playing; Raise(onPlayed); } }
-
         public void Stop()
         {
             bool wasRunning = playing.Remove(this);
@@ -97,12 +95,9 @@ namespace UnityEngine.Playables
         }
 
         public void Evaluate() { }
-        public void DeferredEvaluate() { }
-        public void RebuildGraph() { }
 
         public void SetGenericBinding(Object key, Object value) { if (!ReferenceEquals(key, null)) bindings[key] = value; }
         public Object GetGenericBinding(Object key) => !ReferenceEquals(key, null) && bindings.TryGetValue(key, out var v) ? v : null;
-        public void ClearGenericBinding(Object key) { if (!ReferenceEquals(key, null)) bindings.Remove(key); }
 
         private static void AdvanceAll()
         {

@@ -24,14 +24,7 @@ namespace UnityEngine.Timeline
         public override double duration => durationMode == DurationMode.FixedLength ? fixedDuration
             : tracks.Concat(markers != null ? new TrackAsset[] { markers } : Array.Empty<TrackAsset>()).Select(t => t.end).DefaultIfEmpty(0d).Max();
 
-        public int outputTrackCount => tracks.Count;
-        public int rootTrackCount => tracks.Count;
-        public TrackAsset GetOutputTrack(int index) => tracks[index];
-        public TrackAsset GetRootTrack(int index) => tracks[index];
         public IEnumerable<TrackAsset> GetOutputTracks() => tracks.ToArray();
-        public IEnumerable<TrackAsset> GetRootTracks() => tracks.ToArray();
-        public MarkerTrack markerTrack => markers;
-        public void CreateMarkerTrack() { if (markers == null) markers = new MarkerTrack { name = "Markers", timelineAsset = this }; }
 
         public T CreateTrack<T>(string name) where T : TrackAsset, new() => (T)CreateTrack(typeof(T), null, name);
         public T CreateTrack<T>(TrackAsset parent, string name) where T : TrackAsset, new() => (T)CreateTrack(typeof(T), parent, name);
@@ -44,8 +37,6 @@ namespace UnityEngine.Timeline
             tracks.Add(t);
             return t;
         }
-
-        public bool DeleteTrack(TrackAsset track) => tracks.Remove(track);
 
         internal IEnumerable<(TrackAsset track, SignalEmitter emitter)> AllSignalEmitters()
         {
@@ -89,13 +80,7 @@ namespace UnityEngine.Timeline
         public double start => clips.Select(c => c.start).Concat(markerList.Select(m => m.time)).DefaultIfEmpty(0d).Min();
         public double end => clips.Select(c => c.end).Concat(markerList.Select(m => m.time)).DefaultIfEmpty(0d).Max();
         public override double duration => end - start;
-        public IEnumerable<TimelineClip> GetClips() => clips.ToArray();
-        public TimelineClip CreateDefaultClip() { var c = new TimelineClip { parentTrack = this, start = end }; clips.Add(c); return c; }
-        public bool DeleteClip(TimelineClip clip) => clips.Remove(clip);
         public IEnumerable<IMarker> GetMarkers() => markerList.ToArray();
-        public int GetMarkerCount() => markerList.Count;
-        public IMarker GetMarker(int idx) => markerList[idx];
-        public bool DeleteMarker(IMarker marker) => markerList.Remove(marker);
 
         public T CreateMarker<T>(double time) where T : Marker, IMarker => (T)CreateMarker(typeof(T), time);
 
@@ -110,17 +95,9 @@ namespace UnityEngine.Timeline
     }
 
     public class MarkerTrack : TrackAsset { }
-    public class SignalTrack : MarkerTrack { }
-    public class AnimationTrack : TrackAsset { }
-    public class ActivationTrack : TrackAsset { }
-    public class AudioTrack : TrackAsset { }
-    public class ControlTrack : TrackAsset { }
-    public class PlayableTrack : TrackAsset { }
-    public class GroupTrack : TrackAsset { }
 
     public class SignalAsset : ScriptableObject
     {
-        public static event Action<SignalAsset> OnEnableCallback;
     }
 
     public class SignalEmitter : Marker
@@ -137,22 +114,9 @@ namespace UnityEngine.Timeline
         private readonly List<SignalAsset> keys = new List<SignalAsset>();
         private readonly List<UnityEvent> reactions = new List<UnityEvent>();
 
-        public void AddReaction(SignalAsset asset, UnityEvent reaction)
-        {
-            if (keys.Contains(asset) && !ReferenceEquals(asset, null)) throw new ArgumentException("SignalAsset already used.");
-            keys.Add(asset);
-            reactions.Add(reaction ?? new UnityEvent());
-        }
-
-        public int AddEmptyReaction(UnityEvent reaction) { keys.Add(null); reactions.Add(reaction ?? new UnityEvent()); return reactions.Count - 1; }
         public void Remove(SignalAsset asset) { int i = keys.IndexOf(asset); if (i >= 0) { keys.RemoveAt(i); reactions.RemoveAt(i); } }
-        public IEnumerable<SignalAsset> GetRegisteredSignals() => keys.Where(k => !ReferenceEquals(k, null)).ToArray();
         public UnityEvent GetReaction(SignalAsset key) { int i = keys.IndexOf(key); return i >= 0 ? reactions[i] : null; }
         public int Count() => reactions.Count;
-        public void ChangeSignalAtIndex(int idx, SignalAsset newKey) => keys[idx] = newKey;
-        public void RemoveAtIndex(int idx) { keys.RemoveAt(idx); reactions.RemoveAt(idx); }
-        public void ChangeReactionAtIndex(int idx, UnityEvent reaction) => reactions[idx] = reaction;
-        public SignalAsset GetSignalAssetAtIndex(int idx) => keys[idx];
 
         public UnityEvent GetReactionAtIndex(int idx)
         {

@@ -113,15 +113,9 @@ namespace UnityEngine
         public bool overrideSorting { get; set; }
         public int sortingLayerID { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int renderOrder => 0;
         public int targetDisplay { get; set; }
-        public bool pixelPerfect { get; set; }
-        public bool overridePixelPerfect { get; set; }
         public float scaleFactor { get; set; } = 1f;
         public float referencePixelsPerUnit { get; set; } = 100f;
-        public float normalizedSortingGridSize { get; set; } = 0.1f;
-        public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
-        public bool vertexColorAlwaysGammaSpace { get; set; }
 
         public bool isRootCanvas
         {
@@ -147,12 +141,9 @@ namespace UnityEngine
             }
         }
 
-        public int cachedSortingLayerValue => sortingLayerID;
         public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
-        public Vector2 renderingDisplaySize => new Vector2(Screen.width, Screen.height);
 
         public static Material GetDefaultCanvasMaterial() => new Material { name = "Default UI Material" };
-        public static Material GetETC1SupportedCanvasMaterial() => GetDefaultCanvasMaterial();
     }
 
     // CanvasGroup: alpha, interactable and blocksRaycasts apply to the group's children (see Selectable).
@@ -172,16 +163,10 @@ namespace UnityEngine
         private float rendererAlpha = 1f;
         private readonly List<Material> materials = new List<Material>();
 
-        public bool cull { get; set; }
-        public bool cullTransparentMesh { get; set; }
-        public bool hasPopInstruction { get; set; }
         public bool hasMoved => false;
         public bool hasRectClipping { get; private set; }
         public Rect clipRect { get; private set; }
-        public int absoluteDepth => 0;
-        public int relativeDepth => 0;
         public int materialCount { get => materials.Count; set { while (materials.Count < value) materials.Add(null); if (materials.Count > value) materials.RemoveRange(value, materials.Count - value); } }
-        public int popMaterialCount { get; set; }
         // The vertices last given by the graphic's rebuild (the stand-in does not draw them).
         public int VertexCount { get; private set; }
 
@@ -204,13 +189,11 @@ namespace UnityEngine
         public Material GetMaterial() => GetMaterial(0);
         public Material GetMaterial(int index) => index >= 0 && index < materials.Count ? materials[index] : null;
         public void SetTexture(Texture texture) { }
-        public void SetAlphaTexture(Texture texture) { }
         public Mesh Mesh { get; private set; }
         public void SetMesh(Mesh mesh) => Mesh = mesh;
         public void Clear() { VertexCount = 0; Mesh = null; }
         public void EnableRectClipping(Rect rect) { hasRectClipping = true; clipRect = rect; }
         public void DisableRectClipping() { hasRectClipping = false; }
-        public void SetClippingSoftness(Vector2 softness) { }
         internal void SetVertexCount(int n) => VertexCount = n;
     }
 
@@ -264,7 +247,6 @@ namespace UnityEngine
             && local.x >= rect.rect.xMin - offset.x && local.y >= rect.rect.yMin - offset.w && local.x <= rect.rect.xMax + offset.z && local.y <= rect.rect.yMax + offset.y;
 
         public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas) => point;
-        public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas) => rectTransform.rect;
 
         public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
         {

@@ -62,10 +62,6 @@ namespace UnityEngine.UI
 
         public static CanvasUpdateRegistry instance { get { Canvas.EnsureHooked(); return registry; } }
 
-        public static bool IsRebuildingLayout() => registry.rebuildingLayout;
-        public static bool IsRebuildingGraphics() => registry.rebuildingGraphics;
-
-        public static void RegisterCanvasElementForLayoutRebuild(ICanvasElement element) => TryRegisterCanvasElementForLayoutRebuild(element);
         public static bool TryRegisterCanvasElementForLayoutRebuild(ICanvasElement element)
         {
             Canvas.EnsureHooked();
@@ -88,8 +84,6 @@ namespace UnityEngine.UI
             registry.layoutQueue.Remove(element);
             if (registry.graphicSet.Remove(element)) registry.graphicQueue.Remove(element);
         }
-
-        public static void DisableCanvasElementForRebuild(ICanvasElement element) => UnRegisterCanvasElementForRebuild(element);
 
         private static bool Alive(ICanvasElement e) => e != null && !e.IsDestroyed();
 
@@ -181,13 +175,10 @@ namespace UnityEngine.UI
 
         public static Material defaultGraphicMaterial { get; } = new Material { name = "Default UI Material" };
         protected static Mesh workerMesh { get; } = new Mesh();
-        protected static Material s_DefaultUI => defaultGraphicMaterial;
         protected static Texture2D s_WhiteTexture { get; } = new Texture2D(4, 4);
 
         public virtual Color color { get => graphicColor; set { if (graphicColor == value) return; graphicColor = value; SetVerticesDirty(); } }
         public virtual bool raycastTarget { get => raycast; set => raycast = value; }
-        public Vector4 raycastPadding { get; set; }
-        public bool useLegacyMeshGeneration { get; protected set; }
         public int depth => 0;
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas => GetComponentInParent<Canvas>(true);
@@ -237,13 +228,6 @@ namespace UnityEngine.UI
             CanvasUpdateRegistry.RegisterCanvasElementForGraphicRebuild(this);
             onDirtyMaterial?.Invoke();
         }
-
-        public void RegisterDirtyLayoutCallback(UnityAction action) => onDirtyLayout += action;
-        public void UnregisterDirtyLayoutCallback(UnityAction action) => onDirtyLayout -= action;
-        public void RegisterDirtyVerticesCallback(UnityAction action) => onDirtyVertices += action;
-        public void UnregisterDirtyVerticesCallback(UnityAction action) => onDirtyVertices -= action;
-        public void RegisterDirtyMaterialCallback(UnityAction action) => onDirtyMaterial += action;
-        public void UnregisterDirtyMaterialCallback(UnityAction action) => onDirtyMaterial -= action;
 
         protected override void OnEnable() { SetAllDirty(); }
         protected override void OnDisable() { CanvasUpdateRegistry.UnRegisterCanvasElementForRebuild(this); LayoutRebuilder.MarkLayoutForRebuild(rectTransform); }
@@ -295,7 +279,6 @@ namespace UnityEngine.UI
         public virtual bool Raycast(Vector2 sp, Camera eventCamera) => isActiveAndEnabled && raycastTarget;
         public Vector2 PixelAdjustPoint(Vector2 point) => point;
         public Rect GetPixelAdjustedRect() => rectTransform != null ? rectTransform.rect : new Rect();
-        public virtual void OnCullingChanged() { }
 
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha, true);
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha, bool useRGB)
@@ -307,8 +290,6 @@ namespace UnityEngine.UI
         public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) =>
             Fades.Start(canvasRenderer, new Color(1, 1, 1, alpha), duration, ignoreTimeScale, alphaOnly: true, rgbOnly: false);
 
-        // The alpha seen on screen: the colour's, the renderer's (cross-fades) and the canvas groups'.
-        public float VisibleAlpha => color.a * canvasRenderer.GetInheritedAlpha();
     }
 
     public abstract class MaskableGraphic : Graphic, IMaskable, IClippable, IMaterialModifier
@@ -316,17 +297,11 @@ namespace UnityEngine.UI
         [Serializable] public class CullStateChangedEvent : UnityEvent<bool> { }
 
         private CullStateChangedEvent cullStateChanged = new CullStateChangedEvent();
-        public CullStateChangedEvent onCullStateChanged { get => cullStateChanged; set => cullStateChanged = value; }
-        public bool maskable { get; set; } = true;
-        public bool isMaskingGraphic { get; set; }
         protected bool m_ShouldRecalculateStencil = true;
-        protected int m_StencilValue;
 
         public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
-        public virtual void Cull(Rect clipRect, bool validRect) { }
         public virtual void Cullable(Rect clipRect, bool validRect) { }
         public virtual void SetClipRect(Rect clipRect, bool validRect) { if (validRect) canvasRenderer.EnableRectClipping(clipRect); else canvasRenderer.DisableRectClipping(); }
-        public virtual void SetClipSoftness(Vector2 clipSoftness) { }
         public virtual void RecalculateClipping() { }
         public virtual void RecalculateMasking() { m_ShouldRecalculateStencil = true; SetMaterialDirty(); }
     }
@@ -335,11 +310,6 @@ namespace UnityEngine.UI
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-        public enum OriginHorizontal { Left, Right }
-        public enum OriginVertical { Bottom, Top }
-        public enum Origin90 { BottomLeft, TopLeft, TopRight, BottomRight }
-        public enum Origin180 { Bottom, Left, Top, Right }
-        public enum Origin360 { Bottom, Right, Top, Left }
 
         private Sprite imageSprite, imageOverrideSprite;
         private Type imageType;
@@ -350,19 +320,9 @@ namespace UnityEngine.UI
         public Sprite overrideSprite { get => imageOverrideSprite != null ? imageOverrideSprite : sprite; set { imageOverrideSprite = value; SetAllDirty(); } }
         public Type type { get => imageType; set { if (imageType == value) return; imageType = value; SetVerticesDirty(); } }
         public float fillAmount { get => imageFill; set { var v = Mathf.Clamp01(value); if (imageFill == v) return; imageFill = v; SetVerticesDirty(); } }
-        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-        public bool fillClockwise { get; set; } = true;
-        public int fillOrigin { get; set; }
-        public bool fillCenter { get; set; } = true;
-        public bool preserveAspect { get; set; }
-        public bool useSpriteMesh { get; set; }
-        public float pixelsPerUnitMultiplier { get; set; } = 1f;
-        public float alphaHitTestMinimumThreshold { get; set; }
-        public bool hasBorder => overrideSprite != null && (overrideSprite.border.x + overrideSprite.border.y + overrideSprite.border.z + overrideSprite.border.w) > 0f;
         public float pixelsPerUnit => (overrideSprite != null ? overrideSprite.pixelsPerUnit : 100f) / ((canvas != null ? canvas.referencePixelsPerUnit : 100f));
         public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : base.mainTexture;
         public override Material material { get => imageMaterial != null ? imageMaterial : base.material; set { imageMaterial = value; SetMaterialDirty(); } }
-        public static Material defaultETC1GraphicMaterial => defaultGraphicMaterial;
 
         public override void SetNativeSize()
         {
@@ -373,7 +333,6 @@ namespace UnityEngine.UI
             SetAllDirty();
         }
 
-        public void DisableSpriteOptimizations() { }
         public virtual void CalculateLayoutInputHorizontal() { }
         public virtual void CalculateLayoutInputVertical() { }
         public virtual float minWidth => 0;
@@ -384,8 +343,6 @@ namespace UnityEngine.UI
         public virtual float flexibleHeight => -1;
         public virtual int layoutPriority => 0;
         public virtual bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera) => true;
-        public virtual void OnBeforeSerialize() { }
-        public virtual void OnAfterDeserialize() { }
     }
 
     public class RawImage : MaskableGraphic
@@ -416,13 +373,7 @@ namespace UnityEngine.UI
         public int fontSize { get => size; set { size = value; SetAllDirty(); } }
         public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; }
-        public bool alignByGeometry { get; set; }
-        public bool supportRichText { get; set; } = true;
-        public bool resizeTextForBestFit { get; set; }
-        public int resizeTextMinSize { get; set; } = 10;
-        public int resizeTextMaxSize { get; set; } = 40;
         public HorizontalWrapMode horizontalOverflow { get; set; }
-        public VerticalWrapMode verticalOverflow { get; set; }
         public float lineSpacing { get; set; } = 1f;
         public float pixelsPerUnit => 1f;
         public override Texture mainTexture => s_WhiteTexture;
@@ -437,7 +388,6 @@ namespace UnityEngine.UI
         public virtual int layoutPriority => 0;
         public virtual void CalculateLayoutInputHorizontal() { }
         public virtual void CalculateLayoutInputVertical() { }
-        public void FontTextureChanged() => SetAllDirty();
 
         protected override void OnPopulateMesh(VertexHelper vh)
         {
@@ -490,13 +440,8 @@ namespace UnityEngine.UI
         public VertexHelper(Mesh m) { }
 
         public int currentVertCount => verts.Count;
-        public int currentIndexCount => indices.Count;
         public void Clear() { verts.Clear(); indices.Clear(); }
         public void Dispose() { }
-
-        public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = verts[i];
-        public void SetUIVertex(UIVertex vertex, int i) => verts[i] = vertex;
-        public void FillMesh(Mesh mesh) { }
 
         public void AddVert(Vector3 position, Color32 color, Vector4 uv0, Vector4 uv1, Vector4 uv2, Vector4 uv3, Vector3 normal, Vector4 tangent) =>
             verts.Add(new UIVertex { position = position, color = color, uv0 = uv0, uv1 = uv1, uv2 = uv2, uv3 = uv3, normal = normal, tangent = tangent });
@@ -507,20 +452,6 @@ namespace UnityEngine.UI
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0) => AddVert(position, color, (Vector4)uv0);
         public void AddVert(UIVertex v) => verts.Add(v);
         public void AddTriangle(int idx0, int idx1, int idx2) { indices.Add(idx0); indices.Add(idx1); indices.Add(idx2); }
-
-        public void AddUIVertexQuad(UIVertex[] verts)
-        {
-            int start = currentVertCount;
-            foreach (var v in verts) AddVert(v);
-            AddTriangle(start, start + 1, start + 2);
-            AddTriangle(start + 2, start + 3, start);
-        }
-
-        public void AddUIVertexStream(List<UIVertex> verts, List<int> indices)
-        {
-            if (verts != null) this.verts.AddRange(verts);
-            if (indices != null) this.indices.AddRange(indices);
-        }
 
         public void AddUIVertexTriangleStream(List<UIVertex> verts)
         {

@@ -112,7 +112,6 @@ namespace UnityEngine.UI
         public SubmitEvent onSubmit { get => submitted; set => submitted = value; }
         public EndEditEvent onEndEdit { get => ended; set => ended = value; }
         public OnChangeEvent onValueChanged { get => changed; set => changed = value; }
-        [Obsolete] public OnChangeEvent onValueChange { get => changed; set => changed = value; }
         public OnValidateInput onValidateInput { get; set; }
         public int characterLimit { get => limit; set { limit = Math.Max(0, value); UpdateLabel(); } }
         public LineType lineType { get; set; }

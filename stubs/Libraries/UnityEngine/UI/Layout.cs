@@ -193,7 +193,6 @@ namespace UnityEngine.UI
         protected override void OnEnable() { if (!live.Contains(this)) live.Add(this); SetDirty(); }
         protected override void OnDisable() { live.Remove(this); LayoutRebuilder.MarkLayoutForRebuild(rectTransform); }
         protected override void OnRectTransformDimensionsChange() => SetDirty();
-        protected virtual void OnTransformChildrenChanged() => SetDirty();
 
         // The engine tells a group when its children or its size change; the stand-in looks once a frame.
         internal static void MarkChangedGroups()
@@ -389,8 +388,6 @@ namespace UnityEngine.UI
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
         private FitMode h, v;
-        public FitMode horizontalFit { get => h; set { h = value; SetDirty(); } }
-        public FitMode verticalFit { get => v; set { v = value; SetDirty(); } }
 
         private void Fit(int axis)
         {
@@ -413,8 +410,6 @@ namespace UnityEngine.UI
         public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
         private AspectMode mode;
         private float ratio = 1f;
-        public AspectMode aspectMode { get => mode; set { mode = value; SetDirty(); } }
-        public float aspectRatio { get => ratio; set { ratio = value; SetDirty(); } }
 
         public virtual void SetLayoutHorizontal() { }
         public virtual void SetLayoutVertical() { }
@@ -439,8 +434,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool IsComponentValidOnObject() => true;
-        public bool IsAspectModeValid() => true;
         protected void SetDirty() { Apply(); }
         protected override void OnEnable() => SetDirty();
         protected override void OnRectTransformDimensionsChange() => Apply();
@@ -523,10 +516,7 @@ namespace UnityEngine.UI
         public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
         public ScreenMatchMode screenMatchMode { get; set; }
         public float matchWidthOrHeight { get; set; }
-        public Unit physicalUnit { get; set; } = Unit.Points;
-        public float fallbackScreenDPI { get; set; } = 96;
         public float defaultSpriteDPI { get; set; } = 96;
-        public float dynamicPixelsPerUnit { get; set; } = 1;
         protected virtual void Handle() { var c = GetComponent<Canvas>(); if (c != null) UpdateScale(c); }
 
         // The canvas's scale factor for the current screen, as the scaler's mode computes it.
@@ -553,8 +543,6 @@ namespace UnityEngine.UI
     public class GraphicRaycaster : BaseRaycaster
     {
         public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
-        public bool ignoreReversedGraphics { get; set; } = true;
-        public BlockingObjects blockingObjects { get; set; }
         public override Camera eventCamera
         {
             get
@@ -570,9 +558,7 @@ namespace UnityEngine.UI
     {
         private bool showGraphic = true;
         public RectTransform rectTransform => transform as RectTransform;
-        public bool showMaskGraphic { get => showGraphic; set { showGraphic = value; graphic?.SetMaterialDirty(); } }
         public Graphic graphic => GetComponent<Graphic>();
-        public virtual bool MaskEnabled() => IsActive() && graphic != null;
         public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => true;
         public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
     }
@@ -585,7 +571,5 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
         public Rect canvasRect => rectTransform.rect;
         public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => true;
-        public void AddClippable(IClippable clippable) { if (clippable != null) clippables.Add(clippable); }
-        public void RemoveClippable(IClippable clippable) { if (clippable != null) clippables.Remove(clippable); }
     }
 }

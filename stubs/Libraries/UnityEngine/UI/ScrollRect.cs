@@ -29,17 +29,7 @@ namespace UnityEngine.UI
         public float decelerationRate { get; set; } = 0.135f;
         public float scrollSensitivity { get; set; } = 1f;
         public Vector2 velocity { get; set; }
-        public ScrollbarVisibility horizontalScrollbarVisibility { get; set; }
-        public ScrollbarVisibility verticalScrollbarVisibility { get; set; }
-        public float horizontalScrollbarSpacing { get; set; }
-        public float verticalScrollbarSpacing { get; set; }
         public ScrollRectEvent onValueChanged { get => changed; set => changed = value; }
-
-        public Scrollbar horizontalScrollbar
-        {
-            get => hBar;
-            set { hBar?.onValueChanged.RemoveListener(SetHorizontalNormalizedPosition); hBar = value; hBar?.onValueChanged.AddListener(SetHorizontalNormalizedPosition); }
-        }
 
         public Scrollbar verticalScrollbar
         {
@@ -107,8 +97,6 @@ namespace UnityEngine.UI
             if (!vertical) position.y = contentRect.anchoredPosition.y;
             contentRect.anchoredPosition = position;
         }
-
-        public virtual void StopMovement() => velocity = Vector2.zero;
 
         protected override void OnEnable() { if (contentRect != null) prevPosition = contentRect.anchoredPosition; }
 

@@ -61,7 +61,6 @@ namespace UnityEngine.UI
     {
         [Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
         public Mode mode { get; set; }
-        public bool wrapAround { get; set; }
         public Selectable selectOnUp { get; set; }
         public Selectable selectOnDown { get; set; }
         public Selectable selectOnLeft { get; set; }
@@ -77,11 +76,6 @@ namespace UnityEngine.UI
 
         private static readonly List<Selectable> all = new List<Selectable>();
         static Selectable() { EngineLoop.ResetHooks += () => all.Clear(); }
-
-        public static Selectable[] allSelectablesArray => all.ToArray();
-        public static int allSelectableCount => all.Count;
-        public static List<Selectable> allSelectables => all.ToList();
-        public static int AllSelectablesNoAlloc(Selectable[] selectables) { int n = Math.Min(selectables.Length, all.Count); all.CopyTo(0, selectables, 0, n); return n; }
 
         private bool isInteractable = true;
         private Graphic target;
@@ -123,12 +117,8 @@ namespace UnityEngine.UI
         public Transition transition { get => selectableTransition; set { selectableTransition = value; OnSetProperty(); } }
         public ColorBlock colors { get => colorBlock; set { colorBlock = value; OnSetProperty(); } }
         public SpriteState spriteState { get => sprites; set { sprites = value; OnSetProperty(); } }
-        public AnimationTriggers animationTriggers { get => triggers; set => triggers = value ?? new AnimationTriggers(); }
         public Navigation navigation { get => nav; set => nav = value; }
         public Animator animator => GetComponent<Animator>();
-
-        protected bool IsPointerInside => pointerInside;
-        protected bool IsPointerDown => pointerDown;
 
         // Interactable, and no enabled CanvasGroup above (up to one that ignores its parents) forbids it.
         public virtual bool IsInteractable() => isInteractable && GroupsAllowInteraction(transform);
@@ -214,21 +204,12 @@ namespace UnityEngine.UI
             }
         }
 
-        protected bool IsHighlighted() => IsActive() && IsInteractable() && pointerInside && !pointerDown && !hasSelection;
-        protected bool IsPressed() => IsActive() && IsInteractable() && pointerDown;
-
         public virtual void Select()
         {
             var es = EventSystem.current;
             if (es == null || es.alreadySelecting) return;
             es.SetSelectedGameObject(gameObject);
         }
-
-        public virtual Selectable FindSelectable(Vector3 dir) => null;
-        public virtual Selectable FindSelectableOnLeft() => nav.mode == Navigation.Mode.Explicit ? nav.selectOnLeft : null;
-        public virtual Selectable FindSelectableOnRight() => nav.mode == Navigation.Mode.Explicit ? nav.selectOnRight : null;
-        public virtual Selectable FindSelectableOnUp() => nav.mode == Navigation.Mode.Explicit ? nav.selectOnUp : null;
-        public virtual Selectable FindSelectableOnDown() => nav.mode == Navigation.Mode.Explicit ? nav.selectOnDown : null;
 
         public virtual void OnMove(AxisEventData eventData) { }
 
@@ -413,17 +394,6 @@ namespace UnityEngine.UI
         public IEnumerable<Toggle> ActiveToggles() => m_Toggles.Where(t => t != null && t.isOn).ToList();
         public Toggle GetFirstActiveToggle() => ActiveToggles().FirstOrDefault();
 
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = switchOff;
-            switchOff = true;
-            try
-            {
-                foreach (var t in m_Toggles.ToArray())
-                    if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-            }
-            finally { switchOff = old; }
-        }
     }
 
     public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler, ICanvasElement
@@ -436,12 +406,10 @@ namespace UnityEngine.UI
         private SliderEvent changed = new SliderEvent();
         private RectTransform fill, handle;
 
-        public RectTransform fillRect { get => fill; set { fill = value; UpdateVisuals(); } }
         public RectTransform handleRect { get => handle; set { handle = value; UpdateVisuals(); } }
         public Direction direction { get; set; }
         public float minValue { get => min; set { min = value; Set(current); UpdateVisuals(); } }
         public float maxValue { get => max; set { max = value; Set(current); UpdateVisuals(); } }
-        public bool wholeNumbers { get => whole; set { whole = value; Set(current); UpdateVisuals(); } }
         public SliderEvent onValueChanged { get => changed; set => changed = value; }
 
         public virtual float value { get => whole ? Mathf.Round(current) : current; set => Set(value); }
@@ -512,7 +480,6 @@ namespace UnityEngine.UI
         public RectTransform handleRect { get; set; }
         public Direction direction { get; set; }
         public float size { get => barSize; set => barSize = Mathf.Clamp01(value); }
-        public int numberOfSteps { get => steps; set => steps = value; }
         public ScrollEvent onValueChanged { get => changed; set => changed = value; }
 
         public float value
