@@ -59,7 +59,6 @@ namespace Cdm.Authentication.OAuth2
         public bool HasRefreshToken() => !string.IsNullOrEmpty(refreshToken);
         public AuthenticationHeaderValue GetAuthenticationHeader() => new AuthenticationHeaderValue(string.IsNullOrEmpty(tokenType) ? "Bearer" : tokenType, accessToken);
 
-        public static bool IsNullOrExpired(AccessTokenResponse response) => response == null || string.IsNullOrEmpty(response.accessToken) || response.IsExpired();
     }
 
     public abstract class AuthorizationCodeFlow : IDisposable
@@ -220,8 +219,6 @@ namespace Cdm.Authentication.Clients
     {
         [JsonProperty("id")] public string id { get; set; }
         [JsonProperty("name")] public string name { get; set; }
-        [JsonProperty("given_name")] public string givenName { get; set; }
-        [JsonProperty("family_name")] public string familyName { get; set; }
         [JsonProperty("email")] public string email { get; set; }
         [JsonProperty("picture")] public string picture { get; set; }
         [JsonProperty("locale")] public string locale { get; set; }

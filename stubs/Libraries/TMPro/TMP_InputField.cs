@@ -21,8 +21,6 @@ namespace TMPro
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SelectionEvent : UnityEvent<string> { }
-        [Serializable] public class TextSelectionEvent : UnityEvent<string, int, int> { }
-        [Serializable] public class TouchScreenKeyboardEvent : UnityEvent<int> { }
 
         private string content = "";
         private ContentType kind;
@@ -30,47 +28,26 @@ namespace TMPro
         private int limit;
         private TMP_Text label;
         private Graphic placeholderGraphic;
-        private RectTransform viewport;
         private SubmitEvent submitted = new SubmitEvent(), ended = new SubmitEvent();
         private OnChangeEvent changed = new OnChangeEvent();
-        private SelectionEvent selected = new SelectionEvent(), deselected = new SelectionEvent();
-        private TextSelectionEvent textSelection = new TextSelectionEvent(), endTextSelection = new TextSelectionEvent();
-        private TouchScreenKeyboardEvent keyboardStatus = new TouchScreenKeyboardEvent();
+        private SelectionEvent selected = new SelectionEvent();
         private bool focused;
         private string originalText = "";
 
         public TMP_Text textComponent { get => label; set { label = value; UpdateLabel(); } }
         public Graphic placeholder { get => placeholderGraphic; set { placeholderGraphic = value; UpdateLabel(); } }
-        public Scrollbar verticalScrollbar { get; set; }
-        public float scrollSensitivity { get; set; } = 1f;
         public SubmitEvent onSubmit { get => submitted; set => submitted = value; }
         public SubmitEvent onEndEdit { get => ended; set => ended = value; }
         public OnChangeEvent onValueChanged { get => changed; set => changed = value; }
         public SelectionEvent onSelect { get => selected; set => selected = value; }
-        public SelectionEvent onDeselect { get => deselected; set => deselected = value; }
         public OnValidateInput onValidateInput { get; set; }
         public int characterLimit { get => limit; set { limit = Math.Max(0, value); UpdateLabel(); } }
         public LineType lineType { get; set; }
         public InputType inputType { get; set; }
         public bool readOnly { get; set; }
-        public bool richText { get; set; } = true;
-        public bool shouldHideMobileInput { get; set; }
         public bool shouldActivateOnSelect { get; set; } = true;
         public bool restoreOriginalTextOnEscape { get; set; } = true;
         public char asteriskChar { get; set; } = '*';
-        public float caretBlinkRate { get; set; } = 0.85f;
-        public int caretWidth { get; set; } = 1;
-        public bool customCaretColor { get; set; }
-        public Color caretColor { get; set; } = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f);
-        public Color selectionColor { get; set; } = new Color(168f / 255f, 206f / 255f, 1f, 192f / 255f);
-        public TMP_FontAsset fontAsset { get => label?.font; set { if (label != null) label.font = value; } }
-        public float pointSize { get => label != null ? label.fontSize : 0; set { if (label != null) label.fontSize = value; } }
-        public int caretPosition { get; set; }
-        public int selectionAnchorPosition { get; set; }
-        public int selectionFocusPosition { get; set; }
-        public bool isFocused => focused;
-        public bool wasCanceled { get; private set; }
-        public bool multiLine => lineType != LineType.SingleLine;
 
         public ContentType contentType
         {
@@ -98,32 +75,14 @@ namespace TMPro
         public CharacterValidation characterValidation { get => validation; set { validation = value; UpdateLabel(); } }
 
         public string text { get => content; set => SetText(value, true); }
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
-
-        private Func<string, int, char, char> CustomValidator() => onValidateInput == null ? null : (t, i, c) => onValidateInput(t, i, c);
-
-        private InputValidationKind Kind => validation switch
-        {
-            CharacterValidation.Digit => InputValidationKind.Digit,
-            CharacterValidation.Integer => InputValidationKind.Integer,
-            CharacterValidation.Decimal => InputValidationKind.Decimal,
-            CharacterValidation.Alphanumeric => InputValidationKind.Alphanumeric,
-            CharacterValidation.Name => InputValidationKind.Name,
-            CharacterValidation.EmailAddress => InputValidationKind.EmailAddress,
-            _ => InputValidationKind.None,
-        };
 
         protected virtual void SetText(string value, bool sendCallback)
         {
-            var v = InputValidation.Filter(value, Kind, limit, lineType == LineType.SingleLine, CustomValidator());
-            if (v == content) return;
-            content = v;
-            caretPosition = selectionAnchorPosition = selectionFocusPosition = Math.Min(caretPosition, content.Length);
+            if (!InputValidation.Set(ref content, value, validation, limit, lineType == LineType.SingleLine,
+                onValidateInput == null ? null : (t, i, c) => onValidateInput(t, i, c))) return;
             UpdateLabel();
             if (sendCallback) changed.Invoke(content);
         }
-
-        public void ForceLabelUpdate() => UpdateLabel();
 
         private void UpdateLabel()
         {
@@ -139,7 +98,6 @@ namespace TMPro
             if (!IsActive() || !IsInteractable() || focused) return;
             focused = true;
             originalText = content;
-            wasCanceled = false;
         }
 
         public void DeactivateInputField(bool clearSelection = false)
@@ -148,9 +106,6 @@ namespace TMPro
             focused = false;
             ended.Invoke(content);
         }
-
-        public void MoveTextEnd(bool shift) => caretPosition = content.Length;
-        public void MoveTextStart(bool shift) => caretPosition = 0;
 
         // A user's typing: select the field (onSelect), replace the text key by key (each raises
         // onValueChanged), press Enter (onSubmit), and leave (onEndEdit, onDeselect). Returns false when the
@@ -162,18 +117,7 @@ namespace TMPro
             if (es != null && es.currentSelectedGameObject != gameObject) es.SetSelectedGameObject(gameObject);
             else ActivateInputField();
             if (!focused) ActivateInputField();
-            if (!readOnly)
-            {
-                if ((input ?? "").Length == 0) SetText("", true);
-                var typed = "";
-                foreach (var ch in input ?? "")
-                {
-                    typed += ch;
-                    SetText(typed, true);
-                    typed = content;
-                }
-                caretPosition = content.Length;
-            }
+            if (!readOnly) InputValidation.Type(input, () => content, v => SetText(v, true));
             if (submit) submitted.Invoke(content);
             if (es != null && es.currentSelectedGameObject == gameObject) es.SetSelectedGameObject(null);
             DeactivateInputField();
@@ -191,7 +135,6 @@ namespace TMPro
         {
             DeactivateInputField();
             base.OnDeselect(eventData);
-            deselected.Invoke(content);
         }
 
         public virtual void OnPointerClick(PointerEventData eventData) => ActivateInputField();
@@ -199,7 +142,6 @@ namespace TMPro
         public virtual void OnCancel(BaseEventData eventData)
         {
             if (!focused) return;
-            wasCanceled = true;
             if (restoreOriginalTextOnEscape) SetText(originalText, true);
             DeactivateInputField();
         }

@@ -23,18 +23,10 @@ namespace TMPro
         Converted = 65535
     }
 
-    public enum HorizontalAlignmentOptions { Left = 1, Center = 2, Right = 4, Justified = 8, Flush = 16, Geometry = 32 }
-    public enum VerticalAlignmentOptions { Top = 256, Middle = 512, Bottom = 1024, Baseline = 2048, Geometry = 4096, Capline = 8192 }
-
     [Flags]
     public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
-    public enum FontWeight { Thin = 100, ExtraLight = 200, Light = 300, Regular = 400, Medium = 500, SemiBold = 600, Bold = 700, Heavy = 800, Black = 900 }
-    public enum TextOverflowModes { Overflow = 0, Ellipsis = 1, Masking = 2, Truncate = 3, ScrollRect = 4, Page = 5, Linked = 6 }
     public enum TextWrappingModes { NoWrap = 0, Normal = 1, PreserveWhitespace = 2, PreserveWhitespaceNoWrap = 3 }
-    public enum TextureMappingOptions { Character = 0, Line = 1, Paragraph = 2, MatchAspect = 3 }
     public enum TextRenderFlags { DontRender = 0, Render = 255 }
-    public enum TMP_TextElementType { Character, Sprite }
-    public enum VertexSortingOrder { Normal, Reverse }
 
     public class TMP_Asset : ScriptableObject
     {
@@ -43,8 +35,6 @@ namespace TMPro
 
     public class TMP_FontAsset : TMP_Asset
     {
-        public Texture2D atlasTexture { get; set; } = new Texture2D(1, 1);
-        public Font sourceFontFile { get; set; }
         // Every character is available: the stand-in draws none.
         public bool HasCharacter(char character, bool searchFallbacks = false, bool tryAddCharacter = false) => true;
         public bool HasCharacter(int character) => true;
@@ -83,8 +73,6 @@ namespace TMPro
         public void Clear() { characterCount = spaceCount = wordCount = lineCount = pageCount = linkCount = spriteCount = 0; }
     }
 
-    public interface ITextPreprocessor { string PreprocessText(string text); }
-
     public abstract class TMP_Text : MaskableGraphic
     {
         private static readonly Regex Tag = new Regex("<[^<>]*>");
@@ -114,7 +102,6 @@ namespace TMPro
 
         public TMP_FontAsset font { get => fontAsset; set { fontAsset = value; Changed(); } }
         public virtual Material fontSharedMaterial { get => sharedMaterial ?? fontAsset?.material; set => sharedMaterial = value; }
-        public virtual Material[] fontSharedMaterials { get => new[] { fontSharedMaterial }; set { } }
         public float fontSize { get => size; set { if (size == value) return; size = value; Changed(); } }
         public float pixelsPerUnit => 1f;
         public bool enableAutoSizing { get; set; }

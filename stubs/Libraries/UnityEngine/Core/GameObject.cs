@@ -183,8 +183,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             SceneManager.AllLiveRootObjects()
                 .SelectMany(r => r.GetComponentsInChildren<Transform>())

@@ -24,8 +24,6 @@ namespace UnityEngine.EventSystems
         protected virtual void OnCanvasGroupChanged() { }
     }
 
-    public enum MoveDirection { Left, Up, Right, Down, None }
-
     public class BaseEventData
     {
         private readonly EventSystem system;
@@ -85,7 +83,6 @@ namespace UnityEngine.EventSystems
     }
 
     public interface IEventSystemHandler { }
-    public interface IPointerMoveHandler : IEventSystemHandler { void OnPointerMove(PointerEventData eventData); }
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }

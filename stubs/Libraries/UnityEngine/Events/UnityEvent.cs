@@ -12,8 +12,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-    public enum UnityEventCallState { Off = 0, EditorAndRuntime = 1, RuntimeOnly = 2 }
-
     // Listeners added at run time are not serialized, so Instantiate's copy starts with none (as in Unity).
     [Serializable]
     public abstract class UnityEventBase : ICloneableStandIn

@@ -11,7 +11,6 @@ namespace UnityEngine
 {
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
 
     public class Motion : Object { }
 
@@ -75,15 +74,8 @@ namespace UnityEngine
         public float length { get; internal set; }
         public float speed { get; internal set; }
         public float speedMultiplier { get; internal set; }
-        public int tagHash { get; internal set; }
         public bool loop { get; internal set; }
         public bool IsName(string n) => name != null && (n == name || n == "Base Layer." + name);
-    }
-
-    public struct AnimatorClipInfo
-    {
-        public AnimationClip clip { get; internal set; }
-        public float weight { get; internal set; }
     }
 
     public partial class Animator : Behaviour
@@ -304,8 +296,6 @@ namespace UnityEngine
         private void OnDisable() => Stop();
     }
 
-    public enum WeightedMode { None = 0, In = 1, Out = 2, Both = 3 }
-
     [Serializable]
     public struct Keyframe
     {
@@ -400,13 +390,6 @@ namespace UnityEngine
             list.Add(key);
             m_Curve = list.OrderBy(k => k.time).ToArray();
             return Array.FindIndex(m_Curve, k => k.time == key.time);
-        }
-
-        public void RemoveKey(int index)
-        {
-            var list = m_Curve.ToList();
-            list.RemoveAt(index);
-            m_Curve = list.ToArray();
         }
 
         // Sets the key's in and out tangents to the slope between its neighbours (one-sided at the ends).

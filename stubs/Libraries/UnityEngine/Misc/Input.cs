@@ -43,7 +43,6 @@ namespace UnityEngine
         public TouchType type { get; set; }
         public float pressure { get; set; }
         public float maximumPossiblePressure { get; set; }
-        public float radius { get; set; }
     }
 
     public static class Input
@@ -71,7 +70,6 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool touchSupported { get; set; } = true;
         public static Vector3 mousePosition => mouse;
-        public static string inputString => typed;
         public static bool anyKey => held.Count > 0;
         public static int touchCount => currentTouches.Length;
         public static Touch[] touches => (Touch[])currentTouches.Clone();
@@ -85,7 +83,6 @@ namespace UnityEngine
         public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
 
         private static KeyCode KeyFromName(string name)
         {
@@ -148,7 +145,6 @@ namespace UnityEngine
     }
 
     public enum CursorMode { Auto = 0, ForceSoftware = 1 }
-    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
 
     // The cursor keeps what was set, for tests to read back.
     public static class Cursor

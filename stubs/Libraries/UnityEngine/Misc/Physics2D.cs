@@ -10,7 +10,6 @@ namespace UnityEngine
     public enum ForceMode2D { Force = 0, Impulse = 1 }
     public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4, FreezeAll = 7 }
     public enum RigidbodyInterpolation2D { None = 0, Interpolate = 1, Extrapolate = 2 }
-    public enum CollisionDetectionMode2D { Discrete = 0, Continuous = 1 }
 
     public partial class Rigidbody2D : Component
     {
@@ -20,11 +19,9 @@ namespace UnityEngine
         public float drag { get; set; }
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
-        public RigidbodyConstraints2D constraints { get; set; }
         public RigidbodyInterpolation2D interpolation { get; set; }
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
         public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.Euler(0, 0, value); }
-        public bool IsSleeping() => velocity == Vector2.zero && angularVelocity == 0f;
         public void Sleep() { velocity = Vector2.zero; angularVelocity = 0f; }
 
         // Forces change the velocity (an impulse at once; a force as if applied for one fixed step).
@@ -50,7 +47,6 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
         public PhysicsMaterial2D sharedMaterial { get; set; }
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
         public float friction => sharedMaterial?.friction ?? 0.4f;
         public float bounciness => sharedMaterial?.bounciness ?? 0f;
 
@@ -143,12 +139,6 @@ namespace UnityEngine
         public static bool GetIgnoreCollision(Collider2D a, Collider2D b) => a != null && b != null && ignoredPairs.Contains(Pair(a.GetInstanceID(), b.GetInstanceID()));
         public static bool GetIgnoreLayerCollision(int a, int b) => ignoredLayers.Contains(Pair(a, b));
         public static bool Simulate(float step) => true;
-
-        internal static bool Overlapping(Collider2D a, Collider2D b)
-        {
-            if (a == null || b == null || GetIgnoreCollision(a, b) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) return false;
-            return a.bounds.Intersects(b.bounds);
-        }
 
         private static IEnumerable<Collider2D> Candidates(int layerMask) =>
             Object.FindObjectsOfType<Collider2D>().Where(c => c.isActiveAndEnabled && (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger));

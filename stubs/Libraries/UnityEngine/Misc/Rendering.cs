@@ -47,9 +47,6 @@ namespace UnityEngine
         public Bounds localBounds => new Bounds(Vector3.zero, bounds.size);
     }
 
-    public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
-    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
-
     public partial class SpriteRenderer : Renderer
     {
         private Vector2? sizeOverride;

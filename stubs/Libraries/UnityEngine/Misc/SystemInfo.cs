@@ -6,9 +6,6 @@ using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
-    public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
-    public enum OperatingSystemFamily { Other = 0, MacOSX = 1, Windows = 2, Linux = 3 }
-
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier
@@ -38,7 +35,6 @@ namespace UnityEngine
 
         // The layers Unity always has; others are not defined in a scene built by code.
         private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-        public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
 
     }
 

@@ -54,7 +54,6 @@ namespace UnityEngine.Timeline
         public double end => start + duration;
         public string displayName { get; set; } = "";
         public Object asset { get; set; }
-        public TrackAsset parentTrack { get; internal set; }
     }
 
     public interface IMarker

@@ -11,9 +11,6 @@ namespace UnityEngine
 {
     public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
 
-    [Flags]
-    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
-
     public sealed partial class Canvas : Behaviour
     {
         public delegate void WillRenderCanvases();
@@ -143,7 +140,6 @@ namespace UnityEngine
 
         public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
 
-        public static Material GetDefaultCanvasMaterial() => new Material { name = "Default UI Material" };
     }
 
     // CanvasGroup: alpha, interactable and blocksRaycasts apply to the group's children (see Selectable).
@@ -174,16 +170,6 @@ namespace UnityEngine
         public Color GetColor() => rendererColor;
         public void SetAlpha(float alpha) => rendererAlpha = alpha;
         public float GetAlpha() => rendererAlpha;
-        public float GetInheritedAlpha()
-        {
-            float a = rendererAlpha;
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var g = t.GetComponent<CanvasGroup>();
-                if (g != null && g.enabled) { a *= g.alpha; if (g.ignoreParentGroups) break; }
-            }
-            return a;
-        }
         public void SetMaterial(Material material, int index) { materialCount = Math.Max(materialCount, index + 1); materials[index] = material; }
         public void SetMaterial(Material material, Texture texture) => SetMaterial(material, 0);
         public Material GetMaterial() => GetMaterial(0);

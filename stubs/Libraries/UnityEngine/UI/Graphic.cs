@@ -14,7 +14,6 @@ namespace UnityEngine
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
 
     public struct UIVertex
     {
@@ -309,7 +308,6 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic, ILayoutElement, ICanvasRaycastFilter
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
         private Sprite imageSprite, imageOverrideSprite;
         private Type imageType;

@@ -9,8 +9,8 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    // Character validation shared by InputField and TMP_InputField (Unity's rules: ASCII letters for
-    // Alphanumeric and e-mail, any letter for names).
+    // Character validation and typing shared by InputField and TMP_InputField (Unity's rules: ASCII letters
+    // for Alphanumeric and e-mail, any letter for names).
     public enum InputValidationKind { None, Integer, Decimal, Alphanumeric, Name, EmailAddress, Digit }
 
     public static class InputValidation
@@ -70,6 +70,31 @@ namespace UnityEngine.UI
             return sb.ToString();
         }
 
+        // Sets content to value as the field would hold it (validation is the field's own enum, matched to
+        // InputValidationKind by name; others validate nothing); true when it changed.
+        internal static bool Set(ref string content, string value, Enum validation, int characterLimit, bool singleLine, Func<string, int, char, char> custom)
+        {
+            Enum.TryParse(validation.ToString(), out InputValidationKind kind);
+            var v = Filter(value, kind, characterLimit, singleLine, custom);
+            if (v == content) return false;
+            content = v;
+            return true;
+        }
+
+        // A user's keys: the field's text is replaced one character at a time through set (each change is
+        // validated and raises onValueChanged); an empty input clears it.
+        internal static void Type(string input, Func<string> current, Action<string> set)
+        {
+            if ((input ?? "").Length == 0) set("");
+            var typed = "";
+            foreach (var ch in input ?? "")
+            {
+                typed += ch;
+                set(typed);
+                typed = current();
+            }
+        }
+
         // Whether a real tap could reach the object: active, and no enabled CanvasGroup above blocks raycasts.
         public static bool Reachable(GameObject go)
         {
@@ -117,20 +142,8 @@ namespace UnityEngine.UI
         public LineType lineType { get; set; }
         public InputType inputType { get; set; }
         public bool readOnly { get; set; }
-        public bool shouldHideMobileInput { get; set; }
         public bool shouldActivateOnSelect { get; set; } = true;
         public char asteriskChar { get; set; } = '*';
-        public float caretBlinkRate { get; set; } = 0.85f;
-        public int caretWidth { get; set; } = 1;
-        public bool customCaretColor { get; set; }
-        public Color caretColor { get; set; } = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f);
-        public Color selectionColor { get; set; } = new Color(168f / 255f, 206f / 255f, 1f, 192f / 255f);
-        public int caretPosition { get; set; }
-        public int selectionAnchorPosition { get; set; }
-        public int selectionFocusPosition { get; set; }
-        public bool isFocused => focused;
-        public bool wasCanceled { get; private set; }
-        public bool multiLine => lineType != LineType.SingleLine;
 
         public ContentType contentType
         {
@@ -157,30 +170,14 @@ namespace UnityEngine.UI
         public CharacterValidation characterValidation { get => validation; set { validation = value; UpdateLabel(); } }
 
         public string text { get => content; set => SetText(value, true); }
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
-
-        private InputValidationKind Kind => validation switch
-        {
-            CharacterValidation.Integer => InputValidationKind.Integer,
-            CharacterValidation.Decimal => InputValidationKind.Decimal,
-            CharacterValidation.Alphanumeric => InputValidationKind.Alphanumeric,
-            CharacterValidation.Name => InputValidationKind.Name,
-            CharacterValidation.EmailAddress => InputValidationKind.EmailAddress,
-            _ => InputValidationKind.None,
-        };
 
         protected virtual void SetText(string value, bool sendCallback)
         {
-            var v = InputValidation.Filter(value, Kind, limit, lineType == LineType.SingleLine,
-                onValidateInput == null ? null : (t, i, c) => onValidateInput(t, i, c));
-            if (v == content) return;
-            content = v;
-            caretPosition = selectionAnchorPosition = selectionFocusPosition = Math.Min(caretPosition, content.Length);
+            if (!InputValidation.Set(ref content, value, validation, limit, lineType == LineType.SingleLine,
+                onValidateInput == null ? null : (t, i, c) => onValidateInput(t, i, c))) return;
             UpdateLabel();
             if (sendCallback) changed.Invoke(content);
         }
-
-        public void ForceLabelUpdate() => UpdateLabel();
 
         private void UpdateLabel()
         {
@@ -200,9 +197,6 @@ namespace UnityEngine.UI
             ended.Invoke(content);
         }
 
-        public void MoveTextEnd(bool shift) => caretPosition = content.Length;
-        public void MoveTextStart(bool shift) => caretPosition = 0;
-
         // A user's typing: focus, replace the text char by char (each key raises onValueChanged), then leave
         // the field with Enter (onEndEdit, then onSubmit). Returns false when the field can't take input.
         public bool SimulateTyping(string input, bool submit = true)
@@ -210,18 +204,7 @@ namespace UnityEngine.UI
             if (!IsActive() || !IsInteractable() || !InputValidation.Reachable(gameObject)) return false;
             Select();
             ActivateInputField();
-            if (!readOnly)
-            {
-                var typed = "";
-                if ((input ?? "").Length == 0) SetText("", true);
-                foreach (var ch in input ?? "")
-                {
-                    typed += ch;
-                    SetText(typed, true);
-                    typed = content;
-                }
-                caretPosition = content.Length;
-            }
+            if (!readOnly) InputValidation.Type(input, () => content, v => SetText(v, true));
             DeactivateInputField();
             if (submit) submitted.Invoke(content);
             if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject) EventSystem.current.SetSelectedGameObject(null);

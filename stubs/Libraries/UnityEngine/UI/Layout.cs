@@ -542,7 +542,6 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
         public override Camera eventCamera
         {
             get
@@ -567,7 +566,6 @@ namespace UnityEngine.UI
     {
         private readonly HashSet<IClippable> clippables = new HashSet<IClippable>();
         public Vector4 padding { get; set; }
-        public Vector2Int softness { get; set; }
         public RectTransform rectTransform => transform as RectTransform;
         public Rect canvasRect => rectTransform.rect;
         public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => true;
