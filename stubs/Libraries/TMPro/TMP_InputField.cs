@@ -72,8 +72,6 @@ namespace TMPro
             }
         }
 
-        public CharacterValidation characterValidation { get => validation; set { validation = value; UpdateLabel(); } }
-
         public string text { get => content; set => SetText(value, true); }
 
         protected virtual void SetText(string value, bool sendCallback)
@@ -193,19 +191,12 @@ namespace TMPro
         private DropdownEvent changed = new DropdownEvent();
         private int current;
         private bool expanded;
-        private TMP_Text caption, item;
-        private Image captionImg, itemImg;
         private Graphic placeholderGraphic;
 
         public RectTransform template { get; set; }
-        public TMP_Text captionText { get => caption; set { caption = value; RefreshShownValue(); } }
-        public Image captionImage { get => captionImg; set { captionImg = value; RefreshShownValue(); } }
         public Graphic placeholder { get => placeholderGraphic; set { placeholderGraphic = value; RefreshShownValue(); } }
-        public TMP_Text itemText { get => item; set => item = value; }
-        public Image itemImage { get => itemImg; set => itemImg = value; }
         public List<OptionData> options { get => list.options; set { list.options = value ?? new List<OptionData>(); RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => changed; set => changed = value; }
-        public float alphaFadeSpeed { get; set; } = 0.15f;
         public bool IsExpanded => expanded;
 
         public int value { get => current; set => Set(value, true); }
@@ -221,9 +212,6 @@ namespace TMPro
 
         public void RefreshShownValue()
         {
-            var data = current >= 0 && current < options.Count ? options[current] : null;
-            if (caption != null) caption.text = data?.text ?? "";
-            if (captionImg != null) { captionImg.sprite = data?.image; captionImg.enabled = data?.image != null; }
             if (placeholderGraphic != null) placeholderGraphic.enabled = options.Count == 0 || current == -1;
         }
 

@@ -33,16 +33,7 @@ namespace TMPro
         public Material material { get; set; }
     }
 
-    public class TMP_FontAsset : TMP_Asset
-    {
-        // Every character is available: the stand-in draws none.
-        public bool HasCharacter(char character, bool searchFallbacks = false, bool tryAddCharacter = false) => true;
-        public bool HasCharacter(int character) => true;
-        public bool HasCharacters(string text) => true;
-        public bool HasCharacters(string text, out List<char> missingCharacters) { missingCharacters = new List<char>(); return true; }
-        public bool TryAddCharacters(string characters) => true;
-        public bool TryAddCharacters(string characters, out string missingCharacters) { missingCharacters = ""; return true; }
-    }
+    public class TMP_FontAsset : TMP_Asset { }
 
     public struct TMP_CharacterInfo
     {
@@ -82,7 +73,6 @@ namespace TMPro
         private TMP_FontAsset fontAsset;
         private TMP_TextInfo info;
         private bool infoDirty = true;
-        private Material sharedMaterial;
 
         public event Action<TMP_TextInfo> OnPreRenderText;
 
@@ -101,7 +91,6 @@ namespace TMPro
         }
 
         public TMP_FontAsset font { get => fontAsset; set { fontAsset = value; Changed(); } }
-        public virtual Material fontSharedMaterial { get => sharedMaterial ?? fontAsset?.material; set => sharedMaterial = value; }
         public float fontSize { get => size; set { if (size == value) return; size = value; Changed(); } }
         public float pixelsPerUnit => 1f;
         public bool enableAutoSizing { get; set; }
@@ -145,12 +134,6 @@ namespace TMPro
         public float renderedHeight => preferredHeight;
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(renderedWidth, renderedHeight, 0));
 
-        public Vector2 GetPreferredValues() => new Vector2(preferredWidth, preferredHeight);
-        public Vector2 GetPreferredValues(float width, float height) =>
-            new Vector2(TextSize.Width(GetParsedText(), fontSize), TextSize.Height(GetParsedText(), fontSize, 1f + lineSpacing / 100f, enableWordWrapping ? width : 0));
-        public Vector2 GetPreferredValues(string text) => new Vector2(TextSize.Width(Tag.Replace(text ?? "", ""), fontSize), TextSize.Height(Tag.Replace(text ?? "", ""), fontSize, 1f, 0));
-        public Vector2 GetPreferredValues(string text, float width, float height) =>
-            new Vector2(TextSize.Width(Tag.Replace(text ?? "", ""), fontSize), TextSize.Height(Tag.Replace(text ?? "", ""), fontSize, 1f, enableWordWrapping ? width : 0));
         public Vector2 GetRenderedValues() => new Vector2(renderedWidth, renderedHeight);
         public Vector2 GetRenderedValues(bool onlyVisibleCharacters) => GetRenderedValues();
 
@@ -159,8 +142,6 @@ namespace TMPro
         public void SetText(StringBuilder sourceText) => text = sourceText?.ToString();
         public void SetText(char[] sourceText) => text = sourceText == null ? "" : new string(sourceText);
         public void SetText(char[] sourceText, int start, int length) => text = sourceText == null ? "" : new string(sourceText, start, length);
-        public void SetCharArray(char[] sourceText) => SetText(sourceText);
-        public void SetCharArray(char[] sourceText, int start, int length) => SetText(sourceText, start, length);
         public void SetText(string sourceText, float arg0) => text = Format(sourceText, arg0);
         public void SetText(string sourceText, float arg0, float arg1) => text = Format(sourceText, arg0, arg1);
         public void SetText(string sourceText, float arg0, float arg1, float arg2) => text = Format(sourceText, arg0, arg1, arg2);
@@ -188,8 +169,6 @@ namespace TMPro
         }
 
         public void UpdateGeometry(Mesh mesh, int index) { }
-        public void ClearMesh() { }
-        public void ClearMesh(bool uploadGeometry) { }
 
         // Characters and lines of the parsed text, placed with the plain metrics (wrapped to the rectangle).
         private void BuildTextInfo()
@@ -260,6 +239,5 @@ namespace TMPro
     public class TextMeshPro : TMP_Text
     {
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
     }
 }

@@ -100,12 +100,6 @@ namespace UniRx
         public IObservable<CollectionMoveEvent<T>> ObserveMove() => Observe(ref move);
         public IObservable<Unit> ObserveReset() => Observe(ref reset);
 
-        public IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false)
-        {
-            var changes = Observe(ref countChanged);
-            return notifyCurrentCount ? Observable.Defer(() => changes.StartWith(Count)) : changes;
-        }
-
         private IObservable<TEvent> Observe<TEvent>(ref Subject<TEvent> subject)
         {
             if (disposed) return Observable.Empty<TEvent>();

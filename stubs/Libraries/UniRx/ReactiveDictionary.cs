@@ -117,12 +117,6 @@ namespace UniRx
         public IObservable<DictionaryReplaceEvent<TKey, TValue>> ObserveReplace() => Observe(ref replace);
         public IObservable<Unit> ObserveReset() => Observe(ref reset);
 
-        public IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false)
-        {
-            var changes = Observe(ref countChanged);
-            return notifyCurrentCount ? Observable.Defer(() => changes.StartWith(Count)) : changes;
-        }
-
         private IObservable<TEvent> Observe<TEvent>(ref Subject<TEvent> subject)
         {
             if (disposed) return Observable.Empty<TEvent>();

@@ -96,9 +96,6 @@ namespace Zenject
             }
         }
 
-        public bool HasBinding<TContract>() => HasBindingId(typeof(TContract), null);
-        public bool HasBinding(Type contract) => HasBindingId(contract, null);
-
         public bool HasBindingId(Type contract, object id)
         {
             for (var c = this; c != null; c = c.parent)

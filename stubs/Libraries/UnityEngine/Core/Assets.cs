@@ -100,7 +100,6 @@ namespace UnityEngine
         public float GetFloat(string name) => props.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void SetInt(string name, int v) => props[name] = v;
         public int GetInt(string name) => props.TryGetValue(name, out var v) && v is int i ? i : 0;
-        public void SetTexture(string name, Texture t) => props[name] = t;
     }
 
     public partial class Font : Object { }

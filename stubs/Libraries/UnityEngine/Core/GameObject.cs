@@ -183,11 +183,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            SceneManager.AllLiveRootObjects()
-                .SelectMany(r => r.GetComponentsInChildren<Transform>())
-                .Select(t => t.gameObject).Where(g => g.tag == tag).ToArray();
-
         internal void MoveToScene(Scene target)
         {
             if (transform.parent != null) transform.SetParent(null);

@@ -200,9 +200,6 @@ namespace UnityEngine
             return StartCoroutine((System.Collections.IEnumerator)m.Invoke(this, null));
         }
 
-        public void StopCoroutine(Coroutine routine) => Coroutines.Stop(routine);
-        public void StopCoroutine(System.Collections.IEnumerator routine) => Coroutines.Stop(this, routine);
-
         public void Invoke(string methodName, float time) =>
             EngineLoop.Schedule(time, () => { if (this) GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null); });
 

@@ -196,7 +196,6 @@ namespace UnityEngine.EventSystems
         public GameObject currentSelectedGameObject => selected != null ? selected : null;
         public GameObject lastSelectedGameObject { get; private set; }
         public bool alreadySelecting => selecting;
-        public bool isFocused => true;
 
         protected override void OnEnable() { systems.Remove(this); systems.Add(this); }
         protected override void OnDisable() { systems.Remove(this); }
@@ -225,8 +224,6 @@ namespace UnityEngine.EventSystems
         }
 
         // No pointer device: nothing is under a pointer.
-        public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
         public override string ToString() => "EventSystem selected=" + currentSelectedGameObject?.name;
     }
@@ -234,13 +231,11 @@ namespace UnityEngine.EventSystems
     public abstract class BaseInputModule : UIBehaviour
     {
         public BaseInput input { get; } = new BaseInput();
-        public virtual bool IsPointerOverGameObject(int pointerId) => false;
     }
 
     public class BaseInput : UIBehaviour
     {
         public virtual Vector2 mousePosition => Vector2.zero;
-        public virtual bool touchSupported => false;
         public virtual int touchCount => 0;
     }
 

@@ -19,11 +19,9 @@ namespace UnityEngine
         private float curvesLength = -1f;
         // A clip whose curves are not set (a blank one, as scene data makes) lasts one second.
         public float length => curvesLength >= 0f ? curvesLength : 1f;
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; }
         public bool empty => curvesLength < 0f;
-        public Bounds localBounds { get; set; }
 
     }
 
@@ -141,8 +139,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(name, value);
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => values.TryGetValue(id, out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) => values[Key(name)] = value;
-        public void SetInteger(int id, int value) => values[id] = value;
         public int GetInteger(string name) => GetInteger(StringToHash(name));
         public int GetInteger(int id) => values.TryGetValue(id, out var v) && v is int i ? i : 0;
 
@@ -152,13 +148,6 @@ namespace UnityEngine
         public void Play(int stateNameHash) => Play(stateNameHash, -1, float.NegativeInfinity);
         public void Play(int stateNameHash, int layer) => Play(stateNameHash, layer, float.NegativeInfinity);
         public void Play(int stateNameHash, int layer, float normalizedTime) => Enter(null, stateNameHash, normalizedTime);
-        public void CrossFade(string stateName, float normalizedTransitionDuration) => Play(stateName);
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) => Play(stateName, layer);
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) => Play(stateName, layer, normalizedTimeOffset);
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration) => Play(stateHashName);
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer) => Play(stateHashName, layer);
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) => Play(stateName);
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer) => Play(stateName, layer);
 
         public void Update(float deltaTime) { enteredClock -= deltaTime; Advance(); }
 
@@ -252,8 +241,6 @@ namespace UnityEngine
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
 
-        public void RemoveClip(string clipName) => clips.Remove(clipName);
-        public void RemoveClip(AnimationClip clip) { foreach (var k in clips.Where(kv => kv.Value == clip).Select(kv => kv.Key).ToList()) clips.Remove(k); }
         public AnimationClip GetClip(string name) => clips.TryGetValue(name, out var c) ? c : (clip != null && clip.name == name ? clip : null);
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => clips.Values.GetEnumerator();
 
@@ -286,8 +273,6 @@ namespace UnityEngine
             return true;
         }
 
-        public void CrossFade(string animation) => Play(animation);
-        public void CrossFade(string animation, float fadeLength) => Play(animation);
         public void Stop() => playingName = null;
         public void Stop(string name) { if (IsPlaying(name)) playingName = null; }
         public void Sample() { }

@@ -38,11 +38,9 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
         public float depth { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture { get; set; }
-        public int targetDisplay { get; set; }
 
         public Rect pixelRect => new Rect(rect.x * ScreenW, rect.y * ScreenH, PixelSize.x, PixelSize.y);
         public float aspect { get => aspectOverride ?? (PixelSize.y > 0 ? PixelSize.x / PixelSize.y : 1f); set => aspectOverride = value; }

@@ -3,7 +3,6 @@
 // at the start of the next frame (GetKeyDown/GetMouseButtonDown/touches hold for exactly that frame).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -49,26 +48,21 @@ namespace UnityEngine
     {
         // State seen by the game during the current frame.
         private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        private static Touch[] currentTouches = Array.Empty<Touch>();
-        private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        private static readonly Touch[] currentTouches = Array.Empty<Touch>();
         private static Vector3 mouse;
-        private static string typed = "";
 
         // What the simulation queued for the next frame.
         private static readonly List<(KeyCode key, bool press)> pendingKeys = new List<(KeyCode, bool)>();
-        private static readonly List<Touch> pendingTouches = new List<Touch>();
         private static Vector3? pendingMouse;
-        private static string pendingText = "";
 
         static Input()
         {
             EngineLoop.EarlyUpdate += BeginFrame;
-            EngineLoop.BusySources.Add(() => pendingKeys.Count > 0 || pendingTouches.Count > 0 || pendingMouse.HasValue || pendingText.Length > 0);
+            EngineLoop.BusySources.Add(() => pendingKeys.Count > 0 || pendingMouse.HasValue);
             EngineLoop.ResetHooks += Reset;
         }
 
         public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get; set; } = true;
         public static Vector3 mousePosition => mouse;
         public static bool anyKey => held.Count > 0;
         public static int touchCount => currentTouches.Length;
@@ -103,11 +97,6 @@ namespace UnityEngine
         public static void SimulateMouseButtonDown(int button, Vector2 position) { pendingMouse = position; SimulateKeyDown(KeyCode.Mouse0 + button); }
         public static void SimulateMouseButtonUp(int button) => SimulateKeyUp(KeyCode.Mouse0 + button);
 
-        // Touches present during the next frame (one frame each; send Moved/Stationary again to keep a finger down).
-        public static void SimulateTouch(int fingerId, Vector2 position, TouchPhase phase) =>
-            pendingTouches.Add(new Touch { fingerId = fingerId, position = position, rawPosition = position, phase = phase, tapCount = 1, pressure = 1f, maximumPossiblePressure = 1f });
-        public static void SimulateTouch(Touch touch) => pendingTouches.Add(touch);
-
         // Runs at the start of each frame: applies what was queued, one key transition per key per frame.
         private static void BeginFrame()
         {
@@ -124,22 +113,12 @@ namespace UnityEngine
             pendingKeys.Clear();
             pendingKeys.AddRange(later);
             if (pendingMouse.HasValue) { mouse = pendingMouse.Value; pendingMouse = null; }
-            typed = pendingText; pendingText = "";
-            var previous = currentTouches;
-            currentTouches = pendingTouches.Select(t =>
-            {
-                var before = previous.FirstOrDefault(p => p.fingerId == t.fingerId);
-                if (previous.Any(p => p.fingerId == t.fingerId) && t.deltaPosition == Vector2.zero) t.deltaPosition = t.position - before.position;
-                t.deltaTime = Time.deltaTime;
-                return t;
-            }).ToArray();
-            pendingTouches.Clear();
         }
 
         private static void Reset()
         {
-            held.Clear(); down.Clear(); up.Clear(); axes.Clear(); pendingKeys.Clear(); pendingTouches.Clear();
-            currentTouches = Array.Empty<Touch>(); pendingMouse = null; mouse = Vector3.zero; typed = ""; pendingText = "";
+            held.Clear(); down.Clear(); up.Clear(); pendingKeys.Clear();
+            pendingMouse = null; mouse = Vector3.zero;
             multiTouchEnabled = true;
         }
     }

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
     public enum ForceMode2D { Force = 0, Impulse = 1 }
-    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4, FreezeAll = 7 }
     public enum RigidbodyInterpolation2D { None = 0, Interpolate = 1, Extrapolate = 2 }
 
     public partial class Rigidbody2D : Component
@@ -136,8 +135,6 @@ namespace UnityEngine
             if (ignore) ignoredPairs.Add(p); else ignoredPairs.Remove(p);
         }
 
-        public static bool GetIgnoreCollision(Collider2D a, Collider2D b) => a != null && b != null && ignoredPairs.Contains(Pair(a.GetInstanceID(), b.GetInstanceID()));
-        public static bool GetIgnoreLayerCollision(int a, int b) => ignoredLayers.Contains(Pair(a, b));
         public static bool Simulate(float step) => true;
 
         private static IEnumerable<Collider2D> Candidates(int layerMask) =>

@@ -15,8 +15,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
 
         public Material sharedMaterial { get => sharedMaterials.FirstOrDefault(); set => sharedMaterials = new[] { value }; }
 
@@ -44,7 +42,6 @@ namespace UnityEngine
         }
 
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-        public Bounds localBounds => new Bounds(Vector3.zero, bounds.size);
     }
 
     public partial class SpriteRenderer : Renderer
@@ -74,14 +71,8 @@ namespace UnityEngine
     public partial class LineRenderer : Renderer
     {
         private Vector3[] points = Array.Empty<Vector3>();
-        public int positionCount { get => points.Length; set => Array.Resize(ref points, Math.Max(0, value)); }
         public bool useWorldSpace { get; set; } = true;
         public bool loop { get; set; }
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
         public LineAlignment alignment { get; set; }
         public void SetPosition(int index, Vector3 position) => points[index] = position;
 
@@ -100,13 +91,7 @@ namespace UnityEngine
     public partial class TrailRenderer : Renderer
     {
         public float time { get; set; } = 5f;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
         public bool emitting { get; set; } = true;
-        public int positionCount => 0;
         public void Clear() { }
     }
 
@@ -154,7 +139,6 @@ namespace UnityEngine
             public bool playOnAwake { get => ps.playOnAwakeValue; set => ps.playOnAwakeValue = value; }
             public MinMaxCurve startLifetime { get => ps.lifetime; set => ps.lifetime = value; }
             public MinMaxCurve startRotation { get => ps.startRotationValue; set => ps.startRotationValue = value; }
-            public MinMaxGradient startColor { get => ps.startColorValue; set => ps.startColorValue = value; }
             public float simulationSpeed { get => ps.simSpeed; set => ps.simSpeed = value; }
         }
 
@@ -171,11 +155,7 @@ namespace UnityEngine
         private MinMaxCurve lifetime = 5f, delay = 0f, startSpeedValue = 5f, startSizeValue = 1f, startRotationValue = 0f, gravity = 0f, rate = 10f;
         private MinMaxGradient startColorValue = Color.white;
         private float simSpeed = 1f;
-        private int maxParticlesValue = 1000;
-        private bool prewarmValue, unscaled, emissionEnabled = true;
-        private ParticleSystemSimulationSpace space;
-        private ParticleSystemScalingMode scaling = ParticleSystemScalingMode.Local;
-        private ParticleSystemStopAction stopActionValue;
+        private bool emissionEnabled = true;
 
         // Playback: times are in this system's clock (virtual time times simulationSpeed).
         private bool playing, paused;
@@ -185,7 +165,7 @@ namespace UnityEngine
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
 
-        private float Clock => paused ? pausedAtClock : (unscaled ? Time.unscaledTime : Time.time) * simSpeed + clockShift;
+        private float Clock => paused ? pausedAtClock : Time.time * simSpeed + clockShift;
         private float clockShift;
         private float EmissionStart => startClock + delay.Max;
         private float EmissionEnd => !float.IsNaN(stoppedAtClock) ? stoppedAtClock : looping ? float.PositiveInfinity : EmissionStart + duration;
@@ -209,12 +189,11 @@ namespace UnityEngine
 
         private void PlaySelf()
         {
-            if (paused) { clockShift += pausedAtClock - ((unscaled ? Time.unscaledTime : Time.time) * simSpeed + clockShift); paused = false; return; }
+            if (paused) { clockShift += pausedAtClock - (Time.time * simSpeed + clockShift); paused = false; return; }
             if (isPlaying) return;
             playing = true;
             stoppedAtClock = float.NaN;
             startClock = Clock;
-            if (prewarmValue && looping) startClock -= duration;
         }
 
         public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);

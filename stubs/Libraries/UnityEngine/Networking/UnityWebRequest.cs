@@ -39,25 +39,6 @@ namespace UnityEngine.Networking
         public static string GetContent(UnityWebRequest www) => www.downloadHandler?.text;
     }
 
-    // Writes the body to a file (the folder is created); data/text are not kept, as in Unity.
-    public sealed class DownloadHandlerFile : DownloadHandler
-    {
-        private readonly string path;
-        public DownloadHandlerFile(string path) { this.path = path; }
-        public DownloadHandlerFile(string path, bool append) : this(path) { }
-        public override byte[] data => null;
-        public override string text => null;
-
-        internal override void ReceiveOffMainThread(byte[] bytes)
-        {
-            var dir = Path.GetDirectoryName(Path.GetFullPath(path));
-            if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
-            File.WriteAllBytes(path, bytes);
-        }
-
-        internal override void Receive(byte[] bytes) => base.Receive(Array.Empty<byte>());
-    }
-
     public abstract class UploadHandler : IDisposable
     {
         public byte[] data { get; protected set; }

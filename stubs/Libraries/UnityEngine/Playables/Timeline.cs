@@ -14,15 +14,13 @@ namespace UnityEngine.Timeline
         public enum DurationMode { BasedOnClips = 0, FixedLength = 1 }
 
         private readonly List<TrackAsset> tracks = new List<TrackAsset>();
-        private MarkerTrack markers;
 
         public DurationMode durationMode { get; set; }
         public double fixedDuration { get; set; }
-        public double frameRate { get; set; } = 60d;
 
         // FixedLength: fixedDuration; BasedOnClips: the end of the last clip or marker.
         public override double duration => durationMode == DurationMode.FixedLength ? fixedDuration
-            : tracks.Concat(markers != null ? new TrackAsset[] { markers } : Array.Empty<TrackAsset>()).Select(t => t.end).DefaultIfEmpty(0d).Max();
+            : tracks.Select(t => t.end).DefaultIfEmpty(0d).Max();
 
         public IEnumerable<TrackAsset> GetOutputTracks() => tracks.ToArray();
 
@@ -42,8 +40,6 @@ namespace UnityEngine.Timeline
         {
             foreach (var t in tracks)
                 foreach (var m in t.GetMarkers().OfType<SignalEmitter>()) yield return (t, m);
-            if (markers != null)
-                foreach (var m in markers.GetMarkers().OfType<SignalEmitter>()) yield return (null, m);
         }
     }
 

@@ -108,9 +108,6 @@ namespace UnityEngine
         public float planeDistance { get; set; } = 100f;
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int targetDisplay { get; set; }
         public float scaleFactor { get; set; } = 1f;
         public float referencePixelsPerUnit { get; set; } = 100f;
 
@@ -174,7 +171,6 @@ namespace UnityEngine
         public void SetMaterial(Material material, Texture texture) => SetMaterial(material, 0);
         public Material GetMaterial() => GetMaterial(0);
         public Material GetMaterial(int index) => index >= 0 && index < materials.Count ? materials[index] : null;
-        public void SetTexture(Texture texture) { }
         public Mesh Mesh { get; private set; }
         public void SetMesh(Mesh mesh) => Mesh = mesh;
         public void Clear() { VertexCount = 0; Mesh = null; }
@@ -231,8 +227,6 @@ namespace UnityEngine
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam, Vector4 offset) =>
             ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local)
             && local.x >= rect.rect.xMin - offset.x && local.y >= rect.rect.yMin - offset.w && local.x <= rect.rect.xMax + offset.z && local.y <= rect.rect.yMax + offset.y;
-
-        public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas) => point;
 
         public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
         {

@@ -170,7 +170,6 @@ namespace UnityEngine.UI
         private Material customMaterial;
         private CanvasRenderer rendererCache;
         private bool verticesDirty = true, materialDirty = true;
-        private UnityAction onDirtyLayout, onDirtyVertices, onDirtyMaterial;
 
         public static Material defaultGraphicMaterial { get; } = new Material { name = "Default UI Material" };
         protected static Mesh workerMesh { get; } = new Mesh();
@@ -209,7 +208,6 @@ namespace UnityEngine.UI
         {
             if (!IsActive()) return;
             LayoutRebuilder.MarkLayoutForRebuild(rectTransform);
-            onDirtyLayout?.Invoke();
         }
 
         public virtual void SetVerticesDirty()
@@ -217,7 +215,6 @@ namespace UnityEngine.UI
             verticesDirty = true;
             if (!IsActive()) return;
             CanvasUpdateRegistry.RegisterCanvasElementForGraphicRebuild(this);
-            onDirtyVertices?.Invoke();
         }
 
         public virtual void SetMaterialDirty()
@@ -225,7 +222,6 @@ namespace UnityEngine.UI
             materialDirty = true;
             if (!IsActive()) return;
             CanvasUpdateRegistry.RegisterCanvasElementForGraphicRebuild(this);
-            onDirtyMaterial?.Invoke();
         }
 
         protected override void OnEnable() { SetAllDirty(); }
@@ -276,7 +272,6 @@ namespace UnityEngine.UI
 
         public virtual void SetNativeSize() { }
         public virtual bool Raycast(Vector2 sp, Camera eventCamera) => isActiveAndEnabled && raycastTarget;
-        public Vector2 PixelAdjustPoint(Vector2 point) => point;
         public Rect GetPixelAdjustedRect() => rectTransform != null ? rectTransform.rect : new Rect();
 
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha, true);

@@ -1,5 +1,5 @@
 // Stand-in for Unity UI's auto layout (LayoutGroup, Horizontal/Vertical/GridLayoutGroup, LayoutElement,
-// ContentSizeFitter, AspectRatioFitter, LayoutRebuilder, LayoutUtility) and the canvas components that keep
+// LayoutRebuilder, LayoutUtility) and the canvas components that keep
 // values only (CanvasScaler, GraphicRaycaster, Mask, RectMask2D). The layout is plain rectangle math on the
 // stored RectTransforms: sizes from the children's min/preferred/flexible sizes, run at the canvas update or
 // by ForceRebuildLayoutImmediate.
@@ -179,8 +179,6 @@ namespace UnityEngine.UI
 
         protected void SetChildAlongAxis(RectTransform rect, int axis, float pos) => LayoutMath.Place(rect, axis, pos, null);
         protected void SetChildAlongAxis(RectTransform rect, int axis, float pos, float size) => LayoutMath.Place(rect, axis, pos, size);
-        protected void SetChildAlongAxisWithScale(RectTransform rect, int axis, float pos, float scaleFactor) => LayoutMath.Place(rect, axis, pos, null);
-        protected void SetChildAlongAxisWithScale(RectTransform rect, int axis, float pos, float size, float scaleFactor) => LayoutMath.Place(rect, axis, pos, size);
 
         protected void SetProperty<T>(ref T currentValue, T newValue)
         {
@@ -384,61 +382,6 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ContentSizeFitter : UIBehaviour, ILayoutSelfController
-    {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        private FitMode h, v;
-
-        private void Fit(int axis)
-        {
-            var mode = axis == 0 ? h : v;
-            var rt = transform as RectTransform;
-            if (mode == FitMode.Unconstrained || rt == null) return;
-            float size = mode == FitMode.MinSize ? LayoutUtility.GetMinSize(rt, axis) : LayoutUtility.GetPreferredSize(rt, axis);
-            rt.SetSizeWithCurrentAnchors((RectTransform.Axis)axis, size);
-        }
-
-        public virtual void SetLayoutHorizontal() => Fit(0);
-        public virtual void SetLayoutVertical() => Fit(1);
-        protected void SetDirty() { if (IsActive()) LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform); }
-        protected override void OnEnable() => SetDirty();
-        protected override void OnRectTransformDimensionsChange() => SetDirty();
-    }
-
-    public class AspectRatioFitter : UIBehaviour, ILayoutSelfController
-    {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
-        private AspectMode mode;
-        private float ratio = 1f;
-
-        public virtual void SetLayoutHorizontal() { }
-        public virtual void SetLayoutVertical() { }
-
-        private void Apply()
-        {
-            var rt = transform as RectTransform;
-            if (rt == null || ratio <= 0) return;
-            switch (mode)
-            {
-                case AspectMode.WidthControlsHeight: rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, rt.rect.width / ratio); break;
-                case AspectMode.HeightControlsWidth: rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, rt.rect.height * ratio); break;
-                case AspectMode.FitInParent:
-                case AspectMode.EnvelopeParent:
-                    var p = (rt.parent as RectTransform)?.rect.size ?? Vector2.zero;
-                    var size = p;
-                    bool fit = mode == AspectMode.FitInParent;
-                    if ((p.y * ratio < p.x) == fit) size.x = p.y * ratio; else size.y = p.x / ratio;
-                    rt.anchorMin = Vector2.zero; rt.anchorMax = Vector2.one; rt.anchoredPosition = Vector2.zero;
-                    rt.sizeDelta = size - p;
-                    break;
-            }
-        }
-
-        protected void SetDirty() { Apply(); }
-        protected override void OnEnable() => SetDirty();
-        protected override void OnRectTransformDimensionsChange() => Apply();
-    }
-
     // Rebuilds the layout of a root (the topmost layout group above the marked rect) and what it holds.
     public class LayoutRebuilder : ICanvasElement
     {
@@ -555,7 +498,6 @@ namespace UnityEngine.UI
 
     public class Mask : UIBehaviour, ICanvasRaycastFilter, IMaterialModifier
     {
-        private bool showGraphic = true;
         public RectTransform rectTransform => transform as RectTransform;
         public Graphic graphic => GetComponent<Graphic>();
         public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => true;

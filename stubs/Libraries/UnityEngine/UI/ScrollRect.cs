@@ -12,7 +12,6 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         private RectTransform contentRect, viewportRect;
-        private Scrollbar hBar, vBar;
         private ScrollRectEvent changed = new ScrollRectEvent();
         private Vector2 prevPosition;
         private bool dragging;
@@ -29,12 +28,6 @@ namespace UnityEngine.UI
         public float scrollSensitivity { get; set; } = 1f;
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get => changed; set => changed = value; }
-
-        public Scrollbar verticalScrollbar
-        {
-            get => vBar;
-            set { vBar?.onValueChanged.RemoveListener(SetVerticalNormalizedPosition); vBar = value; vBar?.onValueChanged.AddListener(SetVerticalNormalizedPosition); }
-        }
 
         protected RectTransform viewRect => viewportRect != null ? viewportRect : transform as RectTransform;
 
@@ -116,10 +109,7 @@ namespace UnityEngine.UI
             if (contentRect.anchoredPosition != prevPosition)
             {
                 prevPosition = contentRect.anchoredPosition;
-                var n = normalizedPosition;
-                hBar?.SetValueWithoutNotify(n.x);
-                vBar?.SetValueWithoutNotify(n.y);
-                changed.Invoke(n);
+                changed.Invoke(normalizedPosition);
             }
         }
 

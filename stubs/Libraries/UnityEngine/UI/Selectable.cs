@@ -402,17 +402,14 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         private float min, max = 1f, current;
-        private bool whole;
         private SliderEvent changed = new SliderEvent();
-        private RectTransform fill, handle;
 
-        public RectTransform handleRect { get => handle; set { handle = value; UpdateVisuals(); } }
         public Direction direction { get; set; }
-        public float minValue { get => min; set { min = value; Set(current); UpdateVisuals(); } }
-        public float maxValue { get => max; set { max = value; Set(current); UpdateVisuals(); } }
+        public float minValue { get => min; set { min = value; Set(current); } }
+        public float maxValue { get => max; set { max = value; Set(current); } }
         public SliderEvent onValueChanged { get => changed; set => changed = value; }
 
-        public virtual float value { get => whole ? Mathf.Round(current) : current; set => Set(value); }
+        public virtual float value { get => current; set => Set(value); }
         public float normalizedValue
         {
             get => Mathf.Approximately(min, max) ? 0 : Mathf.InverseLerp(min, max, value);
@@ -423,8 +420,7 @@ namespace UnityEngine.UI
 
         private float Clamp(float input)
         {
-            float v = Mathf.Clamp(input, Mathf.Min(min, max), Mathf.Max(min, max));
-            return whole ? Mathf.Round(v) : v;
+            return Mathf.Clamp(input, Mathf.Min(min, max), Mathf.Max(min, max));
         }
 
         protected virtual void Set(float input, bool sendCallback = true)
@@ -432,35 +428,9 @@ namespace UnityEngine.UI
             float v = Clamp(input);
             if (current == v) return;
             current = v;
-            UpdateVisuals();
             if (sendCallback) changed.Invoke(v);
         }
 
-        private void UpdateVisuals()
-        {
-            int axis = direction == Direction.LeftToRight || direction == Direction.RightToLeft ? 0 : 1;
-            bool reverse = direction == Direction.RightToLeft || direction == Direction.TopToBottom;
-            float n = normalizedValue;
-            if (fill != null)
-            {
-                var img = fill.GetComponent<Image>();
-                if (img != null && img.type == Image.Type.Filled) img.fillAmount = n;
-                else
-                {
-                    var amin = Vector2.zero; var amax = Vector2.one;
-                    if (reverse) amin[axis] = 1 - n; else amax[axis] = n;
-                    fill.anchorMin = amin; fill.anchorMax = amax;
-                }
-            }
-            if (handle != null)
-            {
-                var amin = Vector2.zero; var amax = Vector2.one;
-                amin[axis] = amax[axis] = reverse ? 1 - n : n;
-                handle.anchorMin = amin; handle.anchorMax = amax;
-            }
-        }
-
-        public void SetDirection(Direction direction, bool includeRectLayouts) { this.direction = direction; UpdateVisuals(); }
         public virtual void OnDrag(PointerEventData eventData) { }
         public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
         public virtual void Rebuild(CanvasUpdate executing) { }
@@ -474,17 +444,15 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
 
         private float current, barSize = 0.2f;
-        private int steps;
         private ScrollEvent changed = new ScrollEvent();
 
-        public RectTransform handleRect { get; set; }
         public Direction direction { get; set; }
         public float size { get => barSize; set => barSize = Mathf.Clamp01(value); }
         public ScrollEvent onValueChanged { get => changed; set => changed = value; }
 
         public float value
         {
-            get { float v = current; if (steps > 1) v = Mathf.Round(v * (steps - 1)) / (steps - 1); return v; }
+            get => current;
             set => Set(value);
         }
 
@@ -498,7 +466,6 @@ namespace UnityEngine.UI
             if (sendCallback) changed.Invoke(value);
         }
 
-        public void SetDirection(Direction direction, bool includeRectLayouts) => this.direction = direction;
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { }
         public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
