@@ -35,7 +35,6 @@ namespace TMPro
         private string originalText = "";
 
         public TMP_Text textComponent { get => label; set { label = value; UpdateLabel(); } }
-        public Graphic placeholder { get => placeholderGraphic; set { placeholderGraphic = value; UpdateLabel(); } }
         public SubmitEvent onSubmit { get => submitted; set => submitted = value; }
         public SubmitEvent onEndEdit { get => ended; set => ended = value; }
         public OnChangeEvent onValueChanged { get => changed; set => changed = value; }
@@ -194,7 +193,6 @@ namespace TMPro
         private Graphic placeholderGraphic;
 
         public RectTransform template { get; set; }
-        public Graphic placeholder { get => placeholderGraphic; set { placeholderGraphic = value; RefreshShownValue(); } }
         public List<OptionData> options { get => list.options; set { list.options = value ?? new List<OptionData>(); RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => changed; set => changed = value; }
         public bool IsExpanded => expanded;

@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro's text components (TMP_Text, TextMeshProUGUI, TextMeshPro), font assets and
+// Stand-in for TextMeshPro's text components (TMP_Text, TextMeshProUGUI), font assets and
 // enums: the text and its settings are kept and reported back; sizes and character info come from plain
 // metrics (half an em a character, 1.2 em a line); nothing is drawn.
 using System;
@@ -236,8 +236,4 @@ namespace TMPro
         public virtual void CalculateLayoutInputVertical() { }
     }
 
-    public class TextMeshPro : TMP_Text
-    {
-        public int sortingOrder { get; set; }
-    }
 }

@@ -16,12 +16,6 @@ namespace UnityEngine.UI.Extensions
             set { points = value ?? Array.Empty<Vector2>(); SetVerticesDirty(); }
         }
 
-        public float LineThickness
-        {
-            get => lineThickness;
-            set { lineThickness = value; SetVerticesDirty(); }
-        }
-
         protected override void OnPopulateMesh(VertexHelper vh)
         {
             vh.Clear();

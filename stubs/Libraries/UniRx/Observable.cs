@@ -15,7 +15,6 @@ namespace UniRx
         public static IObservable<T> Empty<T>() => Create<T>(o => { o.OnCompleted(); return Disposable.Empty; });
         public static IObservable<T> Never<T>() => Create<T>(o => Disposable.Empty);
         public static IObservable<T> Throw<T>(Exception error) => Create<T>(o => { o.OnError(error); return Disposable.Empty; });
-        public static IObservable<T> Defer<T>(Func<IObservable<T>> factory) => Create<T>(o => factory().Subscribe(o));
 
         public static IObservable<long> Timer(TimeSpan dueTime) => Rx.Timer(dueTime, Scheduler.MainThread);
         public static IObservable<long> Timer(TimeSpan dueTime, IScheduler scheduler) => Rx.Timer(dueTime, scheduler);

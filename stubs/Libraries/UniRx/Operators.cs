@@ -102,12 +102,6 @@ namespace UniRx
                 o.OnNext(v);
             }, o.OnError, o.OnCompleted)));
 
-        public static IObservable<T> StartWith<T>(this IObservable<T> source, T value) => Create<T>(o =>
-        {
-            o.OnNext(value);
-            return source.Subscribe(o);
-        });
-
         public static IObservable<T> AsObservable<T>(this IObservable<T> source) => Create<T>(o => source.Subscribe(o));
         public static IObservable<Unit> AsUnitObservable<T>(this IObservable<T> source) => source.Select(_ => Unit.Default);
 

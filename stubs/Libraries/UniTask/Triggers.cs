@@ -51,7 +51,5 @@ namespace Cysharp.Threading.Tasks
 {
     public static class UniTaskCancellationExtensions
     {
-        public static CancellationToken GetCancellationTokenOnDestroy(this GameObject gameObject) => AsyncDestroyTrigger.For(gameObject).CancellationToken;
-        public static CancellationToken GetCancellationTokenOnDestroy(this Component component) => AsyncDestroyTrigger.For(component.gameObject).CancellationToken;
     }
 }

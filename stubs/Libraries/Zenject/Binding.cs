@@ -121,7 +121,6 @@ namespace Zenject
         }
 
         public BindingBuilder<TContract> AsSingle() { binding.Scope = Scope.Single; return this; }
-        public BindingBuilder<TContract> AsCached() { binding.Scope = Scope.Cached; return this; }
         public BindingBuilder<TContract> AsTransient() { binding.Scope = Scope.Transient; return this; }
 
         public BindingBuilder<TContract> WithArguments<T1>(T1 a1) => Args((typeof(T1), a1));
@@ -156,7 +155,6 @@ namespace Zenject
 
         // The instances are made when the context starts rather than when first asked for.
         public BindingBuilder<TContract> NonLazy() { binding.IsNonLazy = true; return this; }
-        public BindingBuilder<TContract> Lazy() { binding.IsNonLazy = false; return this; }
     }
 
     // What BindFactory returns: the scope is the factory's (a created value is new at each Create).
@@ -168,7 +166,6 @@ namespace Zenject
         public FactoryBindingBuilder<TValue> WithId(object id) { binding.Id = id; return this; }
         public FactoryBindingBuilder<TValue> FromNew() => this;
         public FactoryBindingBuilder<TValue> AsSingle() { binding.Scope = Scope.Single; return this; }
-        public FactoryBindingBuilder<TValue> AsCached() { binding.Scope = Scope.Cached; return this; }
         public FactoryBindingBuilder<TValue> AsTransient() { binding.Scope = Scope.Transient; return this; }
         public FactoryBindingBuilder<TValue> NonLazy() { binding.IsNonLazy = true; return this; }
     }

@@ -65,7 +65,6 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static string version { get; set; } = "1.0.0";
-        public static string identifier => "game";
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
         public static bool QuitRequested { get; private set; }

@@ -192,15 +192,6 @@ namespace UnityEngine
             set { var min = offsetMin; sizeDelta = value - min; anchoredPosition = min + Vector2.Scale(sizeDelta, pivot); }
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var p = ParentSize;
-            var d = sizeDelta;
-            if (axis == Axis.Horizontal) d.x = size - (anchorMax.x - anchorMin.x) * p.x;
-            else d.y = size - (anchorMax.y - anchorMin.y) * p.y;
-            sizeDelta = d;
-        }
-
         public void GetWorldCorners(Vector3[] corners)
         {
             var r = rect;

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.EventSystems: UIBehaviour, EventSystem (selection), event data, the handler
 // interfaces, ExecuteEvents (sends an event to an object's handlers, or to the first parent that has one),
-// EventTrigger, raycasters and input modules (no pointer device: the player's commands send the events).
+// raycasters and input modules (no pointer device: the player's commands send the events).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,7 +78,6 @@ namespace UnityEngine.EventSystems
         public Vector2 scrollDelta { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }
-        public float pressure { get; set; } = 1f;
         public override string ToString() => $"pointer {pointerId} at {position} press={pointerPress?.name}";
     }
 
@@ -252,55 +251,6 @@ namespace UnityEngine.EventSystems
     {
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
         public abstract Camera eventCamera { get; }
-    }
-
-    // EventTrigger: entries of (event id, callback) run for the events this object receives.
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IDragHandler, IDropHandler, IPointerDownHandler,
-        IPointerUpHandler, IPointerClickHandler, ISelectHandler, IDeselectHandler, IScrollHandler, IMoveHandler, IUpdateSelectedHandler,
-        IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, ISubmitHandler, ICancelHandler
-    {
-        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
-
-        [Serializable]
-        public class Entry
-        {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
-            public TriggerEvent callback = new TriggerEvent();
-        }
-
-        // Instantiate's copy gets its own entries, with their event ids and no run-time listeners.
-        private sealed class EntryList : ICloneableStandIn
-        {
-            public List<Entry> list = new List<Entry>();
-            public object CloneForCopy() => new EntryList { list = list.Select(e => new Entry { eventID = e.eventID }).ToList() };
-        }
-
-        private EntryList entries = new EntryList();
-        public List<Entry> triggers { get => entries.list; set => entries.list = value ?? new List<Entry>(); }
-
-        private void Run(EventTriggerType id, BaseEventData data)
-        {
-            foreach (var e in entries.list.ToArray())
-                if (e.eventID == id) e.callback?.Invoke(data);
-        }
-
-        public virtual void OnPointerEnter(PointerEventData eventData) => Run(EventTriggerType.PointerEnter, eventData);
-        public virtual void OnPointerExit(PointerEventData eventData) => Run(EventTriggerType.PointerExit, eventData);
-        public virtual void OnDrag(PointerEventData eventData) => Run(EventTriggerType.Drag, eventData);
-        public virtual void OnDrop(PointerEventData eventData) => Run(EventTriggerType.Drop, eventData);
-        public virtual void OnPointerDown(PointerEventData eventData) => Run(EventTriggerType.PointerDown, eventData);
-        public virtual void OnPointerUp(PointerEventData eventData) => Run(EventTriggerType.PointerUp, eventData);
-        public virtual void OnPointerClick(PointerEventData eventData) => Run(EventTriggerType.PointerClick, eventData);
-        public virtual void OnSelect(BaseEventData eventData) => Run(EventTriggerType.Select, eventData);
-        public virtual void OnDeselect(BaseEventData eventData) => Run(EventTriggerType.Deselect, eventData);
-        public virtual void OnScroll(PointerEventData eventData) => Run(EventTriggerType.Scroll, eventData);
-        public virtual void OnMove(AxisEventData eventData) => Run(EventTriggerType.Move, eventData);
-        public virtual void OnUpdateSelected(BaseEventData eventData) => Run(EventTriggerType.UpdateSelected, eventData);
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) => Run(EventTriggerType.InitializePotentialDrag, eventData);
-        public virtual void OnBeginDrag(PointerEventData eventData) => Run(EventTriggerType.BeginDrag, eventData);
-        public virtual void OnEndDrag(PointerEventData eventData) => Run(EventTriggerType.EndDrag, eventData);
-        public virtual void OnSubmit(BaseEventData eventData) => Run(EventTriggerType.Submit, eventData);
-        public virtual void OnCancel(BaseEventData eventData) => Run(EventTriggerType.Cancel, eventData);
     }
 
     public enum EventTriggerType

@@ -20,7 +20,6 @@ namespace UnityEngine
         // A clip whose curves are not set (a blank one, as scene data makes) lasts one second.
         public float length => curvesLength >= 0f ? curvesLength : 1f;
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; }
         public bool empty => curvesLength < 0f;
 
     }

@@ -63,12 +63,6 @@ namespace UnityEngine
         public int priority { get; set; } = 128;
         public bool ignoreListenerPause { get; set; }
 
-        public float pitch
-        {
-            get => pitchValue;
-            set { var pos = Position(out _); pitchValue = value; if (playing && !paused) Anchor(pos); }
-        }
-
         private float Now => AudioListener.Clock(ignoreListenerPause);
         private float Length => audioClip != null ? audioClip.length : 0f;
         private void Anchor(float position) { anchorClock = Now; anchorPosition = position; }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Camera, Ray and Screen: plain values (nothing is rendered); the camera's
+// Stand-in for the Unity engine's Camera and Screen: plain values (nothing is rendered); the camera's
 // screen/viewport/world conversions are computed from its transform, projection and the stored screen size.
 using System;
 using System.Collections.Generic;
@@ -6,16 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public struct Ray
-    {
-        public Vector3 origin;
-        private Vector3 dir;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
-        public Vector3 direction { get => dir; set => dir = value.normalized; }
-        public Vector3 GetPoint(float distance) => origin + dir * distance;
-        public override string ToString() => $"Origin: {origin}, Dir: {dir}";
-    }
-
     public partial class Camera : Behaviour
     {
         private static readonly List<Camera> all = new List<Camera>();
@@ -83,14 +73,6 @@ namespace UnityEngine
     {
         public const int NeverSleep = -1;
         public const int SystemSetting = -2;
-    }
-
-    public struct Resolution
-    {
-        public int width { get; set; }
-        public int height { get; set; }
-        public int refreshRate { get; set; }
-        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
 
     // The screen the player pretends to have: 1920x1080 unless set (SetResolution, or the setters for tests).

@@ -4,10 +4,6 @@ namespace UnityEngine
 {
     public partial struct Bounds
     {
-        public bool Intersects(Bounds other) =>
-            min.x <= other.max.x && max.x >= other.min.x &&
-            min.y <= other.max.y && max.y >= other.min.y &&
-            min.z <= other.max.z && max.z >= other.min.z;
     }
 
     public partial struct Vector3

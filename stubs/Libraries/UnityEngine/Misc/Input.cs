@@ -34,14 +34,9 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
         public TouchType type { get; set; }
-        public float pressure { get; set; }
-        public float maximumPossiblePressure { get; set; }
     }
 
     public static class Input
@@ -66,7 +61,6 @@ namespace UnityEngine
         public static Vector3 mousePosition => mouse;
         public static bool anyKey => held.Count > 0;
         public static int touchCount => currentTouches.Length;
-        public static Touch[] touches => (Touch[])currentTouches.Clone();
         public static Touch GetTouch(int index) => currentTouches[index];
 
         public static bool GetKey(KeyCode key) => held.Contains(key);

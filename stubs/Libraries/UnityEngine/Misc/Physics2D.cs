@@ -13,12 +13,9 @@ namespace UnityEngine
     public partial class Rigidbody2D : Component
     {
         public RigidbodyType2D bodyType { get; set; }
-        public bool simulated { get; set; } = true;
         public float mass { get; set; } = 1f;
-        public float drag { get; set; }
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
-        public RigidbodyInterpolation2D interpolation { get; set; }
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
         public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.Euler(0, 0, value); }
         public void Sleep() { velocity = Vector2.zero; angularVelocity = 0f; }

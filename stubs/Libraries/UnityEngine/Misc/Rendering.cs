@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's renderers (Renderer, SpriteRenderer, LineRenderer, TrailRenderer) and
+// Stand-in for the Unity engine's renderers (Renderer, SpriteRenderer) and
 // ParticleSystem: nothing is drawn; values set are kept. A particle system plays for its duration in
 // virtual time and its particles live startLifetime seconds more; a blank system is a one-shot effect.
 using System;
@@ -68,38 +68,8 @@ namespace UnityEngine
 
     public enum LineAlignment { View = 0, TransformZ = 1 }
 
-    public partial class LineRenderer : Renderer
-    {
-        private Vector3[] points = Array.Empty<Vector3>();
-        public bool useWorldSpace { get; set; } = true;
-        public bool loop { get; set; }
-        public LineAlignment alignment { get; set; }
-        public void SetPosition(int index, Vector3 position) => points[index] = position;
-
-        public override Bounds bounds
-        {
-            get
-            {
-                if (points.Length == 0) return base.bounds;
-                var b = new Bounds(useWorldSpace ? points[0] : transform.TransformPoint(points[0]), Vector3.zero);
-                foreach (var p in points) b.Encapsulate(useWorldSpace ? p : transform.TransformPoint(p));
-                return b;
-            }
-        }
-    }
-
-    public partial class TrailRenderer : Renderer
-    {
-        public float time { get; set; } = 5f;
-        public bool emitting { get; set; } = true;
-        public void Clear() { }
-    }
-
     public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
     public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
-    public enum ParticleSystemSimulationSpace { Local = 0, World = 1, Custom = 2 }
-    public enum ParticleSystemScalingMode { Hierarchy = 0, Local = 1, Shape = 2 }
-    public enum ParticleSystemStopAction { None = 0, Disable = 1, Destroy = 2, Callback = 3 }
 
     public partial class ParticleSystem : Behaviour
     {
@@ -137,9 +107,7 @@ namespace UnityEngine
             public float duration { get => ps.duration; set => ps.duration = value; }
             public bool loop { get => ps.looping; set => ps.looping = value; }
             public bool playOnAwake { get => ps.playOnAwakeValue; set => ps.playOnAwakeValue = value; }
-            public MinMaxCurve startLifetime { get => ps.lifetime; set => ps.lifetime = value; }
             public MinMaxCurve startRotation { get => ps.startRotationValue; set => ps.startRotationValue = value; }
-            public float simulationSpeed { get => ps.simSpeed; set => ps.simSpeed = value; }
         }
 
         public struct EmissionModule
@@ -163,7 +131,6 @@ namespace UnityEngine
         private readonly List<(float at, int count)> emitted = new List<(float, int)>();
 
         public MainModule main => new MainModule(this);
-        public EmissionModule emission => new EmissionModule(this);
 
         private float Clock => paused ? pausedAtClock : Time.time * simSpeed + clockShift;
         private float clockShift;

@@ -8,22 +8,6 @@ namespace UnityEngine
 {
     public static class SystemInfo
     {
-        public static string deviceUniqueIdentifier
-        {
-            get
-            {
-                var file = Path.Combine(Application.persistentDataPath, "device-id.txt");
-                if (File.Exists(file))
-                {
-                    var id = File.ReadAllText(file).Trim();
-                    if (id.Length > 0) return id;
-                }
-                var made = Guid.NewGuid().ToString("N");
-                File.WriteAllText(file, made);
-                return made;
-            }
-        }
-
     }
 
     public struct LayerMask

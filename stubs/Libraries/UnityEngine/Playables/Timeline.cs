@@ -89,8 +89,6 @@ namespace UnityEngine.Timeline
         }
     }
 
-    public class MarkerTrack : TrackAsset { }
-
     public class SignalAsset : ScriptableObject
     {
     }

@@ -1,4 +1,4 @@
-// Stand-in for Unity UI's graphics (Graphic, MaskableGraphic, Image, RawImage, Text), their mesh
+// Stand-in for Unity UI's graphics (Graphic, MaskableGraphic, Image, Text), their mesh
 // (VertexHelper, UIVertex, BaseMeshEffect, Shadow, Outline) and the canvas rebuild registry. Nothing is
 // drawn: colours, sprites and texts are kept; a dirty graphic's mesh is rebuilt (OnPopulateMesh, then the
 // mesh modifiers) once a frame, as the canvas update does; CrossFadeColor/CrossFadeAlpha fade the
@@ -336,23 +336,6 @@ namespace UnityEngine.UI
         public virtual float flexibleHeight => -1;
         public virtual int layoutPriority => 0;
         public virtual bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera) => true;
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        private Texture rawTexture;
-        private Rect uv = new Rect(0, 0, 1, 1);
-        public Texture texture { get => rawTexture; set { if (ReferenceEquals(rawTexture, value)) return; rawTexture = value; SetVerticesDirty(); SetMaterialDirty(); } }
-        public Rect uvRect { get => uv; set { if (uv == value) return; uv = value; SetVerticesDirty(); } }
-        public override Texture mainTexture => rawTexture != null ? rawTexture : base.mainTexture;
-
-        public override void SetNativeSize()
-        {
-            var t = mainTexture;
-            if (t == null || rectTransform == null) return;
-            rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = new Vector2(t.width * uvRect.width, t.height * uvRect.height);
-        }
     }
 
     public class Text : MaskableGraphic, ILayoutElement

@@ -1,8 +1,7 @@
-// Stand-in for Unity UI's auto layout (LayoutGroup, Horizontal/Vertical/GridLayoutGroup, LayoutElement,
-// LayoutRebuilder, LayoutUtility) and the canvas components that keep
-// values only (CanvasScaler, GraphicRaycaster, Mask, RectMask2D). The layout is plain rectangle math on the
-// stored RectTransforms: sizes from the children's min/preferred/flexible sizes, run at the canvas update or
-// by ForceRebuildLayoutImmediate.
+// Stand-in for Unity UI's auto layout (LayoutGroup, Horizontal/Vertical/GridLayoutGroup, LayoutRebuilder,
+// LayoutUtility) and the canvas components that keep values only (CanvasScaler, GraphicRaycaster). The
+// layout is plain rectangle math on the stored RectTransforms: sizes from the children's
+// min/preferred/flexible sizes, run at the canvas update or by ForceRebuildLayoutImmediate.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -96,28 +95,6 @@ namespace UnityEngine.UI
             }
             return value;
         }
-    }
-
-    public class LayoutElement : UIBehaviour, ILayoutElement, ILayoutIgnorer
-    {
-        private bool ignore;
-        private float minW = -1, minH = -1, prefW = -1, prefH = -1, flexW = -1, flexH = -1;
-        private int priority = 1;
-
-        private void Set(ref float field, float value) { if (field == value) return; field = value; SetDirty(); }
-        public virtual bool ignoreLayout { get => ignore; set { ignore = value; SetDirty(); } }
-        public virtual float minWidth { get => minW; set => Set(ref minW, value); }
-        public virtual float minHeight { get => minH; set => Set(ref minH, value); }
-        public virtual float preferredWidth { get => prefW; set => Set(ref prefW, value); }
-        public virtual float preferredHeight { get => prefH; set => Set(ref prefH, value); }
-        public virtual float flexibleWidth { get => flexW; set => Set(ref flexW, value); }
-        public virtual float flexibleHeight { get => flexH; set => Set(ref flexH, value); }
-        public virtual int layoutPriority { get => priority; set { priority = value; SetDirty(); } }
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
-        protected override void OnEnable() => SetDirty();
-        protected override void OnDisable() => SetDirty();
-        protected void SetDirty() { if (IsActive()) LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform); }
     }
 
     public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutGroup
@@ -460,7 +437,6 @@ namespace UnityEngine.UI
         public ScreenMatchMode screenMatchMode { get; set; }
         public float matchWidthOrHeight { get; set; }
         public float defaultSpriteDPI { get; set; } = 96;
-        protected virtual void Handle() { var c = GetComponent<Canvas>(); if (c != null) UpdateScale(c); }
 
         // The canvas's scale factor for the current screen, as the scaler's mode computes it.
         internal void UpdateScale(Canvas canvas)
@@ -496,20 +472,4 @@ namespace UnityEngine.UI
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
     }
 
-    public class Mask : UIBehaviour, ICanvasRaycastFilter, IMaterialModifier
-    {
-        public RectTransform rectTransform => transform as RectTransform;
-        public Graphic graphic => GetComponent<Graphic>();
-        public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => true;
-        public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
-    }
-
-    public class RectMask2D : UIBehaviour, ICanvasRaycastFilter
-    {
-        private readonly HashSet<IClippable> clippables = new HashSet<IClippable>();
-        public Vector4 padding { get; set; }
-        public RectTransform rectTransform => transform as RectTransform;
-        public Rect canvasRect => rectTransform.rect;
-        public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => true;
-    }
 }

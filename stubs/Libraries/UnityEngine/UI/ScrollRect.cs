@@ -18,7 +18,6 @@ namespace UnityEngine.UI
         private Vector2 dragStartPointer, dragStartContent;
 
         public RectTransform content { get => contentRect; set => contentRect = value; }
-        public RectTransform viewport { get => viewportRect; set => viewportRect = value; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;

@@ -1,4 +1,4 @@
-// Stand-in for Unity UI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar): state and
+// Stand-in for Unity UI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider): state and
 // events as Unity runs them; a click reaches a Button or Toggle only when it is active, enabled and
 // interactable (its own flag and every CanvasGroup above it); colour tints and sprite swaps are applied to the
 // target graphic.
@@ -410,11 +410,6 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged { get => changed; set => changed = value; }
 
         public virtual float value { get => current; set => Set(value); }
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(min, max) ? 0 : Mathf.InverseLerp(min, max, value);
-            set => this.value = Mathf.Lerp(min, max, value);
-        }
 
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
@@ -438,39 +433,4 @@ namespace UnityEngine.UI
         public virtual void GraphicUpdateComplete() { }
     }
 
-    public class Scrollbar : Selectable, IBeginDragHandler, IDragHandler, IInitializePotentialDragHandler, ICanvasElement
-    {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-
-        private float current, barSize = 0.2f;
-        private ScrollEvent changed = new ScrollEvent();
-
-        public Direction direction { get; set; }
-        public float size { get => barSize; set => barSize = Mathf.Clamp01(value); }
-        public ScrollEvent onValueChanged { get => changed; set => changed = value; }
-
-        public float value
-        {
-            get => current;
-            set => Set(value);
-        }
-
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
-        private void Set(float input, bool sendCallback = true)
-        {
-            float v = Mathf.Clamp01(input);
-            if (current == v) return;
-            current = v;
-            if (sendCallback) changed.Invoke(value);
-        }
-
-        public virtual void OnBeginDrag(PointerEventData eventData) { }
-        public virtual void OnDrag(PointerEventData eventData) { }
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
-        public virtual void Rebuild(CanvasUpdate executing) { }
-        public virtual void LayoutComplete() { }
-        public virtual void GraphicUpdateComplete() { }
-    }
 }
