@@ -58,7 +58,6 @@ namespace Cdm.Authentication.OAuth2
         public bool IsExpired() => expiresAt.HasValue && expiresAt.Value <= DateTime.UtcNow;
         public bool HasRefreshToken() => !string.IsNullOrEmpty(refreshToken);
         public AuthenticationHeaderValue GetAuthenticationHeader() => new AuthenticationHeaderValue(string.IsNullOrEmpty(tokenType) ? "Bearer" : tokenType, accessToken);
-
     }
 
     public abstract class AuthorizationCodeFlow : IDisposable

@@ -235,5 +235,4 @@ namespace TMPro
         public virtual void CalculateLayoutInputHorizontal() { }
         public virtual void CalculateLayoutInputVertical() { }
     }
-
 }

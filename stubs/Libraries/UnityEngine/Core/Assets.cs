@@ -27,7 +27,6 @@ namespace UnityEngine
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-        public bool Reinitialize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; return true; }
         // Image files are not decoded: the bytes are kept and the texture stays blank.
         public byte[] RawData { get; private set; } = Array.Empty<byte>();
         public bool LoadImage(byte[] data) { RawData = data ?? Array.Empty<byte>(); return data != null && data.Length > 0; }

@@ -266,6 +266,5 @@ namespace UnityEngine
         private static HttpActivityObserver instance;
 
         public static void Install() => instance ??= new HttpActivityObserver();
-
     }
 }

@@ -202,7 +202,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) =>
             EngineLoop.Schedule(time, () => { if (this) GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null); });
-
     }
 
     public partial class ScriptableObject : Object

@@ -149,7 +149,6 @@ namespace UnityEngine
         }
 
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentTransform) if (t == p) return true; return false; }
-
     }
 
     public partial class RectTransform : Transform
@@ -200,6 +199,5 @@ namespace UnityEngine
             corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
             corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
         }
-
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
         public float length => curvesLength >= 0f ? curvesLength : 1f;
         public WrapMode wrapMode { get; set; }
         public bool empty => curvesLength < 0f;
-
     }
 
     // A controller's states and transitions. Without controller assets, code (a scene builder or a test)

@@ -66,8 +66,6 @@ namespace UnityEngine
         }
     }
 
-    public enum LineAlignment { View = 0, TransformZ = 1 }
-
     public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
     public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
 
@@ -108,13 +106,6 @@ namespace UnityEngine
             public bool loop { get => ps.looping; set => ps.looping = value; }
             public bool playOnAwake { get => ps.playOnAwakeValue; set => ps.playOnAwakeValue = value; }
             public MinMaxCurve startRotation { get => ps.startRotationValue; set => ps.startRotationValue = value; }
-        }
-
-        public struct EmissionModule
-        {
-            private readonly ParticleSystem ps;
-            internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
-            public bool enabled { get => ps.emissionEnabled; set => ps.emissionEnabled = value; }
         }
 
         private float duration = 5f;

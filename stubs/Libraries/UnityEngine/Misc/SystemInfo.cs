@@ -19,7 +19,6 @@ namespace UnityEngine
 
         // The layers Unity always has; others are not defined in a scene built by code.
         private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-
     }
 
     // Editor drawing aids: nothing is drawn.
@@ -34,5 +33,4 @@ namespace UnityEngine
         public MissingReferenceException(string message) : base(message) { }
         public MissingReferenceException(string message, Exception innerException) : base(message, innerException) { }
     }
-
 }

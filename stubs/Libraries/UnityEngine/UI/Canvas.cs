@@ -136,7 +136,6 @@ namespace UnityEngine
         }
 
         public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
-
     }
 
     // CanvasGroup: alpha, interactable and blocksRaycasts apply to the group's children (see Selectable).

@@ -283,7 +283,6 @@ namespace UnityEngine.UI
 
         public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) =>
             Fades.Start(canvasRenderer, new Color(1, 1, 1, alpha), duration, ignoreTimeScale, alphaOnly: true, rgbOnly: false);
-
     }
 
     public abstract class MaskableGraphic : Graphic, IMaskable, IClippable, IMaterialModifier

@@ -471,5 +471,4 @@ namespace UnityEngine.UI
         }
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
     }
-
 }

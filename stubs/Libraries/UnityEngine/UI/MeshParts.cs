@@ -14,7 +14,6 @@ namespace UnityEngine
         public Vector3[] vertices { get => (Vector3[])meshVertices.Clone(); set => meshVertices = (Vector3[])(value ?? Array.Empty<Vector3>()).Clone(); }
         public Color[] colors { get => (Color[])meshColors.Clone(); set => meshColors = (Color[])(value ?? Array.Empty<Color>()).Clone(); }
         public int[] triangles { get => (int[])meshTriangles.Clone(); set => meshTriangles = (int[])(value ?? Array.Empty<int>()).Clone(); }
-        public Vector2[] uv { get => (Vector2[])meshUv.Clone(); set => meshUv = (Vector2[])(value ?? Array.Empty<Vector2>()).Clone(); }
         public int vertexCount => meshVertices.Length;
         public Bounds bounds { get; set; }
 

@@ -393,7 +393,6 @@ namespace UnityEngine.UI
         public bool AnyTogglesOn() => m_Toggles.Any(t => t != null && t.isOn);
         public IEnumerable<Toggle> ActiveToggles() => m_Toggles.Where(t => t != null && t.isOn).ToList();
         public Toggle GetFirstActiveToggle() => ActiveToggles().FirstOrDefault();
-
     }
 
     public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler, ICanvasElement
@@ -432,5 +431,4 @@ namespace UnityEngine.UI
         public virtual void LayoutComplete() { }
         public virtual void GraphicUpdateComplete() { }
     }
-
 }
