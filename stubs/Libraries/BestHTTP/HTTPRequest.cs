@@ -60,7 +60,6 @@ namespace Best.HTTP
         public HTTPRequestStates State { get; private set; } = HTTPRequestStates.Initial;
         public HTTPResponse Response { get; private set; }
         public Exception Exception { get; private set; }
-        public object Tag { get; set; }
         public bool IsCancellationRequested => abort?.IsCancellationRequested ?? false;
         public DownloadSettings DownloadSettings { get; set; } = new DownloadSettings();
         public TimeoutSettings TimeoutSettings { get; set; } = new TimeoutSettings();
@@ -228,7 +227,6 @@ namespace Best.HTTP.Request.Settings
 
     public class TimeoutSettings
     {
-        public TimeSpan ConnectTimeout { get; set; } = TimeSpan.FromSeconds(20);
         // The whole request's time limit.
         public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(60);
     }

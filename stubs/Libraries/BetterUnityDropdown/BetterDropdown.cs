@@ -63,7 +63,6 @@ namespace BetterUnityDropdown
         public event Action<bool> OnStateChanged;
 
         public IReadOnlyList<DropdownItemData> Items => items;
-        public IReadOnlyList<OptionScript> Rows => rows;
 
         // Index of the picked item; -1 while the default text shows.
         public int Value { get; private set; } = -1;

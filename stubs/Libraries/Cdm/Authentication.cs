@@ -107,8 +107,6 @@ namespace Cdm.Authentication.OAuth2
             return Task.FromResult(Store(json));
         }
 
-        public bool ShouldRefreshToken() => accessTokenResponse != null && accessTokenResponse.IsExpired() && accessTokenResponse.HasRefreshToken();
-
         public Task<AccessTokenResponse> RefreshTokenAsync(CancellationToken cancellationToken = default)
         {
             if (accessTokenResponse == null || !accessTokenResponse.HasRefreshToken())
@@ -142,8 +140,6 @@ namespace Cdm.Authentication.OAuth2
             this.client = client;
             this.browser = browser;
         }
-
-        public bool ShouldRefreshToken() => client.ShouldRefreshToken();
 
         // Opens the sign-in window; a closed window throws AuthenticationException (error Cancelled).
         public async Task<AccessTokenResponse> AuthenticateAsync(CancellationToken cancellationToken = default)

@@ -12,17 +12,6 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions
-    {
-        TopLeft = 257, Top = 258, TopRight = 260, TopJustified = 264, TopFlush = 272, TopGeoAligned = 288,
-        Left = 513, Center = 514, Right = 516, Justified = 520, Flush = 528, CenterGeoAligned = 544,
-        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, BottomJustified = 1032, BottomFlush = 1040, BottomGeoAligned = 1056,
-        BaselineLeft = 2049, Baseline = 2050, BaselineRight = 2052, BaselineJustified = 2056, BaselineFlush = 2064, BaselineGeoAligned = 2080,
-        MidlineLeft = 4097, Midline = 4098, MidlineRight = 4100, MidlineJustified = 4104, MidlineFlush = 4112, MidlineGeoAligned = 4128,
-        CaplineLeft = 8193, Capline = 8194, CaplineRight = 8196, CaplineJustified = 8200, CaplineFlush = 8208, CaplineGeoAligned = 8224,
-        Converted = 65535
-    }
-
     [Flags]
     public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
     public enum TextWrappingModes { NoWrap = 0, Normal = 1, PreserveWhitespace = 2, PreserveWhitespaceNoWrap = 3 }
@@ -95,7 +84,6 @@ namespace TMPro
         public float pixelsPerUnit => 1f;
         public bool enableAutoSizing { get; set; }
         public FontStyles fontStyle { get; set; }
-        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
         public float lineSpacing { get; set; }
         public TextWrappingModes textWrappingMode { get; set; } = TextWrappingModes.Normal;
         public bool enableWordWrapping { get => textWrappingMode == TextWrappingModes.Normal || textWrappingMode == TextWrappingModes.PreserveWhitespace; set => textWrappingMode = value ? TextWrappingModes.Normal : TextWrappingModes.NoWrap; }
@@ -115,7 +103,6 @@ namespace TMPro
         public TextRenderFlags renderMode { get; set; } = TextRenderFlags.Render;
         public Vector4 margin { get; set; }
         public bool havePropertiesChanged { get; set; }
-        public Mesh mesh { get; } = new Mesh();
         public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
 
         public TMP_TextInfo textInfo { get { if (infoDirty || info == null) BuildTextInfo(); return info; } }
@@ -133,9 +120,6 @@ namespace TMPro
         public float renderedWidth => Mathf.Min(preferredWidth, rectTransform != null ? rectTransform.rect.width : preferredWidth);
         public float renderedHeight => preferredHeight;
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(renderedWidth, renderedHeight, 0));
-
-        public Vector2 GetRenderedValues() => new Vector2(renderedWidth, renderedHeight);
-        public Vector2 GetRenderedValues(bool onlyVisibleCharacters) => GetRenderedValues();
 
         public void SetText(string sourceText) => text = sourceText;
         public void SetText(string sourceText, bool syncTextInputBox) => text = sourceText;

@@ -13,15 +13,11 @@ namespace UniRx
         // Factories (the synchronous ones are plain: they emit at once, on the subscriber's thread)
         public static IObservable<T> Return<T>(T value) => Create<T>(o => { o.OnNext(value); o.OnCompleted(); return Disposable.Empty; });
         public static IObservable<T> Empty<T>() => Create<T>(o => { o.OnCompleted(); return Disposable.Empty; });
-        public static IObservable<T> Never<T>() => Create<T>(o => Disposable.Empty);
-        public static IObservable<T> Throw<T>(Exception error) => Create<T>(o => { o.OnError(error); return Disposable.Empty; });
 
         public static IObservable<long> Timer(TimeSpan dueTime) => Rx.Timer(dueTime, Scheduler.MainThread);
         public static IObservable<long> Timer(TimeSpan dueTime, IScheduler scheduler) => Rx.Timer(dueTime, scheduler);
         public static IObservable<long> Timer(TimeSpan dueTime, TimeSpan period) => Rx.Timer(dueTime, period, Scheduler.MainThread);
         public static IObservable<long> Timer(TimeSpan dueTime, TimeSpan period, IScheduler scheduler) => Rx.Timer(dueTime, period, scheduler);
-        public static IObservable<long> Interval(TimeSpan period) => Rx.Interval(period, Scheduler.MainThread);
-        public static IObservable<long> Interval(TimeSpan period, IScheduler scheduler) => Rx.Interval(period, scheduler);
 
         // Emits 0, 1, 2... once a frame (after Update), from the frame after the subscription. A handler
         // that throws ends it (the exception is logged), as with UniRx's frame loop.
@@ -37,22 +33,6 @@ namespace UniRx
             return registration;
         });
 
-        // Emits once on the next frame, then completes.
-        public static IObservable<Unit> NextFrame() => Create<Unit>(observer =>
-        {
-            IDisposable registration = null;
-            registration = UniRxLoop.EveryFrame(() =>
-            {
-                registration?.Dispose();
-                observer.OnNext(Unit.Default);
-                observer.OnCompleted();
-            });
-            return registration;
-        });
-
-        public static IObservable<TR> CombineLatest<T1, T2, TR>(this IObservable<T1> left, IObservable<T2> right, Func<T1, T2, TR> selector) =>
-            Rx.CombineLatest(left, right, selector);
-
         // Ends the sequence when the object is destroyed.
         public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, Component target) =>
             source.TakeUntil(Triggers.ObservableTriggerExtensions.OnDestroyAsObservable(target));
@@ -60,8 +40,6 @@ namespace UniRx
             source.TakeUntil(Triggers.ObservableTriggerExtensions.OnDestroyAsObservable(target));
 
         // Time, on virtual time by default
-        public static IObservable<T> Throttle<T>(this IObservable<T> source, TimeSpan dueTime) => Rx.Throttle(source, dueTime, Scheduler.MainThread);
-        public static IObservable<T> Throttle<T>(this IObservable<T> source, TimeSpan dueTime, IScheduler scheduler) => Rx.Throttle(source, dueTime, scheduler);
         public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime) => Rx.Delay(source, dueTime, Scheduler.MainThread);
         public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime, IScheduler scheduler) => Rx.Delay(source, dueTime, scheduler);
         public static IObservable<T> Sample<T>(this IObservable<T> source, TimeSpan interval) => Rx.Sample(source, interval, Scheduler.MainThread);

@@ -12,7 +12,6 @@ namespace Cysharp.Threading.Tasks
 
         public UniTask Task => new UniTask(source.Task);
         public bool TrySetResult() => source.TrySetResult();
-        public bool TrySetCanceled(CancellationToken cancellationToken = default) => source.TrySetCanceled(cancellationToken);
         public bool TrySetException(Exception exception) => source.TrySetException(exception);
     }
 
@@ -22,7 +21,6 @@ namespace Cysharp.Threading.Tasks
 
         public UniTask<T> Task => new UniTask<T>(source.Task);
         public bool TrySetResult(T result) => source.TrySetResult(result);
-        public bool TrySetCanceled(CancellationToken cancellationToken = default) => source.TrySetCanceled(cancellationToken);
         public bool TrySetException(Exception exception) => source.TrySetException(exception);
     }
 }

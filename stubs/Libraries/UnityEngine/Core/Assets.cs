@@ -93,9 +93,6 @@ namespace UnityEngine
         public Texture mainTexture { get; set; }
         public void SetColor(string name, Color c) => props[name] = c;
         public Color GetColor(string name) => props.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
-        public void SetFloat(string name, float v) => props[name] = v;
-        public void SetFloat(int id, float v) => props[id.ToString()] = v;
-        public float GetFloat(string name) => props.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void SetInt(string name, int v) => props[name] = v;
         public int GetInt(string name) => props.TryGetValue(name, out var v) && v is int i ? i : 0;
     }

@@ -144,11 +144,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public void SendMessage(string methodName)
-        {
-            foreach (var c in components.ToArray()) Lifecycle.InvokeMessage(c, methodName);
-        }
-
         // Finds an active GameObject by name, or by path with '/'.
         public static GameObject Find(string name)
         {

@@ -119,8 +119,6 @@ namespace UnityEngine
         }
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
         public void Rotate(Vector3 axis, float angle) => Rotate(axis * angle);
-        public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
-        public void LookAt(Transform target) => LookAt(target.position);
 
         public int GetSiblingIndex() => parentTransform != null ? parentTransform.children.IndexOf(this) : gameObject.ownerScene?.RootIndexOf(gameObject) ?? 0;
 

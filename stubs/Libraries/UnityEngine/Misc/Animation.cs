@@ -132,13 +132,6 @@ namespace UnityEngine
         public void SetBool(int id, bool value) => values[id] = value;
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => values.TryGetValue(id, out var v) && v is bool b && b;
-        public void SetFloat(string name, float value) => values[Key(name)] = value;
-        public void SetFloat(int id, float value) => values[id] = value;
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(name, value);
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public float GetFloat(int id) => values.TryGetValue(id, out var v) && v is float f ? f : 0f;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => values.TryGetValue(id, out var v) && v is int i ? i : 0;
 
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
         public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
@@ -300,8 +293,6 @@ namespace UnityEngine
         public float value { get => m_Value; set => m_Value = value; }
         public float inTangent { get => m_InTangent; set => m_InTangent = value; }
         public float outTangent { get => m_OutTangent; set => m_OutTangent = value; }
-        public float inWeight { get => m_InWeight; set => m_InWeight = value; }
-        public float outWeight { get => m_OutWeight; set => m_OutWeight = value; }
     }
 
     // Keys evaluated with cubic Hermite segments (each key's out tangent to the next key's in tangent; an
@@ -357,38 +348,6 @@ namespace UnityEngine
                 default: return Mathf.Clamp(time, first, first + span);
             }
         }
-
-        // Adds a key with smooth tangents; returns its index, or -1 when a key already sits at that time.
-        public int AddKey(float time, float value)
-        {
-            int index = AddKey(new Keyframe(time, value));
-            if (index >= 0) SmoothTangents(index, 0f);
-            return index;
-        }
-
-        public int AddKey(Keyframe key)
-        {
-            var list = (m_Curve ?? Array.Empty<Keyframe>()).ToList();
-            if (list.Any(k => k.time == key.time)) return -1;
-            list.Add(key);
-            m_Curve = list.OrderBy(k => k.time).ToArray();
-            return Array.FindIndex(m_Curve, k => k.time == key.time);
-        }
-
-        // Sets the key's in and out tangents to the slope between its neighbours (one-sided at the ends).
-        public void SmoothTangents(int index, float weight)
-        {
-            var k = m_Curve;
-            if (k.Length < 2) { if (k.Length == 1) { k[0].inTangent = 0; k[0].outTangent = 0; } return; }
-            var prev = k[Math.Max(0, index - 1)];
-            var next = k[Math.Min(k.Length - 1, index + 1)];
-            float slope = next.time != prev.time ? (next.value - prev.value) / (next.time - prev.time) : 0f;
-            k[index].inTangent = slope;
-            k[index].outTangent = slope;
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) =>
-            Linear(timeStart, value, timeEnd, value);
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {

@@ -141,20 +141,6 @@ namespace UnityEngine
             Played.Add(clip.name);
         }
 
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
-        {
-            if (clip == null) return;
-            var go = new GameObject("One shot audio");
-            go.transform.position = position;
-            var source = go.AddComponent<AudioSource>();
-            source.clip = clip;
-            source.volume = volume;
-            source.Play();
-            Destroy(go, clip.length);
-        }
-
         public void Stop()
         {
             playing = false; paused = false; startOffset = 0f;

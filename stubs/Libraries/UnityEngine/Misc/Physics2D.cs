@@ -26,15 +26,10 @@ namespace UnityEngine
             if (bodyType != RigidbodyType2D.Dynamic || mass <= 0f) return;
             velocity += force / mass * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime);
         }
-
-        public void AddTorque(float torque) => AddTorque(torque, ForceMode2D.Force);
-        public void AddTorque(float torque, ForceMode2D mode) { if (bodyType == RigidbodyType2D.Dynamic && mass > 0f) angularVelocity += torque / mass * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime); }
     }
 
     public partial class PhysicsMaterial2D : Object
     {
-        public float friction { get; set; } = 0.4f;
-        public float bounciness { get; set; }
     }
 
     public abstract partial class Collider2D : Behaviour
@@ -42,8 +37,6 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
         public PhysicsMaterial2D sharedMaterial { get; set; }
-        public float friction => sharedMaterial?.friction ?? 0.4f;
-        public float bounciness => sharedMaterial?.bounciness ?? 0f;
 
         // The shape in the collider's local space (before offset and transform).
         internal abstract bool ContainsLocal(Vector2 p);
@@ -130,8 +123,6 @@ namespace UnityEngine
             var p = Pair(a.GetInstanceID(), b.GetInstanceID());
             if (ignore) ignoredPairs.Add(p); else ignoredPairs.Remove(p);
         }
-
-        public static bool Simulate(float step) => true;
 
         private static IEnumerable<Collider2D> Candidates(int layerMask) =>
             Object.FindObjectsOfType<Collider2D>().Where(c => c.isActiveAndEnabled && (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger));

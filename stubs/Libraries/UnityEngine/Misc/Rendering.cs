@@ -105,7 +105,6 @@ namespace UnityEngine
             public float duration { get => ps.duration; set => ps.duration = value; }
             public bool loop { get => ps.looping; set => ps.looping = value; }
             public bool playOnAwake { get => ps.playOnAwakeValue; set => ps.playOnAwakeValue = value; }
-            public MinMaxCurve startRotation { get => ps.startRotationValue; set => ps.startRotationValue = value; }
         }
 
         private float duration = 5f;
@@ -196,25 +195,6 @@ namespace UnityEngine
                 if (!playing) return false;
                 if (now < EmissionEnd) return true;
                 return now < AliveUntil && EmissionEnd > clearedAtClock;
-            }
-        }
-
-        public void Emit(int count) { if (count > 0) emitted.Add((Clock, count)); }
-
-        // Runs the system forward by t seconds and leaves it paused, as Unity's Simulate does.
-        public void Simulate(float t) => Simulate(t, true, true, true);
-        public void Simulate(float t, bool withChildren) => Simulate(t, withChildren, true, true);
-        public void Simulate(float t, bool withChildren, bool restart) => Simulate(t, withChildren, restart, true);
-
-        public void Simulate(float t, bool withChildren, bool restart, bool fixedTimeStep)
-        {
-            foreach (var ps in Family(withChildren))
-            {
-                if (restart || !ps.playing) { ps.playing = false; ps.paused = false; ps.emitted.Clear(); ps.PlaySelf(); }
-                else if (ps.paused) { ps.paused = false; }
-                ps.startClock -= t;
-                ps.pausedAtClock = ps.Clock;
-                ps.paused = true;
             }
         }
 

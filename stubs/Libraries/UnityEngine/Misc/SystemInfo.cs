@@ -10,17 +10,6 @@ namespace UnityEngine
     {
     }
 
-    public struct LayerMask
-    {
-        private int mask;
-        public int value { get => mask; set => mask = value; }
-        public static implicit operator int(LayerMask m) => m.mask;
-        public static implicit operator LayerMask(int v) => new LayerMask { mask = v };
-
-        // The layers Unity always has; others are not defined in a scene built by code.
-        private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-    }
-
     // Editor drawing aids: nothing is drawn.
     public static class Gizmos
     {

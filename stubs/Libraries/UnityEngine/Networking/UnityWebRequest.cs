@@ -98,8 +98,6 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         public ulong downloadedBytes { get; private set; }
         public ulong uploadedBytes { get; private set; }
-        [Obsolete] public bool isNetworkError => result == Result.ConnectionError || result == Result.DataProcessingError;
-        [Obsolete] public bool isHttpError => result == Result.ProtocolError;
 
         public void SetRequestHeader(string name, string value)
         {
@@ -113,8 +111,6 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Get(Uri uri) => Get(uri.AbsoluteUri);
         public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
         public static UnityWebRequest Delete(Uri uri) => Delete(uri.AbsoluteUri);
-        public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
-        public static UnityWebRequest Head(Uri uri) => Head(uri.AbsoluteUri);
 
         public static UnityWebRequest Put(string uri, byte[] bodyData) =>
             new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
@@ -140,8 +136,6 @@ namespace UnityEngine.Networking
 
         public static string EscapeURL(string s) => s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+");
         public static string EscapeURL(string s, Encoding e) => EscapeURL(s);
-        public static string UnEscapeURL(string s) => s == null ? null : Uri.UnescapeDataString(s.Replace("+", " "));
-        public static string UnEscapeURL(string s, Encoding e) => UnEscapeURL(s);
 
         // --- sending ---
 

@@ -55,7 +55,6 @@ namespace UnityEngine.Playables
 
         // Listeners live in read-only lists, so that Instantiate's copy starts without them (as in Unity).
         private readonly List<Action<PlayableDirector>> onPlayed = new List<Action<PlayableDirector>>(), onPaused = new List<Action<PlayableDirector>>(), onStopped = new List<Action<PlayableDirector>>();
-        public event Action<PlayableDirector> paused { add => onPaused.Add(value); remove => onPaused.Remove(value); }
         public event Action<PlayableDirector> stopped { add => onStopped.Add(value); remove => onStopped.Remove(value); }
 
         private void Raise(List<Action<PlayableDirector>> listeners)

@@ -24,18 +24,6 @@ namespace UnityEngine.Timeline
 
         public IEnumerable<TrackAsset> GetOutputTracks() => tracks.ToArray();
 
-        public T CreateTrack<T>(string name) where T : TrackAsset, new() => (T)CreateTrack(typeof(T), null, name);
-        public T CreateTrack<T>(TrackAsset parent, string name) where T : TrackAsset, new() => (T)CreateTrack(typeof(T), parent, name);
-
-        public TrackAsset CreateTrack(Type type, TrackAsset parent, string name)
-        {
-            var t = (TrackAsset)CreateInstance(type);
-            t.name = name ?? type.Name;
-            t.timelineAsset = this;
-            tracks.Add(t);
-            return t;
-        }
-
         internal IEnumerable<(TrackAsset track, SignalEmitter emitter)> AllSignalEmitters()
         {
             foreach (var t in tracks)
@@ -69,24 +57,11 @@ namespace UnityEngine.Timeline
         private readonly List<TimelineClip> clips = new List<TimelineClip>();
         private readonly List<IMarker> markerList = new List<IMarker>();
 
-        public TimelineAsset timelineAsset { get; internal set; }
         public bool muted { get; set; }
-        public bool isEmpty => clips.Count == 0 && markerList.Count == 0;
         public double start => clips.Select(c => c.start).Concat(markerList.Select(m => m.time)).DefaultIfEmpty(0d).Min();
         public double end => clips.Select(c => c.end).Concat(markerList.Select(m => m.time)).DefaultIfEmpty(0d).Max();
         public override double duration => end - start;
         public IEnumerable<IMarker> GetMarkers() => markerList.ToArray();
-
-        public T CreateMarker<T>(double time) where T : Marker, IMarker => (T)CreateMarker(typeof(T), time);
-
-        public IMarker CreateMarker(Type type, double time)
-        {
-            var m = (Marker)CreateInstance(type);
-            m.time = time;
-            m.parent = this;
-            markerList.Add(m);
-            return m;
-        }
     }
 
     public class SignalAsset : ScriptableObject

@@ -168,8 +168,6 @@ namespace UnityEngine
         public float GetAlpha() => rendererAlpha;
         public void SetMaterial(Material material, int index) { materialCount = Math.Max(materialCount, index + 1); materials[index] = material; }
         public void SetMaterial(Material material, Texture texture) => SetMaterial(material, 0);
-        public Material GetMaterial() => GetMaterial(0);
-        public Material GetMaterial(int index) => index >= 0 && index < materials.Count ? materials[index] : null;
         public Mesh Mesh { get; private set; }
         public void SetMesh(Mesh mesh) => Mesh = mesh;
         public void Clear() { VertexCount = 0; Mesh = null; }
@@ -218,53 +216,6 @@ namespace UnityEngine
             if (!ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out var world)) return false;
             localPoint = rect.InverseTransformPoint(world);
             return true;
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) =>
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam, Vector4 offset) =>
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local)
-            && local.x >= rect.rect.xMin - offset.x && local.y >= rect.rect.yMin - offset.w && local.x <= rect.rect.xMax + offset.z && local.y <= rect.rect.yMax + offset.y;
-
-        public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
-        {
-            var corners = new Vector3[4];
-            bool any = false;
-            var b = new Bounds();
-            foreach (var rt in child.GetComponentsInChildren<RectTransform>())
-            {
-                rt.GetWorldCorners(corners);
-                foreach (var c in corners)
-                {
-                    var p = root.InverseTransformPoint(c);
-                    if (!any) { b = new Bounds(p, Vector3.zero); any = true; } else b.Encapsulate(p);
-                }
-            }
-            return b;
-        }
-
-        public static Bounds CalculateRelativeRectTransformBounds(Transform trans) => CalculateRelativeRectTransformBounds(trans, trans);
-
-        public static void FlipLayoutOnAxis(RectTransform rect, int axis, bool keepPositioning, bool recursive)
-        {
-            if (rect == null) return;
-            if (recursive) foreach (Transform c in rect) if (c is RectTransform rc) FlipLayoutOnAxis(rc, axis, false, true);
-            var pivot = rect.pivot; pivot[axis] = 1f - pivot[axis]; rect.pivot = pivot;
-            if (keepPositioning) return;
-            var pos = rect.anchoredPosition; pos[axis] = -pos[axis]; rect.anchoredPosition = pos;
-            var min = rect.anchorMin; var max = rect.anchorMax; float t = min[axis];
-            min[axis] = 1f - max[axis]; max[axis] = 1f - t; rect.anchorMin = min; rect.anchorMax = max;
-        }
-
-        public static void FlipLayoutAxes(RectTransform rect, bool keepPositioning, bool recursive)
-        {
-            if (rect == null) return;
-            if (recursive) foreach (Transform c in rect) if (c is RectTransform rc) FlipLayoutAxes(rc, false, true);
-            static Vector2 Swap(Vector2 v) => new Vector2(v.y, v.x);
-            rect.pivot = Swap(rect.pivot); rect.sizeDelta = Swap(rect.sizeDelta);
-            if (keepPositioning) return;
-            rect.anchoredPosition = Swap(rect.anchoredPosition); rect.anchorMin = Swap(rect.anchorMin); rect.anchorMax = Swap(rect.anchorMax);
         }
     }
 }

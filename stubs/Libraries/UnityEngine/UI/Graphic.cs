@@ -177,7 +177,6 @@ namespace UnityEngine.UI
 
         public virtual Color color { get => graphicColor; set { if (graphicColor == value) return; graphicColor = value; SetVerticesDirty(); } }
         public virtual bool raycastTarget { get => raycast; set => raycast = value; }
-        public int depth => 0;
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas => GetComponentInParent<Canvas>(true);
         public CanvasRenderer canvasRenderer
@@ -347,7 +346,6 @@ namespace UnityEngine.UI
         public Font font { get => textFont; set { textFont = value; SetAllDirty(); } }
         public int fontSize { get => size; set { size = value; SetAllDirty(); } }
         public FontStyle fontStyle { get; set; }
-        public TextAnchor alignment { get; set; }
         public HorizontalWrapMode horizontalOverflow { get; set; }
         public float lineSpacing { get; set; } = 1f;
         public float pixelsPerUnit => 1f;

@@ -90,50 +90,6 @@ namespace UnityEngine.UI
             return handled;
         }
 
-        // A drag from the object to the target (or by the given screen offset): down, begin drag, a few drag
-        // steps, drop on the target's first drop handler, end drag, up. Returns whether a drag handler took it.
-        public static bool Drag(GameObject go, GameObject target, int steps = 5) =>
-            Drag(go, target != null ? ScreenPointOf(target) - ScreenPointOf(go) : Vector2.zero, target, steps);
-
-        public static bool Drag(GameObject go, Vector2 screenDelta, GameObject dropOn = null, int steps = 5)
-        {
-            if (!InputValidation.Reachable(go)) return false;
-            var data = NewPointer(go);
-            var start = data.position;
-            Enter(go, data);
-            Press(go, data);
-            var dragTarget = data.pointerDrag;
-            if (dragTarget == null)
-            {
-                if (data.pointerPress != null) ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
-                Exit(data);
-                return false;
-            }
-            data.eligibleForClick = false;
-            data.dragging = true;
-            ExecuteEvents.Execute(dragTarget, data, ExecuteEvents.beginDragHandler);
-            steps = Math.Max(1, steps);
-            for (int i = 1; i <= steps; i++)
-            {
-                var pos = start + screenDelta * (i / (float)steps);
-                data.delta = pos - data.position;
-                data.position = pos;
-                ExecuteEvents.Execute(dragTarget, data, ExecuteEvents.dragHandler);
-            }
-            if (dropOn != null && InputValidation.Reachable(dropOn))
-            {
-                data.pointerCurrentRaycast = new RaycastResult { gameObject = dropOn, screenPosition = data.position };
-                ExecuteEvents.ExecuteHierarchy(dropOn, data, ExecuteEvents.dropHandler);
-            }
-            if (data.pointerPress != null) ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
-            ExecuteEvents.Execute(dragTarget, data, ExecuteEvents.endDragHandler);
-            data.dragging = false;
-            data.pointerDrag = null;
-            data.pointerPress = null;
-            Exit(data);
-            return true;
-        }
-
         // Typing into the object's input field (InputField or TMP_InputField): replaces its text, then leaves it
         // with Enter. Returns false when there is no field that takes input.
         public static bool Type(GameObject go, string text, bool submit = true)

@@ -397,13 +397,11 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler, ICanvasElement
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         private float min, max = 1f, current;
         private SliderEvent changed = new SliderEvent();
 
-        public Direction direction { get; set; }
         public float minValue { get => min; set { min = value; Set(current); } }
         public float maxValue { get => max; set { max = value; Set(current); } }
         public SliderEvent onValueChanged { get => changed; set => changed = value; }
