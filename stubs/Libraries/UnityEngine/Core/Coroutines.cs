@@ -31,8 +31,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { Seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -125,10 +123,6 @@ namespace UnityEngine
                         var wake = Time.time + w.Seconds;
                         co.WakeTime = wake;
                         co.Waiting = () => Time.time >= wake;
-                        return;
-                    case WaitForEndOfFrame _:
-                    case WaitForFixedUpdate _:
-                        co.Waiting = NextFrame();
                         return;
                     case Coroutine other:
                         co.Waiting = () => other.Done;

@@ -33,7 +33,6 @@ namespace UnityEngine
         {
             if (f.IsStatic || f.IsInitOnly || f.IsLiteral) return false;
             if (f.IsDefined(typeof(NonSerializedAttribute))) return false;
-            if (f.IsDefined(typeof(SerializeReference))) return true;
             if (!IsSerializableType(f.FieldType)) return false;
             if (f.Name.Contains("k__BackingField")) return f.IsDefined(typeof(SerializeField));
             return f.IsPublic || f.IsDefined(typeof(SerializeField));

@@ -275,18 +275,12 @@ namespace UnityEngine
     [Serializable]
     public struct Keyframe
     {
-        [SerializeField] private float m_Time, m_Value, m_InTangent, m_OutTangent, m_InWeight, m_OutWeight;
-        [SerializeField] private int m_WeightedMode;
+        [SerializeField] private float m_Time, m_Value, m_InTangent, m_OutTangent;
 
         public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
             m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent;
-            m_InWeight = m_OutWeight = 1f / 3f; m_WeightedMode = 0;
-        }
-        public Keyframe(float time, float value, float inTangent, float outTangent, float inWeight, float outWeight) : this(time, value, inTangent, outTangent)
-        {
-            m_InWeight = inWeight; m_OutWeight = outWeight;
         }
 
         public float time { get => m_Time; set => m_Time = value; }

@@ -113,7 +113,6 @@ namespace UnityEngine
         private MinMaxCurve lifetime = 5f, delay = 0f, startSpeedValue = 5f, startSizeValue = 1f, startRotationValue = 0f, gravity = 0f, rate = 10f;
         private MinMaxGradient startColorValue = Color.white;
         private float simSpeed = 1f;
-        private bool emissionEnabled = true;
 
         // Playback: times are in this system's clock (virtual time times simulationSpeed).
         private bool playing, paused;

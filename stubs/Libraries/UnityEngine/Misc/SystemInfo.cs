@@ -1,21 +1,8 @@
-// Stand-in for the Unity engine's SystemInfo, LayerMask, Gizmos (no-ops) and the engine's own exceptions.
-// SystemInfo.deviceUniqueIdentifier is made once and kept in the data folder, so it is stable across runs.
+// Stand-in for the Unity engine's own exceptions (MissingReferenceException).
 using System;
-using System.IO;
-using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
-    public static class SystemInfo
-    {
-    }
-
-    // Editor drawing aids: nothing is drawn.
-    public static class Gizmos
-    {
-        public static Color color { get; set; } = Color.white;
-    }
-
     public class MissingReferenceException : SystemException
     {
         public MissingReferenceException() { }

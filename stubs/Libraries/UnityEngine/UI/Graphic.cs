@@ -286,9 +286,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic, IMaskable, IClippable, IMaterialModifier
     {
-        [Serializable] public class CullStateChangedEvent : UnityEvent<bool> { }
-
-        private CullStateChangedEvent cullStateChanged = new CullStateChangedEvent();
         protected bool m_ShouldRecalculateStencil = true;
 
         public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;

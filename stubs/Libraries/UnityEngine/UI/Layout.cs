@@ -41,7 +41,6 @@ namespace UnityEngine.UI
 
     public interface ILayoutController { void SetLayoutHorizontal(); void SetLayoutVertical(); }
     public interface ILayoutGroup : ILayoutController { }
-    public interface ILayoutSelfController : ILayoutController { }
     public interface ILayoutIgnorer { bool ignoreLayout { get; } }
 
     internal static class LayoutMath
@@ -413,8 +412,7 @@ namespace UnityEngine.UI
         {
             if (rect == null || !rect.gameObject.activeInHierarchy) return;
             var controllers = rect.GetComponents<ILayoutController>().Where(LayoutMath.Live).ToList();
-            foreach (var c in controllers.Where(c => c is ILayoutSelfController)) Safe(() => action(c), c);
-            foreach (var c in controllers.Where(c => !(c is ILayoutSelfController))) Safe(() => action(c), c);
+            foreach (var c in controllers) Safe(() => action(c), c);
             foreach (Transform child in rect) Control(child as RectTransform, action);
         }
 

@@ -11,7 +11,7 @@ namespace UnityEngine.UI
         public enum MovementType { Unrestricted, Elastic, Clamped }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
-        private RectTransform contentRect, viewportRect;
+        private RectTransform contentRect;
         private ScrollRectEvent changed = new ScrollRectEvent();
         private Vector2 prevPosition;
         private bool dragging;
@@ -27,7 +27,7 @@ namespace UnityEngine.UI
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get => changed; set => changed = value; }
 
-        protected RectTransform viewRect => viewportRect != null ? viewportRect : transform as RectTransform;
+        protected RectTransform viewRect => transform as RectTransform;
 
         // The view's and the content's rectangles, in the view's local space.
         private Bounds ViewBounds { get { var r = viewRect.rect; return new Bounds(r.center, r.size); } }
