@@ -155,12 +155,6 @@ namespace Best.HTTP.Response
             return base.TryTake(out segment);
         }
 
-        public BufferSegment Take()
-        {
-            if (TryTake(out var segment)) return segment;
-            throw new InvalidOperationException("The download stream has completed.");
-        }
-
         public override int Read(byte[] buffer, int offset, int count)
         {
             WaitForData();

@@ -60,7 +60,6 @@ namespace Best.HTTP
         public HTTPRequestStates State { get; private set; } = HTTPRequestStates.Initial;
         public HTTPResponse Response { get; private set; }
         public Exception Exception { get; private set; }
-        public bool IsCancellationRequested => abort?.IsCancellationRequested ?? false;
         public DownloadSettings DownloadSettings { get; set; } = new DownloadSettings();
         public TimeoutSettings TimeoutSettings { get; set; } = new TimeoutSettings();
 

@@ -62,8 +62,6 @@ namespace BetterUnityDropdown
         public event Action<int> OnValueChanged;
         public event Action<bool> OnStateChanged;
 
-        public IReadOnlyList<DropdownItemData> Items => items;
-
         // Index of the picked item; -1 while the default text shows.
         public int Value { get; private set; } = -1;
         public bool IsOpen { get; private set; }

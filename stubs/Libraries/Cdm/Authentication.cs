@@ -55,7 +55,6 @@ namespace Cdm.Authentication.OAuth2
         [JsonIgnore] public DateTime? issuedAt { get; set; }
         [JsonIgnore] public DateTime? expiresAt => issuedAt.HasValue && expiresIn.HasValue ? issuedAt.Value.AddSeconds(expiresIn.Value) : (DateTime?)null;
 
-        public bool IsExpired() => expiresAt.HasValue && expiresAt.Value <= DateTime.UtcNow;
         public bool HasRefreshToken() => !string.IsNullOrEmpty(refreshToken);
         public AuthenticationHeaderValue GetAuthenticationHeader() => new AuthenticationHeaderValue(string.IsNullOrEmpty(tokenType) ? "Bearer" : tokenType, accessToken);
     }

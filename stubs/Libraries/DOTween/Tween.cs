@@ -184,19 +184,6 @@ namespace DG.Tweening
 
         protected override void Apply(float k) => setter(lerp(startValue, endValue, k));
 
-        // Goes from the end value (added to the current one when relative) to the current value.
-        public TweenerCore<T> From(bool isRelative = false)
-        {
-            if (started) return this;
-            var current = getter();
-            startValue = isRelative || this.isRelative ? add(current, endValue) : endValue;
-            endValue = current;
-            this.isRelative = false;
-            hasFrom = true;
-            setter(startValue);
-            return this;
-        }
-
         // Starts from the given value (added to the current one when relative) instead of the current value.
         public TweenerCore<T> From(T fromValue, bool setImmediately = true, bool isRelative = false)
         {

@@ -26,8 +26,6 @@ namespace Polyglot
             Localized?.Invoke();
         }
 
-        public static bool HasKey(string key) => key != null && table.ContainsKey(key);
-
         // The text for the key; a missing key gives the key itself (and a warning).
         public static string Get(string key)
         {

@@ -22,8 +22,6 @@ namespace Polyglot
         // The text component on this GameObject (added if the object has none, as RequireComponent would).
         public TextMeshProUGUI Text => GetComponent<TextMeshProUGUI>() ?? gameObject.AddComponent<TextMeshProUGUI>();
 
-        public IReadOnlyList<object> Parameters => parameters;
-
         public void SetParameters(params object[] args)
         {
             parameters = args == null ? Array.Empty<object>() : (object[])args.Clone();

@@ -25,12 +25,6 @@ namespace Proyecto26
 
         internal readonly CancellationTokenSource Cancellation = new CancellationTokenSource();
         public bool IsAborted { get; private set; }
-
-        public void Abort()
-        {
-            IsAborted = true;
-            Cancellation.Cancel();
-        }
     }
 
     public class ResponseHelper

@@ -118,7 +118,6 @@ namespace RSG
         public void Reject(Exception ex) => Settle(PromiseState.Rejected, ex ?? new ArgumentNullException(nameof(ex)));
 
         public static IPromise Resolved() { var p = new Promise(); p.Resolve(); return p; }
-        public static IPromise Rejected(Exception ex) { var p = new Promise(); p.Reject(ex); return p; }
 
         // Resolves when every promise has resolved; rejects with the first rejection.
         public static IPromise All(params IPromise[] promises) => All((IEnumerable<IPromise>)promises);

@@ -19,7 +19,6 @@ namespace TMPro
 
     public class TMP_Asset : ScriptableObject
     {
-        public Material material { get; set; }
     }
 
     public class TMP_FontAsset : TMP_Asset { }
@@ -79,9 +78,7 @@ namespace TMPro
             SetLayoutDirty();
         }
 
-        public TMP_FontAsset font { get => fontAsset; set { fontAsset = value; Changed(); } }
         public float fontSize { get => size; set { if (size == value) return; size = value; Changed(); } }
-        public float pixelsPerUnit => 1f;
         public bool enableAutoSizing { get; set; }
         public FontStyles fontStyle { get; set; }
         public float lineSpacing { get; set; }
@@ -100,10 +97,8 @@ namespace TMPro
             }
         }
         public bool richText { get; set; } = true;
-        public TextRenderFlags renderMode { get; set; } = TextRenderFlags.Render;
         public Vector4 margin { get; set; }
         public bool havePropertiesChanged { get; set; }
-        public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
 
         public TMP_TextInfo textInfo { get { if (infoDirty || info == null) BuildTextInfo(); return info; } }
 
@@ -121,20 +116,6 @@ namespace TMPro
         public float renderedHeight => preferredHeight;
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(renderedWidth, renderedHeight, 0));
 
-        public void SetText(string sourceText) => text = sourceText;
-        public void SetText(string sourceText, bool syncTextInputBox) => text = sourceText;
-        public void SetText(StringBuilder sourceText) => text = sourceText?.ToString();
-        public void SetText(char[] sourceText) => text = sourceText == null ? "" : new string(sourceText);
-        public void SetText(char[] sourceText, int start, int length) => text = sourceText == null ? "" : new string(sourceText, start, length);
-        public void SetText(string sourceText, float arg0) => text = Format(sourceText, arg0);
-        public void SetText(string sourceText, float arg0, float arg1) => text = Format(sourceText, arg0, arg1);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2) => text = Format(sourceText, arg0, arg1, arg2);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3) => text = Format(sourceText, arg0, arg1, arg2, arg3);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3, float arg4) => text = Format(sourceText, arg0, arg1, arg2, arg3, arg4);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3, float arg4, float arg5) => text = Format(sourceText, arg0, arg1, arg2, arg3, arg4, arg5);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3, float arg4, float arg5, float arg6) => text = Format(sourceText, arg0, arg1, arg2, arg3, arg4, arg5, arg6);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3, float arg4, float arg5, float arg6, float arg7) => text = Format(sourceText, arg0, arg1, arg2, arg3, arg4, arg5, arg6, arg7);
-
         // TextMeshPro's {n} and {n:d} placeholders: the n-th value, with d decimals (none when not given).
         private static string Format(string format, params float[] args) =>
             Regex.Replace(format ?? "", @"\{(\d)(?::(\d+))?\}", m =>
@@ -151,8 +132,6 @@ namespace TMPro
             havePropertiesChanged = false;
             OnPreRenderText?.Invoke(info);
         }
-
-        public void UpdateGeometry(Mesh mesh, int index) { }
 
         // Characters and lines of the parsed text, placed with the plain metrics (wrapped to the rectangle).
         private void BuildTextInfo()

@@ -15,9 +15,6 @@ namespace UniRx
         public static IObservable<T> Empty<T>() => Create<T>(o => { o.OnCompleted(); return Disposable.Empty; });
 
         public static IObservable<long> Timer(TimeSpan dueTime) => Rx.Timer(dueTime, Scheduler.MainThread);
-        public static IObservable<long> Timer(TimeSpan dueTime, IScheduler scheduler) => Rx.Timer(dueTime, scheduler);
-        public static IObservable<long> Timer(TimeSpan dueTime, TimeSpan period) => Rx.Timer(dueTime, period, Scheduler.MainThread);
-        public static IObservable<long> Timer(TimeSpan dueTime, TimeSpan period, IScheduler scheduler) => Rx.Timer(dueTime, period, scheduler);
 
         // Emits 0, 1, 2... once a frame (after Update), from the frame after the subscription. A handler
         // that throws ends it (the exception is logged), as with UniRx's frame loop.

@@ -84,8 +84,6 @@ namespace UniRx
             if (before > 0) countChanged?.OnNext(Count);
         }
 
-        public void Move(int oldIndex, int newIndex) => MoveItem(oldIndex, newIndex);
-
         protected virtual void MoveItem(int oldIndex, int newIndex)
         {
             T item = this[oldIndex];

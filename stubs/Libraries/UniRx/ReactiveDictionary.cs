@@ -68,7 +68,6 @@ namespace UniRx
         }
 
         public int Count => inner.Count;
-        public Dictionary<TKey, TValue>.KeyCollection Keys => inner.Keys;
         public Dictionary<TKey, TValue>.ValueCollection Values => inner.Values;
         ICollection<TKey> IDictionary<TKey, TValue>.Keys => inner.Keys;
         ICollection<TValue> IDictionary<TKey, TValue>.Values => inner.Values;

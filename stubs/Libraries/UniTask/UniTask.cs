@@ -54,7 +54,6 @@ namespace Cysharp.Threading.Tasks
         public UniTaskStatus Status => TaskStatusOf.Of(Inner);
         public Awaiter GetAwaiter() => new Awaiter(Inner);
         public static implicit operator UniTask(UniTask<T> t) => new UniTask(t.Inner);
-        public void Forget() => UnobservedExceptions.Observe(Inner);
         public override string ToString() => Status.ToString();
 
         public readonly struct Awaiter : ICriticalNotifyCompletion

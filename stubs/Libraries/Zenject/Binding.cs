@@ -125,8 +125,6 @@ namespace Zenject
 
         public BindingBuilder<TContract> WithArguments<T1>(T1 a1) => Args((typeof(T1), a1));
         public BindingBuilder<TContract> WithArguments<T1, T2>(T1 a1, T2 a2) => Args((typeof(T1), a1), (typeof(T2), a2));
-        public BindingBuilder<TContract> WithArguments<T1, T2, T3>(T1 a1, T2 a2, T3 a3) => Args((typeof(T1), a1), (typeof(T2), a2), (typeof(T3), a3));
-        public BindingBuilder<TContract> WithArguments<T1, T2, T3, T4>(T1 a1, T2 a2, T3 a3, T4 a4) => Args((typeof(T1), a1), (typeof(T2), a2), (typeof(T3), a3), (typeof(T4), a4));
 
         public BindingBuilder<TContract> WithArguments(params object[] args)
         {
@@ -163,8 +161,6 @@ namespace Zenject
         internal readonly Binding binding;
         internal FactoryBindingBuilder(Binding binding) { this.binding = binding; }
 
-        public FactoryBindingBuilder<TValue> WithId(object id) { binding.Id = id; return this; }
-        public FactoryBindingBuilder<TValue> FromNew() => this;
         public FactoryBindingBuilder<TValue> AsSingle() { binding.Scope = Scope.Single; return this; }
         public FactoryBindingBuilder<TValue> AsTransient() { binding.Scope = Scope.Transient; return this; }
         public FactoryBindingBuilder<TValue> NonLazy() { binding.IsNonLazy = true; return this; }

@@ -29,7 +29,6 @@ namespace Zenject
 
     public abstract class Installer<TDerived> : InstallerBase where TDerived : Installer<TDerived>
     {
-        public static void Install(DiContainer container) => container.Instantiate<TDerived>().InstallBindings();
     }
 
     public abstract class Context : MonoBehaviour

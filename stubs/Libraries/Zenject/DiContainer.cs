@@ -115,7 +115,6 @@ namespace Zenject
 
         public TContract TryResolve<TContract>() where TContract : class => (TContract)TryResolve(typeof(TContract));
         public object TryResolve(Type contract) => TryResolveId(contract, null);
-        public TContract TryResolveId<TContract>(object id) where TContract : class => (TContract)TryResolveId(typeof(TContract), id);
         public object TryResolveId(Type contract, object id) => ResolveContext(new InjectContext(contract, id, true, InjectSources.Any, null, null));
 
         public List<TContract> ResolveAll<TContract>() => ResolveAll(typeof(TContract)).Cast<TContract>().ToList();
@@ -465,7 +464,6 @@ namespace Zenject
             return go;
         }
 
-        public T InstantiatePrefabForComponent<T>(Object prefab) => InstantiatePrefabForComponent<T>(prefab, null, null);
         public T InstantiatePrefabForComponent<T>(Object prefab, Transform parentTransform) => InstantiatePrefabForComponent<T>(prefab, parentTransform, null);
         public T InstantiatePrefabForComponent<T>(Object prefab, IEnumerable<object> extraArgs) => InstantiatePrefabForComponent<T>(prefab, null, extraArgs);
 

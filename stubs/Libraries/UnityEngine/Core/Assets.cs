@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public partial class Texture2D : Texture
@@ -24,13 +23,9 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { this.format = format; }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear) : this(width, height) { this.format = format; }
         public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
-        public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         // Image files are not decoded: the bytes are kept and the texture stays blank.
         public byte[] RawData { get; private set; } = Array.Empty<byte>();
         public bool LoadImage(byte[] data) { RawData = data ?? Array.Empty<byte>(); return data != null && data.Length > 0; }
-        public bool LoadImage(byte[] data, bool markNonReadable) => LoadImage(data);
     }
 
     public partial class RenderTexture : Texture { public RenderTexture(int w, int h, int d) { width = w; height = h; } }
@@ -48,9 +43,6 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
             new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) => Create(texture, rect, pivot, pixelsPerUnit);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, border = border };
     }
 
     public partial struct Bounds
@@ -60,7 +52,6 @@ namespace UnityEngine
         public Vector3 extents => size * 0.5f;
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
-        public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
         public void Encapsulate(Vector3 p) { var mn = Vector3.Min(min, p); var mx = Vector3.Max(max, p); center = (mn + mx) * 0.5f; size = mx - mn; }
     }
 
@@ -68,13 +59,10 @@ namespace UnityEngine
     public partial class AudioClip : Object
     {
         public float length { get; private set; } = 1f;
-        public int samples => (int)(length * frequency);
         public int frequency { get; private set; } = 44100;
         public int channels { get; private set; } = 1;
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
             new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f, channels = channels, frequency = frequency };
-        public bool SetData(float[] data, int offsetSamples) => true;
-        public bool GetData(float[] data, int offsetSamples) => true;
     }
 
     public partial class Shader : Object
@@ -89,12 +77,9 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source?.shader; if (source != null) foreach (var p in source.props) props[p.Key] = p.Value; }
         public Shader shader { get; set; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get; set; }
         public void SetColor(string name, Color c) => props[name] = c;
         public Color GetColor(string name) => props.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
         public void SetInt(string name, int v) => props[name] = v;
-        public int GetInt(string name) => props.TryGetValue(name, out var v) && v is int i ? i : 0;
     }
 
     public partial class Font : Object { }

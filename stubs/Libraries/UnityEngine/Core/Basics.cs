@@ -29,15 +29,11 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
         public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
@@ -62,7 +58,6 @@ namespace UnityEngine
         public static string streamingAssetsPath => Path.Combine(ProgramFolder, "StreamingAssets");
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
-        public static bool isPlaying => true;
         public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static string version { get; set; } = "1.0.0";
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -79,12 +74,6 @@ namespace UnityEngine
             foreach (var b in Object.FindObjectsOfType<MonoBehaviour>(true)) Lifecycle.InvokeMessage(b, "OnApplicationQuit");
         }
 
-        // The program goes to the background (false) or comes back (true), as a device would report it.
-        public static void SetFocus(bool hasFocus)
-        {
-            focusChanged?.Invoke(hasFocus);
-        }
-        public static void Quit(int exitCode) => Quit();
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
         internal static void ResetQuit() => QuitRequested = false;
     }

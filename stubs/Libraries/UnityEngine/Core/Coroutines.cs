@@ -31,7 +31,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { Seconds = seconds; }
     }
 
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -64,11 +63,6 @@ namespace UnityEngine
             if (co == null) return;
             co.Done = true;
             running.Remove(co);
-        }
-
-        public static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in running.Where(c => c.Owner == owner && c.Root == routine).ToList()) Stop(co);
         }
 
         public static void StopAll(MonoBehaviour owner)

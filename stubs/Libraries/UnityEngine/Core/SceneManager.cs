@@ -12,9 +12,7 @@ namespace UnityEngine
     {
         private bool done;
         public bool isDone => done;
-        public float progress => done ? 1f : 0f;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
 
         public void Complete()
@@ -59,7 +57,6 @@ namespace UnityEngine.SceneManagement
         public bool isLoaded { get; internal set; }
         public bool IsValid() => true;
         public GameObject[] GetRootGameObjects() => roots.Where(r => !r.destroyed).ToArray();
-        public void GetRootGameObjects(List<GameObject> list) { list.Clear(); list.AddRange(GetRootGameObjects()); }
 
         internal void AddRoot(GameObject go) { if (!roots.Contains(go)) roots.Add(go); }
         internal void RemoveRoot(GameObject go) => roots.Remove(go);
@@ -121,10 +118,8 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
         public static Scene LoadScene(string sceneName, LoadSceneParameters parameters) { Queue(sceneName, parameters.loadSceneMode); return null; }
         public static void LoadScene(int buildIndex) => LoadScene(buildOrder[buildIndex]);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => Queue(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneParameters parameters) => Queue(sceneName, parameters.loadSceneMode);
-        public static AsyncOperation LoadSceneAsync(int buildIndex) => Queue(buildOrder[buildIndex], LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(int buildIndex, LoadSceneMode mode) => Queue(buildOrder[buildIndex], mode);
 
         private static AsyncOperation Queue(string name, LoadSceneMode mode)
@@ -193,7 +188,6 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
         public static AsyncOperation UnloadSceneAsync(int buildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(buildIndex));
-        public static AsyncOperation UnloadSceneAsync(string sceneName, UnloadSceneOptions options) => UnloadSceneAsync(sceneName);
 
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {

@@ -30,7 +30,6 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem) { system = eventSystem; }
         public bool used { get; private set; }
         public void Use() => used = true;
-        public void Reset() => used = false;
     }
 
     public class AxisEventData : BaseEventData
@@ -43,8 +42,7 @@ namespace UnityEngine.EventSystems
         public GameObject gameObject { get; set; }
         public BaseRaycaster module;
         public float distance, index;
-        public int depth, sortingLayer, sortingOrder;
-        public Vector3 worldPosition;
+        public int depth, sortingLayer;
         public Vector2 screenPosition;
         public bool isValid => module != null && gameObject != null;
         public void Clear() { this = default; }
@@ -69,7 +67,6 @@ namespace UnityEngine.EventSystems
         public bool eligibleForClick { get; set; }
         public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
         public float clickTime { get; set; }
         public int clickCount { get; set; }
@@ -211,8 +208,6 @@ namespace UnityEngine.EventSystems
             finally { selecting = false; }
         }
 
-        // No pointer device: nothing is under a pointer.
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
         public override string ToString() => "EventSystem selected=" + currentSelectedGameObject?.name;
     }
 
@@ -233,7 +228,6 @@ namespace UnityEngine.EventSystems
 
     public class StandaloneInputModule : PointerInputModule
     {
-        public string cancelButton { get; set; } = "Cancel";
     }
 
     public abstract class BaseRaycaster : UIBehaviour

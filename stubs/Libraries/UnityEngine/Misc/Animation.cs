@@ -106,21 +106,10 @@ namespace UnityEngine
         }
 
         public AnimatorUpdateMode updateMode { get; set; }
-        public Avatar avatar { get; set; }
-
-        public float speed
-        {
-            get => speedValue;
-            set { var t = Elapsed; speedValue = value; enteredClock = Clock - (speedValue != 0 ? t / speedValue : 0f); }
-        }
 
         private float Clock => updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
         // Seconds of the current state played at the current speed.
         private float Elapsed => (Clock - enteredClock) * speedValue;
-
-        // The parameters by name, for tests.
-        public IReadOnlyDictionary<string, object> Parameters =>
-            values.ToDictionary(kv => names.TryGetValue(kv.Key, out var n) ? n : kv.Key.ToString(), kv => kv.Value);
 
         private static int Key(string name) => StringToHash(name);
 
@@ -133,11 +122,7 @@ namespace UnityEngine
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => values.TryGetValue(id, out var v) && v is bool b && b;
 
-        public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
-        public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
         public void Play(string stateName, int layer, float normalizedTime) => Enter(stateName, null, normalizedTime);
-        public void Play(int stateNameHash) => Play(stateNameHash, -1, float.NegativeInfinity);
-        public void Play(int stateNameHash, int layer) => Play(stateNameHash, layer, float.NegativeInfinity);
         public void Play(int stateNameHash, int layer, float normalizedTime) => Enter(null, stateNameHash, normalizedTime);
 
         public void Update(float deltaTime) { enteredClock -= deltaTime; Advance(); }
@@ -265,8 +250,6 @@ namespace UnityEngine
         }
 
         public void Stop() => playingName = null;
-        public void Stop(string name) { if (IsPlaying(name)) playingName = null; }
-        public void Sample() { }
 
         private void OnEnable() { if (playAutomatically && clip != null) Play(); }
         private void OnDisable() => Stop();
@@ -341,13 +324,6 @@ namespace UnityEngine
                 case WrapMode.PingPong: return first + Mathf.PingPong(time - first, span);
                 default: return Mathf.Clamp(time, first, first + span);
             }
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
         }
 
         public bool Equals(AnimationCurve other) =>

@@ -14,19 +14,6 @@ namespace UnityEngine
 
         public static float volume { get; set; } = 1f;
 
-        // While paused, the sources' playback clock stands still (unless ignoreListenerPause).
-        public static bool pause
-        {
-            get => paused;
-            set
-            {
-                if (paused == value) return;
-                paused = value;
-                if (value) pausedSince = Time.unscaledTime;
-                else pausedTotal += Time.unscaledTime - pausedSince;
-            }
-        }
-
         internal static float Clock(bool ignorePause) =>
             ignorePause ? Time.unscaledTime : (paused ? pausedSince : Time.unscaledTime) - pausedTotal;
 
@@ -56,11 +43,9 @@ namespace UnityEngine
         private readonly List<float> oneShotEnds = new List<float>();
 
         public AudioClip clip { get => audioClip; set { if (!ReferenceEquals(audioClip, value)) { Stop(); audioClip = value; } } }
-        public float volume { get; set; } = 1f;
         public bool mute { get; set; }
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public int priority { get; set; } = 128;
         public bool ignoreListenerPause { get; set; }
 
         private float Now => AudioListener.Clock(ignoreListenerPause);
@@ -108,14 +93,7 @@ namespace UnityEngine
             }
         }
 
-        public float time
-        {
-            get => Position(out _);
-            set { if (paused) pausedPosition = value; else if (playing) Anchor(Mathf.Clamp(value, 0f, Length)); else startOffset = value; }
-        }
-
         public void Play() => PlayDelayed(0f);
-        public void Play(ulong delaySamples) => PlayDelayed(audioClip != null && audioClip.frequency > 0 ? (float)delaySamples / audioClip.frequency : 0f);
 
         public void PlayDelayed(float delay)
         {
@@ -146,16 +124,6 @@ namespace UnityEngine
             playing = false; paused = false; startOffset = 0f;
             oneShotEnds.Clear();
             sounding.Remove(this);
-        }
-
-        public void Stop(bool stopOneShots) => Stop();
-
-        public void Pause()
-        {
-            if (!playing || paused) return;
-            pausedPosition = Position(out var ended);
-            if (ended) { playing = false; return; }
-            paused = true;
         }
 
         private void OnEnable() { if (playOnAwake && audioClip != null && !playing) Play(); }

@@ -34,7 +34,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public float deltaTime { get; set; }
         public TouchPhase phase { get; set; }
         public TouchType type { get; set; }
     }
@@ -120,7 +119,6 @@ namespace UnityEngine
     // The cursor keeps what was set, for tests to read back.
     public static class Cursor
     {
-        public static bool visible { get; set; } = true;
         public static Texture2D texture { get; private set; }
         public static Vector2 hotspot { get; private set; }
         public static CursorMode mode { get; private set; }

@@ -16,11 +16,8 @@ namespace UnityEngine
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        public float rotation { get => transform.eulerAngles.z; set => transform.rotation = Quaternion.Euler(0, 0, value); }
-        public void Sleep() { velocity = Vector2.zero; angularVelocity = 0f; }
 
         // Forces change the velocity (an impulse at once; a force as if applied for one fixed step).
-        public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
             if (bodyType != RigidbodyType2D.Dynamic || mass <= 0f) return;
@@ -36,7 +33,6 @@ namespace UnityEngine
     {
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public PhysicsMaterial2D sharedMaterial { get; set; }
 
         // The shape in the collider's local space (before offset and transform).
         internal abstract bool ContainsLocal(Vector2 p);
@@ -72,7 +68,6 @@ namespace UnityEngine
         private Vector2[] pts = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
         public Vector2[] points { get => (Vector2[])pts.Clone(); set => pts = value == null || value.Length < 2 ? pts : (Vector2[])value.Clone(); }
         public float edgeRadius { get; set; }
-        public int GetPoints(List<Vector2> list) { list.Clear(); list.AddRange(pts); return pts.Length; }
 
         internal override bool ContainsLocal(Vector2 p)
         {
@@ -116,7 +111,6 @@ namespace UnityEngine
 
         private static (int, int) Pair(int a, int b) => a < b ? (a, b) : (b, a);
 
-        public static void IgnoreCollision(Collider2D a, Collider2D b) => IgnoreCollision(a, b, true);
         public static void IgnoreCollision(Collider2D a, Collider2D b, bool ignore)
         {
             if (a == null || b == null) return;
@@ -127,11 +121,8 @@ namespace UnityEngine
         private static IEnumerable<Collider2D> Candidates(int layerMask) =>
             Object.FindObjectsOfType<Collider2D>().Where(c => c.isActiveAndEnabled && (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger));
 
-        public static Collider2D OverlapPoint(Vector2 point) => OverlapPoint(point, DefaultRaycastLayers);
         public static Collider2D OverlapPoint(Vector2 point, int layerMask) => Candidates(layerMask).FirstOrDefault(c => c.OverlapPoint(point));
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, DefaultRaycastLayers);
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
 
         // Marches along the ray in small steps; a hit is the first point inside a collider.

@@ -13,8 +13,6 @@ namespace UnityEngine
         private Material[] instances;
 
         public bool enabled { get; set; } = true;
-        public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
-        public int sortingOrder { get; set; }
 
         public Material sharedMaterial { get => sharedMaterials.FirstOrDefault(); set => sharedMaterials = new[] { value }; }
 
@@ -23,9 +21,6 @@ namespace UnityEngine
             get => shared ??= new[] { new Material { name = "Default-Material" } };
             set { shared = value ?? Array.Empty<Material>(); instances = null; }
         }
-
-        // As in Unity, reading material(s) gives this renderer its own copies of the shared materials.
-        public Material material { get => materials.FirstOrDefault(); set => sharedMaterial = value; }
 
         public Material[] materials
         {
@@ -48,7 +43,6 @@ namespace UnityEngine
     {
         private Vector2? sizeOverride;
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
 
         public Vector2 size
         {
@@ -83,7 +77,6 @@ namespace UnityEngine
             public MinMaxCurve(float min, float max) : this() { constantMin = min; constantMax = max; mode = ParticleSystemCurveMode.TwoConstants; }
             public MinMaxCurve(float multiplier, AnimationCurve curve) : this() { curveMultiplier = multiplier; this.curve = curve; mode = ParticleSystemCurveMode.Curve; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
-            public float Evaluate(float t) => mode == ParticleSystemCurveMode.Curve && curve != null ? curve.Evaluate(t) * curveMultiplier : constantMin + (constantMax - constantMin) * t;
             internal float Max => mode == ParticleSystemCurveMode.Curve && curve != null ? curveMultiplier * (curve.length > 0 ? curve.keys.Max(k => k.value) : 0f) : Math.Max(constantMin, constantMax);
         }
 
@@ -103,8 +96,6 @@ namespace UnityEngine
             private readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
             public float duration { get => ps.duration; set => ps.duration = value; }
-            public bool loop { get => ps.looping; set => ps.looping = value; }
-            public bool playOnAwake { get => ps.playOnAwakeValue; set => ps.playOnAwakeValue = value; }
         }
 
         private float duration = 5f;
@@ -129,14 +120,6 @@ namespace UnityEngine
 
         public bool isPlaying => playing && !paused && float.IsNaN(stoppedAtClock) && Clock < AliveUntil;
 
-        public float time
-        {
-            get { if (!playing) return 0f; float t = Math.Max(0f, Clock - EmissionStart); return looping ? (duration > 0 ? t % duration : 0f) : Math.Min(t, duration); }
-            set { if (playing) startClock = Clock - delay.Max - value; }
-        }
-
-        public float totalTime => playing ? Math.Max(0f, Clock - EmissionStart) : 0f;
-
         private IEnumerable<ParticleSystem> Family(bool withChildren) =>
             withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
 
@@ -152,7 +135,6 @@ namespace UnityEngine
             startClock = Clock;
         }
 
-        public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
         public void Stop(bool withChildren) => Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
 
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
@@ -165,7 +147,6 @@ namespace UnityEngine
             }
         }
 
-        public void Pause() => Pause(true);
         public void Pause(bool withChildren)
         {
             foreach (var ps in Family(withChildren))
@@ -182,7 +163,6 @@ namespace UnityEngine
             if (!float.IsNaN(stoppedAtClock)) playing = false;
         }
 
-        public bool IsAlive() => IsAlive(true);
         public bool IsAlive(bool withChildren) => Family(withChildren).Any(ps => ps.AliveSelf);
 
         private bool AliveSelf

@@ -36,14 +36,12 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
-        public static string GetContent(UnityWebRequest www) => www.downloadHandler?.text;
     }
 
     public abstract class UploadHandler : IDisposable
     {
         public byte[] data { get; protected set; }
         public string contentType { get; set; }
-        public float progress => 1f;
         public virtual void Dispose() { }
     }
 
@@ -135,7 +133,6 @@ namespace UnityEngine.Networking
             new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(body) { contentType = contentType });
 
         public static string EscapeURL(string s) => s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+");
-        public static string EscapeURL(string s, Encoding e) => EscapeURL(s);
 
         // --- sending ---
 
@@ -164,13 +161,6 @@ namespace UnityEngine.Networking
         }
 
         [Obsolete("Use SendWebRequest")] public UnityWebRequestAsyncOperation Send() => SendWebRequest();
-
-        public void Abort()
-        {
-            if (!sent || isDone) return;
-            abortedByUser = true;
-            abort?.Cancel();
-        }
 
         private volatile bool abortedByUser;
 

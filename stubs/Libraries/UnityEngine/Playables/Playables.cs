@@ -75,14 +75,6 @@ namespace UnityEngine.Playables
         }
 
         public void Play(PlayableAsset asset) { if (state == PlayState.Playing) Stop(); playableAsset = asset; Play(); }
-        public void Play(PlayableAsset asset, DirectorWrapMode mode) { extrapolationMode = mode; Play(asset); }
-
-        public void Pause()
-        {
-            if (state != PlayState.Playing) return;
-            state = PlayState.Paused;
-            Raise(onPaused);
-        }
 
         public void Stop()
         {

@@ -36,8 +36,6 @@ namespace UnityEngine.Timeline
         public double start { get; set; }
         public double duration { get; set; } = 1d;
         public double end => start + duration;
-        public string displayName { get; set; } = "";
-        public Object asset { get; set; }
     }
 
     public interface IMarker
@@ -57,7 +55,6 @@ namespace UnityEngine.Timeline
         private readonly List<TimelineClip> clips = new List<TimelineClip>();
         private readonly List<IMarker> markerList = new List<IMarker>();
 
-        public bool muted { get; set; }
         public double start => clips.Select(c => c.start).Concat(markerList.Select(m => m.time)).DefaultIfEmpty(0d).Min();
         public double end => clips.Select(c => c.end).Concat(markerList.Select(m => m.time)).DefaultIfEmpty(0d).Max();
         public override double duration => end - start;
@@ -82,7 +79,6 @@ namespace UnityEngine.Timeline
         private readonly List<SignalAsset> keys = new List<SignalAsset>();
         private readonly List<UnityEvent> reactions = new List<UnityEvent>();
 
-        public void Remove(SignalAsset asset) { int i = keys.IndexOf(asset); if (i >= 0) { keys.RemoveAt(i); reactions.RemoveAt(i); } }
         public UnityEvent GetReaction(SignalAsset key) { int i = keys.IndexOf(key); return i >= 0 ? reactions[i] : null; }
         public int Count() => reactions.Count;
 

@@ -146,7 +146,6 @@ namespace UnityEngine
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
-        public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => blocksRaycasts;
     }
 
     public sealed partial class CanvasRenderer : Component
@@ -155,7 +154,6 @@ namespace UnityEngine
         private float rendererAlpha = 1f;
         private readonly List<Material> materials = new List<Material>();
 
-        public bool hasMoved => false;
         public bool hasRectClipping { get; private set; }
         public Rect clipRect { get; private set; }
         public int materialCount { get => materials.Count; set { while (materials.Count < value) materials.Add(null); if (materials.Count > value) materials.RemoveRange(value, materials.Count - value); } }

@@ -59,8 +59,6 @@ namespace UnityEngine.UI
             EngineLoop.ResetHooks += () => { registry.layoutQueue.Clear(); registry.graphicQueue.Clear(); registry.graphicSet.Clear(); };
         }
 
-        public static CanvasUpdateRegistry instance { get { Canvas.EnsureHooked(); return registry; } }
-
         public static bool TryRegisterCanvasElementForLayoutRebuild(ICanvasElement element)
         {
             Canvas.EnsureHooked();
@@ -340,12 +338,9 @@ namespace UnityEngine.UI
         private int size = 14;
 
         public virtual string text { get => content; set { var v = value ?? ""; if (content == v) return; content = v; SetVerticesDirty(); SetLayoutDirty(); } }
-        public Font font { get => textFont; set { textFont = value; SetAllDirty(); } }
         public int fontSize { get => size; set { size = value; SetAllDirty(); } }
-        public FontStyle fontStyle { get; set; }
         public HorizontalWrapMode horizontalOverflow { get; set; }
         public float lineSpacing { get; set; } = 1f;
-        public float pixelsPerUnit => 1f;
         public override Texture mainTexture => s_WhiteTexture;
 
         // Plain estimate of the text's size: half an em a character, one line height a line.
@@ -420,7 +415,6 @@ namespace UnityEngine.UI
         public void AddVert(Vector3 position, Color32 color, Vector4 uv0) =>
             AddVert(position, color, uv0, Vector4.zero, UIVertex.simpleVert.normal, UIVertex.simpleVert.tangent);
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0) => AddVert(position, color, (Vector4)uv0);
-        public void AddVert(UIVertex v) => verts.Add(v);
         public void AddTriangle(int idx0, int idx1, int idx2) { indices.Add(idx0); indices.Add(idx1); indices.Add(idx2); }
 
         public void AddUIVertexTriangleStream(List<UIVertex> verts)

@@ -133,7 +133,6 @@ namespace UnityEngine.UI
         public DropdownEvent onValueChanged { get => changed; set => changed = value; }
 
         public int value { get => current; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
 
         private void Set(int input, bool sendCallback)
         {
@@ -141,9 +140,6 @@ namespace UnityEngine.UI
             current = Mathf.Clamp(input, 0, options.Count - 1);
             if (sendCallback) changed.Invoke(current);
         }
-
-        public void AddOptions(List<string> options) => this.options.AddRange(options.Select(s => new OptionData(s)));
-        public void ClearOptions() { options.Clear(); current = 0; }
 
         // A user's opening the list and picking the item at index. Returns false when it can't be picked.
         public bool SimulateSelect(int index)

@@ -272,7 +272,6 @@ namespace UnityEngine.UI
         private Graphic checkmark;
 
         public ToggleTransition toggleTransition { get; set; } = ToggleTransition.Fade;
-        public Graphic graphic { get => checkmark; set { checkmark = value; PlayEffect(true); } }
         public ToggleEvent onValueChanged { get => changed; set => changed = value; }
         public ToggleGroup group { get => toggleGroup; set { SetToggleGroup(value, true); PlayEffect(true); } }
 
@@ -402,8 +401,6 @@ namespace UnityEngine.UI
         private float min, max = 1f, current;
         private SliderEvent changed = new SliderEvent();
 
-        public float minValue { get => min; set { min = value; Set(current); } }
-        public float maxValue { get => max; set { max = value; Set(current); } }
         public SliderEvent onValueChanged { get => changed; set => changed = value; }
 
         public virtual float value { get => current; set => Set(value); }
