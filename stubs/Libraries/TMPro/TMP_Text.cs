@@ -58,7 +58,6 @@ namespace TMPro
 
         private string content = "";
         private float size = 36f;
-        private TMP_FontAsset fontAsset;
         private TMP_TextInfo info;
         private bool infoDirty = true;
 

@@ -9,15 +9,9 @@ namespace UnityEngine
 {
     public partial class AudioListener : Behaviour
     {
-        private static bool paused;
-        private static float pausedSince, pausedTotal;
-
         public static float volume { get; set; } = 1f;
 
-        internal static float Clock(bool ignorePause) =>
-            ignorePause ? Time.unscaledTime : (paused ? pausedSince : Time.unscaledTime) - pausedTotal;
-
-        internal static void Reset() { paused = false; pausedSince = 0; pausedTotal = 0; volume = 1f; }
+        internal static void Reset() { volume = 1f; }
     }
 
     public partial class AudioSource : Behaviour
@@ -38,28 +32,24 @@ namespace UnityEngine
 
         private AudioClip audioClip;
         private float pitchValue = 1f;
-        private bool playing, paused;
-        private float anchorClock, anchorPosition, pausedPosition, startOffset;
+        private bool playing;
+        private float anchorClock;
         private readonly List<float> oneShotEnds = new List<float>();
 
         public AudioClip clip { get => audioClip; set { if (!ReferenceEquals(audioClip, value)) { Stop(); audioClip = value; } } }
         public bool mute { get; set; }
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public bool ignoreListenerPause { get; set; }
 
-        private float Now => AudioListener.Clock(ignoreListenerPause);
+        private float Now => Time.unscaledTime;
         private float Length => audioClip != null ? audioClip.length : 0f;
-        private void Anchor(float position) { anchorClock = Now; anchorPosition = position; }
 
         // Playback position in seconds; ended is true once a non-looping clip has played to its end.
         private float Position(out bool ended)
         {
             ended = false;
             if (!playing) return 0f;
-            if (paused) return pausedPosition;
-            float pos = anchorPosition + Math.Max(0f, Now - anchorClock) * Math.Abs(pitchValue);
-            if (Now < anchorClock) pos = anchorPosition; // PlayDelayed: not started yet
+            float pos = Math.Max(0f, Now - anchorClock) * Math.Abs(pitchValue); // PlayDelayed: 0 until started
             if (loop) return Length > 0 ? pos % Length : 0f;
             if (pos >= Length) { ended = true; return 0f; }
             return pos;
@@ -71,8 +61,8 @@ namespace UnityEngine
         {
             get
             {
-                if (playing && !paused) { Position(out var ended); if (ended) playing = false; }
-                return (playing && !paused) || (!paused && OneShotsSounding);
+                if (playing) { Position(out var ended); if (ended) playing = false; }
+                return playing || OneShotsSounding;
             }
         }
 
@@ -82,10 +72,10 @@ namespace UnityEngine
             get
             {
                 float rest = 0f;
-                if (playing && !paused)
+                if (playing)
                 {
                     if (loop) return null;
-                    float pos = anchorPosition + Math.Max(0f, Now - anchorClock) * Math.Abs(pitchValue);
+                    float pos = Math.Max(0f, Now - anchorClock) * Math.Abs(pitchValue);
                     rest = Math.Max(0f, anchorClock - Now) + (Length - pos) / Math.Max(1e-3f, Math.Abs(pitchValue));
                 }
                 foreach (var e in oneShotEnds) rest = Math.Max(rest, e - Now);
@@ -99,11 +89,8 @@ namespace UnityEngine
         {
             if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
             if (audioClip == null) return;
-            float start = playing ? 0f : startOffset;
-            startOffset = 0f;
-            playing = true; paused = false;
+            playing = true;
             anchorClock = Now + Math.Max(0f, delay);
-            anchorPosition = start > 0f && start < Length ? start : 0f;
             sounding.Add(this);
             Played.Add(audioClip.name);
         }
@@ -121,7 +108,7 @@ namespace UnityEngine
 
         public void Stop()
         {
-            playing = false; paused = false; startOffset = 0f;
+            playing = false;
             oneShotEnds.Clear();
             sounding.Remove(this);
         }

@@ -99,7 +99,6 @@ namespace UnityEngine
         }
 
         private float duration = 5f;
-        private bool looping;
         private bool playOnAwakeValue = true;
         private MinMaxCurve lifetime = 5f, delay = 0f, startSpeedValue = 5f, startSizeValue = 1f, startRotationValue = 0f, gravity = 0f, rate = 10f;
         private MinMaxGradient startColorValue = Color.white;
@@ -115,7 +114,7 @@ namespace UnityEngine
         private float Clock => paused ? pausedAtClock : Time.time * simSpeed + clockShift;
         private float clockShift;
         private float EmissionStart => startClock + delay.Max;
-        private float EmissionEnd => !float.IsNaN(stoppedAtClock) ? stoppedAtClock : looping ? float.PositiveInfinity : EmissionStart + duration;
+        private float EmissionEnd => !float.IsNaN(stoppedAtClock) ? stoppedAtClock : EmissionStart + duration;
         private float AliveUntil => EmissionEnd + lifetime.Max;
 
         public bool isPlaying => playing && !paused && float.IsNaN(stoppedAtClock) && Clock < AliveUntil;

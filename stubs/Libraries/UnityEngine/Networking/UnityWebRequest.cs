@@ -162,7 +162,6 @@ namespace UnityEngine.Networking
 
         [Obsolete("Use SendWebRequest")] public UnityWebRequestAsyncOperation Send() => SendWebRequest();
 
-        private volatile bool abortedByUser;
 
         private sealed class Outcome
         {
@@ -228,7 +227,7 @@ namespace UnityEngine.Networking
             catch (OperationCanceledException)
             {
                 o.Result = Result.ConnectionError;
-                o.Error = abortedByUser ? "Request aborted" : "Request timeout";
+                o.Error = "Request timeout";
             }
             catch (HttpRequestException e)
             {

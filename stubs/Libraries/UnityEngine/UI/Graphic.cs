@@ -334,7 +334,6 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic, ILayoutElement
     {
         private string content = "";
-        private Font textFont;
         private int size = 14;
 
         public virtual string text { get => content; set { var v = value ?? ""; if (content == v) return; content = v; SetVerticesDirty(); SetLayoutDirty(); } }

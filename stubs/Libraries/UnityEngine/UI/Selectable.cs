@@ -269,11 +269,10 @@ namespace UnityEngine.UI
         private bool on;
         private ToggleGroup toggleGroup;
         private ToggleEvent changed = new ToggleEvent();
-        private Graphic checkmark;
 
         public ToggleTransition toggleTransition { get; set; } = ToggleTransition.Fade;
         public ToggleEvent onValueChanged { get => changed; set => changed = value; }
-        public ToggleGroup group { get => toggleGroup; set { SetToggleGroup(value, true); PlayEffect(true); } }
+        public ToggleGroup group { get => toggleGroup; set => SetToggleGroup(value, true); }
 
         public bool isOn { get => on; set => Set(value, true); }
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
@@ -282,7 +281,6 @@ namespace UnityEngine.UI
         {
             base.OnEnable();
             SetToggleGroup(toggleGroup, false);
-            PlayEffect(true);
         }
 
         protected override void OnDisable()
@@ -316,14 +314,7 @@ namespace UnityEngine.UI
                     toggleGroup.NotifyToggleOn(this, sendCallback);
                 }
             }
-            PlayEffect(toggleTransition == ToggleTransition.None);
             if (sendCallback) changed.Invoke(on);
-        }
-
-        private void PlayEffect(bool instant)
-        {
-            if (checkmark == null) return;
-            checkmark.CrossFadeAlpha(on ? 1f : 0f, instant ? 0f : 0.1f, true);
         }
 
         private void InternalToggle()
@@ -398,7 +389,7 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
-        private float min, max = 1f, current;
+        private float current;
         private SliderEvent changed = new SliderEvent();
 
         public SliderEvent onValueChanged { get => changed; set => changed = value; }
@@ -409,7 +400,7 @@ namespace UnityEngine.UI
 
         private float Clamp(float input)
         {
-            return Mathf.Clamp(input, Mathf.Min(min, max), Mathf.Max(min, max));
+            return Mathf.Clamp01(input);
         }
 
         protected virtual void Set(float input, bool sendCallback = true)
