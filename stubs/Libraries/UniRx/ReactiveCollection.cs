@@ -84,14 +84,6 @@ namespace UniRx
             if (before > 0) countChanged?.OnNext(Count);
         }
 
-        protected virtual void MoveItem(int oldIndex, int newIndex)
-        {
-            T item = this[oldIndex];
-            base.RemoveItem(oldIndex);
-            base.InsertItem(newIndex, item);
-            move?.OnNext(new CollectionMoveEvent<T>(oldIndex, newIndex, item));
-        }
-
         public IObservable<CollectionAddEvent<T>> ObserveAdd() => Observe(ref add);
         public IObservable<CollectionRemoveEvent<T>> ObserveRemove() => Observe(ref remove);
         public IObservable<CollectionReplaceEvent<T>> ObserveReplace() => Observe(ref replace);

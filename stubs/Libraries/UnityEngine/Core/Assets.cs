@@ -6,8 +6,6 @@ using System.Text;
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum SpriteMeshType { FullRect, Tight }
 
     public partial class Texture : Object
     {
@@ -36,7 +34,6 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Vector4 border { get; private set; }
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
         public Sprite() { texture = new Texture2D(1, 1); rect = new Rect(0, 0, 1, 1); }
 
@@ -77,12 +74,9 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source?.shader; if (source != null) foreach (var p in source.props) props[p.Key] = p.Value; }
         public Shader shader { get; set; }
-        public void SetColor(string name, Color c) => props[name] = c;
-        public Color GetColor(string name) => props.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
         public void SetInt(string name, int v) => props[name] = v;
     }
 
-    public partial class Font : Object { }
     public partial class Mesh : Object { }
 
     public partial class TextAsset : Object

@@ -9,7 +9,6 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
     public enum FindObjectsSortMode { None, InstanceID }
-    public enum FindObjectsInactive { Exclude, Include }
 
     public partial class Object
     {

@@ -29,7 +29,6 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
     public enum LocalPhysicsMode { None, Physics2D, Physics3D }
-    public enum UnloadSceneOptions { None, UnloadAllEmbeddedSceneObjects }
 
     public struct LoadSceneParameters
     {

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's animation: Animator (parameters, states and transitions kept in virtual
 // time; nothing is posed), RuntimeAnimatorController (states and transitions set by code, since no
-// controller assets exist here), AnimatorStateInfo, legacy Animation/AnimationClip, and AnimationCurve with
-// Keyframe (real Hermite evaluation).
+// controller assets exist here), AnimatorStateInfo and legacy Animation/AnimationClip.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -122,9 +121,6 @@ namespace UnityEngine
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => values.TryGetValue(id, out var v) && v is bool b && b;
 
-        public void Play(string stateName, int layer, float normalizedTime) => Enter(stateName, null, normalizedTime);
-        public void Play(int stateNameHash, int layer, float normalizedTime) => Enter(null, stateNameHash, normalizedTime);
-
         public void Update(float deltaTime) { enteredClock -= deltaTime; Advance(); }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -235,8 +231,6 @@ namespace UnityEngine
             }
         }
 
-        public bool IsPlaying(string name) => isPlaying && (playingName == name || (playingName == "" && clip != null && clip.name == name));
-
         public bool Play() => Play(PlayMode.StopSameLayer);
         public bool Play(PlayMode mode) { if (clip == null) return false; playingName = ""; startedAt = Time.time; return true; }
         public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
@@ -253,82 +247,5 @@ namespace UnityEngine
 
         private void OnEnable() { if (playAutomatically && clip != null) Play(); }
         private void OnDisable() => Stop();
-    }
-
-    [Serializable]
-    public struct Keyframe
-    {
-        [SerializeField] private float m_Time, m_Value, m_InTangent, m_OutTangent;
-
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent;
-        }
-
-        public float time { get => m_Time; set => m_Time = value; }
-        public float value { get => m_Value; set => m_Value = value; }
-        public float inTangent { get => m_InTangent; set => m_InTangent = value; }
-        public float outTangent { get => m_OutTangent; set => m_OutTangent = value; }
-    }
-
-    // Keys evaluated with cubic Hermite segments (each key's out tangent to the next key's in tangent; an
-    // infinite tangent holds the value: a step). Outside the keys the wrap modes apply.
-    [Serializable]
-    public class AnimationCurve : IEquatable<AnimationCurve>
-    {
-        [SerializeField] private Keyframe[] m_Curve = Array.Empty<Keyframe>();
-        [SerializeField] private WrapMode m_PreInfinity = WrapMode.ClampForever;
-        [SerializeField] private WrapMode m_PostInfinity = WrapMode.ClampForever;
-
-        public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys
-        {
-            get => (Keyframe[])(m_Curve ?? Array.Empty<Keyframe>()).Clone();
-            set => m_Curve = (value ?? Array.Empty<Keyframe>()).OrderBy(k => k.time).ToArray();
-        }
-
-        public Keyframe this[int index] => m_Curve[index];
-        public int length => m_Curve?.Length ?? 0;
-        public WrapMode preWrapMode { get => m_PreInfinity; set => m_PreInfinity = value; }
-        public WrapMode postWrapMode { get => m_PostInfinity; set => m_PostInfinity = value; }
-
-        public float Evaluate(float time)
-        {
-            var k = m_Curve ?? Array.Empty<Keyframe>();
-            if (k.Length == 0) return 0f;
-            if (k.Length == 1) return k[0].value;
-            float first = k[0].time, last = k[k.Length - 1].time, span = last - first;
-            if (time < first) time = Wrap(m_PreInfinity, time, first, span);
-            else if (time > last) time = Wrap(m_PostInfinity, time, first, span);
-            int i = 0;
-            while (i < k.Length - 2 && time > k[i + 1].time) i++;
-            var a = k[i];
-            var b = k[i + 1];
-            float dt = b.time - a.time;
-            if (dt <= 0f) return b.value;
-            if (float.IsInfinity(a.outTangent) || float.IsInfinity(b.inTangent)) return time >= b.time ? b.value : a.value;
-            float s = (time - a.time) / dt, s2 = s * s, s3 = s2 * s;
-            float h00 = 2 * s3 - 3 * s2 + 1, h10 = s3 - 2 * s2 + s, h01 = -2 * s3 + 3 * s2, h11 = s3 - s2;
-            return h00 * a.value + h10 * dt * a.outTangent + h01 * b.value + h11 * dt * b.inTangent;
-        }
-
-        private static float Wrap(WrapMode mode, float time, float first, float span)
-        {
-            if (span <= 0f) return first;
-            switch (mode)
-            {
-                case WrapMode.Loop: return first + Mathf.Repeat(time - first, span);
-                case WrapMode.PingPong: return first + Mathf.PingPong(time - first, span);
-                default: return Mathf.Clamp(time, first, first + span);
-            }
-        }
-
-        public bool Equals(AnimationCurve other) =>
-            other != null && preWrapMode == other.preWrapMode && postWrapMode == other.postWrapMode && m_Curve.SequenceEqual(other.m_Curve);
-        public override bool Equals(object o) => o is AnimationCurve c && Equals(c);
-        public override int GetHashCode() => m_Curve.Length;
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         public RigidbodyType2D bodyType { get; set; }
         public float mass { get; set; } = 1f;
         public Vector2 velocity { get; set; }
-        public float angularVelocity { get; set; }
         public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
 
         // Forces change the velocity (an impulse at once; a force as if applied for one fixed step).
@@ -23,10 +22,6 @@ namespace UnityEngine
             if (bodyType != RigidbodyType2D.Dynamic || mass <= 0f) return;
             velocity += force / mass * (mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime);
         }
-    }
-
-    public partial class PhysicsMaterial2D : Object
-    {
     }
 
     public abstract partial class Collider2D : Behaviour
@@ -120,10 +115,6 @@ namespace UnityEngine
 
         private static IEnumerable<Collider2D> Candidates(int layerMask) =>
             Object.FindObjectsOfType<Collider2D>().Where(c => c.isActiveAndEnabled && (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger));
-
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask) => Candidates(layerMask).FirstOrDefault(c => c.OverlapPoint(point));
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
 
         // Marches along the ray in small steps; a hit is the first point inside a collider.
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)

@@ -10,30 +10,11 @@ namespace UnityEngine
     public partial class Renderer : Component
     {
         private Material[] shared;
-        private Material[] instances;
-
-        public bool enabled { get; set; } = true;
-
-        public Material sharedMaterial { get => sharedMaterials.FirstOrDefault(); set => sharedMaterials = new[] { value }; }
 
         public Material[] sharedMaterials
         {
             get => shared ??= new[] { new Material { name = "Default-Material" } };
-            set { shared = value ?? Array.Empty<Material>(); instances = null; }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                if (instances == null)
-                {
-                    instances = sharedMaterials.Select(m => m == null ? null : new Material(m) { name = m.name + " (Instance)" }).ToArray();
-                    shared = instances;
-                }
-                return instances;
-            }
-            set => sharedMaterials = value;
+            set => shared = value ?? Array.Empty<Material>();
         }
 
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
@@ -71,13 +52,10 @@ namespace UnityEngine
             public float constant { get => constantMax; set { constantMin = constantMax = value; mode = ParticleSystemCurveMode.Constant; } }
             public float constantMin { get; set; }
             public float constantMax { get; set; }
-            public float curveMultiplier { get; set; }
-            public AnimationCurve curve { get; set; }
             public MinMaxCurve(float constant) : this() { this.constant = constant; }
             public MinMaxCurve(float min, float max) : this() { constantMin = min; constantMax = max; mode = ParticleSystemCurveMode.TwoConstants; }
-            public MinMaxCurve(float multiplier, AnimationCurve curve) : this() { curveMultiplier = multiplier; this.curve = curve; mode = ParticleSystemCurveMode.Curve; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
-            internal float Max => mode == ParticleSystemCurveMode.Curve && curve != null ? curveMultiplier * (curve.length > 0 ? curve.keys.Max(k => k.value) : 0f) : Math.Max(constantMin, constantMax);
+            internal float Max => Math.Max(constantMin, constantMax);
         }
 
         public struct MinMaxGradient
@@ -105,19 +83,18 @@ namespace UnityEngine
         private float simSpeed = 1f;
 
         // Playback: times are in this system's clock (virtual time times simulationSpeed).
-        private bool playing, paused;
-        private float startClock, stoppedAtClock = float.NaN, pausedAtClock, clearedAtClock = float.NegativeInfinity;
+        private bool playing;
+        private float startClock, stoppedAtClock = float.NaN, clearedAtClock = float.NegativeInfinity;
         private readonly List<(float at, int count)> emitted = new List<(float, int)>();
 
         public MainModule main => new MainModule(this);
 
-        private float Clock => paused ? pausedAtClock : Time.time * simSpeed + clockShift;
-        private float clockShift;
+        private float Clock => Time.time * simSpeed;
         private float EmissionStart => startClock + delay.Max;
         private float EmissionEnd => !float.IsNaN(stoppedAtClock) ? stoppedAtClock : EmissionStart + duration;
         private float AliveUntil => EmissionEnd + lifetime.Max;
 
-        public bool isPlaying => playing && !paused && float.IsNaN(stoppedAtClock) && Clock < AliveUntil;
+        public bool isPlaying => playing && float.IsNaN(stoppedAtClock) && Clock < AliveUntil;
 
         private IEnumerable<ParticleSystem> Family(bool withChildren) =>
             withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
@@ -127,7 +104,6 @@ namespace UnityEngine
 
         private void PlaySelf()
         {
-            if (paused) { clockShift += pausedAtClock - (Time.time * simSpeed + clockShift); paused = false; return; }
             if (isPlaying) return;
             playing = true;
             stoppedAtClock = float.NaN;
@@ -144,12 +120,6 @@ namespace UnityEngine
                 ps.stoppedAtClock = Math.Min(ps.Clock, ps.EmissionEnd);
                 if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) ps.ClearSelf();
             }
-        }
-
-        public void Pause(bool withChildren)
-        {
-            foreach (var ps in Family(withChildren))
-                if (ps.playing && !ps.paused) { ps.pausedAtClock = ps.Clock; ps.paused = true; }
         }
 
         public void Clear() => Clear(true);
@@ -177,6 +147,6 @@ namespace UnityEngine
         }
 
         private void OnEnable() { if (playOnAwakeValue) PlaySelf(); }
-        private void OnDisable() { playing = false; paused = false; emitted.Clear(); }
+        private void OnDisable() { playing = false; emitted.Clear(); }
     }
 }

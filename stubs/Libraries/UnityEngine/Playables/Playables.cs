@@ -74,8 +74,6 @@ namespace UnityEngine.Playables
             Raise(onPlayed);
         }
 
-        public void Play(PlayableAsset asset) { if (state == PlayState.Playing) Stop(); playableAsset = asset; Play(); }
-
         public void Stop()
         {
             bool wasRunning = playing.Remove(this);

@@ -1,7 +1,7 @@
 // Stand-in for Unity UI's graphics (Graphic, MaskableGraphic, Image, Text), their mesh
 // (VertexHelper, UIVertex, BaseMeshEffect, Shadow, Outline) and the canvas rebuild registry. Nothing is
 // drawn: colours, sprites and texts are kept; a dirty graphic's mesh is rebuilt (OnPopulateMesh, then the
-// mesh modifiers) once a frame, as the canvas update does; CrossFadeColor/CrossFadeAlpha fade the
+// mesh modifiers) once a frame, as the canvas update does; CrossFadeColor fades the
 // CanvasRenderer's colour over virtual time.
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum HorizontalWrapMode { Wrap, Overflow }
 
@@ -119,7 +118,7 @@ namespace UnityEngine.UI
         private static int Depth(Transform t) { int d = 0; for (; t != null; t = t.parent) d++; return d; }
     }
 
-    // Fades of CanvasRenderer colours over virtual time (Graphic.CrossFadeColor / CrossFadeAlpha).
+    // Fades of CanvasRenderer colours over virtual time (Graphic.CrossFadeColor).
     internal static class Fades
     {
         private sealed class Fade { public CanvasRenderer target; public Color from, to; public float start, duration; public bool unscaled, alphaOnly, rgbOnly; }
@@ -277,9 +276,6 @@ namespace UnityEngine.UI
             if (!useRGB && !useAlpha) return;
             Fades.Start(canvasRenderer, targetColor, duration, ignoreTimeScale, alphaOnly: !useRGB, rgbOnly: !useAlpha);
         }
-
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) =>
-            Fades.Start(canvasRenderer, new Color(1, 1, 1, alpha), duration, ignoreTimeScale, alphaOnly: true, rgbOnly: false);
     }
 
     public abstract class MaskableGraphic : Graphic, IMaskable, IClippable, IMaterialModifier

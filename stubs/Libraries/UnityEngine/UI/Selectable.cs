@@ -270,7 +270,6 @@ namespace UnityEngine.UI
         private ToggleGroup toggleGroup;
         private ToggleEvent changed = new ToggleEvent();
 
-        public ToggleTransition toggleTransition { get; set; } = ToggleTransition.Fade;
         public ToggleEvent onValueChanged { get => changed; set => changed = value; }
         public ToggleGroup group { get => toggleGroup; set => SetToggleGroup(value, true); }
 
