@@ -9,14 +9,6 @@ namespace UnityEngine
 {
     public partial class Renderer : Component
     {
-        private Material[] shared;
-
-        public Material[] sharedMaterials
-        {
-            get => shared ??= new[] { new Material { name = "Default-Material" } };
-            set => shared = value ?? Array.Empty<Material>();
-        }
-
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
