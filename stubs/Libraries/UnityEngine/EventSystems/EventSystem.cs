@@ -42,7 +42,6 @@ namespace UnityEngine.EventSystems
         public GameObject gameObject { get; set; }
         public BaseRaycaster module;
         public float distance, index;
-        public int depth;
         public Vector2 screenPosition;
         public bool isValid => module != null && gameObject != null;
         public void Clear() { this = default; }

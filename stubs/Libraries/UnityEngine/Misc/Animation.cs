@@ -219,18 +219,6 @@ namespace UnityEngine
         private AnimationClip Current => playingName == null ? null : GetClip(playingName) ?? (playingName == "" ? clip : null);
         private bool Loops(AnimationClip c) => (wrapMode != WrapMode.Default ? wrapMode : c.wrapMode) is WrapMode.Loop or WrapMode.PingPong or WrapMode.ClampForever;
 
-        public bool isPlaying
-        {
-            get
-            {
-                var c = Current;
-                if (c == null) return false;
-                if (Loops(c) || Time.time - startedAt < c.length) return true;
-                playingName = null;
-                return false;
-            }
-        }
-
         public bool Play() => Play(PlayMode.StopSameLayer);
         public bool Play(PlayMode mode) { if (clip == null) return false; playingName = ""; startedAt = Time.time; return true; }
         public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);

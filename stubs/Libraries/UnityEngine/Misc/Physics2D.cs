@@ -2,7 +2,6 @@
 // simulation runs); Physics2D keeps ignored pairs.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -26,39 +25,18 @@ namespace UnityEngine
 
     public abstract partial class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-
-        // The shape in the collider's local space (before offset and transform).
-        internal abstract IEnumerable<Vector2> LocalOutline();
-
-        public Bounds bounds
-        {
-            get
-            {
-                var pts = LocalOutline().Select(p => (Vector3)transform.TransformPoint(p + offset)).ToList();
-                if (pts.Count == 0) return new Bounds(transform.position, Vector3.zero);
-                var b = new Bounds(pts[0], Vector3.zero);
-                foreach (var p in pts) b.Encapsulate(p);
-                return b;
-            }
-        }
     }
 
     public partial class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
-        public float edgeRadius { get; set; }
-        internal override IEnumerable<Vector2> LocalOutline() { var h = size / 2; return new[] { -h, h, new Vector2(-h.x, h.y), new Vector2(h.x, -h.y) }; }
     }
 
     public partial class EdgeCollider2D : Collider2D
     {
         private Vector2[] pts = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
         public Vector2[] points { get => (Vector2[])pts.Clone(); set => pts = value == null || value.Length < 2 ? pts : (Vector2[])value.Clone(); }
-        public float edgeRadius { get; set; }
-
-        internal override IEnumerable<Vector2> LocalOutline() => pts;
     }
 
     // Ignored collider pairs are kept.
