@@ -36,7 +36,6 @@ namespace Best.HTTP.Response
         // A detached stream is owned by its consumer, which disposes it (the response leaves it alone).
         public bool IsDetached { get; set; }
         public Exception CompletedWith { get; private set; }
-        public bool IsFull { get { lock (gate) return buffered >= MaxBuffered; } }
         // True once the body has ended and every segment has been taken.
         public bool IsCompleted { get { lock (gate) return completed && segments.Count == 0 && partial.Count == 0; } }
 
@@ -154,12 +153,6 @@ namespace Best.HTTP.Response
         {
             WaitForData();
             return base.TryTake(out segment);
-        }
-
-        public BufferSegment Take()
-        {
-            if (TryTake(out var segment)) return segment;
-            throw new InvalidOperationException("The download stream has completed.");
         }
 
         public override int Read(byte[] buffer, int offset, int count)

@@ -55,11 +55,8 @@ namespace Cdm.Authentication.OAuth2
         [JsonIgnore] public DateTime? issuedAt { get; set; }
         [JsonIgnore] public DateTime? expiresAt => issuedAt.HasValue && expiresIn.HasValue ? issuedAt.Value.AddSeconds(expiresIn.Value) : (DateTime?)null;
 
-        public bool IsExpired() => expiresAt.HasValue && expiresAt.Value <= DateTime.UtcNow;
         public bool HasRefreshToken() => !string.IsNullOrEmpty(refreshToken);
         public AuthenticationHeaderValue GetAuthenticationHeader() => new AuthenticationHeaderValue(string.IsNullOrEmpty(tokenType) ? "Bearer" : tokenType, accessToken);
-
-        public static bool IsNullOrExpired(AccessTokenResponse response) => response == null || string.IsNullOrEmpty(response.accessToken) || response.IsExpired();
     }
 
     public abstract class AuthorizationCodeFlow : IDisposable
@@ -109,8 +106,6 @@ namespace Cdm.Authentication.OAuth2
             return Task.FromResult(Store(json));
         }
 
-        public bool ShouldRefreshToken() => accessTokenResponse != null && accessTokenResponse.IsExpired() && accessTokenResponse.HasRefreshToken();
-
         public Task<AccessTokenResponse> RefreshTokenAsync(CancellationToken cancellationToken = default)
         {
             if (accessTokenResponse == null || !accessTokenResponse.HasRefreshToken())
@@ -144,12 +139,6 @@ namespace Cdm.Authentication.OAuth2
             this.client = client;
             this.browser = browser;
         }
-
-        public TimeSpan loginTimeout { get; set; } = TimeSpan.FromMinutes(10);
-
-        public bool ShouldAuthenticate() => AccessTokenResponse.IsNullOrExpired(client.accessTokenResponse) && !client.ShouldRefreshToken();
-        public bool ShouldRefreshToken() => client.ShouldRefreshToken();
-        public bool SupportsUserInfo() => client is IUserInfoProvider;
 
         // Opens the sign-in window; a closed window throws AuthenticationException (error Cancelled).
         public async Task<AccessTokenResponse> AuthenticateAsync(CancellationToken cancellationToken = default)
@@ -224,10 +213,7 @@ namespace Cdm.Authentication.Clients
     {
         [JsonProperty("id")] public string id { get; set; }
         [JsonProperty("name")] public string name { get; set; }
-        [JsonProperty("given_name")] public string givenName { get; set; }
-        [JsonProperty("family_name")] public string familyName { get; set; }
         [JsonProperty("email")] public string email { get; set; }
-        [JsonProperty("verified_email")] public bool verifiedEmail { get; set; }
         [JsonProperty("picture")] public string picture { get; set; }
         [JsonProperty("locale")] public string locale { get; set; }
     }

@@ -19,16 +19,12 @@ namespace Polyglot
         // Raised after the table changes, so localized components rewrite their texts.
         public static event Action Localized;
 
-        public static IReadOnlyDictionary<string, string> Strings => table;
-
         // Replaces the table with the given key -> text pairs.
         public static void SetStrings(IDictionary<string, string> strings)
         {
             table = strings == null ? new Dictionary<string, string>() : new Dictionary<string, string>(strings);
             Localized?.Invoke();
         }
-
-        public static bool HasKey(string key) => key != null && table.ContainsKey(key);
 
         // The text for the key; a missing key gives the key itself (and a warning).
         public static string Get(string key)

@@ -25,12 +25,6 @@ namespace Proyecto26
 
         internal readonly CancellationTokenSource Cancellation = new CancellationTokenSource();
         public bool IsAborted { get; private set; }
-
-        public void Abort()
-        {
-            IsAborted = true;
-            Cancellation.Cancel();
-        }
     }
 
     public class ResponseHelper
@@ -70,6 +64,5 @@ namespace Proyecto26
         public long StatusCode { get; }
         // The body the server sent with the error.
         public string Response { get; }
-        public string ServerMessage => string.IsNullOrEmpty(Response) ? Message : Response;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro's text components (TMP_Text, TextMeshProUGUI, TextMeshPro), font assets and
+// Stand-in for TextMeshPro's text components (TMP_Text, TextMeshProUGUI), font assets and
 // enums: the text and its settings are kept and reported back; sizes and character info come from plain
 // metrics (half an em a character, 1.2 em a line); nothing is drawn.
 using System;
@@ -12,62 +12,20 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions
-    {
-        TopLeft = 257, Top = 258, TopRight = 260, TopJustified = 264, TopFlush = 272, TopGeoAligned = 288,
-        Left = 513, Center = 514, Right = 516, Justified = 520, Flush = 528, CenterGeoAligned = 544,
-        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, BottomJustified = 1032, BottomFlush = 1040, BottomGeoAligned = 1056,
-        BaselineLeft = 2049, Baseline = 2050, BaselineRight = 2052, BaselineJustified = 2056, BaselineFlush = 2064, BaselineGeoAligned = 2080,
-        MidlineLeft = 4097, Midline = 4098, MidlineRight = 4100, MidlineJustified = 4104, MidlineFlush = 4112, MidlineGeoAligned = 4128,
-        CaplineLeft = 8193, Capline = 8194, CaplineRight = 8196, CaplineJustified = 8200, CaplineFlush = 8208, CaplineGeoAligned = 8224,
-        Converted = 65535
-    }
-
-    public enum HorizontalAlignmentOptions { Left = 1, Center = 2, Right = 4, Justified = 8, Flush = 16, Geometry = 32 }
-    public enum VerticalAlignmentOptions { Top = 256, Middle = 512, Bottom = 1024, Baseline = 2048, Geometry = 4096, Capline = 8192 }
-
     [Flags]
     public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
-    public enum FontWeight { Thin = 100, ExtraLight = 200, Light = 300, Regular = 400, Medium = 500, SemiBold = 600, Bold = 700, Heavy = 800, Black = 900 }
-    public enum TextOverflowModes { Overflow = 0, Ellipsis = 1, Masking = 2, Truncate = 3, ScrollRect = 4, Page = 5, Linked = 6 }
     public enum TextWrappingModes { NoWrap = 0, Normal = 1, PreserveWhitespace = 2, PreserveWhitespaceNoWrap = 3 }
-    public enum TextureMappingOptions { Character = 0, Line = 1, Paragraph = 2, MatchAspect = 3 }
-    public enum TextRenderFlags { DontRender = 0, Render = 255 }
-    public enum TMP_TextElementType { Character, Sprite }
-    public enum ColorMode { Single, HorizontalGradient, VerticalGradient, FourCornersGradient }
-    public enum VertexSortingOrder { Normal, Reverse }
 
     public class TMP_Asset : ScriptableObject
     {
-        public int instanceID => GetInstanceID();
-        public int hashCode { get; set; }
-        public Material material { get; set; }
-        public int materialHashCode { get; set; }
     }
 
-    public class TMP_FontAsset : TMP_Asset
-    {
-        public List<TMP_FontAsset> fallbackFontAssetTable { get; set; } = new List<TMP_FontAsset>();
-        public Texture2D atlasTexture { get; set; } = new Texture2D(1, 1);
-        public Texture2D[] atlasTextures => new[] { atlasTexture };
-        public Font sourceFontFile { get; set; }
-        public bool isMultiAtlasTexturesEnabled { get; set; }
-        // Every character is available: the stand-in draws none.
-        public bool HasCharacter(char character, bool searchFallbacks = false, bool tryAddCharacter = false) => true;
-        public bool HasCharacter(int character) => true;
-        public bool HasCharacters(string text) => true;
-        public bool HasCharacters(string text, out List<char> missingCharacters) { missingCharacters = new List<char>(); return true; }
-        public bool TryAddCharacters(string characters) => true;
-        public bool TryAddCharacters(string characters, out string missingCharacters) { missingCharacters = ""; return true; }
-        public void ClearFontAssetData(bool setAtlasSizeToZero = false) { }
-        public static TMP_FontAsset CreateFontAsset(Font font) { var a = CreateInstance<TMP_FontAsset>(); a.sourceFontFile = font; a.name = font != null ? font.name : "Font"; return a; }
-    }
+    public class TMP_FontAsset : TMP_Asset { }
 
     public struct TMP_CharacterInfo
     {
         public char character;
-        public int index, stringLength, lineNumber, pageNumber, vertexIndex, materialReferenceIndex;
-        public TMP_TextElementType elementType;
+        public int index, stringLength, lineNumber, pageNumber, vertexIndex;
         public bool isVisible;
         public float pointSize, scale, origin, xAdvance, ascender, baseLine, descender;
         public Vector3 bottomLeft, topLeft, topRight, bottomRight;
@@ -77,7 +35,7 @@ namespace TMPro
 
     public struct TMP_LineInfo
     {
-        public int characterCount, visibleCharacterCount, spaceCount, wordCount, firstCharacterIndex, firstVisibleCharacterIndex, lastCharacterIndex, lastVisibleCharacterIndex;
+        public int characterCount, visibleCharacterCount, spaceCount, wordCount, firstCharacterIndex, firstVisibleCharacterIndex, lastCharacterIndex;
         public float length, lineHeight, ascender, baseline, descender, maxAdvance, width;
     }
 
@@ -93,18 +51,14 @@ namespace TMPro
         public void Clear() { characterCount = spaceCount = wordCount = lineCount = pageCount = linkCount = spriteCount = 0; }
     }
 
-    public interface ITextPreprocessor { string PreprocessText(string text); }
-
     public abstract class TMP_Text : MaskableGraphic
     {
         private static readonly Regex Tag = new Regex("<[^<>]*>");
 
         private string content = "";
         private float size = 36f;
-        private TMP_FontAsset fontAsset;
         private TMP_TextInfo info;
         private bool infoDirty = true;
-        private Material sharedMaterial;
 
         public event Action<TMP_TextInfo> OnPreRenderText;
 
@@ -122,35 +76,12 @@ namespace TMPro
             SetLayoutDirty();
         }
 
-        public ITextPreprocessor textPreprocessor { get; set; }
-        public bool isRightToLeftText { get; set; }
-        public TMP_FontAsset font { get => fontAsset; set { fontAsset = value; Changed(); } }
-        public virtual Material fontSharedMaterial { get => sharedMaterial ?? fontAsset?.material; set => sharedMaterial = value; }
-        public virtual Material[] fontSharedMaterials { get => new[] { fontSharedMaterial }; set { } }
-        public Material fontMaterial { get => fontSharedMaterial; set => fontSharedMaterial = value; }
-        public virtual Material[] fontMaterials { get => fontSharedMaterials; set { } }
         public float fontSize { get => size; set { if (size == value) return; size = value; Changed(); } }
-        public float fontScale => 1f;
-        public FontWeight fontWeight { get; set; } = FontWeight.Regular;
-        public float pixelsPerUnit => 1f;
         public bool enableAutoSizing { get; set; }
-        public float fontSizeMin { get; set; } = 18f;
-        public float fontSizeMax { get; set; } = 72f;
         public FontStyles fontStyle { get; set; }
-        public bool isUsingBold => (fontStyle & FontStyles.Bold) != 0;
-        public HorizontalAlignmentOptions horizontalAlignment { get => (HorizontalAlignmentOptions)((int)alignment & 0xFF); set => alignment = (TextAlignmentOptions)((int)value | ((int)alignment & 0xFF00)); }
-        public VerticalAlignmentOptions verticalAlignment { get => (VerticalAlignmentOptions)((int)alignment & 0xFF00); set => alignment = (TextAlignmentOptions)((int)value | ((int)alignment & 0xFF)); }
-        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
-        public float characterSpacing { get; set; }
-        public float wordSpacing { get; set; }
         public float lineSpacing { get; set; }
-        public float lineSpacingAdjustment { get; set; }
-        public float paragraphSpacing { get; set; }
-        public float characterWidthAdjustment { get; set; }
         public TextWrappingModes textWrappingMode { get; set; } = TextWrappingModes.Normal;
         public bool enableWordWrapping { get => textWrappingMode == TextWrappingModes.Normal || textWrappingMode == TextWrappingModes.PreserveWhitespace; set => textWrappingMode = value ? TextWrappingModes.Normal : TextWrappingModes.NoWrap; }
-        public float wordWrappingRatios { get; set; } = 0.4f;
-        public TextOverflowModes overflowMode { get; set; }
         // Whether the text, at its size, needs more room than its rectangle gives (wrapped to its width).
         public bool isTextOverflowing
         {
@@ -163,47 +94,14 @@ namespace TMPro
                 return preferredHeight > h + 0.01f;
             }
         }
-        public int firstOverflowCharacterIndex => isTextOverflowing ? 0 : -1;
-        public TMP_Text linkedTextComponent { get; set; }
-        public bool isTextTruncated => false;
-        public bool enableKerning { get; set; } = true;
-        public bool extraPadding { get; set; }
         public bool richText { get; set; } = true;
-        public bool parseCtrlCharacters { get; set; } = true;
-        public bool isOverlay { get; set; }
-        public bool isOrthographic { get; set; } = true;
-        public bool enableCulling { get; set; }
-        public bool ignoreVisibility { get; set; }
-        public TextureMappingOptions horizontalMapping { get; set; }
-        public TextureMappingOptions verticalMapping { get; set; }
-        public float mappingUvLineOffset { get; set; }
-        public TextRenderFlags renderMode { get; set; } = TextRenderFlags.Render;
-        public VertexSortingOrder geometrySortingOrder { get; set; }
-        public bool isTextObjectScaleStatic { get; set; }
-        public bool vertexBufferAutoSizeReduction { get; set; }
-        public int firstVisibleCharacter { get; set; }
-        public int maxVisibleCharacters { get; set; } = 99999;
-        public int maxVisibleWords { get; set; } = 99999;
-        public int maxVisibleLines { get; set; } = 99999;
-        public bool useMaxVisibleDescender { get; set; } = true;
-        public int pageToDisplay { get; set; } = 1;
         public Vector4 margin { get; set; }
         public bool havePropertiesChanged { get; set; }
-        public bool isVolumetricText { get; set; }
-        public bool tintAllSprites { get; set; }
-        public bool overrideColorTags { get; set; }
-        public Color32 faceColor { get; set; } = new Color32(255, 255, 255, 255);
-        public Color32 outlineColor { get; set; } = new Color32(0, 0, 0, 255);
-        public float outlineWidth { get; set; }
-        public bool autoSizeTextContainer { get; set; }
-        public Mesh mesh { get; } = new Mesh();
-        public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
 
         public TMP_TextInfo textInfo { get { if (infoDirty || info == null) BuildTextInfo(); return info; } }
 
         // Text as shown: without rich-text tags (when rich text is on).
         public string GetParsedText() => richText ? Tag.Replace(content, "") : content;
-        public TMP_TextInfo GetTextInfo(string text) { this.text = text; ForceMeshUpdate(); return textInfo; }
 
         public float preferredWidth => TextSize.Width(GetParsedText(), fontSize);
         public float preferredHeight => TextSize.Height(GetParsedText(), fontSize, 1f + lineSpacing / 100f, enableWordWrapping && rectTransform != null ? rectTransform.rect.width - margin.x - margin.z : 0);
@@ -211,38 +109,10 @@ namespace TMPro
         public float flexibleHeight => -1;
         public float minWidth => 0;
         public float minHeight => 0;
-        public float maxWidth => float.MaxValue;
-        public float maxHeight => float.MaxValue;
         public int layoutPriority => 0;
         public float renderedWidth => Mathf.Min(preferredWidth, rectTransform != null ? rectTransform.rect.width : preferredWidth);
         public float renderedHeight => preferredHeight;
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(renderedWidth, renderedHeight, 0));
-        public Bounds textBounds => bounds;
-
-        public Vector2 GetPreferredValues() => new Vector2(preferredWidth, preferredHeight);
-        public Vector2 GetPreferredValues(float width, float height) =>
-            new Vector2(TextSize.Width(GetParsedText(), fontSize), TextSize.Height(GetParsedText(), fontSize, 1f + lineSpacing / 100f, enableWordWrapping ? width : 0));
-        public Vector2 GetPreferredValues(string text) => new Vector2(TextSize.Width(Tag.Replace(text ?? "", ""), fontSize), TextSize.Height(Tag.Replace(text ?? "", ""), fontSize, 1f, 0));
-        public Vector2 GetPreferredValues(string text, float width, float height) =>
-            new Vector2(TextSize.Width(Tag.Replace(text ?? "", ""), fontSize), TextSize.Height(Tag.Replace(text ?? "", ""), fontSize, 1f, enableWordWrapping ? width : 0));
-        public Vector2 GetRenderedValues() => new Vector2(renderedWidth, renderedHeight);
-        public Vector2 GetRenderedValues(bool onlyVisibleCharacters) => GetRenderedValues();
-
-        public void SetText(string sourceText) => text = sourceText;
-        public void SetText(string sourceText, bool syncTextInputBox) => text = sourceText;
-        public void SetText(StringBuilder sourceText) => text = sourceText?.ToString();
-        public void SetText(char[] sourceText) => text = sourceText == null ? "" : new string(sourceText);
-        public void SetText(char[] sourceText, int start, int length) => text = sourceText == null ? "" : new string(sourceText, start, length);
-        public void SetCharArray(char[] sourceText) => SetText(sourceText);
-        public void SetCharArray(char[] sourceText, int start, int length) => SetText(sourceText, start, length);
-        public void SetText(string sourceText, float arg0) => text = Format(sourceText, arg0);
-        public void SetText(string sourceText, float arg0, float arg1) => text = Format(sourceText, arg0, arg1);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2) => text = Format(sourceText, arg0, arg1, arg2);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3) => text = Format(sourceText, arg0, arg1, arg2, arg3);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3, float arg4) => text = Format(sourceText, arg0, arg1, arg2, arg3, arg4);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3, float arg4, float arg5) => text = Format(sourceText, arg0, arg1, arg2, arg3, arg4, arg5);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3, float arg4, float arg5, float arg6) => text = Format(sourceText, arg0, arg1, arg2, arg3, arg4, arg5, arg6);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3, float arg4, float arg5, float arg6, float arg7) => text = Format(sourceText, arg0, arg1, arg2, arg3, arg4, arg5, arg6, arg7);
 
         // TextMeshPro's {n} and {n:d} placeholders: the n-th value, with d decimals (none when not given).
         private static string Format(string format, params float[] args) =>
@@ -260,14 +130,6 @@ namespace TMPro
             havePropertiesChanged = false;
             OnPreRenderText?.Invoke(info);
         }
-
-        public void UpdateMeshPadding() { }
-        public void UpdateVertexData() { }
-        public void UpdateGeometry(Mesh mesh, int index) { }
-        public void ClearMesh() { }
-        public void ClearMesh(bool uploadGeometry) { }
-        public void ComputeMarginSize() { }
-        public virtual void SetAllDirtyAndRebuild() => SetAllDirty();
 
         // Characters and lines of the parsed text, placed with the plain metrics (wrapped to the rectangle).
         private void BuildTextInfo()
@@ -333,11 +195,5 @@ namespace TMPro
     {
         public virtual void CalculateLayoutInputHorizontal() { }
         public virtual void CalculateLayoutInputVertical() { }
-    }
-
-    public class TextMeshPro : TMP_Text
-    {
-        public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
     }
 }

@@ -95,32 +95,12 @@ namespace UniRx
             return group;
         });
 
-        public static IObservable<T> DistinctUntilChanged<T>(this IObservable<T> source) => Create<T>(o =>
-        {
-            bool has = false;
-            T last = default;
-            var comparer = EqualityComparer<T>.Default;
-            return source.Subscribe(new Relay<T>(v =>
-            {
-                if (has && comparer.Equals(last, v)) return;
-                has = true;
-                last = v;
-                o.OnNext(v);
-            }, o.OnError, o.OnCompleted));
-        });
-
         public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext) => Create<T>(o =>
             source.Subscribe(new Relay<T>(v =>
             {
                 try { onNext(v); } catch (Exception e) { o.OnError(e); return; }
                 o.OnNext(v);
             }, o.OnError, o.OnCompleted)));
-
-        public static IObservable<T> StartWith<T>(this IObservable<T> source, T value) => Create<T>(o =>
-        {
-            o.OnNext(value);
-            return source.Subscribe(o);
-        });
 
         public static IObservable<T> AsObservable<T>(this IObservable<T> source) => Create<T>(o => source.Subscribe(o));
         public static IObservable<Unit> AsUnitObservable<T>(this IObservable<T> source) => source.Select(_ => Unit.Default);
@@ -186,8 +166,6 @@ namespace UniRx
                 });
             });
         }
-
-        public static IObservable<T> Share<T>(this IObservable<T> source) => source.Publish().RefCount();
 
         private sealed class Connectable<T> : IConnectableObservable<T>
         {

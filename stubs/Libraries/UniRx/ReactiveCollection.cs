@@ -84,27 +84,11 @@ namespace UniRx
             if (before > 0) countChanged?.OnNext(Count);
         }
 
-        public void Move(int oldIndex, int newIndex) => MoveItem(oldIndex, newIndex);
-
-        protected virtual void MoveItem(int oldIndex, int newIndex)
-        {
-            T item = this[oldIndex];
-            base.RemoveItem(oldIndex);
-            base.InsertItem(newIndex, item);
-            move?.OnNext(new CollectionMoveEvent<T>(oldIndex, newIndex, item));
-        }
-
         public IObservable<CollectionAddEvent<T>> ObserveAdd() => Observe(ref add);
         public IObservable<CollectionRemoveEvent<T>> ObserveRemove() => Observe(ref remove);
         public IObservable<CollectionReplaceEvent<T>> ObserveReplace() => Observe(ref replace);
         public IObservable<CollectionMoveEvent<T>> ObserveMove() => Observe(ref move);
         public IObservable<Unit> ObserveReset() => Observe(ref reset);
-
-        public IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false)
-        {
-            var changes = Observe(ref countChanged);
-            return notifyCurrentCount ? Observable.Defer(() => changes.StartWith(Count)) : changes;
-        }
 
         private IObservable<TEvent> Observe<TEvent>(ref Subject<TEvent> subject)
         {

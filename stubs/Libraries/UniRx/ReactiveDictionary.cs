@@ -68,7 +68,6 @@ namespace UniRx
         }
 
         public int Count => inner.Count;
-        public Dictionary<TKey, TValue>.KeyCollection Keys => inner.Keys;
         public Dictionary<TKey, TValue>.ValueCollection Values => inner.Values;
         ICollection<TKey> IDictionary<TKey, TValue>.Keys => inner.Keys;
         ICollection<TValue> IDictionary<TKey, TValue>.Values => inner.Values;
@@ -116,12 +115,6 @@ namespace UniRx
         public IObservable<DictionaryRemoveEvent<TKey, TValue>> ObserveRemove() => Observe(ref remove);
         public IObservable<DictionaryReplaceEvent<TKey, TValue>> ObserveReplace() => Observe(ref replace);
         public IObservable<Unit> ObserveReset() => Observe(ref reset);
-
-        public IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false)
-        {
-            var changes = Observe(ref countChanged);
-            return notifyCurrentCount ? Observable.Defer(() => changes.StartWith(Count)) : changes;
-        }
 
         private IObservable<TEvent> Observe<TEvent>(ref Subject<TEvent> subject)
         {

@@ -29,7 +29,6 @@ namespace Zenject
 
     public abstract class Installer<TDerived> : InstallerBase where TDerived : Installer<TDerived>
     {
-        public static void Install(DiContainer container) => container.Instantiate<TDerived>().InstallBindings();
     }
 
     public abstract class Context : MonoBehaviour
@@ -146,14 +145,6 @@ namespace Zenject
                 if (instance == null) Create();
                 return instance;
             }
-        }
-
-        public static void ResetInstance()
-        {
-            var old = instance;
-            instance = null;
-            ZenjectSceneLoader.ClearExtraBindings();
-            if (old != null) Object.DestroyImmediate(old.gameObject);
         }
 
         private static void Create()

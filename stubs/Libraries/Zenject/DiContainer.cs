@@ -43,7 +43,6 @@ namespace Zenject
         public DiContainer() : this(null) { }
         public DiContainer(DiContainer parentContainer) { parent = parentContainer; }
 
-        public DiContainer ParentContainer => parent;
         public DiContainer CreateSubContainer() => new DiContainer(this);
 
         // ---- Binding ----
@@ -62,8 +61,6 @@ namespace Zenject
 
         public BindingBuilder<T> BindInterfacesAndSelfTo<T>() =>
             new BindingBuilder<T>(StartBinding(typeof(T), new[] { typeof(T) }.Concat(typeof(T).GetInterfaces())));
-
-        public BindingBuilder<T> BindInterfacesTo<T>() => new BindingBuilder<T>(StartBinding(typeof(T), typeof(T).GetInterfaces()));
 
         public FactoryBindingBuilder<TValue> BindFactory<TValue, TFactory>() where TFactory : PlaceholderFactory<TValue> => BindFactoryOf<TValue>(typeof(TFactory));
         public FactoryBindingBuilder<TValue> BindFactory<TParam1, TValue, TFactory>() where TFactory : PlaceholderFactory<TParam1, TValue> => BindFactoryOf<TValue>(typeof(TFactory));
@@ -99,9 +96,6 @@ namespace Zenject
             }
         }
 
-        public bool HasBinding<TContract>() => HasBindingId(typeof(TContract), null);
-        public bool HasBinding(Type contract) => HasBindingId(contract, null);
-
         public bool HasBindingId(Type contract, object id)
         {
             for (var c = this; c != null; c = c.parent)
@@ -121,12 +115,10 @@ namespace Zenject
 
         public TContract TryResolve<TContract>() where TContract : class => (TContract)TryResolve(typeof(TContract));
         public object TryResolve(Type contract) => TryResolveId(contract, null);
-        public TContract TryResolveId<TContract>(object id) where TContract : class => (TContract)TryResolveId(typeof(TContract), id);
         public object TryResolveId(Type contract, object id) => ResolveContext(new InjectContext(contract, id, true, InjectSources.Any, null, null));
 
         public List<TContract> ResolveAll<TContract>() => ResolveAll(typeof(TContract)).Cast<TContract>().ToList();
         public IList ResolveAll(Type contract) => ResolveAllInternal(new InjectContext(contract, null, true, InjectSources.Any, null, null));
-        public List<TContract> ResolveIdAll<TContract>(object id) => ResolveAllInternal(new InjectContext(typeof(TContract), id, true, InjectSources.Any, null, null)).Cast<TContract>().ToList();
 
         internal object ResolveContext(InjectContext ctx)
         {
@@ -472,7 +464,6 @@ namespace Zenject
             return go;
         }
 
-        public T InstantiatePrefabForComponent<T>(Object prefab) => InstantiatePrefabForComponent<T>(prefab, null, null);
         public T InstantiatePrefabForComponent<T>(Object prefab, Transform parentTransform) => InstantiatePrefabForComponent<T>(prefab, parentTransform, null);
         public T InstantiatePrefabForComponent<T>(Object prefab, IEnumerable<object> extraArgs) => InstantiatePrefabForComponent<T>(prefab, null, extraArgs);
 

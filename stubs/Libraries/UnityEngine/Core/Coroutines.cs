@@ -31,9 +31,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { Seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -42,26 +39,11 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly float until;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; until = Time.unscaledTime + time; }
-        public override bool keepWaiting => Time.unscaledTime < until;
-    }
-
     public sealed class WaitUntil : CustomYieldInstruction
     {
         private readonly Func<bool> predicate;
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
 
     internal static class Coroutines
@@ -81,11 +63,6 @@ namespace UnityEngine
             if (co == null) return;
             co.Done = true;
             running.Remove(co);
-        }
-
-        public static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in running.Where(c => c.Owner == owner && c.Root == routine).ToList()) Stop(co);
         }
 
         public static void StopAll(MonoBehaviour owner)
@@ -140,10 +117,6 @@ namespace UnityEngine
                         var wake = Time.time + w.Seconds;
                         co.WakeTime = wake;
                         co.Waiting = () => Time.time >= wake;
-                        return;
-                    case WaitForEndOfFrame _:
-                    case WaitForFixedUpdate _:
-                        co.Waiting = NextFrame();
                         return;
                     case Coroutine other:
                         co.Waiting = () => other.Done;

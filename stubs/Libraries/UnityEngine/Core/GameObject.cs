@@ -61,7 +61,6 @@ namespace UnityEngine
 
         public string tag { get => tagName; set => tagName = value; }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool CompareTag(string t) => tagName == t;
 
         public void SetActive(bool value)
@@ -145,11 +144,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public void SendMessage(string methodName)
-        {
-            foreach (var c in components.ToArray()) Lifecycle.InvokeMessage(c, methodName);
-        }
-
         // Finds an active GameObject by name, or by path with '/'.
         public static GameObject Find(string name)
         {
@@ -183,14 +177,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            SceneManager.AllLiveRootObjects()
-                .SelectMany(r => r.GetComponentsInChildren<Transform>())
-                .Select(t => t.gameObject).Where(g => g.tag == tag).ToArray();
 
         internal void MoveToScene(Scene target)
         {

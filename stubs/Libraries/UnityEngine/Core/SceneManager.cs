@@ -12,9 +12,7 @@ namespace UnityEngine
     {
         private bool done;
         public bool isDone => done;
-        public float progress => done ? 1f : 0f;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
 
         public void Complete()
@@ -31,7 +29,6 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
     public enum LocalPhysicsMode { None, Physics2D, Physics3D }
-    public enum UnloadSceneOptions { None, UnloadAllEmbeddedSceneObjects }
 
     public struct LoadSceneParameters
     {
@@ -57,10 +54,8 @@ namespace UnityEngine.SceneManagement
         public int handle { get; }
         public string path => "Assets/Scenes/" + name + ".unity";
         public bool isLoaded { get; internal set; }
-        public int rootCount => roots.Count;
         public bool IsValid() => true;
         public GameObject[] GetRootGameObjects() => roots.Where(r => !r.destroyed).ToArray();
-        public void GetRootGameObjects(List<GameObject> list) { list.Clear(); list.AddRange(GetRootGameObjects()); }
 
         internal void AddRoot(GameObject go) { if (!roots.Contains(go)) roots.Add(go); }
         internal void RemoveRoot(GameObject go) => roots.Remove(go);
@@ -112,17 +107,7 @@ namespace UnityEngine.SceneManagement
         public static IReadOnlyList<string> RegisteredScenes => buildOrder;
 
         public static int sceneCount => loaded.Count;
-        public static int sceneCountInBuildSettings => buildOrder.Count;
-        public static int loadedSceneCount => loaded.Count;
         public static Scene GetActiveScene() => active ?? SceneForNewObjects;
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene == null || !loaded.Contains(scene)) return false;
-            var old = active;
-            active = scene;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
 
         public static Scene GetSceneAt(int index) => loaded[index];
         public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
@@ -132,10 +117,8 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
         public static Scene LoadScene(string sceneName, LoadSceneParameters parameters) { Queue(sceneName, parameters.loadSceneMode); return null; }
         public static void LoadScene(int buildIndex) => LoadScene(buildOrder[buildIndex]);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => Queue(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneParameters parameters) => Queue(sceneName, parameters.loadSceneMode);
-        public static AsyncOperation LoadSceneAsync(int buildIndex) => Queue(buildOrder[buildIndex], LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(int buildIndex, LoadSceneMode mode) => Queue(buildOrder[buildIndex], mode);
 
         private static AsyncOperation Queue(string name, LoadSceneMode mode)
@@ -204,7 +187,6 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
         public static AsyncOperation UnloadSceneAsync(int buildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(buildIndex));
-        public static AsyncOperation UnloadSceneAsync(string sceneName, UnloadSceneOptions options) => UnloadSceneAsync(sceneName);
 
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
@@ -214,12 +196,8 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static void MoveGameObjectToScene(GameObject go, Scene scene) => go.MoveToScene(scene);
-
         internal static IEnumerable<GameObject> AllLiveRootObjects() =>
             loaded.Concat(new[] { DontDestroyOnLoadScene }).SelectMany(s => s.GetRootGameObjects()).ToList();
-
-        internal static IEnumerable<Scene> LoadedScenesAndPersistent => loaded.Concat(new[] { DontDestroyOnLoadScene });
 
         internal static void UnloadEverything()
         {

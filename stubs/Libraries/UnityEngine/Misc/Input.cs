@@ -3,7 +3,6 @@
 // at the start of the next frame (GetKeyDown/GetMouseButtonDown/touches hold for exactly that frame).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -35,67 +34,40 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
         public TouchType type { get; set; }
-        public float pressure { get; set; }
-        public float maximumPossiblePressure { get; set; }
-        public float radius { get; set; }
     }
 
     public static class Input
     {
         // State seen by the game during the current frame.
         private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        private static Touch[] currentTouches = Array.Empty<Touch>();
-        private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        private static readonly Touch[] currentTouches = Array.Empty<Touch>();
         private static Vector3 mouse;
-        private static string typed = "";
 
         // What the simulation queued for the next frame.
         private static readonly List<(KeyCode key, bool press)> pendingKeys = new List<(KeyCode, bool)>();
-        private static readonly List<Touch> pendingTouches = new List<Touch>();
         private static Vector3? pendingMouse;
-        private static string pendingText = "";
 
         static Input()
         {
             EngineLoop.EarlyUpdate += BeginFrame;
-            EngineLoop.BusySources.Add(() => pendingKeys.Count > 0 || pendingTouches.Count > 0 || pendingMouse.HasValue || pendingText.Length > 0);
+            EngineLoop.BusySources.Add(() => pendingKeys.Count > 0 || pendingMouse.HasValue);
             EngineLoop.ResetHooks += Reset;
         }
 
         public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get; set; } = true;
-        public static bool mousePresent { get; set; } = true;
-        public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool imeIsSelected => false;
-        public static string compositionString => "";
         public static Vector3 mousePosition => mouse;
-        public static Vector2 mouseScrollDelta { get; set; }
-        public static string inputString => typed;
         public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
         public static int touchCount => currentTouches.Length;
-        public static Touch[] touches => (Touch[])currentTouches.Clone();
         public static Touch GetTouch(int index) => currentTouches[index];
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetKey(string name) => GetKey(KeyFromName(name));
         public static bool GetKeyDown(string name) => GetKeyDown(KeyFromName(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => Math.Sign(GetAxis(axisName));
-        public static bool GetButton(string buttonName) => GetAxis(buttonName) != 0f;
-        public static void ResetInputAxes() { axes.Clear(); held.Clear(); }
 
         private static KeyCode KeyFromName(string name)
         {
@@ -111,25 +83,10 @@ namespace UnityEngine
         public static void SimulateKeyDown(KeyCode key) => pendingKeys.Add((key, true));
         // The key goes up at the next frame (GetKeyUp true for that frame).
         public static void SimulateKeyUp(KeyCode key) => pendingKeys.Add((key, false));
-        // Down at the next frame, up at the frame after.
-        public static void SimulateKeyPress(KeyCode key) { SimulateKeyDown(key); SimulateKeyUp(key); }
 
         public static void SimulateMousePosition(Vector2 position) => pendingMouse = position;
         public static void SimulateMouseButtonDown(int button, Vector2 position) { pendingMouse = position; SimulateKeyDown(KeyCode.Mouse0 + button); }
         public static void SimulateMouseButtonUp(int button) => SimulateKeyUp(KeyCode.Mouse0 + button);
-        // Mouse button down at the next frame and up at the frame after, at the given screen position.
-        public static void SimulateClick(Vector2 position, int button = 0) { SimulateMouseButtonDown(button, position); SimulateMouseButtonUp(button); }
-
-        // Characters typed during the next frame (inputString).
-        public static void SimulateText(string text) => pendingText += text;
-
-        // Touches present during the next frame (one frame each; send Moved/Stationary again to keep a finger down).
-        public static void SimulateTouch(int fingerId, Vector2 position, TouchPhase phase) =>
-            pendingTouches.Add(new Touch { fingerId = fingerId, position = position, rawPosition = position, phase = phase, tapCount = 1, pressure = 1f, maximumPossiblePressure = 1f });
-        public static void SimulateTouch(Touch touch) => pendingTouches.Add(touch);
-
-        // An axis (or virtual button, non-zero = pressed) value that stays until changed.
-        public static void SimulateAxis(string axisName, float value) => axes[axisName] = value;
 
         // Runs at the start of each frame: applies what was queued, one key transition per key per frame.
         private static void BeginFrame()
@@ -147,34 +104,21 @@ namespace UnityEngine
             pendingKeys.Clear();
             pendingKeys.AddRange(later);
             if (pendingMouse.HasValue) { mouse = pendingMouse.Value; pendingMouse = null; }
-            typed = pendingText; pendingText = "";
-            var previous = currentTouches;
-            currentTouches = pendingTouches.Select(t =>
-            {
-                var before = previous.FirstOrDefault(p => p.fingerId == t.fingerId);
-                if (previous.Any(p => p.fingerId == t.fingerId) && t.deltaPosition == Vector2.zero) t.deltaPosition = t.position - before.position;
-                t.deltaTime = Time.deltaTime;
-                return t;
-            }).ToArray();
-            pendingTouches.Clear();
         }
 
         private static void Reset()
         {
-            held.Clear(); down.Clear(); up.Clear(); axes.Clear(); pendingKeys.Clear(); pendingTouches.Clear();
-            currentTouches = Array.Empty<Touch>(); pendingMouse = null; mouse = Vector3.zero; typed = ""; pendingText = "";
+            held.Clear(); down.Clear(); up.Clear(); pendingKeys.Clear();
+            pendingMouse = null; mouse = Vector3.zero;
             multiTouchEnabled = true;
         }
     }
 
     public enum CursorMode { Auto = 0, ForceSoftware = 1 }
-    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
 
     // The cursor keeps what was set, for tests to read back.
     public static class Cursor
     {
-        public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
         public static Texture2D texture { get; private set; }
         public static Vector2 hotspot { get; private set; }
         public static CursorMode mode { get; private set; }
@@ -188,7 +132,5 @@ namespace UnityEngine
     public partial class GUIUtility
     {
         public static string systemCopyBuffer { get; set; } = "";
-        public static int hotControl { get; set; }
-        public static int keyboardControl { get; set; }
     }
 }

@@ -36,34 +36,12 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
-        public static string GetContent(UnityWebRequest www) => www.downloadHandler?.text;
-    }
-
-    // Writes the body to a file (the folder is created); data/text are not kept, as in Unity.
-    public sealed class DownloadHandlerFile : DownloadHandler
-    {
-        private readonly string path;
-        public bool removeFileOnAbort { get; set; }
-        public DownloadHandlerFile(string path) { this.path = path; }
-        public DownloadHandlerFile(string path, bool append) : this(path) { }
-        public override byte[] data => null;
-        public override string text => null;
-
-        internal override void ReceiveOffMainThread(byte[] bytes)
-        {
-            var dir = Path.GetDirectoryName(Path.GetFullPath(path));
-            if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
-            File.WriteAllBytes(path, bytes);
-        }
-
-        internal override void Receive(byte[] bytes) => base.Receive(Array.Empty<byte>());
     }
 
     public abstract class UploadHandler : IDisposable
     {
         public byte[] data { get; protected set; }
         public string contentType { get; set; }
-        public float progress => 1f;
         public virtual void Dispose() { }
     }
 
@@ -109,12 +87,8 @@ namespace UnityEngine.Networking
         public UploadHandler uploadHandler { get; set; }
         // Seconds; 0 means no timeout.
         public int timeout { get; set; }
-        public int redirectLimit { get; set; } = 32;
-        public bool useHttpContinue { get; set; } = true;
-        public bool chunkedTransfer { get; set; }
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public bool disposeUploadHandlerOnDispose { get; set; } = true;
-        public bool disposeCertificateHandlerOnDispose { get; set; } = true;
 
         public bool isDone { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
@@ -122,11 +96,6 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         public ulong downloadedBytes { get; private set; }
         public ulong uploadedBytes { get; private set; }
-        public float downloadProgress => isDone ? 1f : (sent ? 0f : -1f);
-        public float uploadProgress => isDone ? 1f : (sent ? 0f : -1f);
-        public bool isModifiable => !sent;
-        [Obsolete] public bool isNetworkError => result == Result.ConnectionError || result == Result.DataProcessingError;
-        [Obsolete] public bool isHttpError => result == Result.ProtocolError;
 
         public void SetRequestHeader(string name, string value)
         {
@@ -134,18 +103,12 @@ namespace UnityEngine.Networking
             requestHeaders[name] = value;
         }
 
-        public string GetRequestHeader(string name) => requestHeaders.TryGetValue(name, out var v) ? v : null;
-        public string GetResponseHeader(string name) => responseHeaders != null && responseHeaders.TryGetValue(name, out var v) ? v : null;
-        public Dictionary<string, string> GetResponseHeaders() => responseHeaders == null ? null : new Dictionary<string, string>(responseHeaders);
-
         // --- constructors of common requests ---
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
         public static UnityWebRequest Get(Uri uri) => Get(uri.AbsoluteUri);
         public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
         public static UnityWebRequest Delete(Uri uri) => Delete(uri.AbsoluteUri);
-        public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
-        public static UnityWebRequest Head(Uri uri) => Head(uri.AbsoluteUri);
 
         public static UnityWebRequest Put(string uri, byte[] bodyData) =>
             new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
@@ -163,7 +126,6 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields) =>
             Post(uri, Encoding.UTF8.GetBytes(string.Join("&", formFields.Select(kv => EscapeURL(kv.Key) + "=" + EscapeURL(kv.Value)))), "application/x-www-form-urlencoded");
 
-        public static UnityWebRequest PostWwwForm(string uri, string form) => Post(uri, form);
         public static UnityWebRequest Post(Uri uri, string postData) => Post(uri.AbsoluteUri, postData);
         public static UnityWebRequest Post(Uri uri, string postData, string contentType) => Post(uri.AbsoluteUri, postData, contentType);
 
@@ -171,9 +133,6 @@ namespace UnityEngine.Networking
             new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(body) { contentType = contentType });
 
         public static string EscapeURL(string s) => s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+");
-        public static string EscapeURL(string s, Encoding e) => EscapeURL(s);
-        public static string UnEscapeURL(string s) => s == null ? null : Uri.UnescapeDataString(s.Replace("+", " "));
-        public static string UnEscapeURL(string s, Encoding e) => UnEscapeURL(s);
 
         // --- sending ---
 
@@ -203,14 +162,6 @@ namespace UnityEngine.Networking
 
         [Obsolete("Use SendWebRequest")] public UnityWebRequestAsyncOperation Send() => SendWebRequest();
 
-        public void Abort()
-        {
-            if (!sent || isDone) return;
-            abortedByUser = true;
-            abort?.Cancel();
-        }
-
-        private volatile bool abortedByUser;
 
         private sealed class Outcome
         {
@@ -276,7 +227,7 @@ namespace UnityEngine.Networking
             catch (OperationCanceledException)
             {
                 o.Result = Result.ConnectionError;
-                o.Error = abortedByUser ? "Request aborted" : "Request timeout";
+                o.Error = "Request timeout";
             }
             catch (HttpRequestException e)
             {

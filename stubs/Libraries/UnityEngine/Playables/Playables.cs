@@ -55,8 +55,6 @@ namespace UnityEngine.Playables
 
         // Listeners live in read-only lists, so that Instantiate's copy starts without them (as in Unity).
         private readonly List<Action<PlayableDirector>> onPlayed = new List<Action<PlayableDirector>>(), onPaused = new List<Action<PlayableDirector>>(), onStopped = new List<Action<PlayableDirector>>();
-        public event Action<PlayableDirector> played { add => onPlayed.Add(value); remove => onPlayed.Remove(value); }
-        public event Action<PlayableDirector> paused { add => onPaused.Add(value); remove => onPaused.Remove(value); }
         public event Action<PlayableDirector> stopped { add => onStopped.Add(value); remove => onStopped.Remove(value); }
 
         private void Raise(List<Action<PlayableDirector>> listeners)
@@ -76,18 +74,6 @@ namespace UnityEngine.Playables
             Raise(onPlayed);
         }
 
-        public void Play(PlayableAsset asset) { if (state == PlayState.Playing) Stop(); playableAsset = asset; Play(); }
-        public void Play(PlayableAsset asset, DirectorWrapMode mode) { extrapolationMode = mode; Play(asset); }
-
-        public void Pause()
-        {
-            if (state != PlayState.Playing) return;
-            state = PlayState.Paused;
-            Raise(onPaused);
-        }
-
-        public void Resume() { if (playing.Contains(this) && state == PlayState.Paused) { state = PlayState.Playing; Raise(onPlayed); } }
-
         public void Stop()
         {
             bool wasRunning = playing.Remove(this);
@@ -97,12 +83,9 @@ namespace UnityEngine.Playables
         }
 
         public void Evaluate() { }
-        public void DeferredEvaluate() { }
-        public void RebuildGraph() { }
 
         public void SetGenericBinding(Object key, Object value) { if (!ReferenceEquals(key, null)) bindings[key] = value; }
         public Object GetGenericBinding(Object key) => !ReferenceEquals(key, null) && bindings.TryGetValue(key, out var v) ? v : null;
-        public void ClearGenericBinding(Object key) { if (!ReferenceEquals(key, null)) bindings.Remove(key); }
 
         private static void AdvanceAll()
         {

@@ -207,7 +207,7 @@ namespace UnityEngine
         {
             var go = Find(path);
             var delta = new Vector2(dx, dy);
-            return UI.PointerClick.Drag(go, delta, null, (int)Math.Ceiling(delta.magnitude / 10f)) ? "dragged " + PathOf(go) : "nothing to drag at " + PathOf(go);
+            return UI.PointerClick.Drag(go, delta, (int)Math.Ceiling(delta.magnitude / 10f)) ? "dragged " + PathOf(go) : "nothing to drag at " + PathOf(go);
         }
 
         public string Toggle(string path)

@@ -11,9 +11,6 @@ namespace UnityEngine
 {
     public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
 
-    [Flags]
-    public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
-
     public sealed partial class Canvas : Behaviour
     {
         public delegate void WillRenderCanvases();
@@ -111,17 +108,8 @@ namespace UnityEngine
         public float planeDistance { get; set; } = 100f;
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int renderOrder => 0;
-        public int targetDisplay { get; set; }
-        public bool pixelPerfect { get; set; }
-        public bool overridePixelPerfect { get; set; }
         public float scaleFactor { get; set; } = 1f;
         public float referencePixelsPerUnit { get; set; } = 100f;
-        public float normalizedSortingGridSize { get; set; } = 0.1f;
-        public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
-        public bool vertexColorAlwaysGammaSpace { get; set; }
 
         public bool isRootCanvas
         {
@@ -147,12 +135,7 @@ namespace UnityEngine
             }
         }
 
-        public int cachedSortingLayerValue => sortingLayerID;
         public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
-        public Vector2 renderingDisplaySize => new Vector2(Screen.width, Screen.height);
-
-        public static Material GetDefaultCanvasMaterial() => new Material { name = "Default UI Material" };
-        public static Material GetETC1SupportedCanvasMaterial() => GetDefaultCanvasMaterial();
     }
 
     // CanvasGroup: alpha, interactable and blocksRaycasts apply to the group's children (see Selectable).
@@ -163,7 +146,6 @@ namespace UnityEngine
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
-        public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => blocksRaycasts;
     }
 
     public sealed partial class CanvasRenderer : Component
@@ -172,16 +154,9 @@ namespace UnityEngine
         private float rendererAlpha = 1f;
         private readonly List<Material> materials = new List<Material>();
 
-        public bool cull { get; set; }
-        public bool cullTransparentMesh { get; set; }
-        public bool hasPopInstruction { get; set; }
-        public bool hasMoved => false;
         public bool hasRectClipping { get; private set; }
         public Rect clipRect { get; private set; }
-        public int absoluteDepth => 0;
-        public int relativeDepth => 0;
         public int materialCount { get => materials.Count; set { while (materials.Count < value) materials.Add(null); if (materials.Count > value) materials.RemoveRange(value, materials.Count - value); } }
-        public int popMaterialCount { get; set; }
         // The vertices last given by the graphic's rebuild (the stand-in does not draw them).
         public int VertexCount { get; private set; }
 
@@ -189,28 +164,13 @@ namespace UnityEngine
         public Color GetColor() => rendererColor;
         public void SetAlpha(float alpha) => rendererAlpha = alpha;
         public float GetAlpha() => rendererAlpha;
-        public float GetInheritedAlpha()
-        {
-            float a = rendererAlpha;
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var g = t.GetComponent<CanvasGroup>();
-                if (g != null && g.enabled) { a *= g.alpha; if (g.ignoreParentGroups) break; }
-            }
-            return a;
-        }
         public void SetMaterial(Material material, int index) { materialCount = Math.Max(materialCount, index + 1); materials[index] = material; }
         public void SetMaterial(Material material, Texture texture) => SetMaterial(material, 0);
-        public Material GetMaterial() => GetMaterial(0);
-        public Material GetMaterial(int index) => index >= 0 && index < materials.Count ? materials[index] : null;
-        public void SetTexture(Texture texture) { }
-        public void SetAlphaTexture(Texture texture) { }
         public Mesh Mesh { get; private set; }
         public void SetMesh(Mesh mesh) => Mesh = mesh;
         public void Clear() { VertexCount = 0; Mesh = null; }
         public void EnableRectClipping(Rect rect) { hasRectClipping = true; clipRect = rect; }
         public void DisableRectClipping() { hasRectClipping = false; }
-        public void SetClippingSoftness(Vector2 softness) { }
         internal void SetVertexCount(int n) => VertexCount = n;
     }
 
@@ -254,56 +214,6 @@ namespace UnityEngine
             if (!ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out var world)) return false;
             localPoint = rect.InverseTransformPoint(world);
             return true;
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) =>
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam, Vector4 offset) =>
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local)
-            && local.x >= rect.rect.xMin - offset.x && local.y >= rect.rect.yMin - offset.w && local.x <= rect.rect.xMax + offset.z && local.y <= rect.rect.yMax + offset.y;
-
-        public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas) => point;
-        public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas) => rectTransform.rect;
-
-        public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
-        {
-            var corners = new Vector3[4];
-            bool any = false;
-            var b = new Bounds();
-            foreach (var rt in child.GetComponentsInChildren<RectTransform>())
-            {
-                rt.GetWorldCorners(corners);
-                foreach (var c in corners)
-                {
-                    var p = root.InverseTransformPoint(c);
-                    if (!any) { b = new Bounds(p, Vector3.zero); any = true; } else b.Encapsulate(p);
-                }
-            }
-            return b;
-        }
-
-        public static Bounds CalculateRelativeRectTransformBounds(Transform trans) => CalculateRelativeRectTransformBounds(trans, trans);
-
-        public static void FlipLayoutOnAxis(RectTransform rect, int axis, bool keepPositioning, bool recursive)
-        {
-            if (rect == null) return;
-            if (recursive) foreach (Transform c in rect) if (c is RectTransform rc) FlipLayoutOnAxis(rc, axis, false, true);
-            var pivot = rect.pivot; pivot[axis] = 1f - pivot[axis]; rect.pivot = pivot;
-            if (keepPositioning) return;
-            var pos = rect.anchoredPosition; pos[axis] = -pos[axis]; rect.anchoredPosition = pos;
-            var min = rect.anchorMin; var max = rect.anchorMax; float t = min[axis];
-            min[axis] = 1f - max[axis]; max[axis] = 1f - t; rect.anchorMin = min; rect.anchorMax = max;
-        }
-
-        public static void FlipLayoutAxes(RectTransform rect, bool keepPositioning, bool recursive)
-        {
-            if (rect == null) return;
-            if (recursive) foreach (Transform c in rect) if (c is RectTransform rc) FlipLayoutAxes(rc, false, true);
-            static Vector2 Swap(Vector2 v) => new Vector2(v.y, v.x);
-            rect.pivot = Swap(rect.pivot); rect.sizeDelta = Swap(rect.sizeDelta);
-            if (keepPositioning) return;
-            rect.anchoredPosition = Swap(rect.anchoredPosition); rect.anchorMin = Swap(rect.anchorMin); rect.anchorMax = Swap(rect.anchorMax);
         }
     }
 }

@@ -1,8 +1,7 @@
-// Stand-in for Unity UI's auto layout (LayoutGroup, Horizontal/Vertical/GridLayoutGroup, LayoutElement,
-// ContentSizeFitter, AspectRatioFitter, LayoutRebuilder, LayoutUtility) and the canvas components that keep
-// values only (CanvasScaler, GraphicRaycaster, Mask, RectMask2D). The layout is plain rectangle math on the
-// stored RectTransforms: sizes from the children's min/preferred/flexible sizes, run at the canvas update or
-// by ForceRebuildLayoutImmediate.
+// Stand-in for Unity UI's auto layout (LayoutGroup, Horizontal/Vertical/GridLayoutGroup, LayoutRebuilder,
+// LayoutUtility) and the canvas components that keep values only (CanvasScaler, GraphicRaycaster). The
+// layout is plain rectangle math on the stored RectTransforms: sizes from the children's
+// min/preferred/flexible sizes, run at the canvas update or by ForceRebuildLayoutImmediate.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +19,6 @@ namespace UnityEngine
         public int horizontal => left + right;
         public int vertical => top + bottom;
         public Rect Add(Rect r) => new Rect(r.x - left, r.y - bottom, r.width + horizontal, r.height + vertical);
-        public Rect Remove(Rect r) => new Rect(r.x + left, r.y + bottom, r.width - horizontal, r.height - vertical);
         public override string ToString() => $"RectOffset (l:{left} r:{right} t:{top} b:{bottom})";
     }
 }
@@ -42,7 +40,6 @@ namespace UnityEngine.UI
 
     public interface ILayoutController { void SetLayoutHorizontal(); void SetLayoutVertical(); }
     public interface ILayoutGroup : ILayoutController { }
-    public interface ILayoutSelfController : ILayoutController { }
     public interface ILayoutIgnorer { bool ignoreLayout { get; } }
 
     internal static class LayoutMath
@@ -96,28 +93,6 @@ namespace UnityEngine.UI
             }
             return value;
         }
-    }
-
-    public class LayoutElement : UIBehaviour, ILayoutElement, ILayoutIgnorer
-    {
-        private bool ignore;
-        private float minW = -1, minH = -1, prefW = -1, prefH = -1, flexW = -1, flexH = -1;
-        private int priority = 1;
-
-        private void Set(ref float field, float value) { if (field == value) return; field = value; SetDirty(); }
-        public virtual bool ignoreLayout { get => ignore; set { ignore = value; SetDirty(); } }
-        public virtual float minWidth { get => minW; set => Set(ref minW, value); }
-        public virtual float minHeight { get => minH; set => Set(ref minH, value); }
-        public virtual float preferredWidth { get => prefW; set => Set(ref prefW, value); }
-        public virtual float preferredHeight { get => prefH; set => Set(ref prefH, value); }
-        public virtual float flexibleWidth { get => flexW; set => Set(ref flexW, value); }
-        public virtual float flexibleHeight { get => flexH; set => Set(ref flexH, value); }
-        public virtual int layoutPriority { get => priority; set { priority = value; SetDirty(); } }
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
-        protected override void OnEnable() => SetDirty();
-        protected override void OnDisable() => SetDirty();
-        protected void SetDirty() { if (IsActive()) LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform); }
     }
 
     public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutGroup
@@ -179,8 +154,6 @@ namespace UnityEngine.UI
 
         protected void SetChildAlongAxis(RectTransform rect, int axis, float pos) => LayoutMath.Place(rect, axis, pos, null);
         protected void SetChildAlongAxis(RectTransform rect, int axis, float pos, float size) => LayoutMath.Place(rect, axis, pos, size);
-        protected void SetChildAlongAxisWithScale(RectTransform rect, int axis, float pos, float scaleFactor) => LayoutMath.Place(rect, axis, pos, null);
-        protected void SetChildAlongAxisWithScale(RectTransform rect, int axis, float pos, float size, float scaleFactor) => LayoutMath.Place(rect, axis, pos, size);
 
         protected void SetProperty<T>(ref T currentValue, T newValue)
         {
@@ -193,7 +166,6 @@ namespace UnityEngine.UI
         protected override void OnEnable() { if (!live.Contains(this)) live.Add(this); SetDirty(); }
         protected override void OnDisable() { live.Remove(this); LayoutRebuilder.MarkLayoutForRebuild(rectTransform); }
         protected override void OnRectTransformDimensionsChange() => SetDirty();
-        protected virtual void OnTransformChildrenChanged() => SetDirty();
 
         // The engine tells a group when its children or its size change; the stand-in looks once a frame.
         internal static void MarkChangedGroups()
@@ -385,67 +357,6 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ContentSizeFitter : UIBehaviour, ILayoutSelfController
-    {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        private FitMode h, v;
-        public FitMode horizontalFit { get => h; set { h = value; SetDirty(); } }
-        public FitMode verticalFit { get => v; set { v = value; SetDirty(); } }
-
-        private void Fit(int axis)
-        {
-            var mode = axis == 0 ? h : v;
-            var rt = transform as RectTransform;
-            if (mode == FitMode.Unconstrained || rt == null) return;
-            float size = mode == FitMode.MinSize ? LayoutUtility.GetMinSize(rt, axis) : LayoutUtility.GetPreferredSize(rt, axis);
-            rt.SetSizeWithCurrentAnchors((RectTransform.Axis)axis, size);
-        }
-
-        public virtual void SetLayoutHorizontal() => Fit(0);
-        public virtual void SetLayoutVertical() => Fit(1);
-        protected void SetDirty() { if (IsActive()) LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform); }
-        protected override void OnEnable() => SetDirty();
-        protected override void OnRectTransformDimensionsChange() => SetDirty();
-    }
-
-    public class AspectRatioFitter : UIBehaviour, ILayoutSelfController
-    {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
-        private AspectMode mode;
-        private float ratio = 1f;
-        public AspectMode aspectMode { get => mode; set { mode = value; SetDirty(); } }
-        public float aspectRatio { get => ratio; set { ratio = value; SetDirty(); } }
-
-        public virtual void SetLayoutHorizontal() { }
-        public virtual void SetLayoutVertical() { }
-
-        private void Apply()
-        {
-            var rt = transform as RectTransform;
-            if (rt == null || ratio <= 0) return;
-            switch (mode)
-            {
-                case AspectMode.WidthControlsHeight: rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, rt.rect.width / ratio); break;
-                case AspectMode.HeightControlsWidth: rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, rt.rect.height * ratio); break;
-                case AspectMode.FitInParent:
-                case AspectMode.EnvelopeParent:
-                    var p = (rt.parent as RectTransform)?.rect.size ?? Vector2.zero;
-                    var size = p;
-                    bool fit = mode == AspectMode.FitInParent;
-                    if ((p.y * ratio < p.x) == fit) size.x = p.y * ratio; else size.y = p.x / ratio;
-                    rt.anchorMin = Vector2.zero; rt.anchorMax = Vector2.one; rt.anchoredPosition = Vector2.zero;
-                    rt.sizeDelta = size - p;
-                    break;
-            }
-        }
-
-        public bool IsComponentValidOnObject() => true;
-        public bool IsAspectModeValid() => true;
-        protected void SetDirty() { Apply(); }
-        protected override void OnEnable() => SetDirty();
-        protected override void OnRectTransformDimensionsChange() => Apply();
-    }
-
     // Rebuilds the layout of a root (the topmost layout group above the marked rect) and what it holds.
     public class LayoutRebuilder : ICanvasElement
     {
@@ -500,8 +411,7 @@ namespace UnityEngine.UI
         {
             if (rect == null || !rect.gameObject.activeInHierarchy) return;
             var controllers = rect.GetComponents<ILayoutController>().Where(LayoutMath.Live).ToList();
-            foreach (var c in controllers.Where(c => c is ILayoutSelfController)) Safe(() => action(c), c);
-            foreach (var c in controllers.Where(c => !(c is ILayoutSelfController))) Safe(() => action(c), c);
+            foreach (var c in controllers) Safe(() => action(c), c);
             foreach (Transform child in rect) Control(child as RectTransform, action);
         }
 
@@ -523,11 +433,7 @@ namespace UnityEngine.UI
         public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
         public ScreenMatchMode screenMatchMode { get; set; }
         public float matchWidthOrHeight { get; set; }
-        public Unit physicalUnit { get; set; } = Unit.Points;
-        public float fallbackScreenDPI { get; set; } = 96;
         public float defaultSpriteDPI { get; set; } = 96;
-        public float dynamicPixelsPerUnit { get; set; } = 1;
-        protected virtual void Handle() { var c = GetComponent<Canvas>(); if (c != null) UpdateScale(c); }
 
         // The canvas's scale factor for the current screen, as the scaler's mode computes it.
         internal void UpdateScale(Canvas canvas)
@@ -552,9 +458,6 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
-        public bool ignoreReversedGraphics { get; set; } = true;
-        public BlockingObjects blockingObjects { get; set; }
         public override Camera eventCamera
         {
             get
@@ -564,28 +467,5 @@ namespace UnityEngine.UI
             }
         }
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
-    }
-
-    public class Mask : UIBehaviour, ICanvasRaycastFilter, IMaterialModifier
-    {
-        private bool showGraphic = true;
-        public RectTransform rectTransform => transform as RectTransform;
-        public bool showMaskGraphic { get => showGraphic; set { showGraphic = value; graphic?.SetMaterialDirty(); } }
-        public Graphic graphic => GetComponent<Graphic>();
-        public virtual bool MaskEnabled() => IsActive() && graphic != null;
-        public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => true;
-        public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
-    }
-
-    public class RectMask2D : UIBehaviour, ICanvasRaycastFilter
-    {
-        private readonly HashSet<IClippable> clippables = new HashSet<IClippable>();
-        public Vector4 padding { get; set; }
-        public Vector2Int softness { get; set; }
-        public RectTransform rectTransform => transform as RectTransform;
-        public Rect canvasRect => rectTransform.rect;
-        public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => true;
-        public void AddClippable(IClippable clippable) { if (clippable != null) clippables.Add(clippable); }
-        public void RemoveClippable(IClippable clippable) { if (clippable != null) clippables.Remove(clippable); }
     }
 }

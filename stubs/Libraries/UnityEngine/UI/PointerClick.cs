@@ -90,13 +90,9 @@ namespace UnityEngine.UI
             return handled;
         }
 
-        // A drag from the object to the target (or by the given screen offset): down, begin drag, the pointer
-        // moved in steps (one frame each, through Input as well), drop on the target's first drop handler, end
-        // drag, up. Returns whether a press or drag handler took it.
-        public static bool Drag(GameObject go, GameObject target, int steps = 5) =>
-            Drag(go, target != null ? ScreenPointOf(target) - ScreenPointOf(go) : Vector2.zero, target, steps);
-
-        public static bool Drag(GameObject go, Vector2 screenDelta, GameObject dropOn = null, int steps = 5)
+        // A drag by the given screen offset: the press, the pointer moved through Input in steps (one frame
+        // each), the release. Returns whether a press handler took it.
+        public static bool Drag(GameObject go, Vector2 screenDelta, int steps)
         {
             if (!InputValidation.Reachable(go)) return false;
             var data = NewPointer(go);
@@ -105,37 +101,19 @@ namespace UnityEngine.UI
             Input.SimulateMouseButtonDown(0, start);
             Press(go, data);
             EngineLoop.RunFrame();
-            var dragTarget = data.pointerDrag;
-            data.eligibleForClick = false;
-            if (dragTarget != null)
-            {
-                data.dragging = true;
-                ExecuteEvents.Execute(dragTarget, data, ExecuteEvents.beginDragHandler);
-            }
             steps = Math.Max(1, steps);
             for (int i = 1; i <= steps; i++)
             {
-                var pos = start + screenDelta * (i / (float)steps);
-                data.delta = pos - data.position;
-                data.position = pos;
-                Input.SimulateMousePosition(pos);
-                if (dragTarget != null) ExecuteEvents.Execute(dragTarget, data, ExecuteEvents.dragHandler);
+                data.position = start + screenDelta * (i / (float)steps);
+                Input.SimulateMousePosition(data.position);
                 EngineLoop.RunFrame();
-            }
-            if (dropOn != null && InputValidation.Reachable(dropOn))
-            {
-                data.pointerCurrentRaycast = new RaycastResult { gameObject = dropOn, screenPosition = data.position };
-                ExecuteEvents.ExecuteHierarchy(dropOn, data, ExecuteEvents.dropHandler);
             }
             Input.SimulateMouseButtonUp(0);
             var pressed = data.pointerPress != null;
             if (pressed) ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
-            if (dragTarget != null) ExecuteEvents.Execute(dragTarget, data, ExecuteEvents.endDragHandler);
-            data.dragging = false;
-            data.pointerDrag = null;
             data.pointerPress = null;
             Exit(data);
-            return pressed || dragTarget != null;
+            return pressed;
         }
 
         // Typing into the object's input field (InputField or TMP_InputField): replaces its text, then leaves it

@@ -9,45 +9,25 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler, ICanvasElement, ILayoutElement, ILayoutGroup
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
-        public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
-        private RectTransform contentRect, viewportRect;
-        private Scrollbar hBar, vBar;
+        private RectTransform contentRect;
         private ScrollRectEvent changed = new ScrollRectEvent();
         private Vector2 prevPosition;
         private bool dragging;
         private Vector2 dragStartPointer, dragStartContent;
 
         public RectTransform content { get => contentRect; set => contentRect = value; }
-        public RectTransform viewport { get => viewportRect; set => viewportRect = value; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
-        public float elasticity { get; set; } = 0.1f;
         public bool inertia { get; set; } = true;
         public float decelerationRate { get; set; } = 0.135f;
         public float scrollSensitivity { get; set; } = 1f;
         public Vector2 velocity { get; set; }
-        public ScrollbarVisibility horizontalScrollbarVisibility { get; set; }
-        public ScrollbarVisibility verticalScrollbarVisibility { get; set; }
-        public float horizontalScrollbarSpacing { get; set; }
-        public float verticalScrollbarSpacing { get; set; }
         public ScrollRectEvent onValueChanged { get => changed; set => changed = value; }
 
-        public Scrollbar horizontalScrollbar
-        {
-            get => hBar;
-            set { hBar?.onValueChanged.RemoveListener(SetHorizontalNormalizedPosition); hBar = value; hBar?.onValueChanged.AddListener(SetHorizontalNormalizedPosition); }
-        }
-
-        public Scrollbar verticalScrollbar
-        {
-            get => vBar;
-            set { vBar?.onValueChanged.RemoveListener(SetVerticalNormalizedPosition); vBar = value; vBar?.onValueChanged.AddListener(SetVerticalNormalizedPosition); }
-        }
-
-        protected RectTransform viewRect => viewportRect != null ? viewportRect : transform as RectTransform;
+        protected RectTransform viewRect => transform as RectTransform;
 
         // The view's and the content's rectangles, in the view's local space.
         private Bounds ViewBounds { get { var r = viewRect.rect; return new Bounds(r.center, r.size); } }
@@ -108,8 +88,6 @@ namespace UnityEngine.UI
             contentRect.anchoredPosition = position;
         }
 
-        public virtual void StopMovement() => velocity = Vector2.zero;
-
         protected override void OnEnable() { if (contentRect != null) prevPosition = contentRect.anchoredPosition; }
 
         protected virtual void LateUpdate()
@@ -129,10 +107,7 @@ namespace UnityEngine.UI
             if (contentRect.anchoredPosition != prevPosition)
             {
                 prevPosition = contentRect.anchoredPosition;
-                var n = normalizedPosition;
-                hBar?.SetValueWithoutNotify(n.x);
-                vBar?.SetValueWithoutNotify(n.y);
-                changed.Invoke(n);
+                changed.Invoke(normalizedPosition);
             }
         }
 

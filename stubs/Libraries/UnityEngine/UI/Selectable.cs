@@ -1,4 +1,4 @@
-// Stand-in for Unity UI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar): state and
+// Stand-in for Unity UI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider): state and
 // events as Unity runs them; a click reaches a Button or Toggle only when it is active, enabled and
 // interactable (its own flag and every CanvasGroup above it); colour tints and sprite swaps are applied to the
 // target graphic.
@@ -61,7 +61,6 @@ namespace UnityEngine.UI
     {
         [Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
         public Mode mode { get; set; }
-        public bool wrapAround { get; set; }
         public Selectable selectOnUp { get; set; }
         public Selectable selectOnDown { get; set; }
         public Selectable selectOnLeft { get; set; }
@@ -77,11 +76,6 @@ namespace UnityEngine.UI
 
         private static readonly List<Selectable> all = new List<Selectable>();
         static Selectable() { EngineLoop.ResetHooks += () => all.Clear(); }
-
-        public static Selectable[] allSelectablesArray => all.ToArray();
-        public static int allSelectableCount => all.Count;
-        public static List<Selectable> allSelectables => all.ToList();
-        public static int AllSelectablesNoAlloc(Selectable[] selectables) { int n = Math.Min(selectables.Length, all.Count); all.CopyTo(0, selectables, 0, n); return n; }
 
         private bool isInteractable = true;
         private Graphic target;
@@ -123,12 +117,8 @@ namespace UnityEngine.UI
         public Transition transition { get => selectableTransition; set { selectableTransition = value; OnSetProperty(); } }
         public ColorBlock colors { get => colorBlock; set { colorBlock = value; OnSetProperty(); } }
         public SpriteState spriteState { get => sprites; set { sprites = value; OnSetProperty(); } }
-        public AnimationTriggers animationTriggers { get => triggers; set => triggers = value ?? new AnimationTriggers(); }
         public Navigation navigation { get => nav; set => nav = value; }
         public Animator animator => GetComponent<Animator>();
-
-        protected bool IsPointerInside => pointerInside;
-        protected bool IsPointerDown => pointerDown;
 
         // Interactable, and no enabled CanvasGroup above (up to one that ignores its parents) forbids it.
         public virtual bool IsInteractable() => isInteractable && GroupsAllowInteraction(transform);
@@ -214,21 +204,12 @@ namespace UnityEngine.UI
             }
         }
 
-        protected bool IsHighlighted() => IsActive() && IsInteractable() && pointerInside && !pointerDown && !hasSelection;
-        protected bool IsPressed() => IsActive() && IsInteractable() && pointerDown;
-
         public virtual void Select()
         {
             var es = EventSystem.current;
             if (es == null || es.alreadySelecting) return;
             es.SetSelectedGameObject(gameObject);
         }
-
-        public virtual Selectable FindSelectable(Vector3 dir) => null;
-        public virtual Selectable FindSelectableOnLeft() => nav.mode == Navigation.Mode.Explicit ? nav.selectOnLeft : null;
-        public virtual Selectable FindSelectableOnRight() => nav.mode == Navigation.Mode.Explicit ? nav.selectOnRight : null;
-        public virtual Selectable FindSelectableOnUp() => nav.mode == Navigation.Mode.Explicit ? nav.selectOnUp : null;
-        public virtual Selectable FindSelectableOnDown() => nav.mode == Navigation.Mode.Explicit ? nav.selectOnDown : null;
 
         public virtual void OnMove(AxisEventData eventData) { }
 
@@ -282,18 +263,14 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler, ICanvasElement
     {
-        public enum ToggleTransition { None, Fade }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         private bool on;
         private ToggleGroup toggleGroup;
         private ToggleEvent changed = new ToggleEvent();
-        private Graphic checkmark;
 
-        public ToggleTransition toggleTransition { get; set; } = ToggleTransition.Fade;
-        public Graphic graphic { get => checkmark; set { checkmark = value; PlayEffect(true); } }
         public ToggleEvent onValueChanged { get => changed; set => changed = value; }
-        public ToggleGroup group { get => toggleGroup; set { SetToggleGroup(value, true); PlayEffect(true); } }
+        public ToggleGroup group { get => toggleGroup; set => SetToggleGroup(value, true); }
 
         public bool isOn { get => on; set => Set(value, true); }
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
@@ -302,7 +279,6 @@ namespace UnityEngine.UI
         {
             base.OnEnable();
             SetToggleGroup(toggleGroup, false);
-            PlayEffect(true);
         }
 
         protected override void OnDisable()
@@ -336,14 +312,7 @@ namespace UnityEngine.UI
                     toggleGroup.NotifyToggleOn(this, sendCallback);
                 }
             }
-            PlayEffect(toggleTransition == ToggleTransition.None);
             if (sendCallback) changed.Invoke(on);
-        }
-
-        private void PlayEffect(bool instant)
-        {
-            if (checkmark == null) return;
-            checkmark.CrossFadeAlpha(on ? 1f : 0f, instant ? 0f : 0.1f, true);
         }
 
         private void InternalToggle()
@@ -412,51 +381,24 @@ namespace UnityEngine.UI
         public bool AnyTogglesOn() => m_Toggles.Any(t => t != null && t.isOn);
         public IEnumerable<Toggle> ActiveToggles() => m_Toggles.Where(t => t != null && t.isOn).ToList();
         public Toggle GetFirstActiveToggle() => ActiveToggles().FirstOrDefault();
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = switchOff;
-            switchOff = true;
-            try
-            {
-                foreach (var t in m_Toggles.ToArray())
-                    if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-            }
-            finally { switchOff = old; }
-        }
     }
 
     public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler, ICanvasElement
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
-        private float min, max = 1f, current;
-        private bool whole;
+        private float current;
         private SliderEvent changed = new SliderEvent();
-        private RectTransform fill, handle;
 
-        public RectTransform fillRect { get => fill; set { fill = value; UpdateVisuals(); } }
-        public RectTransform handleRect { get => handle; set { handle = value; UpdateVisuals(); } }
-        public Direction direction { get; set; }
-        public float minValue { get => min; set { min = value; Set(current); UpdateVisuals(); } }
-        public float maxValue { get => max; set { max = value; Set(current); UpdateVisuals(); } }
-        public bool wholeNumbers { get => whole; set { whole = value; Set(current); UpdateVisuals(); } }
         public SliderEvent onValueChanged { get => changed; set => changed = value; }
 
-        public virtual float value { get => whole ? Mathf.Round(current) : current; set => Set(value); }
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(min, max) ? 0 : Mathf.InverseLerp(min, max, value);
-            set => this.value = Mathf.Lerp(min, max, value);
-        }
+        public virtual float value { get => current; set => Set(value); }
 
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         private float Clamp(float input)
         {
-            float v = Mathf.Clamp(input, Mathf.Min(min, max), Mathf.Max(min, max));
-            return whole ? Mathf.Round(v) : v;
+            return Mathf.Clamp01(input);
         }
 
         protected virtual void Set(float input, bool sendCallback = true)
@@ -464,75 +406,9 @@ namespace UnityEngine.UI
             float v = Clamp(input);
             if (current == v) return;
             current = v;
-            UpdateVisuals();
             if (sendCallback) changed.Invoke(v);
         }
 
-        private void UpdateVisuals()
-        {
-            int axis = direction == Direction.LeftToRight || direction == Direction.RightToLeft ? 0 : 1;
-            bool reverse = direction == Direction.RightToLeft || direction == Direction.TopToBottom;
-            float n = normalizedValue;
-            if (fill != null)
-            {
-                var img = fill.GetComponent<Image>();
-                if (img != null && img.type == Image.Type.Filled) img.fillAmount = n;
-                else
-                {
-                    var amin = Vector2.zero; var amax = Vector2.one;
-                    if (reverse) amin[axis] = 1 - n; else amax[axis] = n;
-                    fill.anchorMin = amin; fill.anchorMax = amax;
-                }
-            }
-            if (handle != null)
-            {
-                var amin = Vector2.zero; var amax = Vector2.one;
-                amin[axis] = amax[axis] = reverse ? 1 - n : n;
-                handle.anchorMin = amin; handle.anchorMax = amax;
-            }
-        }
-
-        public void SetDirection(Direction direction, bool includeRectLayouts) { this.direction = direction; UpdateVisuals(); }
-        public virtual void OnDrag(PointerEventData eventData) { }
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
-        public virtual void Rebuild(CanvasUpdate executing) { }
-        public virtual void LayoutComplete() { }
-        public virtual void GraphicUpdateComplete() { }
-    }
-
-    public class Scrollbar : Selectable, IBeginDragHandler, IDragHandler, IInitializePotentialDragHandler, ICanvasElement
-    {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-
-        private float current, barSize = 0.2f;
-        private int steps;
-        private ScrollEvent changed = new ScrollEvent();
-
-        public RectTransform handleRect { get; set; }
-        public Direction direction { get; set; }
-        public float size { get => barSize; set => barSize = Mathf.Clamp01(value); }
-        public int numberOfSteps { get => steps; set => steps = value; }
-        public ScrollEvent onValueChanged { get => changed; set => changed = value; }
-
-        public float value
-        {
-            get { float v = current; if (steps > 1) v = Mathf.Round(v * (steps - 1)) / (steps - 1); return v; }
-            set => Set(value);
-        }
-
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
-        private void Set(float input, bool sendCallback = true)
-        {
-            float v = Mathf.Clamp01(input);
-            if (current == v) return;
-            current = v;
-            if (sendCallback) changed.Invoke(value);
-        }
-
-        public void SetDirection(Direction direction, bool includeRectLayouts) => this.direction = direction;
-        public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { }
         public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
         public virtual void Rebuild(CanvasUpdate executing) { }
