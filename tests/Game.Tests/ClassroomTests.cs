@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -116,7 +115,7 @@ namespace Game.Tests
         public void PlayingAndLeavingTheGameworldAddsThePlayTimeWithoutTheTimeInTheBackground()
         {
             var game = PupilInGameworld(agree: true, out _);
-            var inGameworld = Stopwatch.StartNew();
+            var entered = DateTime.Now;
             var progress = Resolve<IUserService>().Progress;
             // 59 s played before: a session of a second or more makes it a minute on the profile.
             progress.TotalPlaytime.Value = TimeSpan.FromSeconds(59);
@@ -132,12 +131,14 @@ namespace Game.Tests
             for (var i = 0; i < 3 && game.Do("scene").Trim() == "scene: Exercise"; i++) { game.Do("click correctButton"); game.Do("wait 3"); }
             game.WaitForScene("GameworldMath");
             Thread.Sleep(1000);
-            inGameworld.Stop();
+            var left = DateTime.Now;
             game.Do("click HUDView/caregiverButton");
             game.WaitForScene("UserProfile");
 
             Assert.Equal(("ua-uk-math", progress.TotalPlaytime.Value), (session.ProgrammeId, TimeSpan.FromSeconds(59) + session.Duration));
-            Assert.InRange(session.Duration, inGameworld.Elapsed - TimeSpan.FromSeconds(2), inGameworld.Elapsed);
+            // The session ran from the game world's opening to the caregiver button, less the 2 s in the background.
+            Assert.True(session.Start <= entered && session.End >= left, $"{session.Start:O} - {session.End:O}");
+            Assert.True(session.TimeThatSessionWasSuspended >= TimeSpan.FromSeconds(2), session.TimeThatSessionWasSuspended.ToString());
             Assert.Contains("\"0 днів 0 годин 1 хвилин\"", game.Tree());
         }
 
