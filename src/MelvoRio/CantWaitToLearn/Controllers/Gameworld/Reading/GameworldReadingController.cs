@@ -39,7 +39,7 @@ namespace MelvoRio.CantWaitToLearn.Gameworld.Reading
             if (userService.Progress.CompletedGrade(gradeId) && !userService.Progress.AwardedDiplomaForGrade(gradeId))
             {
                 userService.Progress.MarkDiplomaForGradeAsAwarded(gradeId);
-                userDataProvider.SaveUserProgress(userService.Profile.PlayerGuid.Value, userService.Progress);
+                SaveProgress();
                 hudController.AwardDiploma();
             }
 
@@ -47,24 +47,29 @@ namespace MelvoRio.CantWaitToLearn.Gameworld.Reading
             var upgrade = CurrentBuildingUpgrades().FirstOrDefault(u => u.Progress == null || u.Progress.IsLocked);
             if (userService.UpgradeMajorAvailable && upgrade != null)
                 OnOpenedRewardMajorRx.OnNext(new MajorUpgradeStruc { nextId = upgrade.MajorUpgradeId });
-            var minor = buildings.Where(b => b.BuildingId == userService.Progress.PlayerCurrentBuilding.Value).SelectMany(upgradeInfoProvider.GetLockedMinorUpgradesForCurrentBuildingStage).FirstOrDefault();
+            var minor = CurrentBuilding().SelectMany(upgradeInfoProvider.GetLockedMinorUpgradesForCurrentBuildingStage).FirstOrDefault();
             if (userService.UpgradeMinorAvailable && minor?.Progress != null)
             {
                 minor.Progress.IsLocked = false;
                 userService.UpgradeMinorAvailable = false;
-                userDataProvider.SaveUserProgress(userService.Profile.PlayerGuid.Value, userService.Progress);
+                SaveProgress();
             }
         }
 
-        private System.Collections.Generic.IEnumerable<Grades.MajorUpgrade> CurrentBuildingUpgrades() =>
-            userService.CurrentGradeConfig.Buildings.Where(b => b.BuildingId == userService.Progress.PlayerCurrentBuilding.Value).SelectMany(b => b.MajorUpgrades);
+        private System.Collections.Generic.IEnumerable<Grades.Building> CurrentBuilding() =>
+            userService.CurrentGradeConfig.Buildings.Where(b => b.BuildingId == userService.Progress.PlayerCurrentBuilding.Value);
+
+        private System.Collections.Generic.IEnumerable<Grades.MajorUpgrade> CurrentBuildingUpgrades() => CurrentBuilding().SelectMany(b => b.MajorUpgrades);
+
+        private void SaveProgress() => userDataProvider.SaveUserProgress(userService.Profile.PlayerGuid.Value, userService.Progress);
+
 
         private void OnMajorUpgradeReceived(string majorUpgradeId)
         {
             var upgrade = CurrentBuildingUpgrades().FirstOrDefault(u => u.MajorUpgradeId == majorUpgradeId);
             if (upgrade?.Progress != null) upgrade.Progress.IsLocked = false;
             userService.UpgradeMajorAvailable = false;
-            userDataProvider.SaveUserProgress(userService.Profile.PlayerGuid.Value, userService.Progress);
+            SaveProgress();
         }
     }
 }
