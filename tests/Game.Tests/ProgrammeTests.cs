@@ -9,6 +9,7 @@ using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
+using TMPro;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
@@ -67,11 +68,17 @@ namespace Game.Tests
             Assert.True(!Directory.Exists(path) || Directory.EnumerateFiles(path, "*", SearchOption.AllDirectories).All(f => f.EndsWith(".manifest")));
 
             game.Do($"click {MathButton}");
+            var tree = game.Tree();
+            Assert.Matches(@"downloadSizeText  ""Розмір: \d+ МБ""", tree);
+            Assert.Matches(@"downloadSizeConfirmText  ""Буде завантажено \d+ МБ. Продовжити\?""", tree);
             game.AcceptDownload();
             game.WaitForScene("GameworldMath");
             Assert.True(service.IsGradeLocallyAvailable(math, "grade-1"));
             var view = Resolve<DownloadableContentView>().transform;
             Assert.Equal(1f, view.Find("progressBarFill").GetComponent<Image>().fillAmount);
+            // The progress texts keep what the download last showed: a programme's name (each programme's status is applied in turn) and its MB.
+            Assert.Contains(view.Find("downloadProgrammeTitleText").GetComponent<TextMeshProUGUI>().text, Resolve<ProgrammeLibrary>().Programmes.Select(p => p.Label));
+            Assert.Matches(@"^\d+ / \d+ МБ$", view.Find("interactiveDownloadSizeProgressText").GetComponent<TextMeshProUGUI>().text);
         }
 
         // ---- helpers ----

@@ -285,7 +285,8 @@ namespace Game.Tests
             var t = OpenTool();
             t.Game.Do("click _sidebar/_homeworkManagerButton");
             t.Game.Do("click _createFirstTaskButton");
-            t.Game.Do("type _createTaskView/_inputTaskName Завдання 1");
+            // A new task is named with its number.
+            Assert.Contains("_createTaskView/_inputTaskName  [input \"Завдання 1\"]", t.Game.Tree());
             // From today to a week on, clicked on the picker (turning to the next month when the week ends there).
             var end = DateTime.Today.AddDays(7);
             t.Game.Do($"click _dateRange/Days/{DateTime.Today.Day}");
@@ -301,6 +302,8 @@ namespace Game.Tests
             t.Game.Do("click _sendTaskButton");
             t.Game.Do("wait 1");
             Assert.True(TeacherData(t.Id)["Homework"][0]["isSent"].GetValue<bool>());
+            t.Game.Do("click _createTaskButton");
+            Assert.Contains("_createTaskView/_inputTaskName  [input \"Завдання 2\"]", t.Game.Tree());
 
             var pupil = new GameHarness().Start();
             pupil.LogInToProgrammeScreen(StudentEmail(t));

@@ -16,6 +16,7 @@ using MelvoRio.CantWaitToLearn.RemoteConfiguration.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
 using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
 using MelvoRio.CantWaitToLearn.Startup;
+using Polyglot;
 
 namespace MelvoRio.CantWaitToLearn.App
 {
@@ -68,6 +69,13 @@ namespace MelvoRio.CantWaitToLearn.App
         {
             var view = SceneCatalogue.Child<DownloadableContentView>(this, nameof(DownloadableContentView));
             SceneCatalogue.Child<RectTransform>(view.transform.Find("sheepsContainer"), "Sheep");
+            foreach (var (text, key) in new[]
+            {
+                ("downloadSizeText", "download-content-size"), ("downloadSizeConfirmText", "download-content-size-confirm"),
+                ("downloadProgrammeTitleText", "download-content-programme-title"), ("downloadSizeProgressText", "download-content-size-progress"),
+                ("interactiveDownloadSizeProgressText", "download-content-size-progress"),
+            })
+                SceneCatalogue.Field<LocalizedTextMeshProUGUI>(view, text).Key = key;
             Container.QueueForInject(view);
             return view;
         }

@@ -54,6 +54,7 @@ namespace MelvoRio.CantWaitToLearn.App
             var lessonRow = Child<SelectLessonsListItem>(taskLessons, "_itemPrefab");
             lessonRow.Toggle.group = taskLessons.gameObject.AddComponent<ToggleGroup>();
             Set(taskLessons, "_itemPrefab", lessonRow);
+            Field<Polyglot.LocalizedTextMeshProUGUI>(homework.CreateTaskView, "_inputTaskNamePlaceholder").Key = "tt-create-task-name-placeholder";
 
             // The find-student-by-code panel of the student picker starts closed, with its two pages.
             var studentManager = TeachersToolPage<StudentManagerView, ClassHeader>(templates);
