@@ -260,9 +260,11 @@ namespace ALVERIX.Tutorial
         
         private (GraphicRaycaster, Canvas) OverrideSorting(GameObject gameObject)
         {
+            var addedCanvas = false;
             if (!gameObject.TryGetComponent(out Canvas canvas))
             {
                 canvas = gameObject.AddComponent<Canvas>();
+                addedCanvas = true;
             }
             // A nested canvas with sortingOrder 100 draws above sibling canvases with a lower
             // order.
@@ -274,13 +276,15 @@ namespace ALVERIX.Tutorial
             scaler.enabled = true;
             
             // A nested canvas needs its own raycaster to receive clicks. Existing components are
-            // reused, and DestroyOverridenComponents later removes them too.
+            // reused and kept; only added ones are returned for DestroyOverridenComponents.
+            var addedRaycaster = false;
             if (!gameObject.TryGetComponent(out GraphicRaycaster raycaster))
             {
                 raycaster = gameObject.AddComponent<GraphicRaycaster>();
+                addedRaycaster = true;
             }
             
-            return (raycaster, canvas);
+            return (addedRaycaster ? raycaster : null, addedCanvas ? canvas : null);
         }
         
         public void ResetFocusMaskDelay()
