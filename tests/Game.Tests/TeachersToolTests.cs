@@ -223,6 +223,23 @@ namespace Game.Tests
             Assert.Equal(new[] { "2", "1", "Так" }, Values(t.Game.Tree(), "LessonStudentExerciseInfoPanel/_lessonActivity").Take(3));
         }
 
+        [Fact]
+        public void PupilsExercisePanelCountsEveryMistakeAndAFirstTryOnlyWithoutOne()
+        {
+            var t = OpenTool(before: teacher => {
+                foreach (var param in new[] { "mistake", "mistake", "completed bubble" })
+                    Post("api/teacher-tool/UserRates", new { uuid = Guid.NewGuid().ToString(), studentId = teacher.StudentId, lessonId = "g1-b1-l1", exerciseId = "math-exercise-count", param, value = "1" });
+            });
+            t.Game.Do("click _sidebar/_dashboardButton");
+            t.Game.Do("click " + FirstPath(t.Game.Tree(), "container/buttonPrefab(Clone)/button"));
+            t.Game.Do($"click _studentList/_container/{t.StudentId}/_toggle");
+            t.Game.Do("click " + FirstPath(t.Game.Tree(), "LessonInfoPanel/_exerciseGrid/math-exercise-count/_toggle"));
+            var tree = t.Game.Tree();
+            // Mistakes, finished, finished first try: on the exercise, then over the lesson.
+            Assert.Equal(new[] { "2", "Так", "Ні" }, Values(tree, "LessonStudentExerciseInfoPanel/_lessonActivity").Skip(1));
+            Assert.Equal(new[] { "2", "1/1", "0/1" }, Values(tree, "LessonStudentExerciseInfoPanel/_averageActivity"));
+        }
+
         // The stand-in's GetSceneByName gives null for a scene that isn't loaded.
         private static bool ExerciseLoaded() => UnityEngine.SceneManagement.SceneManager.GetSceneByName("Exercise")?.isLoaded == true;
 

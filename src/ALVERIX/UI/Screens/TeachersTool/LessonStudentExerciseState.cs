@@ -149,7 +149,7 @@ namespace ALVERIX.UI.Screens.TeachersTool
             var mistakesCount = studentRates.
                 Where(rate => rate.param == "mistake" &&
                 rate.lessonId == Context.SelectedLessonId).
-                GroupBy(rate => rate.param).Count();
+                Count();
 
             var finishedCount = studentRates.
                 Where(rate => rate.param == "completed bubble" &&
@@ -164,7 +164,7 @@ namespace ALVERIX.UI.Screens.TeachersTool
                 cau.userUuid != _userService.Profile.PlayerGuid.ToString()).GroupBy(item => item.userUuid).Count();
 
             var finishedFirstCount = studentRates.
-                Where(rate => rate.param != "mistake" &&
+                Where(rate => rate.param == "completed bubble" && mistakesCount == 0 &&
                 rate.lessonId == Context.SelectedLessonId).
                 GroupBy(rate => rate.studentId).Count();
 
@@ -188,7 +188,7 @@ namespace ALVERIX.UI.Screens.TeachersTool
             var mistakesCount = studentRates.
                 Where(rate => rate.param == "mistake" &&
                 rate.exerciseId == Context.SelectedExercise.ExerciseId).
-                GroupBy(rate => rate.param).Count();
+                Count();
 
             var finishedCount = studentRates.
                 Where(rate => rate.param == "completed bubble" &&
@@ -196,7 +196,7 @@ namespace ALVERIX.UI.Screens.TeachersTool
                 GroupBy(rate => rate.studentId).Count();
 
             var finishedFirstCount = studentRates.
-                Where(rate => rate.param != "mistake" &&
+                Where(rate => rate.param == "completed bubble" && mistakesCount == 0 &&
                 rate.exerciseId == Context.SelectedExercise.ExerciseId).
                 GroupBy(rate => rate.studentId).Count();
 
