@@ -166,6 +166,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void StudentsChosenForAClassLeftByBackAreNotAddedToTheNextOne()
+        {
+            var t = OpenTool(withClass: false);
+            t.Game.Do("click _sidebar/_dashboardButton");
+            t.Game.Do("click _addClassButton");
+            t.Game.Do("click _addKidsButton");
+            t.Game.Do("click _selectStudentsList/_container/_itemPrefab(Clone)/_toggle");
+            t.Game.Do("click _selectStudentsList/_confirmButton");
+            t.Game.Do("click ClassManagerView(Clone)/_backButton");
+            t.Game.Do("click _addClassButton");
+            t.Game.Do("type ClassManagerView(Clone)/_className Клас Б");
+            t.Game.Do("click ClassManagerView(Clone)/_toggleMath");
+            t.Game.Do("click ClassManagerView(Clone)/Grade1");
+            t.Game.Do("click ClassManagerView(Clone)/_confirmButton");
+            t.Game.Do("wait 1");
+            var classUsers = TeacherData(t.Id)["ClassesAndUsers"].ToJsonString();
+            Assert.Contains(t.Id, classUsers);
+            Assert.DoesNotContain(t.StudentId, classUsers);
+        }
+
+        [Fact]
         public void CreateStaysDisabledWithoutNameSubjectOrGrade()
         {
             var t = OpenTool(withClass: false);

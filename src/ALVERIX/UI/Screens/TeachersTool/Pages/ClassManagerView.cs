@@ -164,6 +164,7 @@ namespace ALVERIX.UI.Screens.TeachersTool.Pages
 
 			_mathGrades.Clear();
 			_readGrades.Clear();
+			_selectedStudents.Clear();
 
 			ResetFields();
 
@@ -366,6 +367,10 @@ namespace ALVERIX.UI.Screens.TeachersTool.Pages
 		private void OnLessonsSelected(IEnumerable<Lesson> enumerable)
 		{
 			var lesson = enumerable.FirstOrDefault();
+			if (lesson == null)
+			{
+				return;
+			}
 			// The lesson is stored under whichever programme was last made active, so
 			// _activeProgrammeId must be set before this runs.
 			_startFromLessons[_activeProgrammeId] = lesson.LessonId;
