@@ -122,6 +122,7 @@ namespace ALVERIX.UI.Screens.TeachersTool.Pages
                 homeworkRowView.HomeworkSelected -= OnHomeworkSelected;
             }
             _homeworkViews.Clear();
+            _selectedHomeworks.Clear();
         }
 
         protected override void SubscribeEvents()
@@ -284,7 +285,7 @@ namespace ALVERIX.UI.Screens.TeachersTool.Pages
             // Only the first selected task is considered, and it counts as unchanged when it is
             // already the sent one. When no task is sent, this short-circuits before newTask is
             // read.
-            var hasNoChanges = activeHomeworkView != null && newTask.taskId == activeHomeworkView.Homework.taskId;
+            var hasNoChanges = activeHomeworkView != null && newTask != null && newTask.taskId == activeHomeworkView.Homework.taskId;
             // The button is disabled and the selection cleared before any early return, so every
             // press consumes the current selection even when nothing gets sent.
             _sendTaskButton.interactable = false;
@@ -370,6 +371,7 @@ namespace ALVERIX.UI.Screens.TeachersTool.Pages
 
             _selectedHomeworks.Clear();
             _showDeleteConfirmationButton.interactable = false;
+            _sendTaskButton.interactable = false;
         }
 
         /// <summary>
