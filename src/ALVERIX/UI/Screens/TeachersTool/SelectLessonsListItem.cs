@@ -29,13 +29,13 @@ namespace ALVERIX.UI.Screens.TeachersTool {
         public void Init(Lesson lesson, GamesPerBuildingImageProvider gamesPerBuildingImageProvider,
             Func<ButtonConfig, UniTask> launchExerciseAction) {
             Lesson = lesson;
-            _localizedName.Key = lesson.DescriptionLocalizationKey;
             _launchExerciseAction = launchExerciseAction;
             
             if (lesson == null) {
-                Debug.LogWarning($"No information on {lesson.LessonId} lesson.");
+                Debug.LogWarning("No information on lesson.");
                 return;
             }
+            _localizedName.Key = lesson.DescriptionLocalizationKey;
             
             _exercises.Init(gamesPerBuildingImageProvider);
             _exercises.ExerciseSelected += OnExerciseSelected;
