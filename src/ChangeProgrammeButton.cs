@@ -71,6 +71,7 @@ public class ChangeProgrammeButton : MonoBehaviour
             Debug.LogError("Cannot find programme: " + obj.ProgrammeId);
             return;
         }
+        ActiveProgramme = programme;
         ChangeProgrammePressed?.Invoke(programme);
     }
 }
