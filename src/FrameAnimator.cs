@@ -36,13 +36,14 @@ public class FrameAnimator : MonoBehaviour
             return;
         }
 
-        // Falls back to this object so deactivateAfterPlay has a target; only set here, so it
-        // stays null when playOnStart is off.
+        // Falls back to this object so deactivateAfterPlay has a target; the loops use the same
+        // fallback when playOnStart is off.
         if (parentGameObject == null)
         {
             parentGameObject = gameObject;
         }
 
+        StopAllCoroutines();
         if (!inverseAnimation)
         {
             StartCoroutine(LinesLoop());
@@ -54,8 +55,8 @@ public class FrameAnimator : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts a coroutine on every enable, so with playOnStart the first enable and Start each run
-    /// one, giving two loops at once.
+    /// Starts a coroutine on every enable; with playOnStart, Start stops it and starts its own, so
+    /// only one loop runs.
     /// </summary>
     private void OnEnable()
     {
@@ -83,13 +84,13 @@ public class FrameAnimator : MonoBehaviour
             linesImage.gameObject.SetActive(true);
         }
 
-        if (!(linesImage != null))
+        if (!(linesImage != null) || lineSprite.Length == 0)
         {
             yield break;
         }
 
         // Runs until the last frame of a non-looping pass clears the flag; an empty sprite array
-        // yields nothing and never ends.
+        // ends the coroutine above.
         for (bool looping = true; looping; looping = looping)
         {
             for (int i = 0; i < lineSprite.Length; i++)
@@ -104,7 +105,7 @@ public class FrameAnimator : MonoBehaviour
                     linesImage.enabled = false;
                     if (deactivateAfterPlay)
                     {
-                        parentGameObject.SetActive(value: false);
+                        (parentGameObject != null ? parentGameObject : gameObject).SetActive(value: false);
                     }
                 }
 
@@ -129,7 +130,7 @@ public class FrameAnimator : MonoBehaviour
             linesImage.gameObject.SetActive(true);
         }
 
-        if (!(linesImage != null))
+        if (!(linesImage != null) || lineSprite.Length == 0)
         {
             yield break;
         }
@@ -147,7 +148,7 @@ public class FrameAnimator : MonoBehaviour
                     looping = false;
                     if (deactivateAfterPlay)
                     {
-                        parentGameObject.SetActive(value: false);
+                        (parentGameObject != null ? parentGameObject : gameObject).SetActive(value: false);
                     }
                 }
             }

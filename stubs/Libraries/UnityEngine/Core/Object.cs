@@ -184,6 +184,8 @@ namespace UnityEngine
             var m = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             return StartCoroutine((System.Collections.IEnumerator)m.Invoke(this, null));
         }
+
+        public void StopAllCoroutines() => Coroutines.StopAll(this);
     }
 
     public partial class ScriptableObject : Object
