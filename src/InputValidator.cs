@@ -33,7 +33,9 @@ public class InputValidator
         var validator = new InlineValidator<string>();
         validator.RuleFor(x => x).NotEmpty().WithMessage(errorMessage);
 
-        FluentValidation.Results.ValidationResult result = validator.Validate(input);
+        FluentValidation.Results.ValidationResult result = input == null
+            ? new FluentValidation.Results.ValidationResult(new[] { new ValidationFailure(string.Empty, errorMessage) })
+            : validator.Validate(input);
 
 
 
@@ -53,7 +55,7 @@ public class InputValidator
         var validator = new InlineValidator<string>();
         validator.RuleFor(x => x).Matches(@"^[^\s@]+@[^\s@]+\.[^\s@]{2,}$").WithMessage(errorMessage);
 
-        FluentValidation.Results.ValidationResult result = validator.Validate(_input);
+        FluentValidation.Results.ValidationResult result = validator.Validate(_input ?? string.Empty);
 
         if (!result.IsValid)
         {
@@ -87,7 +89,7 @@ public class InputValidator
         // depends on the device locale.
         validator.RuleFor(x => x).Must(x => double.TryParse(x, out _)).WithMessage(errorMessage);
 
-        FluentValidation.Results.ValidationResult result = validator.Validate(_input);
+        FluentValidation.Results.ValidationResult result = validator.Validate(_input ?? string.Empty);
 
         if (!result.IsValid)
         {
@@ -158,7 +160,7 @@ public class InputValidator
 
         validator.RuleFor(x => x).Length(minLength, maxLength).WithMessage(errorMessage);
 
-        FluentValidation.Results.ValidationResult result = validator.Validate(_input);
+        FluentValidation.Results.ValidationResult result = validator.Validate(_input ?? string.Empty);
 
         if (!result.IsValid)
         {
@@ -177,7 +179,7 @@ public class InputValidator
         // provider means the current culture's separators.
         validator.RuleFor(x => x).Must(x => DateTime.TryParseExact(x, format, null, System.Globalization.DateTimeStyles.None, out _)).WithMessage(errorMessage);
 
-        FluentValidation.Results.ValidationResult result = validator.Validate(_input);
+        FluentValidation.Results.ValidationResult result = validator.Validate(_input ?? string.Empty);
 
         if (!result.IsValid)
         {
@@ -192,9 +194,11 @@ public class InputValidator
         var validator = new InlineValidator<T>();
         validator.RuleFor(x => x).NotNull().WithMessage(errorMessage);
 
-        FluentValidation.Results.ValidationResult result = validator.Validate(input);
+        FluentValidation.Results.ValidationResult result = input == null
+            ? new FluentValidation.Results.ValidationResult(new[] { new ValidationFailure(string.Empty, errorMessage) })
+            : validator.Validate(input);
 
-        // A null input is stored as a null string, which the later string checks then receive.
+        // A null input is stored as a null string, which the later string checks treat as empty.
         InputValidator inputValidator = new InputValidator(input?.ToString());
         if (!result.IsValid)
         {
