@@ -93,7 +93,18 @@ namespace MelvoRio.CantWaitToLearn.Authentication
             var userInfoEndpoint = "https://www.googleapis.com/oauth2/v1/userinfo";
             // The user info request authenticates with the raw access token as a Bearer header.
             var authHeader = new AuthenticationHeaderValue("Bearer", token.AccessToken);
-            var baseUserInfo = await UserInfoParser.GetUserInfoAsync<GoogleUserInfo>(httpClient, userInfoEndpoint, authHeader, CancellationToken.None);
+            GoogleUserInfo baseUserInfo;
+            try
+            {
+                baseUserInfo = await UserInfoParser.GetUserInfoAsync<GoogleUserInfo>(httpClient, userInfoEndpoint, authHeader, CancellationToken.None);
+            }
+            catch (Exception e)
+            {
+                LogError($"User info request failed: {e.Message}");
+                // A null result means failure to callers of Authenticate.
+                completionSource?.TrySetResult(null);
+                return;
+            }
 
             var userInfo = new GoogleUserInfo
             {
