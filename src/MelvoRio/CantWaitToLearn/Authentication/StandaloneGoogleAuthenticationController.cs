@@ -63,8 +63,10 @@ namespace MelvoRio.CantWaitToLearn.Authentication
                     // Replace only the innerText within the tag
                     string localizedText = Polyglot.Localization.Get(localizationKey);
                     // Replaces every occurrence of the inner text in the element, including any in
-                    // its attributes.
-                    return fullMatch.Replace(innerText, localizedText);
+                    // its attributes; an empty inner text gets the localized text inserted in its place.
+                    return string.IsNullOrEmpty(innerText)
+                        ? fullMatch.Insert(match.Groups[3].Index - match.Index, localizedText)
+                        : fullMatch.Replace(innerText, localizedText);
                 });
 
                 // The text has been copied into ClosePageResponseText, so the asset can be
