@@ -29,14 +29,24 @@ namespace MelvoRio.CantWaitToLearn.Classroom
 
             fetchCoursesCompletionSource = new UniTaskCompletionSource<List<CourseData>>();
 
-            // Both arguments are empty, unlike TeacherCoursesFetcher, which passes "me" first.
-            List<Course> courses = await googleDataService.GetCourses("", "");
-
             List<CourseData> courseDataList = new List<CourseData>();
 
-            foreach (Course course in courses)
+            try
             {
-                courseDataList.Add(new CourseData(course.Id, course.Name, course.Description));
+                // Both arguments are empty, unlike TeacherCoursesFetcher, which passes "me" first.
+                List<Course> courses = await googleDataService.GetCourses("", "");
+
+                foreach (Course course in courses)
+                {
+                    courseDataList.Add(new CourseData(course.Id, course.Name, course.Description));
+                }
+            }
+            catch (System.Exception exception)
+            {
+                UniTaskCompletionSource<List<CourseData>> failedCompletionSource = fetchCoursesCompletionSource;
+                fetchCoursesCompletionSource = null;
+                failedCompletionSource.TrySetException(exception);
+                throw;
             }
 
             fetchCoursesCompletionSource.TrySetResult(courseDataList);
