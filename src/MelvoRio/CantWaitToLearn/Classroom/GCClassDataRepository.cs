@@ -240,9 +240,9 @@ namespace MelvoRio.CantWaitToLearn.Classroom
                 allClasses = await FetchClasses();
             }
 
-            // Expects the class and its saved config to already exist, with a non-null
-            // StudentPlacements.
+            // Expects the class and its saved config to already exist.
             var alverixClass = await GetClass(course.Id);
+            alverixClass.StudentPlacements ??= new List<ProgrammeStudentPlacement>();
 
             var config = await googleDataService.GetClassConfig(course.Id);
             var existingStudentPlacements =
