@@ -1,3 +1,4 @@
+using System;
 using Cysharp.Threading.Tasks;
 using Google.Apis.Classroom.v1.Data;
 using System.Collections.Generic;
@@ -31,7 +32,18 @@ namespace MelvoRio.CantWaitToLearn.Classroom
 
             // Passes "me" where CoursesFetcher passes an empty string, which is the only
             // difference between the two.
-            List<Course> courses = await googleDataService.GetCourses("me", "");
+            List<Course> courses;
+            try
+            {
+                courses = await googleDataService.GetCourses("me", "");
+            }
+            catch (Exception exception)
+            {
+                UniTaskCompletionSource<List<CourseData>> failedSource = fetchTeacherCoursesCompletionSource;
+                fetchTeacherCoursesCompletionSource = null;
+                failedSource.TrySetException(exception);
+                throw;
+            }
 
             List<CourseData> courseDataList = new List<CourseData>();
 
