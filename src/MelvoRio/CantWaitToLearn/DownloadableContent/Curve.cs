@@ -16,6 +16,7 @@ namespace MelvoRio.CantWaitToLearn.DownloadableContent
         private void Start()
         {
             rectWidth = canvasRect.rect.width;
+            OnCanvasChanged();
 
             // Polled every frame because the canvas width can change without an event; the
             // approximate comparison avoids reacting to float noise.
