@@ -47,8 +47,8 @@ namespace MelvoRio.CantWaitToLearn.DownloadableContent
 
         private UniTaskCompletionSource<DownloadContentResult> completionSource;
         /// <summary>
-        /// Set only by OpenDownloadConfirmationForGrades and never reset here, so after that call
-        /// the cancel-confirmation button keeps cancelling outright instead of going back to the
+        /// Set by OpenDownloadConfirmationForGrades and reset when a new request starts, so only
+        /// that request's cancel-confirmation button cancels outright instead of going back to the
         /// choose-content panel.
         /// </summary>
         private bool skipChooseContentPanel = false;
@@ -57,9 +57,8 @@ namespace MelvoRio.CantWaitToLearn.DownloadableContent
         // cancellation for in-app minigame(s)
         private UniTaskCompletionSource<bool> minigameCompletionSource = new UniTaskCompletionSource<bool>();
         /// <summary>
-        /// Created once per controller and cancelled after every download or cancel; a cancelled
-        /// token stays cancelled, so later minigame waits on this instance get an already-cancelled
-        /// token.
+        /// Cancelled after every download or cancel and replaced when a new download starts, so
+        /// each minigame wait gets a fresh token.
         /// </summary>
         private System.Threading.CancellationTokenSource cancellationTokenSource = new System.Threading.CancellationTokenSource();
 
@@ -243,6 +242,7 @@ namespace MelvoRio.CantWaitToLearn.DownloadableContent
             }
 
             completionSource = new UniTaskCompletionSource<DownloadContentResult>();
+            skipChooseContentPanel = false;
         }
 
         /// <summary>
@@ -365,6 +365,9 @@ namespace MelvoRio.CantWaitToLearn.DownloadableContent
             var state = DownloadContentResult.ResultState.Failed;
             var downloadedProgrammes = new List<Programme>();
 
+            cancellationTokenSource.Dispose();
+            cancellationTokenSource = new System.Threading.CancellationTokenSource();
+
             try
             {
                 view.ShowPanel(view.DownloadProgressPanel);
@@ -415,8 +418,8 @@ namespace MelvoRio.CantWaitToLearn.DownloadableContent
             catch (System.Exception)
             {
                 eventDispatcher.DispatchEvent(new BlockingErrorEvent("generic-error-title", "generic-error-message", false));
-                // After the error event the exception is rethrown, so the completion source below
-                // is never set and a caller awaiting WaitForCompletion keeps waiting.
+                // After the error event the request finishes as Failed and the exception is rethrown.
+                completionSource?.TrySetResult(new DownloadContentResult(DownloadContentResult.ResultState.Failed));
                 throw;
             }
             finally
