@@ -326,9 +326,9 @@ namespace MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteract
             var userId = userService.Profile.PlayerGuid.Value.ToString();
             var programmeId = programmeLibrary.CurrentProgramme.Id;
             
-            // The first result in a programme creates its progress record, so the lookup below
+            // The pupil's first result in a programme creates their progress record, so the lookup below
             // finds one.
-            if (_teacherToolStudentDataRepository.GetProgrammeProgress(programmeId).Count() == 0)
+            if (!_teacherToolStudentDataRepository.GetProgrammeProgress(programmeId).Any(p => p.StudentId == userId))
             {
                 var newProgress = new ProgressDataDTO()
                 {
@@ -342,7 +342,7 @@ namespace MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteract
                 _teacherToolStudentDataRepository.Data.Progress.Add(progressDTO);
             }
 
-            // Null if records exist for this programme but none for this pupil.
+            // The pupil's record for this programme, created above if it was absent.
             var progressForCurrentProgramme = _teacherToolStudentDataRepository.GetProgrammeProgress(programmeId)
                 .FirstOrDefault(p => p.StudentId == userId);
             var currentLesson = gradeDataProvider.LessonByExerciseId(userService.LastExerciseId);
