@@ -72,6 +72,7 @@ namespace MelvoRio.CantWaitToLearn.Interactions.RMG460
         public void ForceStopHolding()
         {
             isHolding = false;
+            previousDragPos = Vector2.zero;
         }
 
         public ISubject<DragEventType> OnDragEventRX { get; } = new Subject<DragEventType>();
