@@ -58,6 +58,7 @@ namespace MelvoRio.CantWaitToLearn.Interactions.RMGBook
 		private float frameDelay = 0.03f;
 
 		public UniRx.Subject<Unit> nextButtonClickAfterTextConversion = new UniRx.Subject<Unit>();
+		private System.IDisposable nextButtonTextConversionSubscription;
 
 		[Inject, HideInInspector] public AudioController audioController;
 		[Inject, HideInInspector] public DiContainer diContainer;
@@ -69,7 +70,7 @@ namespace MelvoRio.CantWaitToLearn.Interactions.RMGBook
 			rightAudioId = page.Audio?.hash;
 
 			// Clears text left over from whatever this reused page showed before.
-			ResetPage(true, false, false);
+			ResetPage(page.Illustration != null, false, false);
 
 			if(page.Illustration != null)
 			{
@@ -101,7 +102,7 @@ namespace MelvoRio.CantWaitToLearn.Interactions.RMGBook
 			leftAudioId = null;
 			rightAudioId= page.Word?.Audio?.hash;
 
-			ResetPage(true, false, false);
+			ResetPage(page.Word?.Illustration != null, false, false);
 
 			if(page.Word?.Illustration != null)
 				ShowImage(leftPageImage, await mediaProvider.GetWordImage(page.Word.Illustration));
@@ -207,8 +208,9 @@ namespace MelvoRio.CantWaitToLearn.Interactions.RMGBook
 			foreach(AnswerButton button in answerButtons)
 				button.TurnButtonToText();
 
-			// Each call adds another listener on the next button; nothing here removes it.
-			nextButton.OnClickAsObservable().Subscribe(_ =>
+			// Each call replaces the listener added on the next button by the previous call.
+			nextButtonTextConversionSubscription?.Dispose();
+			nextButtonTextConversionSubscription = nextButton.OnClickAsObservable().Subscribe(_ =>
 			{
 				nextButtonClickAfterTextConversion.OnNext(Unit.Default);
 			});
