@@ -622,20 +622,27 @@ namespace MelvoRio.CantWaitToLearn.RemoteContent {
             bool IsFinished() => isFinished || UnityEngine.Time.time - lastIsAliveTime >= isAliveTimeout; 
             // Waiting on the player loop ties the timeout to UnityEngine.Time, and cancellation
             // ends the wait by throwing.
-            await UniTask.WaitUntil(IsFinished, PlayerLoopTiming.Update, cancellationToken);
+            try {
+                await UniTask.WaitUntil(IsFinished, PlayerLoopTiming.Update, cancellationToken);
 
-            if (!isFinished) {
-                UnityEngine.Debug.LogWarning($"[{GetType().Name}] Download timeout! Did not receive any progress for {isAliveTimeout:0} seconds. Aborting request...");
-                httpRequest.Abort();
+                if (!isFinished) {
+                    UnityEngine.Debug.LogWarning($"[{GetType().Name}] Download timeout! Did not receive any progress for {isAliveTimeout:0} seconds. Aborting request...");
+                    httpRequest.Abort();
+                }
+                
+                // The drain task must finish writing before the file stream is closed. Otherwise
+                // segments could be written to a closed stream.
+                await drainTask;
             }
-            
-            // The drain task must finish writing before the file stream is closed. Otherwise
-            // segments could be written to a closed stream.
-            await drainTask;
-            
-            // Not sure if it's needed, but I figured since we're sending directly to file stream, we should make sure nothing else is being written to it before closing...
-            fileStream.Close();
-            fileStream.Dispose();
+            catch {
+                httpRequest.Abort();
+                throw;
+            }
+            finally {
+                // Not sure if it's needed, but I figured since we're sending directly to file stream, we should make sure nothing else is being written to it before closing...
+                fileStream.Close();
+                fileStream.Dispose();
+            }
 
             // This runs after the stream is closed, so a failed download leaves no partial file
             // behind.
@@ -736,7 +743,8 @@ namespace MelvoRio.CantWaitToLearn.RemoteContent {
                 string fileName = package.Id;
                 string filePath = CombineWithinDirectory(GetContentExtractedPath(programme), fileName);
                 try {
-                    File.Delete(filePath);
+                    if (Directory.Exists(filePath)) Directory.Delete(filePath, recursive: true);
+                    else File.Delete(filePath);
                 }
                 catch (Exception e) {
                     UnityEngine.Debug.LogError(
