@@ -388,6 +388,8 @@ namespace MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding
         {
             if (scoreService.QueuedMinigameProgression.Count == 0)
             {
+                rewardProvider.ClearUnmanagedAssessmentTextures();
+                UnRegisterEvents();
                 return;
             }
 
