@@ -42,6 +42,9 @@ namespace MelvoRio.CantWaitToLearn.Service.Base
                             // subscriptions stay alive.
                             canvas.enabled = false;
                             break;
+                        default:
+                            canvas.enabled = true;
+                            break;
                     }
                 })
                 .AddTo(this);
