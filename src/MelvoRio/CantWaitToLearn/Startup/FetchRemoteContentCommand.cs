@@ -172,8 +172,7 @@ namespace MelvoRio.CantWaitToLearn.Startup
         public IPromise ExecuteAsPromise(Action<float> onProgress = null)
         {
             var promise = new Promise();
-            // Not awaited; an exception from Execute is not passed on to the promise, so the
-            // promise then never resolves or rejects.
+            // Not awaited; an exception from Execute rejects the promise.
             ExecuteAsyncWithPromise(onProgress, promise);
 
             return promise;
@@ -354,7 +353,15 @@ namespace MelvoRio.CantWaitToLearn.Startup
         /// </summary>
         protected async UniTaskVoid ExecuteAsyncWithPromise(Action<float> onProgress, Promise promise)
         {
-            await Execute(onProgress);
+            try
+            {
+                await Execute(onProgress);
+            }
+            catch (Exception e)
+            {
+                promise.Reject(e);
+                return;
+            }
             promise.Resolve();
         }
 
