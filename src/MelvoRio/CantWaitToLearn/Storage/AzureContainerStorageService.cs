@@ -143,7 +143,7 @@ namespace MelvoRio.CantWaitToLearn.Storage
                     e.Message,
                     e.ResponseCode,
                     e.Text));
-                return;
+                throw;
             }
 
             // Reached only when no exception was thrown; a non-success result here is logged and
