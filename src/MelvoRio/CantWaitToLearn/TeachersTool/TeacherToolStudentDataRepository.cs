@@ -112,10 +112,13 @@ namespace MelvoRio.CantWaitToLearn.TeachersTool
                 // One request is made per membership, not per class. Duplicates are removed below
                 // by ClassId equality.
                 var classResponse = await GetAsync<ClassDTO>($"Classes/byClassId/{classAndUser.classUuid}");
-                classes.Add(classResponse);
+                if (classResponse != null)
+                {
+                    classes.Add(classResponse);
+                }
             }
-            // A failed request adds a default null, and ClassDTO.GetHashCode throws on a null
-            // ClassId, so one failure here can break the whole fetch.
+            // A failed request adds nothing, and ClassDTO.GetHashCode throws on a null
+            // ClassId, so a class returned without an id can break the whole fetch.
             classes = classes.ToHashSet().ToList();
             
             var progresses = new List<ProgressDTO>();
