@@ -279,8 +279,8 @@ namespace MelvoRio.CantWaitToLearn.TeachersTool
         {
             foreach (var item in classesAndUsers)
             {
-                // Pairs already in the cache are skipped, but the AddRange below still appends
-                // every item, duplicates included.
+                // Pairs already in the cache are skipped, and the AddRange below appends only
+                // the pairs not yet cached.
                 if (Data.ClassesAndUsers.Any(cau => cau.classUuid == item.classUuid && cau.userUuid == item.userUuid))
                 {
                     continue;
@@ -304,7 +304,9 @@ namespace MelvoRio.CantWaitToLearn.TeachersTool
                 });
             }
 
-            Data.ClassesAndUsers.AddRange(classesAndUsers);
+            Data.ClassesAndUsers.AddRange(classesAndUsers
+                .Where(item => !Data.ClassesAndUsers.Any(cau => cau.classUuid == item.classUuid && cau.userUuid == item.userUuid))
+                .ToList());
         }
 
         /// <summary>
@@ -319,15 +321,15 @@ namespace MelvoRio.CantWaitToLearn.TeachersTool
 
         public async void DeleteClassAndUsers(string classId)
         {
-            // Only the first entry for the class is removed locally, though the delete request
-            // covers the whole class.
+            // The delete request covers the whole class, so every entry for the class is removed
+            // locally.
             var classAndUsers = Data.ClassesAndUsers.Find(cau => cau.classUuid == classId);
 
             if (classAndUsers != null)
             {
                 await DeleteAsync(API + "ClassesAndUsers/",
                     new Dictionary<string, string> { { "classId", classAndUsers.classUuid } });
-                Data.ClassesAndUsers.Remove(classAndUsers);
+                Data.ClassesAndUsers.RemoveAll(cau => cau.classUuid == classId);
             }
         }
 
