@@ -95,6 +95,7 @@ namespace MelvoRio.CantWaitToLearn.User.Models
 
                 AssessmentInteractionMistakes.ObserveAnyChange(), 
 
+                PlayerUnlockedFirstBuilding.ObserveAnyChange(),
                 PlayerUnlockAssessment.ObserveAnyChange(),
 
                 GradeIdsWithAwardedDiploma.ObserveAnyChange(),
