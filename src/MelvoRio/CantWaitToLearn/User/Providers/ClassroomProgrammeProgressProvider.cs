@@ -86,9 +86,9 @@ namespace MelvoRio.CantWaitToLearn.User.Providers
             if (googleDataService.CurrentlyLoggedInUserGuid != null)
             {
                 var currentPlayerGuid = (Guid)googleDataService.CurrentlyLoggedInUserGuid;
-                // The indexer throws KeyNotFoundException when the logged-in user has no entry, so
-                // Load or EnsureProgressForUser must have run first.
-                if (progressDataByUserGuid != null && currentPlayerGuid != Guid.Empty && progressDataByUserGuid[currentPlayerGuid] != null && progressDataByUserGuid[currentPlayerGuid].FlaggedForRemoteSave)
+                // When the logged-in user has no entry there is nothing to save and the upload is
+                // skipped.
+                if (progressDataByUserGuid != null && currentPlayerGuid != Guid.Empty && progressDataByUserGuid.ContainsKey(currentPlayerGuid) && progressDataByUserGuid[currentPlayerGuid] != null && progressDataByUserGuid[currentPlayerGuid].FlaggedForRemoteSave)
                 {
                     // The flag is cleared before the awaits, so a second Save started meanwhile
                     // skips the upload; if the upload fails the flag stays cleared and the change
