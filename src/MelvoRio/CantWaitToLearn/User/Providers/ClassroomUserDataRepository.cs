@@ -176,9 +176,9 @@ namespace MelvoRio.CantWaitToLearn.User.Providers
                 profileDataDictionary.Remove(userGuid);
             }
 
-            // profileData is never set in this class, so this line throws unless a subclass sets
-            // it.
-            if (userGuid == profileData.PlayerGuid.Value)
+            // The current profile comes from GetUserProfile, which falls back to the service when
+            // profileData is not set.
+            if ((await GetUserProfile())?.PlayerGuid.Value == userGuid)
             {
                 //Remove current user data profile
                 await googleDataService.DeleteUserDataProfile();
