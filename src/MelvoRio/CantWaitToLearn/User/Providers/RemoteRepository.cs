@@ -56,7 +56,7 @@ namespace MelvoRio.CantWaitToLearn.User.Providers
             {
                 if (string.IsNullOrEmpty(data.PlayerPassword.Value) || data.PlayerPassword.Value.Length < 6)
                 {
-                    data.PlayerPassword.Value = "1234567";
+                    data.PlayerPassword.Value = Guid.NewGuid().ToString("N");
                 }
 
                 if (string.IsNullOrEmpty(data.PlayerMail.Value))
