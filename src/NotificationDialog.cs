@@ -43,6 +43,7 @@ public class NotificationDialog : MonoBehaviour
         // Plain-text version: localisation is disabled so the given strings are not replaced from
         // keys.
         gameObject.SetActive(true);
+        if (canvas != null) canvas.enabled = true;
         this.onClosed = onClosed;
 
         title.enabled = false;
@@ -65,6 +66,7 @@ public class NotificationDialog : MonoBehaviour
     ///
     public Guid Show(string titleKey, string messageKey, bool allowClose = true, bool allowContinue = false, Action onClosed = null, bool isModal = true) {
         gameObject.SetActive(true);
+        if (canvas != null) canvas.enabled = true;
         this.onClosed = onClosed;
 
         title.enabled = true;
