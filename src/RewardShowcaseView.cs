@@ -68,6 +68,7 @@ public class RewardShowcaseView : MonoBehaviour
         followRewardPosition = false;
         // Keeps the world position while reparenting, then zeroes the local position so the reward
         // sits at this view's centre.
+        Vector3 rewardStartPosition = rewardGO.transform.position;
         rewardGO.transform.SetParent(transform, true);
         rewardGO.transform.localPosition = Vector3.zero;
 
@@ -78,7 +79,7 @@ public class RewardShowcaseView : MonoBehaviour
 
             // Starts at the reward's position and glides to the local origin over 65% of t, about
             // 0.49 s at the default 0.76.
-            transform.position = reward.transform.position;
+            transform.position = rewardStartPosition;
             transform.DOKill();
             transform.DOLocalMove(Vector3.zero, t * 0.65f).SetEase(Ease.OutSine);
             holder.transform.localScale = Vector3.zero;
