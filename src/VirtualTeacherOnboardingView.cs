@@ -84,9 +84,8 @@ public class VirtualTeacherOnboardingView : MonoBehaviour
         IDisposable timerDispose = null;
         IDisposable OnTapAnywhereDispose = null;
 
-        // Timer uses the clip length, so it needs a loaded clip; a null clip from LoadAndPlayAudio
-        // throws here.
-        timerDispose = Observable.Timer(TimeSpan.FromSeconds(audioSource.clip.length)).Subscribe(_ =>
+        // Timer uses the clip length; a null clip from LoadAndPlayAudio gives a zero-length timer.
+        timerDispose = Observable.Timer(TimeSpan.FromSeconds(audioSource.clip != null ? audioSource.clip.length : 0f)).Subscribe(_ =>
         { 
           OnFinish();
         }).AddTo(this);
