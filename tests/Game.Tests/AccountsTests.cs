@@ -216,6 +216,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RestorePasswordStaysOnTheLastStepWhenTheServerRefusesTheReset()
+        {
+            var email = $"refused-{Uid()}@example.com";
+            ServerAccount(email, "secret1", "Student", "Ганна");
+            string token = null;
+            Action<string, string> onMail = (to, text) => { if (to == email) token = text.Split(' ').Last(); };
+            Backend.BackendServer.MailSent += onMail;
+            try
+            {
+                var game = Boot();
+                game.Do("click _registerWidgetView/LoginBtn");
+                game.Do("click _formView/ResetPwdBtn");
+                game.Do($"type _StepEnterEmail/_emailInput {email}");
+                game.Do("click _StepEnterEmail/_nextButton");
+                game.Do($"type _StepEnterToken/_tokenInput {token}");
+                game.Do("click _StepEnterToken/_nextButton");
+                // The token is used up elsewhere before this step sends it.
+                Assert.True(BackendFixture.Post("api/PasswordReset/reset", new { token, password = "secret5" }).IsSuccessStatusCode);
+                game.Do("type _StepEnterNewPassword/_passwordInput secret9");
+                game.Do("type _StepEnterNewPassword/_passwordRepeatInput secret9");
+                game.Do("click _StepEnterNewPassword/_nextButton");
+                game.Do("wait 1");
+
+                Assert.Equal("scene: RestorePassword", game.Do("scene").Trim());
+                Assert.Contains("Не вдалося змінити пароль", game.Tree());
+            }
+            finally
+            {
+                Backend.BackendServer.MailSent -= onMail;
+            }
+        }
+
+        [Fact]
         public void UserProfileShowsTheDataAndItsSettingsMenuWorks()
         {
             var email = $"profile-{Uid()}@example.com";

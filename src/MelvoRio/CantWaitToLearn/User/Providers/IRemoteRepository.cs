@@ -24,7 +24,7 @@ namespace MelvoRio.CantWaitToLearn.User.Providers
         UniTask<RemoteProfileDTO> GetUserProfile(Guid playerGuidValue);
         UniTask<RemoteUserUuidDTO> GetUserUuid(string dataToken);
         UniTask<bool> PaswordResetSendToken(string email);
-        UniTaskVoid PaswordResetSendReset(string token, string password);
+        UniTask<bool> PaswordResetSendReset(string token, string password);
         UniTask<bool> PaswordResetIsTokenValid(string token);
         UniTask<List<RemoteProfileDTO>> FindByCode(string code);
         UniTask<string> AddTeacherRequest(string studentUuid, string teacherUuid);

@@ -203,9 +203,10 @@ namespace MelvoRio.CantWaitToLearn.User.Providers
             return result.Data != null;
         }
 
-        public async UniTaskVoid PaswordResetSendReset(string token, string password)
+        public async UniTask<bool> PaswordResetSendReset(string token, string password)
         {
             var error =  (await _httpClient.PostAsync<string>("api/PasswordReset/reset", new { token, password })).Error;
+            return error == null;
         }
 
         public async UniTask<bool> PaswordResetIsTokenValid(string token)

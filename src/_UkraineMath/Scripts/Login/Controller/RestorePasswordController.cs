@@ -60,9 +60,14 @@ namespace _UkraineMath.Scripts.Login.Controller
 
         public async UniTaskVoid Finish()
         {
-            // The reset request is not awaited, so the Login scene loads whatever the server
-            // answers and no failure reaches the user here.
-            _remoteRepository.PaswordResetSendReset(RestorePasswordForm.Token, RestorePasswordForm.Password).Forget();
+            // The Login scene loads only once the server has accepted the reset; otherwise the
+            // user stays on this step and sees an error.
+            bool resetAccepted = await _remoteRepository.PaswordResetSendReset(RestorePasswordForm.Token, RestorePasswordForm.Password);
+            if (!resetAccepted)
+            {
+                ShowErrorPanel(new List<string> { "Не вдалося змінити пароль. Спробуйте ще раз" });
+                return;
+            }
             await globalLoaderView.ShowWithDelayAsync(0.1f);
             await sceneLoader.LoadSceneAsync("Login");
         }
