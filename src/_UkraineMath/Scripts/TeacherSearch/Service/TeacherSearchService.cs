@@ -22,9 +22,8 @@ namespace _UkraineMath.Scripts.TeacherSearch.Service
                 {"FastSearchId", code},
             };
                 
-            // A failed request yields a null array here, so FirstOrDefault throws instead of
-            // returning null.
-            var user = (await GetArrayAsync<UserInfo>(resource, parameter)).FirstOrDefault();
+            // A failed request yields a null array here, which is treated as no user found.
+            var user = (await GetArrayAsync<UserInfo>(resource, parameter))?.FirstOrDefault();
             if (user == null)
             {
                 return null;
