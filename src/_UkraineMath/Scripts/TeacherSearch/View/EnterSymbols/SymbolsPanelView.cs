@@ -71,11 +71,12 @@ namespace _UkraineMath.Scripts.TeacherSearch.View.EnterSymbols
             _code.Append(kvp.Key);
 
             // Index is the slot just filled, e.g. length 3 animates slot 2.
-            await PlayCheckmarksAnimation(_code.Length - 1);
+            var filledIndex = _code.Length - 1;
+            await PlayCheckmarksAnimation(filledIndex);
             
             // Checked after the await; a Clear during the animation empties the code so nothing
             // fires.
-            if (_code.Length == _outputs.Length)
+            if (filledIndex == _outputs.Length - 1 && _code.Length == _outputs.Length)
             {
                 // Locked before raising the event so no more taps change the code while searching.
                 SetInputsAndOutputsInteractable(false);
