@@ -84,14 +84,14 @@ public class FrameAnimator : MonoBehaviour
             linesImage.gameObject.SetActive(true);
         }
 
-        if (!(linesImage != null) || lineSprite.Length == 0)
+        if (linesImage == null || lineSprite.Length == 0)
         {
             yield break;
         }
 
         // Runs until the last frame of a non-looping pass clears the flag; an empty sprite array
         // ends the coroutine above.
-        for (bool looping = true; looping; looping = looping)
+        for (bool looping = true; looping;)
         {
             for (int i = 0; i < lineSprite.Length; i++)
             {
@@ -130,12 +130,12 @@ public class FrameAnimator : MonoBehaviour
             linesImage.gameObject.SetActive(true);
         }
 
-        if (!(linesImage != null) || lineSprite.Length == 0)
+        if (linesImage == null || lineSprite.Length == 0)
         {
             yield break;
         }
 
-        for (bool looping = true; looping; looping = looping)
+        for (bool looping = true; looping;)
         {
             int i = lineSprite.Length;
             // Post-decrement gives indices Length-1 down to 0.
