@@ -173,11 +173,12 @@ namespace Game.Tests
             Assert.DoesNotContain("_checkPasswordView/_password", game.Tree());
         }
 
-        [Fact]
-        public void RestorePasswordSetsANewPassword()
+        /// <summary>
+        /// Opens the restore flow from the login screen on a new device; beforeEmail runs on the e-mail
+        /// step, then the address and the token mailed to it are entered, leaving the new-password step.
+        /// </summary>
+        private static (GameHarness Game, string Token) RestoreUpToNewPassword(string email, Action<GameHarness> beforeEmail = null)
         {
-            var email = $"restore-{Uid()}@example.com";
-            ServerAccount(email, "secret1", "Student", "Ганна");
             string token = null;
             Action<string, string> onMail = (to, text) => { if (to == email) token = text.Split(' ').Last(); };
             Backend.BackendServer.MailSent += onMail;
@@ -186,28 +187,13 @@ namespace Game.Tests
                 var game = Boot();
                 game.Do("click _registerWidgetView/LoginBtn");
                 game.Do("click _formView/ResetPwdBtn");
-                Assert.Equal("scene: RestorePassword", game.Do("scene").Trim());
-                game.Do($"type _StepEnterEmail/_emailInput nobody-{Uid()}@example.com");
-                game.Do("click _StepEnterEmail/_nextButton");
-                Assert.Contains("Користувача з таким Email не знайдено", game.Tree());
+                beforeEmail?.Invoke(game);
                 game.Do($"type _StepEnterEmail/_emailInput {email}");
                 game.Do("click _StepEnterEmail/_nextButton");
                 Assert.NotNull(token);
                 game.Do($"type _StepEnterToken/_tokenInput {token}");
                 game.Do("click _StepEnterToken/_nextButton");
-                game.Do("type _StepEnterNewPassword/_passwordInput secret9");
-                game.Do("type _StepEnterNewPassword/_passwordRepeatInput secret9");
-                game.Do("click _StepEnterNewPassword/_nextButton");
-                game.Do("wait 1");
-
-                Assert.Equal("scene: Login", game.Do("scene").Trim());
-                Assert.True(BackendFixture.Post("api/Auth/Login", new { email, password = "secret9" }).IsSuccessStatusCode);
-                game.Do($"type _formView/_emailInput {email}");
-                game.Do("type _formView/_passwordInput secret9");
-                game.Do("click _formView/NextBtn");
-                game.AcceptDownload();
-                game.Do("wait 2");
-                Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
+                return (game, token);
             }
             finally
             {
@@ -216,36 +202,47 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RestorePasswordSetsANewPassword()
+        {
+            var email = $"restore-{Uid()}@example.com";
+            ServerAccount(email, "secret1", "Student", "Ганна");
+            var (game, _) = RestoreUpToNewPassword(email, beforeEmail: g =>
+            {
+                Assert.Equal("scene: RestorePassword", g.Do("scene").Trim());
+                g.Do($"type _StepEnterEmail/_emailInput nobody-{Uid()}@example.com");
+                g.Do("click _StepEnterEmail/_nextButton");
+                Assert.Contains("Користувача з таким Email не знайдено", g.Tree());
+            });
+            game.Do("type _StepEnterNewPassword/_passwordInput secret9");
+            game.Do("type _StepEnterNewPassword/_passwordRepeatInput secret9");
+            game.Do("click _StepEnterNewPassword/_nextButton");
+            game.Do("wait 1");
+
+            Assert.Equal("scene: Login", game.Do("scene").Trim());
+            Assert.True(BackendFixture.Post("api/Auth/Login", new { email, password = "secret9" }).IsSuccessStatusCode);
+            game.Do($"type _formView/_emailInput {email}");
+            game.Do("type _formView/_passwordInput secret9");
+            game.Do("click _formView/NextBtn");
+            game.AcceptDownload();
+            game.Do("wait 2");
+            Assert.Equal("scene: AccountEntry", game.Do("scene").Trim());
+        }
+
+        [Fact]
         public void RestorePasswordStaysOnTheLastStepWhenTheServerRefusesTheReset()
         {
             var email = $"refused-{Uid()}@example.com";
             ServerAccount(email, "secret1", "Student", "Ганна");
-            string token = null;
-            Action<string, string> onMail = (to, text) => { if (to == email) token = text.Split(' ').Last(); };
-            Backend.BackendServer.MailSent += onMail;
-            try
-            {
-                var game = Boot();
-                game.Do("click _registerWidgetView/LoginBtn");
-                game.Do("click _formView/ResetPwdBtn");
-                game.Do($"type _StepEnterEmail/_emailInput {email}");
-                game.Do("click _StepEnterEmail/_nextButton");
-                game.Do($"type _StepEnterToken/_tokenInput {token}");
-                game.Do("click _StepEnterToken/_nextButton");
-                // The token is used up elsewhere before this step sends it.
-                Assert.True(BackendFixture.Post("api/PasswordReset/reset", new { token, password = "secret5" }).IsSuccessStatusCode);
-                game.Do("type _StepEnterNewPassword/_passwordInput secret9");
-                game.Do("type _StepEnterNewPassword/_passwordRepeatInput secret9");
-                game.Do("click _StepEnterNewPassword/_nextButton");
-                game.Do("wait 1");
+            var (game, token) = RestoreUpToNewPassword(email);
+            // The token is used up elsewhere before this step sends it.
+            Assert.True(BackendFixture.Post("api/PasswordReset/reset", new { token, password = "secret5" }).IsSuccessStatusCode);
+            game.Do("type _StepEnterNewPassword/_passwordInput secret9");
+            game.Do("type _StepEnterNewPassword/_passwordRepeatInput secret9");
+            game.Do("click _StepEnterNewPassword/_nextButton");
+            game.Do("wait 1");
 
-                Assert.Equal("scene: RestorePassword", game.Do("scene").Trim());
-                Assert.Contains("Не вдалося змінити пароль", game.Tree());
-            }
-            finally
-            {
-                Backend.BackendServer.MailSent -= onMail;
-            }
+            Assert.Equal("scene: RestorePassword", game.Do("scene").Trim());
+            Assert.Contains("Не вдалося змінити пароль", game.Tree());
         }
 
         [Fact]
