@@ -386,13 +386,6 @@ namespace MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding
         /// </summary>
         public void Dispose()
         {
-            if (scoreService.QueuedMinigameProgression.Count == 0)
-            {
-                rewardProvider.ClearUnmanagedAssessmentTextures();
-                UnRegisterEvents();
-                return;
-            }
-
             for (var i = scoreService.QueuedMinigameProgression.Count - 1; i >= 0; i--)
             {
                 var data = scoreService.QueuedMinigameProgression[i];
