@@ -33,9 +33,7 @@ public class InputValidator
         var validator = new InlineValidator<string>();
         validator.RuleFor(x => x).NotEmpty().WithMessage(errorMessage);
 
-        FluentValidation.Results.ValidationResult result = input == null
-            ? new FluentValidation.Results.ValidationResult(new[] { new ValidationFailure(string.Empty, errorMessage) })
-            : validator.Validate(input);
+        FluentValidation.Results.ValidationResult result = validator.Validate(input ?? string.Empty);
 
 
 
