@@ -36,13 +36,6 @@ public class FrameAnimator : MonoBehaviour
             return;
         }
 
-        // Falls back to this object so deactivateAfterPlay has a target; the loops use the same
-        // fallback when playOnStart is off.
-        if (parentGameObject == null)
-        {
-            parentGameObject = gameObject;
-        }
-
         StopAllCoroutines();
         if (!inverseAnimation)
         {
@@ -63,6 +56,13 @@ public class FrameAnimator : MonoBehaviour
         linesImage = GetComponent<Image>();
         // Re-shows the image, since a finished one-shot pass disables it.
         linesImage.enabled = true;
+        // Falls back to this object so deactivateAfterPlay has a target. Enabling comes before Start,
+        // so the loops always have one.
+        if (parentGameObject == null)
+        {
+            parentGameObject = gameObject;
+        }
+
         if (!inverseAnimation)
         {
             StartCoroutine(LinesLoop());
@@ -105,7 +105,7 @@ public class FrameAnimator : MonoBehaviour
                     linesImage.enabled = false;
                     if (deactivateAfterPlay)
                     {
-                        (parentGameObject != null ? parentGameObject : gameObject).SetActive(value: false);
+                        parentGameObject.SetActive(value: false);
                     }
                 }
 
@@ -148,7 +148,7 @@ public class FrameAnimator : MonoBehaviour
                     looping = false;
                     if (deactivateAfterPlay)
                     {
-                        (parentGameObject != null ? parentGameObject : gameObject).SetActive(value: false);
+                        parentGameObject.SetActive(value: false);
                     }
                 }
             }
