@@ -261,6 +261,27 @@ namespace Game.Tests
             Assert.Equal(new[] { "2", "1/1", "0/1" }, Values(tree, "LessonStudentExerciseInfoPanel/_averageActivity"));
         }
 
+        [Fact]
+        public void ASecondTeacherInTheClassCountsAsNoStudentInTheChartOrTheLessonFigures()
+        {
+            var t = OpenTool(before: teacher => {
+                var second = Guid.NewGuid().ToString();
+                Post("api/User", new { uuid = second, email = $"t{second.Substring(0, 8)}@example.com", password = "secret12", role = "Teacher", username = "Вчитель" });
+                Post("api/teacher-tool/ClassesAndUsers", new { uuid = Guid.NewGuid().ToString(), classId = teacher.ClassId, studentId = second });
+                object Done(string exercise, int interactions) => new { ExerciseId = exercise, Interactions = Enumerable.Repeat(new { IsCompleted = true }, interactions) };
+                Post("api/teacher-tool/Progress", new { StudentId = teacher.StudentId, ProgrammeId = "ua-uk-math",
+                    Lessons = new[] { new { LessonId = "g1-b1-l1", Exercises = new[] { Done("math-exercise-count", 2), Done("math-exercise-letter", 1) } } } });
+                Post("api/teacher-tool/UserRates", new { uuid = Guid.NewGuid().ToString(), studentId = teacher.StudentId, lessonId = "g1-b1-l1", exerciseId = "math-exercise-count", param = "completed bubble", value = "1" });
+            });
+            t.Game.Do("click _sidebar/_dashboardButton");
+            t.Game.Do("click " + FirstPath(t.Game.Tree(), "container/buttonPrefab(Clone)/button"));
+            // The one student finished the lesson: the chart's point for it.
+            Assert.Contains("selectionController/valueLabel  \"100%\"", t.Game.Tree());
+            t.Game.Do($"click _studentList/_container/{t.StudentId}/_toggle");
+            t.Game.Do("click " + FirstPath(t.Game.Tree(), "LessonInfoPanel/_exerciseGrid/math-exercise-count/_toggle"));
+            Assert.Equal(new[] { "0", "1/1", "1/1" }, Values(t.Game.Tree(), "LessonStudentExerciseInfoPanel/_averageActivity"));
+        }
+
         // The stand-in's GetSceneByName gives null for a scene that isn't loaded.
         private static bool ExerciseLoaded() => UnityEngine.SceneManagement.SceneManager.GetSceneByName("Exercise")?.isLoaded == true;
 

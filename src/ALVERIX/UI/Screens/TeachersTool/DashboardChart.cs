@@ -66,10 +66,12 @@ namespace ALVERIX.UI.Screens.TeachersTool
             var lessonsSinceClassStart = lessons.Skip(currentLessonIndex).ToList(); 
             _lessons = lessonsSinceClassStart;
 
-            // The current teacher is excluded so only students count towards rates.
+            // The current teacher is excluded, and as in the class list only members whose user
+            // record has role "Student" count towards rates.
             var classStudents = data.ClassesAndUsers
                 .Where(cau => cau.classUuid == classId)
                 .Where(cau => cau.userUuid != currentTeacherId)
+                .Where(cau => data.Users.Any(u => u.uuid == cau.userUuid && u.role == "Student"))
                 .Select(cau => cau.userUuid)
                 .ToList();
 

@@ -156,10 +156,10 @@ namespace ALVERIX.UI.Screens.TeachersTool
                 rate.lessonId == Context.SelectedLessonId).
                 GroupBy(rate => rate.studentId).Count();
 
-            // Counts distinct users in the active class, excluding the signed-in profile. It is
-            // the denominator of the ratios below; for example, 3 finished out of 20 users gives
-            // "3/20".
-            var totalCount = dataRepository.Data.ClassesAndUsers.
+            // Counts distinct students in the active class (the class list's filter), excluding
+            // the signed-in profile. It is the denominator of the ratios below; for example, 3
+            // finished out of 20 students gives "3/20".
+            var totalCount = Context.ClassStudents.
                 Where(cau => cau.classUuid == Context.Header.ActiveClass.ClassId &&
                 cau.userUuid != _userService.Profile.PlayerGuid.ToString()).GroupBy(item => item.userUuid).Count();
 
