@@ -102,14 +102,7 @@ namespace Game.Tests
         public void TeacherRegistersThroughTheTeacherGraph()
         {
             var email = $"teacher-{Uid()}@example.com";
-            var game = Registration("RegisterTeacherBtn");
-            game.PassCaregiverLock();
-            game.Do("click _stepAgreementView/Agree");
-            game.Do("type _stepName/_nameInput Марія Іванівна");
-            game.Do("click _stepName/Next");
-            game.Do("type _stepPassword/_password secret1");
-            game.Do("type _stepPassword/_confirmPassword secret1");
-            game.Do("click _stepPassword/Next");
+            var game = TeacherUpToTheEmailStep();
             game.Do("click _stepEmail/Agree");
             game.Do($"type _stepEmail/_email {email}");
             game.Do("click _stepEmail/Confirm");
@@ -125,6 +118,30 @@ namespace Game.Tests
 
             Assert.Equal("scene: Programme", game.Do("scene").Trim());
             Assert.Contains("Марія Іванівна", File.ReadAllText(Path.Combine(game.DataDir, "playerprefs.json")));
+        }
+
+        [Fact]
+        public void TeacherDecliningTheEmailGoesOnToTheAvatar()
+        {
+            var game = TeacherUpToTheEmailStep();
+            game.Do("click _stepEmail/Decline");
+            var tree = game.Tree();
+            Assert.Contains("_stepAvatarSelection/Next", tree);
+            Assert.DoesNotContain("_stepAge/_ageInput", tree);
+        }
+
+        /// <summary>Opens the teacher registration and fills it up to the email step (name Марія Іванівна, password secret1).</summary>
+        private static GameHarness TeacherUpToTheEmailStep()
+        {
+            var game = Registration("RegisterTeacherBtn");
+            game.PassCaregiverLock();
+            game.Do("click _stepAgreementView/Agree");
+            game.Do("type _stepName/_nameInput Марія Іванівна");
+            game.Do("click _stepName/Next");
+            game.Do("type _stepPassword/_password secret1");
+            game.Do("type _stepPassword/_confirmPassword secret1");
+            game.Do("click _stepPassword/Next");
+            return game;
         }
 
         [Fact]

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 namespace _UkraineMath.Scripts.TeacherRegistration.Controller
 {
     /// <summary>
-    /// Optional email step: Decline skips to age, and Agree shows the input for confirmation.
+    /// Optional email step: Decline skips to avatar selection, and Agree shows the input for confirmation.
     /// </summary>
     public class StepEmail : TeacherRegistrationStep
     {
@@ -64,7 +64,7 @@ namespace _UkraineMath.Scripts.TeacherRegistration.Controller
             {
                 Decline.onClick.AddListener(() =>
                 {
-                    Manager.OnOptionSelected(Manager._stepAge);
+                    Manager.OnOptionSelected(Manager._stepAvatarSelection);
                 });
             }
         }
