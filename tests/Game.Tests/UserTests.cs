@@ -109,6 +109,12 @@ namespace Game.Tests
             Assert.False(restored.GetExerciseProgress("assessment-1").IsCompleted);
             Assert.Equal(3, restored.GetExerciseProgress("assessment-1").mistakesMade);
             Assert.Equal(packed, JsonConvert.SerializeObject(translator.GetCompressedUserProgress(guid, restored, ProgrammeId)));
+
+            // The failed assessment keeps the competencies of every interaction it was failed in.
+            progress.AssessmentInteractionMistakes["interaction-1"] = new List<string> { "counting" };
+            progress.AssessmentInteractionMistakes["interaction-2"] = new List<string> { "adding" };
+            var failed = translator.GetCompressedUserProgress(guid, progress, ProgrammeId).AssessmentProgress.Single(ap => ap.ExerciseId == "assessment-1");
+            Assert.Equal(new[] { "counting", "adding" }, failed.FailedCompetencies);
         }
 
         [Fact]

@@ -238,9 +238,9 @@ namespace MelvoRio.CantWaitToLearn.User.Controllers
                                 // We are only interested in saving the elements we got wrong.
                                 foreach (var interactionMistakes in progressData.AssessmentInteractionMistakes)
                                 {
-                                    // Each pass overwrites the previous one, so only the last
+                                    // Each pass adds its entry's mistakes to those before, so every
                                     // dictionary entry's mistakes are kept.
-                                    ap.FailedCompetencies = interactionMistakes.Value;
+                                    ap.FailedCompetencies = (ap.FailedCompetencies ?? new List<string>()).Concat(interactionMistakes.Value).ToList();
                                 }                                
                             }
                             // An exercise that is not an assessment but has enough mistakes still
