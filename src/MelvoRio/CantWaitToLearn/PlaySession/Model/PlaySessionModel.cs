@@ -5,7 +5,7 @@ using UnityEngine;
 namespace MelvoRio.CantWaitToLearn.PlaySession.Model
 {
     /// <summary>
-    /// Tracks one play session as IDLE, then PLAYING and SUSPENDED, then ENDED. Requests in the
+    /// Tracks one play session as UNKNOWN, then PLAYING and SUSPENDED, then ENDED. Requests in the
     /// wrong state are logged and ignored.
     /// </summary>
     public class PlaySessionModel
@@ -127,7 +127,7 @@ namespace MelvoRio.CantWaitToLearn.PlaySession.Model
 
         public void EndSession(DateTime at)
         {
-            // Ending is allowed from IDLE, PLAYING or SUSPENDED.
+            // Ending is allowed from UNKNOWN, PLAYING or SUSPENDED.
             if (State == PlaySessionState.ENDED)
             {
                 Debug.LogWarning("[PlaySessionModel] Tried ending a play session that was already ended! Ignoring request...");
