@@ -160,8 +160,7 @@ namespace ALVERIX.UI.Screens.TeachersTool
             // the signed-in profile. It is the denominator of the ratios below; for example, 3
             // finished out of 20 students gives "3/20".
             var totalCount = Context.ClassStudents.
-                Where(cau => cau.classUuid == Context.Header.ActiveClass.ClassId &&
-                cau.userUuid != _userService.Profile.PlayerGuid.ToString()).GroupBy(item => item.userUuid).Count();
+                Where(cau => cau.userUuid != _userService.Profile.PlayerGuid.ToString()).GroupBy(item => item.userUuid).Count();
 
             var finishedFirstCount = studentRates.
                 Where(rate => rate.param == "completed bubble" && mistakesCount == 0 &&

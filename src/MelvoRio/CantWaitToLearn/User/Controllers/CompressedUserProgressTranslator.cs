@@ -240,7 +240,8 @@ namespace MelvoRio.CantWaitToLearn.User.Controllers
                                 {
                                     // Each pass adds its entry's mistakes to those before, so every
                                     // dictionary entry's mistakes are kept.
-                                    ap.FailedCompetencies = (ap.FailedCompetencies ?? new List<string>()).Concat(interactionMistakes.Value).ToList();
+                                    ap.FailedCompetencies ??= new List<string>();
+                                    ap.FailedCompetencies.AddRange(interactionMistakes.Value);
                                 }                                
                             }
                             // An exercise that is not an assessment but has enough mistakes still
